@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Automation
+{
+	/// <summary>
+	/// Empty component; it has no fields or logic.
+	/// </summary>
+	public class GameStateManager : MonoBehaviour
+	{
+		public GameStateManager()
+		{
+			return;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Automation
+{
+	/// <summary>
+	/// Empty class with no fields or behaviour.
+	/// </summary>
+	public class StateChangeEvent
+	{
+		public StateChangeEvent()
+		{
+			return;
+		}
+	}
+}
