@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using GameDTO;
 using DALTETEC.Core;
 using DALTETEC.Core.AssetBundleDownloader;
 

@@ -1,4 +1,3 @@
-using GameDTO;
 using QualityManagerMeta;
 using QualityManagerMeta.Configuration;
 using QualityManagerMeta.Configuration.SubConfigurations;

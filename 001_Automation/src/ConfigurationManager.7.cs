@@ -1,5 +1,4 @@
 using System;
-using GameDTO;
 using GamePB;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Facebook.MiniJSON;
 using Soccer;
-using combo_objectives = GameDTO.combo_objectives;
 
 public partial class ConfigurationManager : MonoBehaviour
 {

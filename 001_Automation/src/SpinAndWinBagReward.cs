@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Ionic.Zip;
-using GameDTO.Shop;
 
 /// <summary>
 /// A bag reward from spin and win: the bag category (common by default), whether it is timed, and

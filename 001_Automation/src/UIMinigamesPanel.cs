@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using GameDTO.Shop;
 
 /// <summary>
 /// Minigames panel: shows spin-and-win and bag entries with badges, drives the free-spin countdown

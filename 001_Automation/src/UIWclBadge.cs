@@ -1,4 +1,3 @@
-using GameDTO.Logic.Event;
 using soccer.specialEvents;
 using UnityEngine;
 using UnityEngine.Analytics;

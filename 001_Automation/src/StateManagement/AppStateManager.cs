@@ -599,69 +599,158 @@ namespace StateManagement
 
 		public void ChangeState(State majorState, string minorState = null)
 		{
+			AppState oldState = CurrentState;
+			statesCronicles.Add(new AppState(majorState, minorState));
+			NotifyChange(oldState.StepDescription(), CurrentStep);
 		}
 
 		public void ChangeMinorState(string minorState = null)
 		{
+			StepDescription oldStep = CurrentStep;
+			CurrentState.AddStep(minorState);
+			InvokeMinorStateChanged(oldStep.minor, minorState);
 		}
 
 		public void Back(bool canGoBackToMajorState = true, bool ignoreOverrides = false, bool canExitOverrideState = false)
 		{
+			StepDescription oldStep = CurrentStep;
+
+			if (overridingState != null && !ignoreOverrides)
+			{
+				if (overridingState.HasPreviousStep())
+					overridingState.RemoveStep();
+				else if (canExitOverrideState)
+					overridingState = null;
+			}
+			else
+			{
+				AppState topState = statesCronicles[statesCronicles.Count - 1];
+				if (topState.HasPreviousStep())
+					topState.RemoveStep();
+				else if (canGoBackToMajorState && statesCronicles.Count >= 2)
+					statesCronicles.RemoveAt(statesCronicles.Count - 1);
+			}
+
+			NotifyChange(oldStep, CurrentStep);
 		}
 
 		public void SetOverridingState(State majorState, string minorState = null)
 		{
+			StepDescription oldStep = CurrentStep;
+			overridingState = new AppState(majorState, minorState);
+			NotifyChange(oldStep, CurrentStep);
 		}
 
 		public void RemoveOverridingState()
 		{
+			if (overridingState == null)
+				return;
+
+			StepDescription oldStep = CurrentStep;
+			overridingState = null;
+			NotifyChange(oldStep, CurrentStep);
 		}
 
 		public AppStateManager OpenParenthesis()
 		{
-			return (this);
+			return OpenParenthesis(null);
 		}
 
 		public AppStateManager CloseParenthesis()
 		{
+			if (parenthesis.Count > 0)
+				CloseParenthesisAt(parenthesis.Count - 1);
 			return this;
 		}
 
 		public AppStateManager OpenParenthesis(string name, bool onlyIfNotAlreadyPresent = false)
 		{
+			if (onlyIfNotAlreadyPresent && parenthesis.Exists(p => p.name == name))
+				return this;
+
+			AppState topState = statesCronicles[statesCronicles.Count - 1];
+			parenthesis.Add(new Parenthesis(name, statesCronicles.Count - 1, topState.GetStepsCount() - 1));
 			return this;
 		}
 
 		public AppStateManager CloseParenthesis(string name)
 		{
+			int idx = parenthesis.FindLastIndex(p => p.name == name);
+			if (idx >= 0)
+				CloseParenthesisAt(idx);
 			return this;
 		}
 
 		public AppStateManager RemoveParenthesis()
 		{
+			if (parenthesis.Count > 0)
+				parenthesis.RemoveAt(parenthesis.Count - 1);
 			return this;
 		}
 
 		public AppStateManager RemoveParenthesis(string name)
 		{
+			int idx = parenthesis.FindLastIndex(p => p.name == name);
+			if (idx >= 0)
+				parenthesis.RemoveAt(idx);
 			return this;
 		}
 
 		public AppStateManager ClearParenthesis()
 		{
+			parenthesis.Clear();
 			return this;
+		}
+
+		/// <summary>
+		/// Goes back to the state and step that were current when the parenthesis opened, dropping
+		/// it and every parenthesis opened after it.
+		/// </summary>
+		void CloseParenthesisAt(int idx)
+		{
+			Parenthesis closing = parenthesis[idx];
+			parenthesis.RemoveRange(idx, parenthesis.Count - idx);
+
+			StepDescription oldStep = CurrentStep;
+			if (closing.stateIdx < statesCronicles.Count - 1)
+				statesCronicles.RemoveRange(closing.stateIdx + 1, statesCronicles.Count - closing.stateIdx - 1);
+
+			AppState topState = statesCronicles[statesCronicles.Count - 1];
+			while (topState.GetStepsCount() - 1 > closing.stepIdx)
+				topState.RemoveStep();
+
+			NotifyChange(oldStep, CurrentStep);
+		}
+
+		void NotifyChange(StepDescription oldStep, StepDescription newStep)
+		{
+			if (oldStep.major != newStep.major)
+				InvokeMajorStateChanged(oldStep.major, newStep.major);
+			else if (!oldStep.EqualsTo(newStep))
+				InvokeMinorStateChanged(oldStep.minor, newStep.minor);
 		}
 
 		public void AddExtraState(ExtraState extraState)
 		{
+			ExtraStateData extraStateData = new ExtraStateData(extraState);
+			extraStates.Add(extraStateData);
+			InvokeExtraStateAdded(extraStateData);
 		}
 
 		public void RemoveExtraState(ExtraState extraState)
 		{
+			ExtraStateData extraStateData = GetExtraStateOfType(extraState);
+			if (extraStateData == null)
+				return;
+
+			extraStates.Remove(extraStateData);
+			InvokeExtraStateRemoved(extraState);
 		}
 
 		public void ClearHistory()
 		{
+			statesCronicles.RemoveRange(0, statesCronicles.Count - 1);
+			parenthesis.Clear();
 		}
 	}
 

@@ -1,0 +1,6 @@
+namespace Automation
+{
+	public interface BrokerProtocolImplementationInterface
+	{
+	}
+}

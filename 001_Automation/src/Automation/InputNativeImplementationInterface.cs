@@ -1,0 +1,7 @@
+namespace Automation
+{
+	public interface InputNativeImplementationInterface
+	{
+		void Tap(float x, float y);
+	}
+}

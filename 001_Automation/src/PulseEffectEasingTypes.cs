@@ -1,0 +1,8 @@
+public enum PulseEffectEasingTypes
+{
+    Linear,
+    Quad,
+    Cubic,
+    Quartic,
+    Quintic
+}

@@ -1,0 +1,6 @@
+namespace StateManagement
+{
+	public enum ExtraState
+	{
+	}
+}

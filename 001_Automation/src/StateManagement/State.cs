@@ -1,0 +1,31 @@
+namespace StateManagement
+{
+	public enum State
+	{
+		Undefined,
+		ConnectingToServer,
+		CannotConnect,
+		MainPage,
+		OfflineMainPage,
+		Options,
+		Shop,
+		Customize_Balls,
+		Leaderboard,
+		LeaderboardInfoLeague,
+		MatchMakingPage,
+		RewardPage,
+		ShootingRaceTutorial,
+		Ingame_Pause,
+		Ingame_ShootingRace,
+		Ingame_FreeKicks_Striker,
+		Ingame_FreeKicks_Goalkeeper,
+		Ingame_Minigame_Striker,
+		Ingame_Minigame_Goalkeeper,
+		Ingame_Minigame_Crossbar,
+		Ingame_Minigame_BoxTakedown,
+		Ingame_LuckyShot,
+		SpecialEventChampionshipInfoPopup,
+		SpecialEventProgressPage_WithLeaderboard,
+		SpecialEventEndBufferPage
+	}
+}

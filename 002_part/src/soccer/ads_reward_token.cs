@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class ads_reward_token
+    {
+        public enum result_enum
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class bag_request
+    {
+        public enum bag_type
+        {
+        }
+
+        public enum page_type
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class content_management_system_registration
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class enter_game_queue_result
+    {
+        public enum result_enum
+        {
+            SUCCESS = 1
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class game_metadata
+    {
+        public enum game_type_enum
+        {
+        }
+
+        public enum tournament_progress_enum
+        {
+        }
+
+        [ProtoMember(1)]
+        public game_type_enum game_type;
+
+        [ProtoMember(2)]
+        public tournament_progress_enum tournament_progress;
+    }
+}

@@ -1,0 +1,6 @@
+namespace soccer
+{
+    public enum gift_action_type
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class ongoing_game
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class open_timed_bag_for_product_request
+    {
+    }
+}

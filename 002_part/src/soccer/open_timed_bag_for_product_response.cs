@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class open_timed_bag_for_product_response
+    {
+        public enum result_enum
+        {
+        }
+    }
+}

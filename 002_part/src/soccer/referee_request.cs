@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class referee_request
+    {
+        public enum distance_enum
+        {
+        }
+    }
+}

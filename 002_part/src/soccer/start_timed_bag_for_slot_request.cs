@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class start_timed_bag_for_slot_request
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class start_timed_bag_for_slot_response
+    {
+        public enum result_enum
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class target
+    {
+        public enum type_enum
+        {
+            BLUE = 1
+        }
+
+        public enum class_enum
+        {
+            FIXED = 1
+        }
+
+        [ProtoMember(1)]
+        public type_enum type;
+
+        [ProtoMember(2)]
+        public class_enum category;
+    }
+}

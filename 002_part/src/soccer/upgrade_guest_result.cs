@@ -1,0 +1,12 @@
+using ProtoBuf;
+
+namespace soccer
+{
+    [ProtoContract]
+    public class upgrade_guest_result
+    {
+        public enum result_enum
+        {
+        }
+    }
+}
