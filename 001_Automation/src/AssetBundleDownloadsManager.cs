@@ -1474,7 +1474,7 @@ public abstract class AssetBundleDownloadsManager : MonoBehaviour
         return null;
     }
 
-    public void SetRequestAsDownloadable(string requestName, bool downloadableState)
+    public void SetRequestAsDownloadable(string requestName, bool downloadableState = true)
     {
         if (enableAssetBundles && assetBundlePacksByName.ContainsKey(requestName))
         {
@@ -1512,7 +1512,7 @@ public abstract class AssetBundleDownloadsManager : MonoBehaviour
         }
     }
 
-    public void SetRequestLoadInRam(string requestName, bool loadInRamState, bool delayUnloads = false)
+    public void SetRequestLoadInRam(string requestName, bool loadInRamState = true, bool delayUnloads = false)
     {
         if (!enableAssetBundles)
         {

@@ -220,8 +220,9 @@ public class CharacterCustomizationManager : Manager<CharacterCustomizationManag
 	}
 
 	public void SetCharacterCustomizationModelIsInCache(string packageName) {
-		// Marks every item of the package as cached; unknown package names are ignored.
-		if(allCustomizationItemsByPackage.ContainsKey(packageName)) {
+		// Marks every item of the package as cached; unknown package names are ignored, and so is
+		// every package before Initialize, which reads the cache state itself.
+		if(allCustomizationItemsByPackage != null && allCustomizationItemsByPackage.ContainsKey(packageName)) {
 			List<CustomizationItemData> customItems = allCustomizationItemsByPackage[packageName];
 			for(int a = 0; a < customItems.Count; a++) {
 				customItems[a].modelInCache = true;

@@ -53,7 +53,7 @@ public class ChatManager : Manager<ChatManager> {
         if(noDerisionFilterActive) {
             // The filter only applies once a match has ended; during play every phrase goes
             // through unchanged.
-            if(ServerConnection.Instance.CurrentEndGameStatus.status == EndGameStatus.EndGameType.NONE) {
+            if(ServerConnection.Instance.CurrentEndGameStatus.status == ServerConnection.EndGameStatus.EndGameType.NONE) {
                 return receivedChatId;
             } else {
 

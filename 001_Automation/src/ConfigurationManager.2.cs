@@ -1,15 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SmartLocalization;
 using System;
 using System.Linq;
 using Soccer;
 using UnityEngine.UI;
-using ConfigurationName;
 using Ionic.Zip;
-using SimpleJSON;
-using LoadingScreen;
-using Rewards;
 
 public partial class ConfigurationManager : MonoBehaviour
 {
@@ -1265,8 +1260,6 @@ public partial class ConfigurationManager : MonoBehaviour
         return ExtractValue("usernameLimitCharacters", generalDictionary).ToString();
     }
 
-    private int? getMaxPingInactivityTime = null;
-
     /// <summary>
     /// The value is cached after the first successful read. A failed conversion throws and leaves
     /// the cache null, so the next call tries again.
@@ -1281,8 +1274,6 @@ public partial class ConfigurationManager : MonoBehaviour
 
         return getMaxPingInactivityTime.Value;
     }
-
-    private int? getMinPingInactivityTime = null;
 
     public int GetMinPingInactivityTime()
     {

@@ -1,8 +1,4 @@
-using QualityManagerMeta;
-using QualityManagerMeta.Configuration;
-using QualityManagerMeta.Configuration.SubConfigurations;
 using Soccer;
-using Soccer.MWTournaments;
 using Soccer.Targets;
 using soccer;
 using System;

@@ -1,10 +1,8 @@
 using System;
-using GamePB;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Facebook.MiniJSON;
 using Soccer;
 
 public partial class ConfigurationManager : MonoBehaviour

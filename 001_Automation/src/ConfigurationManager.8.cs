@@ -335,29 +335,6 @@ public partial class ConfigurationManager : MonoBehaviour {
         public float nextShotDelayMinMovingWallsCoeff;
         public float nextShotDelayMaxMovingWallsCoeff;
     }
-
-
-    public struct LagParamsStruct
-    {
-        public bool InputLagEnabled;
-        public float InputLagMaxRTT;
-        public float InputLagMinRTT;
-
-        public bool BallInputLagAttackerDefenderEnabled;
-        public float BallInputLagAttackerDefenderThreshold;
-        public float BallInputLagAttackerDefenderBigThreshold;
-        public float BallInputLagAttackerDefenderFactor;
-        public float BallInputLagAttackerDefenderBigFactor;
-
-        public bool BallInputLagShootingEnabled;
-        public float BallInputLagShootingLastShotWindow;
-        public float BallInputLagShootingRTTLerpedAvg;
-        public float BallInputLagShootingFactor;
-
-        public bool StealInputLagEnabled;
-        public float StealInputLagThreshold;
-        public float StealInputLagFactor;
-    }
     #endregion
 
 

@@ -92,7 +92,7 @@ public partial class ConfigurationManager : MonoBehaviour {
 
 	private List<string> extraProductsList;
 	private Dictionary<string, Dictionary<string, object>> extraProductsDictionary;
-	private Dictionary<Targets.TargetType, TargetData> targetsDictionary;
+	private Dictionary<Soccer.Targets.TargetType, TargetData> targetsDictionary;
 
 	private List<int> versionMatrixList;
 	private List<string> customizationAssetBundlePackNames;

@@ -5,6 +5,11 @@ public class CostData
 		SoftCurrency,
 		HardCurrency,
 		Matrix,
+		Coins = SoftCurrency,
+		TOKEN = SoftCurrency,
+		Cash = HardCurrency,
+		CASH = HardCurrency,
+		Gold = HardCurrency,
 	};
 	public CostData(int _cost,string _currency)
 	{

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DALTETEC.Core;
-using CALLAREL;
-using SerializationUtils.PBFormatter;
-using Soccer.MsgQueue;
 using UnityEngine;
 
 public partial class ServerConnection : MonoBehaviour

@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using soccer;
 using Soccer;
 using SoccerNotification;
-using Soccer.Chat;
 
 public partial class ServerConnection : MonoBehaviour
 {
@@ -51,9 +50,9 @@ public partial class ServerConnection : MonoBehaviour
 				",",
 				currentStageId,
 				",",
-				ServerConnection.botMatchId
+				this.botMatchId
 			});
-			PlayerPrefs.SetString(ServerConnection.botMatchDataId, data);
+			PlayerPrefs.SetString(this.botMatchDataId, data);
 			break;
 		}
 		case ServerConnection.PendingMatch.Minigame:
@@ -67,7 +66,7 @@ public partial class ServerConnection : MonoBehaviour
 					",",
 					GameManager.Instance.CurrentCareerStageData.ID
 				});
-				PlayerPrefs.SetString(ServerConnection.minigameDataId, data2);
+				PlayerPrefs.SetString(this.minigameDataId, data2);
 			}
 			break;
 		}
@@ -83,10 +82,10 @@ public partial class ServerConnection : MonoBehaviour
 			switch (matchType)
 			{
 			case ServerConnection.PendingMatch.Bot:
-				PlayerPrefs.DeleteKey(ServerConnection.botMatchDataId);
+				PlayerPrefs.DeleteKey(this.botMatchDataId);
 				break;
 			case ServerConnection.PendingMatch.Minigame:
-				PlayerPrefs.DeleteKey(ServerConnection.minigameDataId);
+				PlayerPrefs.DeleteKey(this.minigameDataId);
 				break;
 			}
 		}
@@ -102,12 +101,12 @@ public partial class ServerConnection : MonoBehaviour
 		{
 		case ServerConnection.PendingMatch.Bot:
 		{
-			string @string = PlayerPrefs.GetString(ServerConnection.botMatchDataId, string.Empty);
+			string @string = PlayerPrefs.GetString(this.botMatchDataId, string.Empty);
 			if (@string != string.Empty)
 			{
 				// The key is deleted before parsing and sending, so a record that fails to parse
 				// is not retried on the next session.
-				PlayerPrefs.DeleteKey(ServerConnection.botMatchDataId);
+				PlayerPrefs.DeleteKey(this.botMatchDataId);
 				string[] array = @string.Split(new char[]
 				{
 					','
@@ -124,7 +123,7 @@ public partial class ServerConnection : MonoBehaviour
 					// A match resent this way never awards career stars.
 					GameManager.Instance.CurrentCareerStageData.starsWon = 0;
 				}
-				ServerConnection.botMatchId = array[6];
+				this.botMatchId = array[6];
 				this.SendBotMatchEnded(0, int.Parse(array[0]), int.Parse(array[1]), int.Parse(array[2]), int.Parse(array[3]), true, int.Parse(array[4]), stageId, true);
 				this.GetUserInfo();
 				// The entry fee comes from the tier at index 4 by default. If the saved stage id
@@ -148,10 +147,10 @@ public partial class ServerConnection : MonoBehaviour
 		}
 		case ServerConnection.PendingMatch.Minigame:
 		{
-			string string2 = PlayerPrefs.GetString(ServerConnection.minigameDataId, string.Empty);
+			string string2 = PlayerPrefs.GetString(this.minigameDataId, string.Empty);
 			if (string2 != string.Empty)
 			{
-				PlayerPrefs.DeleteKey(ServerConnection.minigameDataId);
+				PlayerPrefs.DeleteKey(this.minigameDataId);
 				string[] array2 = string2.Split(new char[]
 				{
 					','
@@ -186,7 +185,7 @@ public partial class ServerConnection : MonoBehaviour
 			return;
 		}
 		Manager<DealsManager>.Get().SetupDeals(data.shop_card_data);
-		if (!this.disableServerConnectionTimeout)
+		if (!disableServerConnectionTimeout)
 		{
 			this.StopSessionStateCheck();
 		}
@@ -245,9 +244,9 @@ public partial class ServerConnection : MonoBehaviour
 
 		// flag is true when the user id changed since the last session state.
 		// firstTimeLoginToServer is true only when no user was recorded before.
-		bool flag = ServerConnection.prevUserId != data.user_id;
-		bool firstTimeLoginToServer = ServerConnection.prevUserId == string.Empty;
-		ServerConnection.prevUserId = data.user_id;
+		bool flag = this.prevUserId != data.user_id;
+		bool firstTimeLoginToServer = this.prevUserId == string.Empty;
+		this.prevUserId = data.user_id;
 
 		if (SoccerPromotions.Instance != null && flag)
 		{
@@ -263,7 +262,7 @@ public partial class ServerConnection : MonoBehaviour
 				this.uiMng.FrontPopup.SendMessage("LoginCallback", true, SendMessageOptions.DontRequireReceiver);
 			}
 		}
-		if (ServerConnection.DownloadConfigFilesActive)
+		if (this.DownloadConfigFilesActive)
 		{
 			int usedConfigurationVersion = ConfigurationManager.Instance.GetUsedConfigurationVersion();
 			if (data.latest_configuration > usedConfigurationVersion)
@@ -440,13 +439,13 @@ public partial class ServerConnection : MonoBehaviour
 			GameManager.FacebookLoginName = true;
 			// Each server-side bonus or update prompt suppresses the welcome-back free spin popup
 			// later in this method.
-			ServerConnection.canShowWelcomeBackBonus = false;
+			this.canShowWelcomeBackBonus = false;
 		}
 		if (data.upgrade_bonus != null)
 		{
 			PlayerData.Instance.SpendHardCurrency(data.upgrade_bonus.delta_amount);
 			GameManager.UpgradeGamePrize = data.upgrade_bonus.delta_amount;
-			ServerConnection.canShowWelcomeBackBonus = false;
+			this.canShowWelcomeBackBonus = false;
 			if (ConfigurationManager.Instance.IsUpgradeInfoPopupEnabled())
 			{
 				GameManager.ShowUpgradeInfoPanel = true;
@@ -454,7 +453,7 @@ public partial class ServerConnection : MonoBehaviour
 		}
 		if (data.is_client_update_available)
 		{
-			ServerConnection.canShowWelcomeBackBonus = false;
+			this.canShowWelcomeBackBonus = false;
 			GameManager.UpgradeGameInvite = true;
 		}
 		OnServerPropsReceived(data.server_props);
@@ -462,8 +461,8 @@ public partial class ServerConnection : MonoBehaviour
 		GameManager.FirstSessionGiftAvailable = false;
 		GameManager.DailyBonusQuantity = data.daily_bonus_quantity;
 		GameManager.DailyBonusType = data.daily_bonus_type;
-		ServerConnection.freeSpinDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
-		ServerConnection.freeSpinSecsUntilNext = (float)data.secs_until_next_free_bonus_spin;
+		this.freeSpinDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
+		this.freeSpinSecsUntilNext = (float)data.secs_until_next_free_bonus_spin;
 		GameManager.FreeSpinAvailable = false;
 		// -1 seconds means a free spin is available without showing the welcome-back popup. 0
 		// means it is available now, and the popup may show unless a tutorial is running.
@@ -475,10 +474,10 @@ public partial class ServerConnection : MonoBehaviour
 		else if (data.secs_until_next_free_bonus_spin == 0L)
 		{
 			GameManager.FreeSpinAvailable = true;
-			if (ServerConnection.canShowWelcomeBackBonus && !Manager<TutorialManager>.Get().IsInTutorial())
+			if (this.canShowWelcomeBackBonus && !Manager<TutorialManager>.Get().IsInTutorial())
 			{
 				GameManager.CanShowFreeSpinAvailable = true;
-				ServerConnection.canShowWelcomeBackBonus = false;
+				this.canShowWelcomeBackBonus = false;
 			}
 		}
 		CareerManager.Instance.SetupCareerStatus(data.career_status);
@@ -574,15 +573,15 @@ public partial class ServerConnection : MonoBehaviour
 		{
 			instance.OnAbTestData(data.user_abtests);
 		}
-		ServerConnection.competitionDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
-		ServerConnection.competitionSecsUntilNext = (float)data.seconds_to_competition_end;
+		this.competitionDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
+		this.competitionSecsUntilNext = (float)data.seconds_to_competition_end;
 		// Works out a notification time: the first Monday at 19:00 on or after the competition
 		// end. For example, an end on Wednesday gives num3 = (1 - 3 + 7) % 7 = 5, which is the
 		// next Monday at 19:00. An end on Monday at 20:00 gives num4 = -1, so the time moves to
 		// the following Monday.
 		DayOfWeek dayOfWeek = DayOfWeek.Monday;
 		int num2 = 19;
-		DateTime dateTime = DateTime.Now.AddSeconds((double)ServerConnection.competitionSecsUntilNext);
+		DateTime dateTime = DateTime.Now.AddSeconds((double)this.competitionSecsUntilNext);
 		DateTime competitionNotifDateTime;
 		int num3 = ((int)dayOfWeek - (int)dateTime.DayOfWeek + 7) % 7;
 		int num4 = num2 - dateTime.Hour;
@@ -629,20 +628,20 @@ public partial class ServerConnection : MonoBehaviour
 		bool flag5 = ServerConnection.retryUpgrade || this.isUpdatingGuest;
 		// Only the first session state after player data arrived goes to MainPage. Later session
 		// states leave the current page.
-		if (this.initPlayerDataArrived && !this.initSessionStateArrived && !flag5)
+		if (initPlayerDataArrived && !initSessionStateArrived && !flag5)
 		{
 			GameManager.Instance.OnChangingToPage("MainPage", false);
 			this.uiMng.GoToPage("MainPage");
 		}
-		this.initSessionStateArrived = true;
-		this.initPlayerDataArrived = false;
+		initSessionStateArrived = true;
+		initPlayerDataArrived = false;
 		// Pending matches are resent only after the session state has arrived, so
 		// RemovePendingMatch is able to clear their keys.
 		ServerConnection.Instance.CheckForPendingMatch(ServerConnection.PendingMatch.Bot);
 		ServerConnection.Instance.CheckForPendingMatch(ServerConnection.PendingMatch.Minigame);
 		if (flag5)
 		{
-			this.SendUpgradeGuestRequest(ServerConnection.retryFbToken);
+			this.SendUpgradeGuestRequest(this.retryFbToken);
 		}
 		else if (UIManager.Instance.ActivePage != null && UIManager.Instance.ActivePage.GetComponent<UIMainPage>() != null)
 		{
@@ -680,13 +679,13 @@ public partial class ServerConnection : MonoBehaviour
 		{
 			this.LeaveGameQueue("MainPage", true);
 		}
-		if (ServerConnection.refereeBall == null)
+		if (this.refereeBall == null)
 		{
 			// The referee ball is found by tag once and cached. Its lookup result is not
 			// null-checked before SetActive.
-			ServerConnection.refereeBall = GameObject.FindGameObjectWithTag("BallReferee");
+			this.refereeBall = GameObject.FindGameObjectWithTag("BallReferee");
 		}
-		ServerConnection.refereeBall.SetActive(false);
+		this.refereeBall.SetActive(false);
 		UIWCEndRewardPage.AwardConsumed = false;
 		if (data.seasonal_leaderboard_registration_data != null)
 		{

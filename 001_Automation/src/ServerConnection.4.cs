@@ -1,25 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Bidimensional;
 using Soccer;
 using ProtoBuf;
 using Ionic.Zlib;
-using Soccer.RTT;
-using SoccerStarsParser;
 using UnityEngine;
 using UnityEngine.UI;
-using Soccer.Player.Ball;
-using Soccer.Player.Feint;
-using gamedto;
-using Soccer.Analytics;
-using Soccer.User;
 using Soccer.Targets;
-using gameDTO;
-using Augmenter = Soccer.Commons.Augmenter;
-using SettingsFeaturesManager = Soccer.Commons.SettingsFeaturesManager;
 
-[AddComponentMenu("Basketball Stars/ServerConnection")]
 public partial class ServerConnection : MonoBehaviour {
 	private void BannedCallback()
 	{
@@ -94,11 +82,11 @@ public partial class ServerConnection : MonoBehaviour {
 			String limitCharacters = ConfigurationManager.Instance.GetUsernameLimitCharacters();
 			data.opponent_display_name = GameUtils.GetSubstringBeforeLastOcurrenceOf(oppName, limitCharacters);
 		}
-		Manager<Soccer.LevelPerceptionManager>.Get().OnMatchWithPlayer(data.opponent_id, (int) data.opponent_level, PlayerData.Instance.userData.level);
+		Manager<LevelPerceptionManager>.Get().OnMatchWithPlayer(data.opponent_id, (int) data.opponent_level, PlayerData.Instance.userData.level);
 		TurnManager.Instance.OpponentName = data.opponent_display_name;
 		TurnManager.Instance.OpponentId = data.opponent_id;
 		TurnManager.Instance.OpponentLevel = (int) data.opponent_level;
-		TurnManager.Instance.VisibleOpponentLevel = Manager<Soccer.LevelPerceptionManager>.Get().GetVisiblePlayerLevel(data.opponent_id, (int) data.opponent_level);
+		TurnManager.Instance.VisibleOpponentLevel = Manager<LevelPerceptionManager>.Get().GetVisiblePlayerLevel(data.opponent_id, (int) data.opponent_level);
 		TurnManager.Instance.SetOpponentClientVersion(data.opponent_client_version);
 
 		// opponent_id must be in a Guid format, or the constructor throws.
@@ -256,7 +244,7 @@ public partial class ServerConnection : MonoBehaviour {
 		// At game start, walls are applied only in penalty kicks and never when the bot plays.
 		if (data.walls != null && GameManager.Instance.CurrentGameplay == GameManager.GameplayTypes.Penaltykick)
 		{
-			Wall.WallData wallData = new Wall.WallData();
+			Soccer.Wall.WallData wallData = new Soccer.Wall.WallData();
 			wallData.spawnTime = data.walls.spawn_time;
 			wallData.position = (WallManager.WallPosition)data.walls.position;
 			wallData.configuration = data.walls.configuration;
@@ -865,7 +853,7 @@ public partial class ServerConnection : MonoBehaviour {
 		// bot matches.
 		if (data != null && data.walls != null)
 		{
-			Wall.WallData wallData = new Wall.WallData();
+			Soccer.Wall.WallData wallData = new Soccer.Wall.WallData();
 			wallData.spawnTime = data.walls.spawn_time;
 			wallData.position = (WallManager.WallPosition)data.walls.position;
 			wallData.configuration = data.walls.configuration;

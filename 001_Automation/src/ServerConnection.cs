@@ -8,13 +8,11 @@ using System.Net.Sockets;
 using System.Net.Security;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using current_soccer;
 using System.Net.NetworkInformation;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using Ionic.Zlib;
 using System.Xml.Linq;
-using BasketBallStars;
 using Soccer.Wall;
 
 

@@ -1,4 +1,3 @@
-using JalneLio.Utils;
 using soccer;
 using Soccer;
 using Soccer.Player;
@@ -58,7 +57,7 @@ public class SoccerAnalyticsEvents : Manager<SoccerAnalyticsEvents> {
         hasNeverPurchased = !isPayingCustomer;
     }
     
-    public void OnInAppPurchase(InAppPurchase purchase) {
+    public void OnInAppPurchase(Mit_InApps.Utils.InAppPurchase purchase) {
         hasNeverPurchased = false;
     }
         

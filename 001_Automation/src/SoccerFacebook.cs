@@ -3,7 +3,6 @@ using System;
 using Mit_Facebook;
 using System.Linq;
 using soccer;
-using soccer.dto;
 
 /// <summary>
 /// Social login, sharing and the gated like prompt, with the prompt's limits read from

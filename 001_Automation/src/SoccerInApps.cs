@@ -590,8 +590,8 @@ public class SoccerInApps : Mit_InApps.InAppManager
 		for (int i = 0; i < product_updates.Count; i++) {
 			soccer.user_info_update product = product_updates[i];
 			if (product.type == soccer.user_info_update.type_enum.PRODUCT) {
-				int productId = product.product_id;
-				ProductData item = ConfigurationManager.Instance.GetProductInfo(productId);
+				int updateProductId = product.product_id;
+				ProductData item = ConfigurationManager.Instance.GetProductInfo(updateProductId);
 				
 				int headerLessProductId = product.product_id;
 				string type = string.Empty;

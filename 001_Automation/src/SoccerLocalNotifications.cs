@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using Mit_LocalNotifications;
 using Mit_PromotionSystem.FoundationData;
-using Mit_TimeServiceDelegate;
 
 /// <summary>
 /// Builds and schedules every local notification of the game from the state of the game managers;

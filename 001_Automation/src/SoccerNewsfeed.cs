@@ -3,9 +3,6 @@ using UnityEngine;
 using Mit_McServices;
 using Mit_McServices.Newsfeed;
 using Mit_McServices.Newsfeed.Settings;
-using Mit_McServices.Newsfeed.Texts;
-using Mit_McServices.Newsfeed.Visuals;
-using PB;
 
 /// <summary>
 /// Newsfeed settings and board callbacks; the board is shown only on the main page and blocks input

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Mit_PromotionSystem.FoundationData;
-using Mit_GeometrySceneUtils;
 
 public class SoccerPromotionsActivableByEvent : McPromoCustomGfxAbstractBehaviour 
 {

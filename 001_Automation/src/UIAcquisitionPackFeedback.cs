@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using soccer;
-using DALTETEC.Game;
 
 /// <summary>
 /// Popup listing the items granted by a purchase: customization items go into an equipment grid,

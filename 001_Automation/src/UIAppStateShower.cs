@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DALTETEC.Game;
 using StateManagement;
 using UnityEngine;
 using UnityEngine.UI;

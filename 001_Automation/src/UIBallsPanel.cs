@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameBalls;
-using GameMonetization;
 using Soccer.Lighting;
 using StateManagement;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DALTETEC.Core;
 using StateManagement;
-using Ad;
 
 public class UIInputBlockingPopup : MonoBehaviour {
 	private void Start() 

@@ -111,7 +111,7 @@ public class UILuckyShotIngame : MonoBehaviour
 
     #region ShotSpeed
 
-    public void SetTouchSpeed(Player.PlayerShots lastShot, bool visible = true)
+    public void SetTouchSpeed(Soccer.Player.PlayerShots lastShot, bool visible = true)
     {
         if (visible) {
             // speedPercent is inverted for the gauge. 30 percent becomes 70 and lands in the

@@ -4,14 +4,7 @@ using soccer;
 using UnityEngine;
 using Mit_Facebook.Utils;
 using Mit_Facebook;
-using EA.Eaf.Authentication;
-using DeltaDNA;
-using FriendsData;
 using UnityEngine.Analytics;
-using GameData;
-using WebServices;
-using Hangar.Utils;
-using Prime31;
 using UnityEngine.UI;
 
 

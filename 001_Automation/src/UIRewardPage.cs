@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DALTETEC.Core;
 using soccer;
 using StateManagement;
-using FacebookBridge;
 using Soccer;
 
 /// <summary>
@@ -463,7 +462,7 @@ public class UIRewardPage : MonoBehaviour, FooterHandlerInterface
         if (Manager<PlayerCustomizationDataManager>.Get().HasOfficialKit(2))
         {
             officialKitLogoPlayer.transform.parent.gameObject.SetActive(true);
-            string equippeditems = Manager<PlayerCustomizationDataManager>.Get().GetOfficialKitEquippedItems(2)[0];
+            int equippeditems = Manager<PlayerCustomizationDataManager>.Get().GetOfficialKitEquippedItems(2)[0];
             officialKitLogoPlayer.sprite = Manager<CharacterCustomizationManager>.Get().GetCustomizationItem(equippeditems).model.officialKitSprite;
             officialKitLogoPlayer.SetNativeSize();
         }
@@ -521,7 +520,7 @@ public class UIRewardPage : MonoBehaviour, FooterHandlerInterface
         if (Manager<OpponentCustomizationDataManager>.Get().HasOfficialKit(2))
         {
             officialKitLogoOpponent.transform.parent.gameObject.SetActive(true);
-            string equippeditems = Manager<OpponentCustomizationDataManager>.Get().GetOfficialKitEquippedItems(2)[0];
+            int equippeditems = Manager<OpponentCustomizationDataManager>.Get().GetOfficialKitEquippedItems(2)[0];
             officialKitLogoOpponent.sprite = Manager<CharacterCustomizationManager>.Get().GetCustomizationItem(equippeditems).model.officialKitSprite;
             officialKitLogoOpponent.SetNativeSize();
         }
@@ -2774,7 +2773,7 @@ public class UIRewardPage : MonoBehaviour, FooterHandlerInterface
                 {
                     showShareBtnsDone = true;
 
-                    uint isSpecialEventLifeToUse = isSpecialEvent ? Manager<SpecialEventsManager>.Get().GetActiveEvent().currentProgress.lifesRemaining : 0;
+                    uint isSpecialEventLifeToUse = isSpecialEvent ? (uint)Manager<SpecialEventsManager>.Get().GetActiveEvent().currentProgress.lifesRemaining : 0;
 
                     if (shouldShowSpecial && !specialShown)
                     {

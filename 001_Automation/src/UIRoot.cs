@@ -476,6 +476,11 @@ public class UIRoot : MonoBehaviour
         }
     }
 
+    public void RemoveChallengeFriendTierPanel()
+    {
+        RemoveCareerTierPanel();
+    }
+
     /// <summary>
     /// Career taps are disabled while the refill panel is open. Every removal path, including
     /// RemoveVideoAdsCareerRefillPanel, re-enables them, even if the panel was not showing.
@@ -965,7 +970,7 @@ public class UIRoot : MonoBehaviour
         infoBallsPanel.SetActive(false);
     }
 
-    public void ShowUpgradeGamePanel(bool skippable, string _title, string _descr, string _bottom_descr, int _amount, bool _isGold, int _productIdx)
+    public void ShowUpgradeGamePanel(bool skippable, string _title, string _descr, string _bottom_descr, int _amount, bool _isGold = true, int _productIdx = 0)
     {
         upgradeGamePanel.SetActive(true);
         upgradeGamePanel.GetComponent<UIUpgradeGamePanel>().OnShow(skippable, _title, _descr, _bottom_descr, _amount, _isGold, _productIdx);

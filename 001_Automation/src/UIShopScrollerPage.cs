@@ -4,11 +4,7 @@ using System;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using DG.Tweening;
-using RpcSchema;
-using Soccer.Iap;
-using Purchasing;
 using StateManagement;
-using Shop;
 using Soccer.Lighting;
 
 public class UIShopScrollerPage : MonoBehaviour, FooterHandlerInterface {

@@ -1,7 +1,6 @@
 #region
 
 using System.Collections;
-using IxvaLioClasses;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Definitions;
-using DTO;
 using StateManagement;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using GameBack.Back;
 
 /// <summary>
 /// Connection screen for login, disconnects, mandatory downloads and tutorial loading before the

@@ -1,4 +1,3 @@
-using soccer.specialEvents;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DevionGames.UIWidgets;
 using UnityEngine.UI;
 
 /// <summary>

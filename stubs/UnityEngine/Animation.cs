@@ -198,8 +198,11 @@ namespace UnityEngine
     public struct ParticleSystemMinMaxGradient
     {
         public Color color;
-        public ParticleSystemMinMaxGradient(Color color) { this.color = color; }
+        public Gradient gradient;
+        public ParticleSystemMinMaxGradient(Color color) { this.color = color; gradient = null; }
+        public ParticleSystemMinMaxGradient(Gradient gradient) { color = gradient != null ? gradient.Evaluate(0f) : Color.white; this.gradient = gradient; }
         public static implicit operator ParticleSystemMinMaxGradient(Color color) { return new ParticleSystemMinMaxGradient(color); }
+        public static implicit operator ParticleSystemMinMaxGradient(Gradient gradient) { return new ParticleSystemMinMaxGradient(gradient); }
     }
 
     public class ParticleSystemRenderer : Renderer { }
@@ -231,7 +234,10 @@ namespace UnityEngine
             public bool enabled { get; set; }
         }
 
-        public class ShapeModule : Module { }
+        public class ShapeModule : Module
+        {
+            public Vector3 box { get; set; } = Vector3.one;
+        }
         public class VelocityOverLifetimeModule : Module { }
         public class LimitVelocityOverLifetimeModule : Module { }
         public class InheritVelocityModule : Module { }

@@ -30,6 +30,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(FrameTime);
+            WebTransfer.WaitForPending((int)(FrameTime * 1000f));
             lock (mainThreadQueue)
                 while (mainThreadQueue.Count > 0) mainThreadQueue.Dequeue()();
             foreach (var b in Live())
@@ -41,6 +42,7 @@ namespace UnityEngine
                 }
             }
             foreach (var b in Live()) if (b.isActiveAndEnabled) b.CallMethod("FixedUpdate");
+            Physics.Advance(Time.deltaTime);
             foreach (var b in Live()) if (b.isActiveAndEnabled && b.started) b.CallMethod("Update");
             foreach (var b in Live()) RunInvocations(b);
             foreach (var s in scheduled.Where(s => s.Key <= Time.time).ToList())
@@ -61,6 +63,7 @@ namespace UnityEngine
             foreach (var o in destroyQueue.ToArray()) Object.DestroyImmediate(o);
             destroyQueue.Clear();
             behaviours.RemoveAll(b => b.destroyed);
+            Input.EndFrame();
         }
 
         /// <summary>Runs the given number of frames.</summary>
@@ -114,6 +117,8 @@ namespace UnityEngine
             endOfFrame.Clear();
             lock (mainThreadQueue) mainThreadQueue.Clear();
             Time.Reset();
+            Physics.Reset();
+            Input.Reset();
         }
 
         /// <summary>Queues work from another thread to run at the start of the next frame.</summary>
@@ -222,7 +227,8 @@ namespace UnityEngine
         public override bool keepWaiting { get { return predicate(); } }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    /// <summary>A running coroutine; as an IEnumerator it goes on until the coroutine ends, so callers that keep it as one wait for it.</summary>
+    public sealed class Coroutine : YieldInstruction, IEnumerator
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -232,6 +238,9 @@ namespace UnityEngine
         object waitingOn;
         float waitUntil;
         public bool IsDone { get; private set; }
+        object IEnumerator.Current { get { return null; } }
+        bool IEnumerator.MoveNext() { return !IsDone; }
+        void IEnumerator.Reset() { }
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -271,7 +280,7 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested)
+                if (y is IEnumerator nested && !(y is Coroutine))
                 {
                     stack.Push(nested);
                     if (nested is CustomYieldInstruction) return;

@@ -113,7 +113,18 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY) { }
         public byte[] EncodeToPNG() { return pixels.SelectMany(p => new[] { p.r, p.g, p.b, p.a }).ToArray(); }
         public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+        /// <summary>Takes the size of a PNG image (the pixels are not decoded); false for empty data.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+            {
+                var w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                var h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+                if (w > 0 && h > 0 && (long)w * h <= 1 << 26) Resize(w, h);
+            }
+            return true;
+        }
         public void Compress(bool highQuality) { }
     }
 
@@ -127,6 +138,8 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }
+        public bool autoGenerateMips { get; set; } = true;
+        public void DiscardContents() { }
         public static RenderTexture active { get; set; }
         public bool Create() { return true; }
         public void Release() { }
@@ -338,17 +351,29 @@ namespace UnityEngine
         public static Color ambientLight { get; set; }
         public static float ambientIntensity { get; set; } = 1f;
         public static Material skybox { get; set; }
+        public static Rendering.AmbientMode ambientMode { get; set; } = Rendering.AmbientMode.Skybox;
+        public static Color ambientSkyColor { get; set; }
+        public static Color ambientEquatorColor { get; set; }
+        public static Color ambientGroundColor { get; set; }
+        public static Rendering.SphericalHarmonicsL2 ambientProbe { get; set; }
+        public static Rendering.DefaultReflectionMode defaultReflectionMode { get; set; }
+        public static Cubemap customReflection { get; set; }
+        public static float reflectionIntensity { get; set; } = 1f;
     }
 
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat = null, int pass = -1) { }
     }
 
     public static class GL
     {
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
     }
 }
 

@@ -33,6 +33,13 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
+    public sealed class CanvasRenderer : Component
+    {
+        float alpha = 1f;
+        public void SetAlpha(float value) { alpha = value; }
+        public float GetAlpha() { return alpha; }
+    }
+
     public static class RectTransformUtility
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
@@ -133,6 +140,7 @@ namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
 
+    [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;

@@ -56,5 +56,44 @@ namespace DALTETEC.Math
             }
             return c / 2 * (-Mathf.Pow(2, -10 * (t - 1)) + 2) + b;
         }
+    
+
+        public static float EaseOutQuad(float t, float b, float c, float d)
+        {
+            t /= d;
+            return -c * t * (t - 2) + b;
+        }
+
+        public static float EaseOutCubic(float t, float b, float c, float d)
+        {
+            t = t / d - 1;
+            return c * (t * t * t + 1) + b;
+        }
+
+        public static float EaseOutBounce(float t, float b, float c, float d)
+        {
+            t /= d;
+            if (t < 1 / 2.75f)
+            {
+                return c * (7.5625f * t * t) + b;
+            }
+            if (t < 2 / 2.75f)
+            {
+                t -= 1.5f / 2.75f;
+                return c * (7.5625f * t * t + 0.75f) + b;
+            }
+            if (t < 2.5f / 2.75f)
+            {
+                t -= 2.25f / 2.75f;
+                return c * (7.5625f * t * t + 0.9375f) + b;
+            }
+            t -= 2.625f / 2.75f;
+            return c * (7.5625f * t * t + 0.984375f) + b;
+        }
+
+        public static float EaseInBounce(float t, float b, float c, float d)
+        {
+            return c - EaseOutBounce(d - t, 0, c, d) + b;
+        }
     }
 }

@@ -9,6 +9,17 @@ public class Manager<T> : MonoBehaviour where T : Manager<T>
         return Instance;
     }
 
+    /// <summary>The manager, added on a new object of its own when there is none yet.</summary>
+    public static T GetOrCreate()
+    {
+        if (Instance == null)
+        {
+            GameObject holder = new GameObject(typeof(T).Name);
+            holder.AddComponent<T>();
+        }
+        return Instance;
+    }
+
     protected virtual void Awake()
     {
         Instance = (T)this;

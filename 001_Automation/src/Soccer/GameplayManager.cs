@@ -51,6 +51,9 @@ namespace Soccer
             Targets,
 			PenaltyKicks,
 			MiniGame,
+            Default,
+            TargetZone,
+            Quick,
 		}
 
         public enum MiniGameType
@@ -59,7 +62,10 @@ namespace Soccer
             Crossbar,
             Goalkeeper,
             BoxTakedown,
-            LuckyShot
+            LuckyShot,
+            TargetSilhouette,
+            Default,
+            Accuracy
         }
 
         public enum GameTier
@@ -1802,7 +1808,7 @@ namespace Soccer
             }
         }
 
-        public void ToggleTouchSpeed(bool visible, bool isPlayer)
+        public void ToggleTouchSpeed(bool visible, bool isPlayer = true)
         {
             if (null == UIRoot.Instance)
                 return;
@@ -1923,15 +1929,15 @@ namespace Soccer
         {
             preJited = true;
 
-            var shotsMethod = typeof(Soccer.Player.PlayerShots).GetMethod("ComputeShotData" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var shotsMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("ComputeShotData" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(shotsMethod != null)
                 shotsMethod.MethodHandle.GetFunctionPointer();
             
-            var ballPrepareShotMethod = typeof(Soccer.Ball.BallPhysics).GetMethod("PrepareShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var ballPrepareShotMethod = typeof(global::Soccer.Ball.BallPhysics).GetMethod("PrepareShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(ballPrepareShotMethod != null)
                 ballPrepareShotMethod.MethodHandle.GetFunctionPointer();
             
-            var ballShotMethod = typeof(Soccer.Ball.BallPhysics).GetMethod("Shot" , new System.Type[] { typeof (Soccer.Player.PlayerShots.ShotData), typeof(float), typeof(float), typeof(bool), typeof(bool), typeof(bool)});
+            var ballShotMethod = typeof(global::Soccer.Ball.BallPhysics).GetMethod("Shot" , new System.Type[] { typeof (global::Soccer.Player.PlayerShots.ShotData), typeof(float), typeof(float), typeof(bool), typeof(bool), typeof(bool)});
             if(ballShotMethod != null)
                 ballShotMethod.MethodHandle.GetFunctionPointer();
             
@@ -1951,7 +1957,7 @@ namespace Soccer
             if(shootExecMethod != null)
                 shootExecMethod.MethodHandle.GetFunctionPointer();
 
-            var clampMethod = typeof(Soccer.Player.PlayerShots).GetMethod("clampDirection" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var clampMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("clampDirection" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(clampMethod != null)
                 clampMethod.MethodHandle.GetFunctionPointer();
             
@@ -1993,7 +1999,7 @@ namespace Soccer
             if(ToogleMethod != null)
                 ToogleMethod.MethodHandle.GetFunctionPointer();
             
-            var playerPrepareMethod = typeof(Soccer.Player.PlayerShots).GetMethod("PrepareAnim" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var playerPrepareMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("PrepareAnim" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(playerPrepareMethod != null)
                 playerPrepareMethod.MethodHandle.GetFunctionPointer();
             
@@ -2011,7 +2017,7 @@ namespace Soccer
             if(shotPosMethod != null)
                 shotPosMethod.MethodHandle.GetFunctionPointer();
             
-            var deltaMethod = typeof(Soccer.Ball.BallPhysics).GetMethod("GetHistoryPositionInTime" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var deltaMethod = typeof(global::Soccer.Ball.BallPhysics).GetMethod("GetHistoryPositionInTime" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(deltaMethod != null)
                 deltaMethod.MethodHandle.GetFunctionPointer();
             
@@ -2027,11 +2033,11 @@ namespace Soccer
             if(touchSpeedMethod != null)
                 touchSpeedMethod.MethodHandle.GetFunctionPointer();
             
-            var throwMethod = typeof(Soccer.Ball.BallPhysics).GetMethod("calculateBestThrowSpeed" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var throwMethod = typeof(global::Soccer.Ball.BallPhysics).GetMethod("calculateBestThrowSpeed" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(throwMethod != null)
                 throwMethod.MethodHandle.GetFunctionPointer();
             
-            var wallMethod = typeof(Soccer.Player.PlayerShots).GetMethod("CheckFutureWallCollsion" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var wallMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("CheckFutureWallCollsion" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(wallMethod != null)
                 wallMethod.MethodHandle.GetFunctionPointer();
             
@@ -2053,15 +2059,15 @@ namespace Soccer
             if(EndMethod != null)
                 EndMethod.MethodHandle.GetFunctionPointer();
             
-            var nextMethod = typeof(Soccer.Player.PlayerShots).GetMethod("MoveToNextPosition" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var nextMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("MoveToNextPosition" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(nextMethod != null)
                 nextMethod.MethodHandle.GetFunctionPointer();
             
-            var undoMethod = typeof(Soccer.Ball.BallPhysics).GetMethod("UndoShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var undoMethod = typeof(global::Soccer.Ball.BallPhysics).GetMethod("UndoShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(undoMethod != null)
                 undoMethod.MethodHandle.GetFunctionPointer();
             
-            var balls = typeof(Soccer.Ball.BallBonus).GetMethod("UpdateParams" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var balls = typeof(global::Soccer.Ball.BallBonus).GetMethod("UpdateParams" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(balls != null)
                 balls.MethodHandle.GetFunctionPointer();
             
@@ -2077,15 +2083,15 @@ namespace Soccer
             if(challengeMethod != null)
                 challengeMethod.MethodHandle.GetFunctionPointer();
             
-            var playersMethod = typeof(Soccer.Player.PlayerStats).GetMethod("AddShoot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var playersMethod = typeof(global::Soccer.Player.PlayerStats).GetMethod("AddShoot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(playersMethod != null)
                 playersMethod.MethodHandle.GetFunctionPointer();
             
-            var ballShotsMethod = typeof(Soccer.Ball.BallSounds).GetMethod("OnShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var ballShotsMethod = typeof(global::Soccer.Ball.BallSounds).GetMethod("OnShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(ballShotsMethod != null)
                 ballShotsMethod.MethodHandle.GetFunctionPointer();
             
-            var ballEffectsMethod = typeof(Soccer.Ball.BallEffects).GetMethod("OnShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var ballEffectsMethod = typeof(global::Soccer.Ball.BallEffects).GetMethod("OnShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(ballEffectsMethod != null)
                 ballEffectsMethod.MethodHandle.GetFunctionPointer();
 
@@ -2115,15 +2121,15 @@ namespace Soccer
             if(colorMethod != null)
                 colorMethod.MethodHandle.GetFunctionPointer();
             
-            var playerShootMethod = typeof(Soccer.Player.PlayerShots).GetMethod("GetAnimDelay" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var playerShootMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("GetAnimDelay" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(playerShootMethod != null)
                 playerShootMethod.MethodHandle.GetFunctionPointer();
             
-            var animStateMethod = typeof(Soccer.Player.PlayerShots).GetMethod("PlayShot", new System.Type[]{typeof (GameplayManager.StateData)});
+            var animStateMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("PlayShot", new System.Type[]{typeof (GameplayManager.StateData)});
             if(animStateMethod != null)
                 animStateMethod.MethodHandle.GetFunctionPointer();
             
-            var animSpeedMethod = typeof(Soccer.Player.PlayerShots).GetMethod("PlayShot" , new System.Type[]{typeof (GameplayManager.StateData), typeof(float)});
+            var animSpeedMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("PlayShot" , new System.Type[]{typeof (GameplayManager.StateData), typeof(float)});
             if(animSpeedMethod != null)
                 animSpeedMethod.MethodHandle.GetFunctionPointer();
 
@@ -2149,7 +2155,7 @@ namespace Soccer
             if(currentCamFovMethod != null)
                 currentCamFovMethod.MethodHandle.GetFunctionPointer();
             
-            var fastShootsMethod = typeof(Soccer.Player.PlayerShots).GetMethod("IsFastShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fastShootsMethod = typeof(global::Soccer.Player.PlayerShots).GetMethod("IsFastShot" , BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if(fastShootsMethod != null)
                 fastShootsMethod.MethodHandle.GetFunctionPointer();
             
@@ -2275,7 +2281,7 @@ namespace Soccer
 		{
             if (frame != UnityEngine.Time.frameCount || stateData.matchTimeOffset != lastOffset)
             {
-                lastMillisecs = (stateData.matchTime.ElapsedMilliseconds * 0.001f) + stateData.matchTimeOffset;
+                lastMillisecs = (float)(stateData.matchTime.ElapsedMilliseconds * 0.001f) + stateData.matchTimeOffset;
                 frame = UnityEngine.Time.frameCount;
                 lastOffset = stateData.matchTimeOffset;
             }
@@ -2479,7 +2485,7 @@ namespace Soccer
                 g.SetActive(false);
             }
 
-            for (var p = PlayerShots.Distance.Near; p < PlayerShots.Distance.Max; ++p)
+            for (var p = PlayerShots.Distance.Near; p < PlayerShots.Distance.Count; ++p)
             {
                 var positions = GameObject.FindGameObjectsWithTag("ShotStartPositions" + p);
                 foreach(var position in positions)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -8,5 +9,9 @@ namespace soccer
         public enum status_type
         {
         }
+    
+
+        [ProtoMember(1)]
+        public List<user_info_update> product_updates = new List<user_info_update>();
     }
 }

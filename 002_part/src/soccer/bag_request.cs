@@ -12,5 +12,8 @@ namespace soccer
         public enum page_type
         {
         }
+
+        [ProtoMember(201)]
+        public string bag_category;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,10 @@ namespace soccer
     [ProtoContract]
     public class bag_response
     {
+        [ProtoMember(1)]
+        public List<item_won> items_won = new List<item_won>();
+
+        [ProtoMember(2)]
+        public List<product_info> products = new List<product_info>();
     }
 }

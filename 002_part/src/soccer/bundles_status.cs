@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,7 @@ namespace soccer
     [ProtoContract]
     public class bundles_status
     {
+        [ProtoMember(201)]
+        public List<int> bundle_ids = new List<int>();
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,7 @@ namespace soccer
     [ProtoContract]
     public class career_reward
     {
+        [ProtoMember(1)]
+        public List<user_info_update> product_updates = new List<user_info_update>();
     }
 }

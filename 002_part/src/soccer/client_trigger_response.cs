@@ -5,5 +5,7 @@ namespace soccer
     [ProtoContract]
     public class client_trigger_response
     {
+        [ProtoMember(1)]
+        public long uid;
     }
 }

@@ -14,5 +14,12 @@ namespace soccer
             new_software_available,
             new_software_available_from_store
         }
+    
+
+        [ProtoMember(1)]
+        public string display_name;
+
+        [ProtoMember(2)]
+        public reason_enum reason;
     }
 }

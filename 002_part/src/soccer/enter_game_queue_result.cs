@@ -9,5 +9,9 @@ namespace soccer
         {
             SUCCESS = 1
         }
+    
+
+        [ProtoMember(1)]
+        public result_enum result;
     }
 }

@@ -5,5 +5,7 @@ namespace soccer
     [ProtoContract]
     public class extra_time
     {
+        [ProtoMember(1)]
+        public bool active;
     }
 }

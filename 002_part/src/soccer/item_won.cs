@@ -5,5 +5,13 @@ namespace soccer
     [ProtoContract]
     public class item_won
     {
+        [ProtoMember(1)]
+        public int duplicate_id;
+
+        [ProtoMember(2)]
+        public int items_id;
+
+        [ProtoMember(3)]
+        public int quantity;
     }
 }

@@ -13,5 +13,9 @@ namespace soccer
 
         [ProtoMember(1)]
         public result_type type;
+    
+
+        [ProtoMember(2)]
+        public int amount;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,10 @@ namespace soccer
     [ProtoContract]
     public class leaderboard_result_info_list
     {
+        [ProtoMember(1)]
+        public List<leaderboard_result> leaderboards = new List<leaderboard_result>();
+
+        [ProtoMember(2)]
+        public ulong winnings;
     }
 }

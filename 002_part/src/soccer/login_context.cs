@@ -19,5 +19,12 @@ namespace soccer
 
         [ProtoMember(1)]
         public notification_type type;
+    
+
+        [ProtoMember(2)]
+        public type_entry entry;
+
+        [ProtoMember(3)]
+        public string entry_point;
     }
 }

@@ -5,5 +5,7 @@ namespace soccer
     [ProtoContract]
     public class minimize_game
     {
+        [ProtoMember(201)]
+        public bool minimized;
     }
 }

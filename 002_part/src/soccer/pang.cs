@@ -5,5 +5,10 @@ namespace soccer
     [ProtoContract]
     public class pang
     {
+        [ProtoMember(201)]
+        public double timestamp;
+
+        [ProtoMember(202)]
+        public double opponent_rtt;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,7 @@ namespace soccer
     [ProtoContract]
     public class player_customization
     {
+        [ProtoMember(1)]
+        public List<customization_info> equipped_items = new List<customization_info>();
     }
 }

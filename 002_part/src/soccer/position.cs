@@ -5,5 +5,10 @@ namespace soccer
     [ProtoContract]
     public class position
     {
+        [ProtoMember(1)]
+        public double x;
+
+        [ProtoMember(2)]
+        public double y;
     }
 }

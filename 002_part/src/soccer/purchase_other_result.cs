@@ -9,5 +9,12 @@ namespace soccer
         {
             SUCCESS = 1
         }
+    
+
+        [ProtoMember(1)]
+        public string purchase_id;
+
+        [ProtoMember(2)]
+        public result_enum result;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -9,5 +10,15 @@ namespace soccer
         {
             OK = 1
         }
+    
+
+        [ProtoMember(1)]
+        public List<user_info_update> product_updates = new List<user_info_update>();
+
+        [ProtoMember(2)]
+        public string purchase_id;
+
+        [ProtoMember(3)]
+        public result_enum result;
     }
 }

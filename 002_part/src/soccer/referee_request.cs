@@ -8,5 +8,9 @@ namespace soccer
         public enum distance_enum
         {
         }
+    
+
+        [ProtoMember(1)]
+        public string player_id;
     }
 }

@@ -95,7 +95,20 @@ namespace soccer
             validate_transaction_response,
             video_ads_reset_progressive_response,
             video_ads_response,
-            video_ads_token_response
+            video_ads_token_response,
+            LEAVE_GAME_QUEUE_REQUEST,
+            UPGRADE_GUEST_REQUEST,
+            UPDATE_USER_INFO_REQUEST,
+            SPIN_REQUEST,
+            PURCHASE_PRODUCT_REQUEST,
+            OPAQUE_CONTENT_PURCHASE_REQUEST,
+            CAREER_SP_END_REQUEST,
+            CAREER_INFINITE_MATCHES_REQUEST,
+            MINIGAME_REQUEST,
+            MINIGAME_RESULT_REQUEST,
+            LUCKY_SHOT_UPDATE_REQUEST,
+            BUNDLES_STATUS_REQUEST,
+            BAG_REQUEST
         }
 
         [ProtoMember(1)]
@@ -328,5 +341,26 @@ namespace soccer
 
         [ProtoMember(77)]
         public video_ads_token_response video_ads_token_response_data;
+
+        [ProtoMember(201)]
+        public upgrade_guest upgrade_guest_data;
+
+        [ProtoMember(202)]
+        public purchase_product purchase_product_data;
+
+        [ProtoMember(203)]
+        public purchase_other purchase_other_data;
+
+        [ProtoMember(204)]
+        public career_sp_end career_sp_end_data;
+
+        [ProtoMember(205)]
+        public minigame_result minigame_result_data;
+
+        [ProtoMember(206)]
+        public bundles_status bundles_status_data;
+
+        [ProtoMember(207)]
+        public bag_request bag_request_data;
     }
 }

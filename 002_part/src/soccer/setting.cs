@@ -13,5 +13,9 @@ namespace soccer
 
         [ProtoMember(1)]
         public setting_enum name;
+    
+
+        [ProtoMember(2)]
+        public setting_value value;
     }
 }

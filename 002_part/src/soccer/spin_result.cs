@@ -8,5 +8,8 @@ namespace soccer
         public enum result_enum
         {
         }
+
+        [ProtoMember(201)]
+        public long secs_until_next_free_spin;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -8,5 +9,9 @@ namespace soccer
         public enum result_enum
         {
         }
+    
+
+        [ProtoMember(1)]
+        public List<user_timed_bag> user_timed_bags = new List<user_timed_bag>();
     }
 }

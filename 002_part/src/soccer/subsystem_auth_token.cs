@@ -12,5 +12,9 @@ namespace soccer
 
         [ProtoMember(1)]
         public subsystem_type type;
+    
+
+        [ProtoMember(2)]
+        public string token;
     }
 }

@@ -20,5 +20,18 @@ namespace soccer
 
         [ProtoMember(2)]
         public class_enum category;
+    
+
+        [ProtoMember(3)]
+        public position end_pos;
+
+        [ProtoMember(4)]
+        public int grid_idx;
+
+        [ProtoMember(5)]
+        public position pos;
+
+        [ProtoMember(6)]
+        public float spawn_time;
     }
 }

@@ -5,5 +5,7 @@ namespace soccer
     [ProtoContract]
     public class tier_info
     {
+        [ProtoMember(1)]
+        public int id;
     }
 }

@@ -12,5 +12,15 @@ namespace soccer
             OUT,
             TIMEOUT
         }
+    
+
+        [ProtoMember(1)]
+        public int distance;
+
+        [ProtoMember(2)]
+        public int lateralIndex;
+
+        [ProtoMember(3)]
+        public turn_end_type type;
     }
 }

@@ -8,5 +8,8 @@ namespace soccer
         public enum result_enum
         {
         }
+
+        [ProtoMember(201)]
+        public user_data user_data;
     }
 }

@@ -35,5 +35,21 @@ namespace soccer
         public enum origin_enum
         {
         }
+    
+
+        [ProtoMember(1)]
+        public int delta_amount;
+
+        [ProtoMember(2)]
+        public int final_amount;
+
+        [ProtoMember(3)]
+        public string id;
+
+        [ProtoMember(4)]
+        public int product_id;
+
+        [ProtoMember(5)]
+        public type_enum type;
     }
 }

@@ -12,5 +12,8 @@ namespace soccer
         public enum placement_id
         {
         }
+
+        [ProtoMember(201)]
+        public video_progressive progressive;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -12,5 +13,9 @@ namespace soccer
         public enum placement_id
         {
         }
+    
+
+        [ProtoMember(1)]
+        public List<user_info_update> product_updates = new List<user_info_update>();
     }
 }

@@ -1,0 +1,5 @@
+// Customization slots the player's choices are saved in beyond the character's own slots.
+public enum CATEGORY
+{
+    Balls = 100
+}

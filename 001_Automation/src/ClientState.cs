@@ -1,0 +1,10 @@
+public enum ClientState
+{
+    Offline,
+    Connecting,
+    Logging,
+    Offgame,
+    Matching,
+    Rematching,
+    Playing
+}

@@ -1,0 +1,5 @@
+public enum ClientTriggerEventType
+{
+    None,
+    LevelUp
+}

@@ -1,0 +1,6 @@
+public enum CustomizationItemRarity
+{
+    normal = 0,
+    premium = 1,
+    vip = 2
+}

@@ -1,0 +1,6 @@
+public enum EventNoticeTimeAnchor
+{
+    AfterStart,
+    BeforeEnd,
+    AfterEnd
+}

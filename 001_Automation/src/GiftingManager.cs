@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using Mit_Facebook;
+using UnityEngine;
+
+/// <summary>
+/// Gifts between friends: gifts received, requests received and suggestions, each keyed by gift
+/// id, and the per-friend cooldowns between gifts.
+/// </summary>
+public class GiftingManager : MonoBehaviour
+{
+    public static GiftingManager Instance { get; private set; }
+
+    public string fakeUserName;
+
+    public event Action<soccer.gift_action> OnGiftActionReceived;
+    public event Action<soccer.gift_action_result> OnGiftActionResult;
+
+    private readonly Dictionary<string, GiftToken> gifts = new Dictionary<string, GiftToken>();
+    private readonly Dictionary<string, GiftToken> giftRequests = new Dictionary<string, GiftToken>();
+    private readonly Dictionary<string, GiftToken> giftSuggestions = new Dictionary<string, GiftToken>();
+    private readonly Dictionary<string, DateTime> lastGiftTimes = new Dictionary<string, DateTime>();
+    private bool giftingPopupDisabledThisSession;
+    private bool giftingEnabled = true;
+    private int giftCooldownHours = 24;
+    private int minLevelForGiftIncentive = 3;
+    private soccer.session_state lastSessionState;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    void OnDestroy()
+    {
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+    }
+
+    public void OnConfigDataParsed()
+    {
+        RefreshABTestedParameters();
+    }
+
+    public void RefreshABTestedParameters()
+    {
+        ConfigurationManager configuration = ConfigurationManager.Instance;
+        if (configuration == null)
+        {
+            return;
+        }
+        giftingEnabled = configuration.GetGeneralParameter("giftingEnabled", true);
+        giftCooldownHours = configuration.GetAbTestedSocialParameter("giftCooldownHours", 24);
+        minLevelForGiftIncentive = configuration.GetAbTestedSocialParameter("giftIncentiveMinLevel", 3);
+    }
+
+    public void AddGift(GiftToken token)
+    {
+        if (token == null || token.giftId == null)
+        {
+            return;
+        }
+        switch (token.giftType)
+        {
+            case GiftToken.GiftType.GIFT_TYPE_GIFT:
+                gifts[token.giftId] = token;
+                break;
+            case GiftToken.GiftType.GIFT_TYPE_REQUEST:
+                giftRequests[token.giftId] = token;
+                break;
+            case GiftToken.GiftType.GIFT_TYPE_SUGGESTION:
+                giftSuggestions[token.giftId] = token;
+                break;
+        }
+    }
+
+    public Dictionary<string, GiftToken> GetGifts()
+    {
+        return gifts;
+    }
+
+    public Dictionary<string, GiftToken> GetGiftRequests()
+    {
+        return giftRequests;
+    }
+
+    public Dictionary<string, GiftToken> GetGiftSuggestions()
+    {
+        return giftSuggestions;
+    }
+
+    public int GetInboxGiftsBadgeCount()
+    {
+        return gifts.Count + giftRequests.Count;
+    }
+
+    /// <summary>The gift incentive shows when gifting is on and not held back this session.</summary>
+    public bool ConditionsAreMet()
+    {
+        if (!giftingEnabled || giftingPopupDisabledThisSession)
+        {
+            return false;
+        }
+        return PlayerData.Instance == null || PlayerData.Instance.userData.level >= minLevelForGiftIncentive;
+    }
+
+    public void DisableGiftingPopupForFirstSessionAfterFirstLogin()
+    {
+        giftingPopupDisabledThisSession = true;
+    }
+
+    public void UpdateLastRequests(soccer.session_state data)
+    {
+        lastSessionState = data;
+    }
+
+    public bool IsFriendEnabledForGift(string facebookId)
+    {
+        if (string.IsNullOrEmpty(facebookId))
+        {
+            return false;
+        }
+        DateTime last;
+        return !lastGiftTimes.TryGetValue(facebookId, out last) || DateTime.Now - last >= TimeSpan.FromHours(giftCooldownHours);
+    }
+
+    public bool IsFriendUserEnabledForGifting(soccer.friend_info friend, bool ignoreCooldown)
+    {
+        if (friend == null || !giftingEnabled)
+        {
+            return false;
+        }
+        return ignoreCooldown || IsFriendEnabledForGift(friend.user_id);
+    }
+
+    public bool IsFacebookUserEnabledForGifting(FacebookUser user, bool ignoreCooldown)
+    {
+        if (user == null || !giftingEnabled)
+        {
+            return false;
+        }
+        return ignoreCooldown || IsFriendEnabledForGift(user.id);
+    }
+
+    public void MarkGiftSent(string friendId)
+    {
+        lastGiftTimes[friendId] = DateTime.Now;
+    }
+
+    public void OnGiftReceived(soccer.gift_action data)
+    {
+        if (OnGiftActionReceived != null)
+        {
+            OnGiftActionReceived(data);
+        }
+    }
+
+    public void GiftResponseReceived(soccer.gift_action_result data)
+    {
+        if (OnGiftActionResult != null)
+        {
+            OnGiftActionResult(data);
+        }
+    }
+
+    /// <summary>Accepting all gifts and requests empties the inbox.</summary>
+    public void OnAcceptAll()
+    {
+        gifts.Clear();
+        giftRequests.Clear();
+    }
+
+    public void ResetCoroutineData()
+    {
+        giftSuggestions.Clear();
+    }
+}

@@ -1,0 +1,4 @@
+public interface IConnectionStateListener
+{
+    void OnConnectionLost(bool relogin);
+}

@@ -1,0 +1,8 @@
+public enum Rate
+{
+    Never,
+    Rarely,
+    Sometimes,
+    Often,
+    Always
+}

@@ -1,0 +1,6 @@
+public enum ServiceEnvironment
+{
+    Live,
+    Staging,
+    Development
+}

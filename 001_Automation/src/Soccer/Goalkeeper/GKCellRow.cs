@@ -1,0 +1,10 @@
+namespace Soccer.Goalkeeper
+{
+    public enum GKCellRow
+    {
+        Low,
+        Middle,
+        High,
+        Outside
+    }
+}

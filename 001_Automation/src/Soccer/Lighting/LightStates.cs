@@ -1,0 +1,9 @@
+namespace Soccer.Lighting
+{
+    public enum LightStates
+    {
+        None,
+        Striker,
+        Goalkeeper
+    }
+}

@@ -1,0 +1,10 @@
+namespace Soccer
+{
+    public enum SkillTypes
+    {
+        Power,
+        Accuracy,
+        Curve,
+        Goalkeeping
+    }
+}

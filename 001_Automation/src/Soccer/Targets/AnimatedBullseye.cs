@@ -1,0 +1,7 @@
+namespace Soccer.Targets
+{
+    // A round target that the ball also bounces off.
+    public class AnimatedBullseye : Bullseye
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Soccer.Targets
+{
+    // The common round target.
+    public class Bullseye : MovableTargetBase
+    {
+    }
+}

@@ -1,0 +1,17 @@
+namespace SoccerAnalytics.EventsData
+{
+    public class VideoAdsEventData
+    {
+        public int popupsShown;
+
+        public void OnVideoAdsPopupShown()
+        {
+            popupsShown++;
+        }
+
+        public void Clear()
+        {
+            popupsShown = 0;
+        }
+    }
+}

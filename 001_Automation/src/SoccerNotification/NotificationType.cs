@@ -1,0 +1,8 @@
+namespace SoccerNotification
+{
+    public enum NotificationType
+    {
+        Generic,
+        FriendChallange
+    }
+}

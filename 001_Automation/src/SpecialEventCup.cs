@@ -1,0 +1,7 @@
+public enum SpecialEventCup
+{
+    None,
+    Bronze,
+    Silver,
+    Gold
+}

@@ -1,0 +1,7 @@
+public enum StagePackage
+{
+    Local,
+    NoDownload,
+    ExternalAutoDownloadWifi,
+    ExternalAutoDownloadAlways
+}

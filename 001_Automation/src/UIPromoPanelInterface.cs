@@ -1,0 +1,6 @@
+public interface UIPromoPanelInterface
+{
+    void OnShow();
+    void OnHide();
+    bool IsActive();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIShopBagItem : UIShopPurchaseItem
+{
+    public ParticleSystem starParticle;
+}

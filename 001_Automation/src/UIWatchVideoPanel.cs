@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIWatchVideoPanel : MonoBehaviour
+{
+    public enum States
+    {
+        LOADING,
+        REWARD,
+        NEGATIVE
+    }
+}

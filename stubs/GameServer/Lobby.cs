@@ -1,0 +1,333 @@
+// Stands in for the game server's logic: accounts and sessions, the match queue, matches between two
+// clients (or a bot match after a wait), relayed turns and shots, and results.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace GameServerStandIn
+{
+    public sealed class UserAccount
+    {
+        public string Id = Guid.NewGuid().ToString();
+        public string Token = Guid.NewGuid().ToString("N");
+        public string DisplayName;
+        public int Level = 1;
+        public int Xp;
+        public long Coins = 1000;
+        public long Bucks = 10;
+        public int GamesPlayed;
+        public int GamesWon;
+        public soccer.create_session.realm_enum Realm;
+    }
+
+    public sealed class QueueEntry
+    {
+        public ClientSession Session;
+        public soccer.enter_game_queue_request Request;
+        public DateTime Since;
+    }
+
+    public sealed class Lobby
+    {
+        private readonly ServerSettings settings;
+        private readonly object sync = new object();
+        private readonly Dictionary<string, UserAccount> accountsByToken = new Dictionary<string, UserAccount>();
+        private readonly Dictionary<string, UserAccount> accountsById = new Dictionary<string, UserAccount>();
+        private readonly List<QueueEntry> queue = new List<QueueEntry>();
+        private readonly List<Match> matches = new List<Match>();
+        private readonly Random random = new Random();
+        private Timer timer;
+        private int guestCounter;
+        private ulong sessionCounter;
+
+        public Lobby(ServerSettings settings)
+        {
+            this.settings = settings;
+        }
+
+        public ServerSettings Settings
+        {
+            get { return settings; }
+        }
+
+        public void Start()
+        {
+            timer = new Timer(_ => Tick(), null, 100, 100);
+        }
+
+        public void Stop()
+        {
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
+            }
+        }
+
+        public static ulong Now()
+        {
+            return (ulong)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        }
+
+        public void Handle(ClientSession session, soccer.req request)
+        {
+            lock (sync)
+            {
+                if (session.User == null && request.type != soccer.req.type_enum.session_token_request)
+                {
+                    return;
+                }
+                switch (request.type)
+                {
+                    case soccer.req.type_enum.session_token_request:
+                        Login(session, request.create_session_data);
+                        break;
+                    case soccer.req.type_enum.USER_INFO_REQUEST:
+                        SendUserInfo(session, request.user_info_request_data);
+                        break;
+                    case soccer.req.type_enum.PING_REQUEST:
+                        Pong(session, request);
+                        break;
+                    case soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST:
+                        EnterQueue(session, request.enter_game_queue_request_data);
+                        break;
+                    case soccer.req.type_enum.LEAVE_GAME_QUEUE_REQUEST:
+                        queue.RemoveAll(e => e.Session == session);
+                        break;
+                    case soccer.req.type_enum.BOT_MATCH_END_REQUEST:
+                        BotMatchEnd(session, request.bot_match_end_data);
+                        break;
+                    case soccer.req.type_enum.SEND_CHAT_MESSAGE_REQUEST:
+                        Chat(session, request.chat_message_data);
+                        break;
+                    default:
+                        if (session.Match != null)
+                        {
+                            session.Match.Handle(session, request);
+                        }
+                        break;
+                }
+            }
+        }
+
+        public void OnSessionClosed(ClientSession session)
+        {
+            lock (sync)
+            {
+                queue.RemoveAll(e => e.Session == session);
+                if (session.Match != null)
+                {
+                    session.Match.Leave(session);
+                }
+            }
+        }
+
+        private void Login(ClientSession session, soccer.create_session data)
+        {
+            UserAccount account = null;
+            string token = data != null ? data.authentication_token : null;
+            if (!string.IsNullOrEmpty(token))
+            {
+                accountsByToken.TryGetValue(token, out account);
+            }
+            if (account == null)
+            {
+                account = new UserAccount();
+                if (!string.IsNullOrEmpty(token))
+                {
+                    account.Token = token;
+                }
+                guestCounter++;
+                account.DisplayName = "Guest_" + guestCounter;
+                account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
+                accountsByToken[account.Token] = account;
+                accountsById[account.Id] = account;
+            }
+            session.User = account;
+            session.SessionId = ++sessionCounter;
+            Console.WriteLine("GameServer: " + account.DisplayName + " logged in (" + account.Id + ")");
+
+            soccer.session_state state = new soccer.session_state();
+            state.user_id = account.Id;
+            state.session_id = session.SessionId;
+            state.authentication_token = account.Token;
+            state.user_display_name = account.DisplayName;
+            state.user_level = account.Level;
+            state.user_xp = account.Xp;
+            state.user_coins = (ulong)account.Coins;
+            state.user_bucks = (ulong)account.Bucks;
+            state.server_timestamp = Now();
+            state.secs_until_next_free_bonus_spin = 3600;
+            state.rate_it_enabled = false;
+
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.session_state_data;
+            response.session_state_data = state;
+            session.Send(response);
+
+            soccer.req time = new soccer.req();
+            time.type = soccer.req.type_enum.server_time_response;
+            time.server_timestamp = Now();
+            session.Send(time);
+        }
+
+        private void SendUserInfo(ClientSession session, string userId)
+        {
+            UserAccount account;
+            if (string.IsNullOrEmpty(userId) || !accountsById.TryGetValue(userId, out account))
+            {
+                account = session.User;
+            }
+            soccer.user_info_result info = new soccer.user_info_result();
+            info.user_data = new soccer.user_data();
+            info.user_data.user_id = account.Id;
+            info.user_data.display_name = account.DisplayName;
+            info.user_data.level = account.Level;
+            info.user_data.xp = account.Xp;
+            info.user_data.games_played = account.GamesPlayed;
+            info.user_data.games_won = account.GamesWon;
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.user_info_response;
+            response.user_info_response_data = info;
+            response.user_info_request_data = account.Id;
+            session.Send(response);
+        }
+
+        private void Pong(ClientSession session, soccer.req request)
+        {
+            session.LastRtt = request.rtt_data;
+            soccer.pang pang = new soccer.pang();
+            if (request.ping_data != null)
+            {
+                pang.timestamp = request.ping_data.timestamp;
+            }
+            ClientSession opponent = session.Match != null ? session.Match.Opponent(session) : null;
+            pang.opponent_rtt = opponent != null ? opponent.LastRtt : 0;
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.ping_response;
+            response.pang_data = pang;
+            session.Send(response);
+        }
+
+        private void EnterQueue(ClientSession session, soccer.enter_game_queue_request data)
+        {
+            queue.RemoveAll(e => e.Session == session);
+            soccer.enter_game_queue_result result = new soccer.enter_game_queue_result();
+            result.result = soccer.enter_game_queue_result.result_enum.SUCCESS;
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.enter_game_queue_response;
+            response.enter_game_queue_response_data = result;
+            session.Send(response);
+
+            if (data != null && data.game_type == soccer.enter_game_queue_request.game_type_enum.FORCE_BOT)
+            {
+                StartBotMatch(new QueueEntry { Session = session, Request = data, Since = DateTime.UtcNow });
+                return;
+            }
+            int tier = data != null ? data.tier_id : 0;
+            QueueEntry waiting = queue.Find(e => e.Session.IsOpen && (e.Request != null ? e.Request.tier_id : 0) == tier);
+            if (waiting != null)
+            {
+                queue.Remove(waiting);
+                Match match = new Match(this, waiting.Session, waiting.Request, session, data, random.Next(1, int.MaxValue));
+                matches.Add(match);
+                match.Begin();
+                return;
+            }
+            queue.Add(new QueueEntry { Session = session, Request = data, Since = DateTime.UtcNow });
+        }
+
+        private void StartBotMatch(QueueEntry entry)
+        {
+            soccer.bot_match_start start = new soccer.bot_match_start();
+            start.match_id = Guid.NewGuid().ToString();
+            string[] levels = { "easy", "medium", "hard" };
+            start.type = levels[random.Next(levels.Length)];
+            start.weather_condition = settings.Weathers[random.Next(settings.Weathers.Length)];
+            start.position_pattern = random.Next(0, 2);
+            start.motivation = "queue_timeout";
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.bot_match_start_response;
+            response.bot_match_start_data = start;
+            entry.Session.Send(response);
+            Console.WriteLine("GameServer: bot match for " + entry.Session.User.DisplayName + " (" + start.type + ")");
+        }
+
+        private void BotMatchEnd(ClientSession session, soccer.bot_match_end data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            soccer.bot_match_reward reward = new soccer.bot_match_reward();
+            long coins = data.player_wins > 0 && !data.quit_requested ? data.pot : 0;
+            session.User.Coins += coins;
+            session.User.Xp += data.player_points;
+            session.User.GamesPlayed++;
+            if (data.player_wins > 0)
+            {
+                session.User.GamesWon++;
+            }
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.bot_match_reward_response;
+            response.bot_match_reward_data = reward;
+            session.Send(response);
+
+            soccer.user_info_update update = new soccer.user_info_update();
+            update.type = soccer.user_info_update.type_enum.SOFT_CURRENCY;
+            update.delta_amount = (int)coins;
+            soccer.req wallet = new soccer.req();
+            wallet.type = soccer.req.type_enum.user_info_update;
+            wallet.user_info_update_data.Add(update);
+            session.Send(wallet);
+            Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+        }
+
+        private void Chat(ClientSession session, soccer.chat_message data)
+        {
+            ClientSession opponent = session.Match != null ? session.Match.Opponent(session) : null;
+            if (opponent == null || data == null)
+            {
+                return;
+            }
+            soccer.chat_message_notification notification = new soccer.chat_message_notification();
+            notification.user_id_from = session.User.Id;
+            notification.message_category = data.message_category;
+            notification.message_type = data.message_type;
+            soccer.req message = new soccer.req();
+            message.type = soccer.req.type_enum.chat_message_notification;
+            message.chat_message_notification_data = notification;
+            opponent.Send(message);
+        }
+
+        public void OnMatchOver(Match match)
+        {
+            matches.Remove(match);
+        }
+
+        private void Tick()
+        {
+            lock (sync)
+            {
+                DateTime now = DateTime.UtcNow;
+                for (int i = queue.Count - 1; i >= 0; i--)
+                {
+                    QueueEntry entry = queue[i];
+                    if (!entry.Session.IsOpen)
+                    {
+                        queue.RemoveAt(i);
+                    }
+                    else if ((now - entry.Since).TotalSeconds >= settings.BotWaitSeconds)
+                    {
+                        queue.RemoveAt(i);
+                        StartBotMatch(entry);
+                    }
+                }
+                foreach (Match match in matches.ToArray())
+                {
+                    match.Tick(now);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,290 @@
+// Stands in for the game server's match room: two clients, turns and shots relayed between them, the
+// score kept from their turn ends, and the result sent to both.
+using System;
+using System.Collections.Generic;
+
+namespace GameServerStandIn
+{
+    public sealed class Match
+    {
+        private readonly Lobby lobby;
+        private readonly ClientSession[] players = new ClientSession[2];
+        private readonly soccer.enter_game_queue_request[] requests = new soccer.enter_game_queue_request[2];
+        private readonly int[] scores = new int[2];
+        private readonly int[] shots = new int[2];
+        private readonly bool[] turnEnded = new bool[2];
+        private readonly bool[] ready = new bool[2];
+        private readonly int seed;
+        private int attacker;
+        private bool started;
+        private bool over;
+        private DateTime startAt;
+        private DateTime turnDeadline = DateTime.MaxValue;
+
+        public Match(Lobby lobby, ClientSession first, soccer.enter_game_queue_request firstRequest,
+            ClientSession second, soccer.enter_game_queue_request secondRequest, int seed)
+        {
+            this.lobby = lobby;
+            players[0] = first;
+            players[1] = second;
+            requests[0] = firstRequest;
+            requests[1] = secondRequest;
+            this.seed = seed;
+        }
+
+        public int Score(int player)
+        {
+            return scores[player];
+        }
+
+        public ClientSession Opponent(ClientSession session)
+        {
+            return players[0] == session ? players[1] : players[0];
+        }
+
+        private int IndexOf(ClientSession session)
+        {
+            return players[0] == session ? 0 : 1;
+        }
+
+        public void Begin()
+        {
+            players[0].Match = this;
+            players[1].Match = this;
+            for (int i = 0; i < 2; i++)
+            {
+                ClientSession other = players[1 - i];
+                soccer.game_starting starting = new soccer.game_starting();
+                starting.user_id = i;
+                starting.random_seed = seed;
+                starting.opponent_id = other.User.Id;
+                starting.opponent_display_name = other.User.DisplayName;
+                starting.opponent_level = other.User.Level;
+                starting.opponent_client_version = "100";
+                starting.match_duration = lobby.Settings.MatchDurationSeconds;
+                starting.position_pattern = seed % 2;
+                starting.game_metadata = new soccer.game_metadata();
+                starting.game_metadata.weather_condition = lobby.Settings.Weathers[seed % lobby.Settings.Weathers.Length];
+                if (requests[1 - i] != null)
+                {
+                    starting.opponent_customization = requests[1 - i].player_customization;
+                    starting.opponent_back_writing = requests[1 - i].player_back_writing;
+                }
+                soccer.req message = new soccer.req();
+                message.type = soccer.req.type_enum.game_starting;
+                message.game_starting_data = starting;
+                players[i].Send(message);
+            }
+            startAt = DateTime.UtcNow.AddSeconds(lobby.Settings.MatchStartDelaySeconds);
+            Console.WriteLine("GameServer: match " + players[0].User.DisplayName + " vs " + players[1].User.DisplayName);
+        }
+
+        private void SendStarted()
+        {
+            started = true;
+            attacker = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                soccer.game_started data = new soccer.game_started();
+                data.starting_player_id = players[0].User.Id;
+                data.countdown = 3;
+                data.turn_timeout = lobby.Settings.TurnTimeoutMs;
+                data.server_timestamp = Lobby.Now();
+                data.opponent_rtt = (int)players[1 - i].LastRtt;
+                soccer.req message = new soccer.req();
+                message.type = soccer.req.type_enum.game_started;
+                message.game_started_data = data;
+                players[i].Send(message);
+            }
+            turnDeadline = DateTime.UtcNow.AddMilliseconds(lobby.Settings.TurnTimeoutMs + 3000 + 5000);
+        }
+
+        public void Handle(ClientSession session, soccer.req request)
+        {
+            if (over)
+            {
+                return;
+            }
+            int index = IndexOf(session);
+            ClientSession other = players[1 - index];
+            switch (request.type)
+            {
+                case soccer.req.type_enum.match_routine_ready:
+                    ready[index] = true;
+                    if (!started && ready[0] && ready[1])
+                    {
+                        SendStarted();
+                    }
+                    break;
+                case soccer.req.type_enum.SHOT_TAKEN:
+                {
+                    soccer.req relay = new soccer.req();
+                    relay.type = soccer.req.type_enum.shot_taken;
+                    relay.shot_taken_data = request.shot_taken_data;
+                    relay.rtt_data = request.rtt_data;
+                    other.Send(relay);
+                    break;
+                }
+                case soccer.req.type_enum.shot_outcome:
+                {
+                    soccer.req relay = new soccer.req();
+                    relay.type = soccer.req.type_enum.shot_outcome;
+                    relay.shot_outcome_data = request.shot_outcome_data;
+                    relay.rtt_data = request.rtt_data;
+                    other.Send(relay);
+                    break;
+                }
+                case soccer.req.type_enum.TURN_END:
+                    OnTurnEnd(index, request.turn_end_data);
+                    break;
+                case soccer.req.type_enum.END_GAME:
+                    Leave(session);
+                    break;
+            }
+        }
+
+        private void OnTurnEnd(int index, soccer.turn_end data)
+        {
+            if (!started)
+            {
+                return;
+            }
+            if (index == attacker && data != null && data.type == soccer.turn_end.turn_end_type.ANNOUNCE && !turnEnded[index])
+            {
+                scores[attacker]++;
+            }
+            turnEnded[index] = true;
+            if (turnEnded[0] && turnEnded[1])
+            {
+                NextTurn();
+            }
+        }
+
+        private void NextTurn()
+        {
+            shots[attacker]++;
+            turnEnded[0] = false;
+            turnEnded[1] = false;
+            if (IsDecided())
+            {
+                End();
+                return;
+            }
+            attacker = 1 - attacker;
+            for (int i = 0; i < 2; i++)
+            {
+                soccer.turn_start data = new soccer.turn_start();
+                data.swap_roles = true;
+                data.turn_timeout = lobby.Settings.TurnTimeoutMs;
+                soccer.req message = new soccer.req();
+                message.type = soccer.req.type_enum.turn_start;
+                message.turn_start_data = data;
+                message.rtt_data = players[1 - i].LastRtt;
+                players[i].Send(message);
+            }
+            turnDeadline = DateTime.UtcNow.AddMilliseconds(lobby.Settings.TurnTimeoutMs + 5000);
+        }
+
+        /// <summary>
+        /// Decided when one side can no longer catch up within the kicks left, or after the regular
+        /// kicks, once both have kicked equally often and the scores differ.
+        /// </summary>
+        private bool IsDecided()
+        {
+            int kicks = lobby.Settings.PenaltyKicks;
+            if (shots[0] <= kicks && shots[1] <= kicks)
+            {
+                if (scores[0] + (kicks - shots[0]) < scores[1] || scores[1] + (kicks - shots[1]) < scores[0])
+                {
+                    return true;
+                }
+                return shots[0] == kicks && shots[1] == kicks && scores[0] != scores[1];
+            }
+            return shots[0] == shots[1] && scores[0] != scores[1];
+        }
+
+        private void End()
+        {
+            over = true;
+            for (int i = 0; i < 2; i++)
+            {
+                soccer.shot_outcome outcome = new soccer.shot_outcome();
+                outcome.type = soccer.shot_outcome.type_enum.GAME_END;
+                outcome.final_player_points = scores[i];
+                outcome.final_opponent_points = scores[1 - i];
+                outcome.total_points = scores[0] + scores[1];
+                outcome.winner_id = scores[0] == scores[1] ? "draw" : players[scores[0] > scores[1] ? 0 : 1].User.Id;
+                soccer.req result = new soccer.req();
+                result.type = soccer.req.type_enum.shot_outcome;
+                result.shot_outcome_data = outcome;
+                players[i].Send(result);
+
+                soccer.game_ended ended = new soccer.game_ended();
+                ended.type = soccer.game_ended.type_enum.ENDED;
+                ended.opponent_points = scores[1 - i];
+                soccer.req message = new soccer.req();
+                message.type = soccer.req.type_enum.game_ended;
+                message.game_ended_data = ended;
+                players[i].Send(message);
+                players[i].Match = null;
+                players[i].User.GamesPlayed++;
+                if (scores[i] > scores[1 - i])
+                {
+                    players[i].User.GamesWon++;
+                }
+            }
+            Console.WriteLine("GameServer: match ended " + scores[0] + "-" + scores[1]);
+            lobby.OnMatchOver(this);
+        }
+
+        public void Leave(ClientSession session)
+        {
+            if (over)
+            {
+                return;
+            }
+            over = true;
+            int index = IndexOf(session);
+            ClientSession other = players[1 - index];
+            soccer.game_ended left = new soccer.game_ended();
+            left.type = soccer.game_ended.type_enum.LEFT_GAME;
+            left.opponent_points = scores[index];
+            soccer.req message = new soccer.req();
+            message.type = soccer.req.type_enum.game_ended;
+            message.game_ended_data = left;
+            other.Send(message);
+
+            soccer.req notice = new soccer.req();
+            notice.type = soccer.req.type_enum.opponent_left;
+            other.Send(notice);
+
+            soccer.game_ended ended = new soccer.game_ended();
+            ended.type = soccer.game_ended.type_enum.ENDED;
+            ended.opponent_points = scores[1 - index];
+            soccer.req own = new soccer.req();
+            own.type = soccer.req.type_enum.game_ended;
+            own.game_ended_data = ended;
+            session.Send(own);
+
+            players[0].Match = null;
+            players[1].Match = null;
+            lobby.OnMatchOver(this);
+        }
+
+        public void Tick(DateTime now)
+        {
+            if (over)
+            {
+                return;
+            }
+            if (!started && now >= startAt)
+            {
+                SendStarted();
+            }
+            else if (started && now >= turnDeadline)
+            {
+                NextTurn();
+            }
+        }
+    }
+}

@@ -1,0 +1,177 @@
+// Stands in for the game server: the program the client's ServerConnection talks to over TLS.
+using System;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+
+namespace GameServerStandIn
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            ServerSettings settings = ServerSettings.Parse(args);
+            using (GameServer server = new GameServer(settings))
+            {
+                server.Start();
+                Console.WriteLine("GameServer listening on 127.0.0.1:" + server.Port + " (TLS)");
+                if (settings.RunSeconds > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(settings.RunSeconds));
+                }
+                else
+                {
+                    Thread.Sleep(Timeout.Infinite);
+                }
+            }
+            return 0;
+        }
+    }
+
+    public class ServerSettings
+    {
+        public int Port = 8443;
+        public float BotWaitSeconds = 5f;
+        public float MatchStartDelaySeconds = 3f;
+        public int TurnTimeoutMs = 15000;
+        public int MatchDurationSeconds = 60;
+        public int PenaltyKicks = 5;
+        public int RunSeconds;
+        public string CertificatePath;
+        public string[] Weathers = { "sunny", "rain", "snow" };
+
+        public static ServerSettings Parse(string[] args)
+        {
+            ServerSettings settings = new ServerSettings();
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                string value = args[i + 1];
+                switch (args[i])
+                {
+                    case "--port":
+                        settings.Port = int.Parse(value);
+                        break;
+                    case "--bot-wait":
+                        settings.BotWaitSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    case "--match-start-delay":
+                        settings.MatchStartDelaySeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    case "--turn-timeout-ms":
+                        settings.TurnTimeoutMs = int.Parse(value);
+                        break;
+                    case "--match-duration":
+                        settings.MatchDurationSeconds = int.Parse(value);
+                        break;
+                    case "--penalty-kicks":
+                        settings.PenaltyKicks = int.Parse(value);
+                        break;
+                    case "--run-seconds":
+                        settings.RunSeconds = int.Parse(value);
+                        break;
+                    case "--weathers":
+                        settings.Weathers = value.Split(',');
+                        break;
+                    case "--certificate":
+                        settings.CertificatePath = value;
+                        break;
+                    default:
+                        throw new ArgumentException("unknown option " + args[i]);
+                }
+            }
+            return settings;
+        }
+    }
+
+    /// <summary>
+    /// Accepts TLS clients on 127.0.0.1 and gives each a session on its own thread.
+    /// </summary>
+    public sealed class GameServer : IDisposable
+    {
+        private readonly ServerSettings settings;
+        private readonly TcpListener listener;
+        private readonly X509Certificate2 certificate;
+        private readonly Lobby lobby;
+        private Thread acceptThread;
+        private volatile bool running;
+
+        public GameServer(ServerSettings settings)
+        {
+            this.settings = settings;
+            certificate = SelfSignedCertificate.Create(settings.CertificatePath);
+            listener = new TcpListener(IPAddress.Loopback, settings.Port);
+            lobby = new Lobby(settings);
+        }
+
+        public int Port
+        {
+            get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+        }
+
+        public Lobby Lobby
+        {
+            get { return lobby; }
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            running = true;
+            lobby.Start();
+            acceptThread = new Thread(AcceptLoop);
+            acceptThread.IsBackground = true;
+            acceptThread.Start();
+        }
+
+        private void AcceptLoop()
+        {
+            while (running)
+            {
+                TcpClient client;
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                }
+                catch (SocketException)
+                {
+                    break;
+                }
+                catch (ObjectDisposedException)
+                {
+                    break;
+                }
+                Thread thread = new Thread(() => Serve(client));
+                thread.IsBackground = true;
+                thread.Start();
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            client.NoDelay = true;
+            SslStream stream = new SslStream(client.GetStream(), false);
+            try
+            {
+                stream.AuthenticateAsServer(certificate, false, SslProtocols.Tls12, false);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("GameServer: TLS handshake failed: " + e.Message);
+                client.Close();
+                return;
+            }
+            ClientSession session = new ClientSession(client, stream, lobby);
+            session.Run();
+        }
+
+        public void Dispose()
+        {
+            running = false;
+            listener.Stop();
+            lobby.Stop();
+        }
+    }
+}
