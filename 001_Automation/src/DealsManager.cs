@@ -253,6 +253,10 @@ public class DealsManager : Manager<DealsManager>
     /// </summary>
     public void RequestCardUpdate(BallObj ball)
     {
+        if (thisDealCards == null)
+        {
+            return;
+        }
         for (int i = 0; i < thisDealCards.Count; i++)
         {
             ShopCard card = thisDealCards[i];

@@ -283,6 +283,7 @@ public class FakeServer : MonoBehaviour
         starting.user_id = 0;
         starting.game_metadata = new soccer.game_metadata();
         starting.game_metadata.weather_condition = weatherCondition;
+        starting.game_metadata.tier_id = GameManager.Instance != null ? GameManager.Instance.CurrentTierId : 0;
         if (request != null)
         {
             starting.opponent_customization = request.player_customization;

@@ -189,9 +189,6 @@ public class GameManager : Manager<GameManager>
 
     public void SetupForOffgame(bool keepCareer = false, bool keepBot = false)
     {
-        IsOffgame = true;
-        gameplayActive = false;
-        multiplayerGameplay = false;
         if (!keepBot)
         {
             BotEnabled = false;
@@ -200,7 +197,6 @@ public class GameManager : Manager<GameManager>
         {
             wasInCareerModeBefore = false;
         }
-        CurrentGameplay = GameplayTypeForOffgame;
     }
 
     /// <summary>
@@ -232,6 +228,11 @@ public class GameManager : Manager<GameManager>
         }
         else if (ServerConnection.Instance != null)
         {
+            if (UIManager.Instance != null && UIManager.Instance.ActivePageName != "MatchMakingPage")
+            {
+                UIManager.Instance.GoToPage("MatchMakingPage");
+            }
+            OnChangingToPage("MatchMakingPage");
             ServerConnection.Instance.RequestMatch(tier.id);
         }
     }
@@ -365,6 +366,7 @@ public class GameManager : Manager<GameManager>
         multiplayerGameplay = false;
         if (toOffgame)
         {
+            IsOffgame = true;
             SetupForOffgame(isInCareerMode);
         }
     }
@@ -410,19 +412,20 @@ public class GameManager : Manager<GameManager>
         EndGameplay(true);
     }
 
+    /// <summary>
+    /// ServerConnection has already applied the purchase's updates to the player's data; what is left is
+    /// showing them.
+    /// </summary>
     public void OnPurchaseProductResponse(soccer.purchase_product_result data, List<soccer.user_info_update> products)
     {
-        if (products == null)
+        CurrencyBarManager currencyBars = Manager<CurrencyBarManager>.Get();
+        if (currencyBars != null && currencyBars.HasCurrencyBar)
         {
-            return;
+            currencyBars.CurrencyBar.UpdateCurrencyBar(false);
         }
-        for (int i = 0; i < products.Count; i++)
+        if (UIManager.Instance != null)
         {
-            soccer.user_info_update update = products[i];
-            if (update != null)
-            {
-                PlayerData.Instance.UpdateProduct(update.id, update.type, update.delta_amount);
-            }
+            UIManager.Instance.BroadcastMessage("UpdateInterface", SendMessageOptions.DontRequireReceiver);
         }
     }
 

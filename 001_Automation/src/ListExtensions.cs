@@ -33,11 +33,11 @@ public static class ListExtensions
     }
 
     /// <summary>
-    /// A new list with the same elements (the elements themselves are not copied).
+    /// A new list with the same elements (the elements themselves are not copied); null stays null.
     /// </summary>
     public static List<T> SoftClone<T>(this List<T> list)
     {
-        return new List<T>(list);
+        return list != null ? new List<T>(list) : null;
     }
 
     public static List<T> SubList<T>(this List<T> list, int index, int count)

@@ -49,6 +49,10 @@ public class LoginManager : MonoBehaviour
         {
             return;
         }
+        if (showWaitPanel && UIRoot.Instance != null)
+        {
+            UIRoot.Instance.ShowWaitConnectionPanel(true);
+        }
         if (connection.IsConnected())
         {
             connection.LoginToServer();

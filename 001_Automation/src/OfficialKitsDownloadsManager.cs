@@ -2,8 +2,9 @@ using AssetBundles2;
 
 /// <summary>
 /// Downloads the bundles of the official kits, listed in the same manifest as the customization
-/// items, and hands the kit items' models to the customization manager, which it keeps as a
-/// listener so that loaded models are registered and unloaded ones dropped.
+/// items, and hands the kit items' models to the customization manager. Once that manager holds
+/// its items it is kept as a listener, so loaded models are registered at once and unloaded ones
+/// dropped; models loaded before then are registered when it initializes.
 /// </summary>
 public class OfficialKitsDownloadsManager : AssetBundleDownloadsManager
 {
@@ -38,19 +39,9 @@ public class OfficialKitsDownloadsManager : AssetBundleDownloadsManager
         return _kManifestName;
     }
 
-    private CharacterCustomizationManager GetCustomizationManager()
-    {
-        CharacterCustomizationManager manager = Manager<CharacterCustomizationManager>.Get();
-        if (manager != null && !IsSubscribed(manager))
-        {
-            Subscribe(manager);
-        }
-        return manager;
-    }
-
     protected override void FinalizePackageCacheHitAtInitialization(AssetBundlePackState packState)
     {
-        CharacterCustomizationManager manager = GetCustomizationManager();
+        CharacterCustomizationManager manager = Manager<CharacterCustomizationManager>.Get();
         if (manager != null)
         {
             manager.SetCharacterCustomizationModelIsInCache(packState.packageName);
@@ -60,7 +51,7 @@ public class OfficialKitsDownloadsManager : AssetBundleDownloadsManager
 
     protected override void FinalizeDownloadSuccess(AssetBundlePackState packState)
     {
-        CharacterCustomizationManager manager = GetCustomizationManager();
+        CharacterCustomizationManager manager = Manager<CharacterCustomizationManager>.Get();
         if (manager != null)
         {
             manager.SetCharacterCustomizationModelIsInCache(packState.packageName);
@@ -70,7 +61,7 @@ public class OfficialKitsDownloadsManager : AssetBundleDownloadsManager
 
     protected override void FinalizeLoading(AssetBundlePackState packState)
     {
-        CharacterCustomizationManager manager = GetCustomizationManager();
+        CharacterCustomizationManager manager = Manager<CharacterCustomizationManager>.Get();
         if (manager != null && packState != null && packState.loadingOp != null && packState.loadingOp.allAssets != null)
         {
             for (int i = 0; i < packState.loadingOp.allAssets.Length; i++)
@@ -86,6 +77,10 @@ public class OfficialKitsDownloadsManager : AssetBundleDownloadsManager
                 {
                     manager.AddCharacterCustomizationExtra1(extra);
                 }
+            }
+            if (manager.GetCustomizationItemIds().Count > 0 && !IsSubscribed(manager))
+            {
+                Subscribe(manager);
             }
         }
         base.FinalizeLoading(packState);

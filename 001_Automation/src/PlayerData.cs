@@ -254,7 +254,7 @@ public class PlayerData : MonoBehaviour {
 	}
 
 	public uint GetPurchaseHistory(int productId) {
-		if (userData.purchaseHistory.ContainsKey(productId)) {
+		if (userData.purchaseHistory != null && userData.purchaseHistory.ContainsKey(productId)) {
 			// The count is an int, so a negative total wraps when cast to uint.
 			return (uint)userData.purchaseHistory[productId];
 		}

@@ -314,8 +314,8 @@ public partial class ServerConnection
     }
 
     /// <summary>
-    /// A lost or broken connection: the match state is dropped, the client goes offline and every
-    /// connection listener is told.
+    /// A lost or broken connection: the match state is dropped, the client goes offline, the network
+    /// error panel offers to retry, and every connection listener is told.
     /// </summary>
     private void CatchExceptionEvent(string message, string context)
     {
@@ -334,7 +334,7 @@ public partial class ServerConnection
         CurrentState = ClientState.Offline;
         if (GameManager.Instance != null)
         {
-            GameManager.Instance.OnConnectionLost(true, false);
+            GameManager.Instance.OnConnectionLost(true, true);
         }
         NotifyConnectionLost(false);
     }

@@ -505,6 +505,10 @@ public partial class ServerConnection
         {
             playerDataHasBeenReceived = true;
             initPlayerDataArrived = true;
+            if (UIManager.Instance != null)
+            {
+                UIManager.Instance.BroadcastMessage("OnPlayerDataReceived", SendMessageOptions.DontRequireReceiver);
+            }
         }
         else
         {

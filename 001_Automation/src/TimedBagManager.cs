@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class TimedBagManager : Manager<TimedBagManager>
 {
@@ -12,6 +13,8 @@ public class TimedBagManager : Manager<TimedBagManager>
     public TimedBag lastBagWon;
 
     private readonly TimedBag[] slots = new TimedBag[SlotsNumber];
+
+    private float receivedAt;
 
     public TimedBag[] Slots
     {
@@ -53,6 +56,26 @@ public class TimedBagManager : Manager<TimedBagManager>
             timedBag.state = timedBag.remainingTimeReceived > 0 ? TimedBag.TimedBagState.waiting :
                 (bag.is_opening ? TimedBag.TimedBagState.ready : TimedBag.TimedBagState.collected);
             slots[slot] = timedBag;
+        }
+        receivedAt = Time.realtimeSinceStartup;
+    }
+
+    /// <summary>
+    /// Seconds until a waiting bag is ready: the time the server gave, less the time since it was received.
+    /// </summary>
+    public float RemainingTime(TimedBag bag)
+    {
+        return Math.Max(0f, bag.remainingTimeReceived - (Time.realtimeSinceStartup - receivedAt));
+    }
+
+    private void Update()
+    {
+        for (int i = 0; i < slots.Length; i++)
+        {
+            if (slots[i] != null && slots[i].state == TimedBag.TimedBagState.waiting && RemainingTime(slots[i]) <= 0f)
+            {
+                slots[i].setState(TimedBag.TimedBagState.ready);
+            }
         }
     }
 
@@ -129,7 +152,7 @@ public class TimedBagManager : Manager<TimedBagManager>
         {
             if (slots[i] != null && slots[i].state == TimedBag.TimedBagState.waiting)
             {
-                remaining = Math.Max(remaining, slots[i].remainingTimeReceived);
+                remaining = Math.Max(remaining, RemainingTime(slots[i]));
             }
         }
         return remaining;

@@ -18,6 +18,7 @@ namespace GameServerStandIn
         public int GamesPlayed;
         public int GamesWon;
         public soccer.create_session.realm_enum Realm;
+        public soccer.shop_card Deal = Lobby.NewDeal();
     }
 
     public sealed class QueueEntry
@@ -100,6 +101,9 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.SEND_CHAT_MESSAGE_REQUEST:
                         Chat(session, request.chat_message_data);
                         break;
+                    case soccer.req.type_enum.OPAQUE_CONTENT_PURCHASE_REQUEST:
+                        BuyDeal(session, request.purchase_other_data);
+                        break;
                     default:
                         if (session.Match != null)
                         {
@@ -159,6 +163,10 @@ namespace GameServerStandIn
             state.server_timestamp = Now();
             state.secs_until_next_free_bonus_spin = 3600;
             state.rate_it_enabled = false;
+            state.shop_card_data = new soccer.shop_cards { seconds_remaining = 86400f };
+            state.shop_card_data.cards.Add(account.Deal);
+            // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
+            state.tutorial_data = new soccer.tutorial_shown { index = -1 };
 
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.session_state_data;
@@ -281,6 +289,66 @@ namespace GameServerStandIn
             wallet.user_info_update_data.Add(update);
             session.Send(wallet);
             Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+        }
+
+        /// <summary>The deal every account is offered: three buys of cards of ball 2, at 150 coins, 5 cash, then 900 coins.</summary>
+        public static soccer.shop_card NewDeal()
+        {
+            soccer.shop_card card = new soccer.shop_card { id = 2, quantity = 3, remaining = 3, max_buyable = 3 };
+            card.prizes.AddRange(new[] { 150, 5, 900 });
+            card.currencies.AddRange(new[] { "coins", "cash", "coins" });
+            return card;
+        }
+
+        /// <summary>A purchase of the deal card (sent as "deal_common"): charged at the card's current price if the
+        /// wallet holds it, answered with the wallet's new total and the card's item; otherwise nothing changes.</summary>
+        private void BuyDeal(ClientSession session, soccer.purchase_other data)
+        {
+            UserAccount account = session.User;
+            soccer.shop_card deal = account.Deal;
+            if (data == null || data.product_id != "deal_common" || deal.remaining <= 0)
+            {
+                return;
+            }
+            int bought = deal.max_buyable - deal.remaining;
+            int price = deal.prizes[Math.Min(bought, deal.prizes.Count - 1)];
+            bool cash = deal.currencies[Math.Min(bought, deal.currencies.Count - 1)] == "cash";
+            if ((cash ? account.Bucks : account.Coins) < price)
+            {
+                Console.WriteLine("GameServer: " + account.DisplayName + " cannot pay " + data.product_id + " (" + price + (cash ? " cash" : " coins") + ", holds " + account.Coins + " coins, " + account.Bucks + " cash)");
+                return;
+            }
+            if (cash)
+            {
+                account.Bucks -= price;
+            }
+            else
+            {
+                account.Coins -= price;
+            }
+            deal.remaining--;
+
+            soccer.purchase_product_result result = new soccer.purchase_product_result();
+            result.purchase_id = data.product_id;
+            result.result = soccer.purchase_product_result.result_enum.OK;
+            result.product_updates.Add(new soccer.user_info_update
+            {
+                type = cash ? soccer.user_info_update.type_enum.CURRENCY_TYPE_HARD : soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
+                product_id = cash ? 8001 : 8000,
+                delta_amount = -price,
+                final_amount = (int)(cash ? account.Bucks : account.Coins),
+            });
+            result.product_updates.Add(new soccer.user_info_update
+            {
+                type = soccer.user_info_update.type_enum.ADD_ITEM,
+                product_id = deal.id,
+                delta_amount = deal.quantity,
+                final_amount = deal.quantity,
+            });
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.purchase_product_response;
+            response.purchase_product_response_data = result;
+            session.Send(response);
         }
 
         private void Chat(ClientSession session, soccer.chat_message data)

@@ -1,5 +1,6 @@
 // Stands in for the game server: the program the client's ServerConnection talks to over TLS.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -95,6 +96,7 @@ namespace GameServerStandIn
         private readonly TcpListener listener;
         private readonly X509Certificate2 certificate;
         private readonly Lobby lobby;
+        private readonly List<ClientSession> sessions = new List<ClientSession>();
         private Thread acceptThread;
         private volatile bool running;
 
@@ -164,14 +166,30 @@ namespace GameServerStandIn
                 return;
             }
             ClientSession session = new ClientSession(client, stream, lobby);
+            lock (sessions)
+            {
+                sessions.Add(session);
+            }
             session.Run();
+            lock (sessions)
+            {
+                sessions.Remove(session);
+            }
         }
 
+        /// <summary>Going down drops the connected clients too.</summary>
         public void Dispose()
         {
             running = false;
             listener.Stop();
             lobby.Stop();
+            lock (sessions)
+            {
+                foreach (ClientSession session in sessions)
+                {
+                    session.Close();
+                }
+            }
         }
     }
 }

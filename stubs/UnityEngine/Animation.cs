@@ -24,12 +24,13 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int nameHash;
+        internal int pathHash;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public int shortNameHash { get { return nameHash; } }
-        public int fullPathHash { get { return nameHash; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
+        public int fullPathHash { get { return pathHash; } }
+        public bool IsName(string name) { var h = Animator.StringToHash(name); return h == nameHash || h == pathHash; }
         public bool IsTag(string tag) { return false; }
     }
 
@@ -42,7 +43,7 @@ namespace UnityEngine
         readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly HashSet<int> triggers = new HashSet<int>();
-        readonly Dictionary<int, int> layerStates = new Dictionary<int, int>();
+        readonly Dictionary<int, KeyValuePair<int, int>> layerStates = new Dictionary<int, KeyValuePair<int, int>>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -76,15 +77,25 @@ namespace UnityEngine
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { layerStates[Math.Max(layer, 0)] = StringToHash(stateName); }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { layerStates[Math.Max(layer, 0)] = stateNameHash; }
+        /// <summary>A state named without its layer ("PopupStart") reads back with the full path of the base
+        /// layer ("Base Layer.PopupStart"), as the engine reports it.</summary>
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            stateName = stateName ?? "";
+            var dot = stateName.LastIndexOf('.');
+            var shortName = dot < 0 ? stateName : stateName.Substring(dot + 1);
+            var fullPath = dot < 0 ? "Base Layer." + stateName : stateName;
+            layerStates[Math.Max(layer, 0)] = new KeyValuePair<int, int>(StringToHash(shortName), StringToHash(fullPath));
+        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { layerStates[Math.Max(layer, 0)] = new KeyValuePair<int, int>(stateNameHash, stateNameHash); }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
         public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
         public void CrossFadeInFixedTime(string stateName, float transitionDuration) { Play(stateName); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { nameHash = layerStates.TryGetValue(layerIndex, out var h) ? h : 0, normalizedTime = 1f, length = 1f, speed = speed };
+            layerStates.TryGetValue(layerIndex, out var h);
+            return new AnimatorStateInfo { nameHash = h.Key, pathHash = h.Value, normalizedTime = 1f, length = 1f, speed = speed };
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public bool IsInTransition(int layerIndex) { return false; }
@@ -153,6 +164,8 @@ namespace UnityEngine
         {
             var s = states.FirstOrDefault(x => x.name == name);
             if (s == null && (name == null || clip != null && clip.name == name)) s = AddState(clip, clip != null ? clip.name : "");
+            // A scene's Animation holds the clips the game names; a scene object's answers with a blank state.
+            if (s == null && EngineLoop.IsSceneObject(gameObject)) s = AddState(null, name);
             return s;
         }
         AnimationState AddState(AnimationClip c, string name)

@@ -106,6 +106,16 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Creates a prefab asset the scene references: an inactive object, wired as scene objects are,
+        /// whose instances (Object.Instantiate) are wired as it is.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var go = new GameObject(name) { isSceneObject = true, isPrefabAsset = true };
+            go.SetActive(false);
+            foreach (var c in components) go.AddComponent(c);
+            return go;
+        }
+
         /// <summary>Empties the scene and the loop, for a fresh start (tests).</summary>
         public static void Reset()
         {

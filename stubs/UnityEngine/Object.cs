@@ -107,6 +107,7 @@ namespace UnityEngine
         internal readonly List<Component> ComponentList = new List<Component>();
         internal bool dontDestroy;
         internal bool isSceneObject;
+        internal bool isPrefabAsset;
         bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -237,6 +238,7 @@ namespace UnityEngine
         {
             foreach (var go in HierarchyObjects().ToArray()) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public static GameObject Find(string name)
         {
@@ -277,17 +279,18 @@ namespace UnityEngine
         GameObject CloneHierarchy(Transform parent)
         {
             var map = new Dictionary<object, object>();
-            var copy = CloneObjects(parent, map);
+            var copy = CloneObjects(parent, map, isPrefabAsset);
             foreach (var pair in map)
                 if (pair.Value is Component c && !(c is Transform)) RemapFields(c, map);
             return copy;
         }
 
-        GameObject CloneObjects(Transform parent, Dictionary<object, object> map)
+        /// <summary>Copies the hierarchy; copies of a prefab asset are wired as the asset is (placeholders).</summary>
+        GameObject CloneObjects(Transform parent, Dictionary<object, object> map, bool wired)
         {
             var t = (Transform)Activator.CreateInstance(transform.GetType(), true);
             t.CopyFrom(transform);
-            var copy = new GameObject(name, t) { tag = tag, layer = layer, active = active, isSceneObject = false };
+            var copy = new GameObject(name, t) { tag = tag, layer = layer, active = active, isSceneObject = wired && isSceneObject };
             map[this] = copy;
             map[transform] = t;
             if (parent != null) t.SetParent(parent, false);
@@ -298,7 +301,7 @@ namespace UnityEngine
                 copy.ComponentList.Add(cc);
                 map[c] = cc;
             }
-            foreach (var child in transform.Children.ToArray()) child.gameObject.CloneObjects(t, map);
+            foreach (var child in transform.Children.ToArray()) child.gameObject.CloneObjects(t, map, wired);
             return copy;
         }
 
@@ -386,6 +389,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
         public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(methodName, value, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, parameter, options); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, null, options); }
 
         internal void DestroyNow()
         {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Ionic.Zlib;
 using ProtoBuf;
 using soccer;
 using Xunit;
@@ -94,30 +93,22 @@ public class NetworkMessagesTests
         return stream.ToArray();
     }
 
-    // As ServerConnection.AddEnvelope and RemoveEnvelope build and open them.
-    private envelope AddEnvelope(req request)
+    // ServerConnection's own envelope code; it reads nothing of the component's state.
+    private static readonly ServerConnection connection =
+        (ServerConnection)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ServerConnection));
+
+    private static envelope AddEnvelope(req request)
     {
-        byte[] buffer = Encode(request);
-        if (buffer.Length > 80)
-        {
-            return new envelope
-            {
-                compression_type = envelope.compression_type_enum.ZLIB,
-                compressed_data = ZlibStream.CompressBuffer(buffer),
-                uncompressed_size = buffer.Length
-            };
-        }
-        return new envelope { compression_type = envelope.compression_type_enum.NONE, uncompressed_data = request };
+        return (envelope)Envelope("AddEnvelope", request);
     }
 
-    private req RemoveEnvelope(envelope received)
+    private static req RemoveEnvelope(envelope received)
     {
-        if (received.compression_type == envelope.compression_type_enum.NONE)
-        {
-            return received.uncompressed_data;
-        }
-        var request = new req();
-        model.Deserialize(new MemoryStream(ZlibStream.UncompressBuffer(received.compressed_data)), request, typeof(req));
-        return request;
+        return (req)Envelope("RemoveEnvelope", received);
+    }
+
+    private static object Envelope(string method, object argument)
+    {
+        return typeof(ServerConnection).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(connection, new[] { argument });
     }
 }

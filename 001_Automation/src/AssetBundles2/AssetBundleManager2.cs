@@ -94,16 +94,18 @@ namespace AssetBundles2
         }
 
         /// <summary>
-        /// Sets the manifest; null forgets it, so the next initialization fetches it again.
+        /// Sets the manifest; null forgets it and its last fetch, failed or under way, so the next initialization
+        /// fetches it again.
         /// </summary>
         public static void SetAssetBundleManifest(string manifestName, AssetBundleManifest manifest)
         {
             ManifestState state = GetState(manifestName);
             state.manifest = manifest;
             state.bundleNames = manifest != null ? new HashSet<string>(manifest.GetAllAssetBundles()) : null;
-            if (manifest != null)
+            state.initError = null;
+            if (manifest == null)
             {
-                state.initError = null;
+                state.initOp = null;
             }
         }
 

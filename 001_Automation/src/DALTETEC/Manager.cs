@@ -2,7 +2,21 @@ using UnityEngine;
 
 public class Manager<T> : MonoBehaviour where T : Manager<T>
 {
-    public static T Instance { get; private set; }
+    private static T instance;
+
+    /// <summary>The manager; a subclass whose own Awake hides this one's is found in the scene.</summary>
+    public static T Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = FindObjectOfType<T>();
+            }
+            return instance;
+        }
+        private set { instance = value; }
+    }
 
     public static T Get()
     {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -6,7 +7,7 @@ namespace soccer
     public class lucky_shot
     {
         [ProtoMember(1)]
-        public int already_won;
+        public List<int> already_won = new List<int>();
 
         [ProtoMember(2)]
         public int prizeId;

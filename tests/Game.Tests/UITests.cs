@@ -1,0 +1,180 @@
+using System;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The screens a player goes through on every visit, driven through their own buttons over the boot
+/// scene and the game server stand-in: the main page into a match, and the popups and panels over them.</summary>
+public class UITests : EngineTest, IDisposable
+{
+    GameServer server;
+    readonly int port;
+    readonly UIRoot root;
+
+    public UITests()
+    {
+        UIRoot.lastInputTime = -1f;
+        UIRoot.InputsEnabled = true;
+        server = StartServer(0);
+        port = server.Port;
+        BootScene.Build(null, "127.0.0.1:" + port);
+        root = UIRoot.Instance;
+        if (StageGraphicManager.Instance == null) BootScene.Add<StageGraphicManager>();
+        // The UI and the stage outlive the stadium's scene load: the UI keeps itself (DontDestroyOnLoad), and
+        // the stadium's objects, which the loaded scene would hold, are the ones built here.
+        UIManager.Instance.gameObject.AddComponent<DontDestroyOnLoad>();
+        Manager<Soccer.GameplayManager>.Get().transform.root.gameObject.AddComponent<DontDestroyOnLoad>();
+        BootScene.Deserialize(Manager<Soccer.GameplayManager>.Get());
+        // The tier card prefab as its asset holds it: buttons on, and its flip clips.
+        var card = Screen<UITiersPage>("TiersPage").tiersScroller.tierItemPrefab;
+        card.btnsEnabled = true;
+        foreach (var clip in new[] { "tier_rot_to_infoes", "tier_rot_to_infoes2" }) card.anim.AddClip(new AnimationClip { name = clip }, clip);
+        Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
+    }
+
+    public void Dispose()
+    {
+        server.Dispose();
+    }
+
+    static GameServer StartServer(int port)
+    {
+        var s = new GameServer(new ServerSettings { Port = port, BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f });
+        s.Start();
+        return s;
+    }
+
+    T Screen<T>(string name) where T : Component
+    {
+        return root.transform.Find(name).GetComponent<T>();
+    }
+
+    static bool Wait(Func<bool> condition, int frames = 600)
+    {
+        for (var i = 0; i < frames; i++)
+        {
+            if (condition()) return true;
+            EngineLoop.Frame();
+            Thread.Sleep(2);
+        }
+        return condition();
+    }
+
+    /// <summary>Logs in as the start does once the configuration is ready, and waits for the main page (the
+    /// downloads the stand-in cannot serve time out first).</summary>
+    void LogIn()
+    {
+        LoginManager.Instance.PreloaderLogin("test");
+        WaitForMainPage();
+    }
+
+    void WaitForMainPage()
+    {
+        // The session state must arrive within the game's own timeout while frames run at their usual length;
+        // only then do the frames stretch to let the downloads the stand-in cannot serve time out.
+        var sessionStateArrived = typeof(ServerConnection).GetField("sessionStateArrived", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Assert.True(Wait(() => (bool)sessionStateArrived.GetValue(ServerConnection.Instance)), "no session state");
+        var frameTime = EngineLoop.FrameTime;
+        EngineLoop.FrameTime = 0.25f;
+        try
+        {
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage" && ServerConnection.Instance.IsConnected()), "page " + UIManager.Instance.ActivePageName);
+        }
+        finally
+        {
+            EngineLoop.FrameTime = frameTime;
+        }
+    }
+
+    /// <summary>The popups leave once their exit animation is back at its start state, which the stand-in's
+    /// Animator reads back as played.</summary>
+    static void EndExitAnimation(Animator anim)
+    {
+        EngineLoop.Run(2);
+        anim.Play("PopupStart");
+        EngineLoop.Run(2);
+    }
+
+    /// <summary>Play on the main page, then the first tier's card, as the player would.</summary>
+    void PlayAMatch()
+    {
+        LogIn();
+        // The bundled configuration holds free-kick tiers only; the live one opens with a shooting-race tier.
+        ConfigurationManager.Instance.tiersData[1].gameplayType = GameManager.GameplayTypes.TargetRace;
+
+        Screen<UIMainPage>("MainPage").startPageMenu.Signal_OnPlayRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "TiersPage"), "page " + UIManager.Instance.ActivePageName);
+        Screen<UITiersPage>("TiersPage").GetActualTiers().Signal_OnPressed();
+        Assert.Equal("MatchMakingPage", UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 900), "page " + UIManager.Instance.ActivePageName);
+    }
+
+    [Fact]
+    public void MainPagePlayLeadsToAMatch()
+    {
+        PlayAMatch();
+
+        Assert.Equal(ClientState.Playing, ServerConnection.Instance.CurrentState);
+        Assert.True(Manager<Soccer.GameplayManager>.Get().IsGameStarted());
+    }
+
+    [Fact]
+    public void PauseAndQuitConfirmOpenAndCloseFromTheirButtons()
+    {
+        PlayAMatch();
+        var ingame = Screen<UIIngamePage>("IngamePage");
+        var pause = Screen<UIPausePopup>("PausePopup");
+        var quit = Screen<UIQuitConfirmPopup>("QuitConfirmPopup");
+
+        ingame.Signal_BtPauseRelease();
+        Assert.Same(pause.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+        EngineLoop.Frame();
+        pause.Signal_BtContinueRelease();
+        EndExitAnimation(pause.anim);
+        Assert.Null(UIManager.Instance.FrontPopup);
+
+        ingame.Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        pause.Signal_BtQuitRelease();
+        EndExitAnimation(pause.anim);
+        Assert.Same(quit.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+        quit.Signal_BtKeepPlayingRelease();
+        EndExitAnimation(quit.anim);
+
+        Assert.Null(UIManager.Instance.FrontPopup);
+        Assert.Equal("IngamePage", UIManager.Instance.ActivePageName);
+        Assert.Equal(ClientState.Playing, ServerConnection.Instance.CurrentState);
+    }
+
+    [Fact]
+    public void NetworkErrorShowsOnALostConnectionAndRetryReconnects()
+    {
+        LogIn();
+        server.Dispose();
+        Assert.True(Wait(() => root.networkErrorGo.activeSelf), "no network error panel");
+        Assert.False(ServerConnection.Instance.IsConnected());
+
+        server = StartServer(port);
+        root.networkErrorGo.GetComponent<UINetworkError>().Signal_OnRetryRelease();
+        Assert.False(root.networkErrorGo.activeSelf);
+        WaitForMainPage();
+    }
+
+    [Fact]
+    public void YesOrNoPopupCallsBackWithTheAnswerChosen()
+    {
+        bool? answer = null;
+        root.ShowYesOrNo("title", "descr", null, null, yes => answer = yes);
+        var popup = Screen<UIYesOrNoPopup>("YesOrNoPopup");
+        Assert.Same(popup.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+
+        popup.Signal_BtYesRelease();
+        EngineLoop.Run(2);
+        Assert.Null(answer);
+        EndExitAnimation(popup.anim);
+
+        Assert.True(answer);
+        Assert.Null(UIManager.Instance.FrontPopup);
+    }
+}
