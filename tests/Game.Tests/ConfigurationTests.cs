@@ -23,8 +23,6 @@ public class ConfigurationTests : EngineTest, IDisposable
 
     public ConfigurationTests()
     {
-        if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
-        Directory.CreateDirectory(Application.persistentDataPath);
         hostFolder = Path.Combine(Path.GetTempPath(), "game-tests-confighost");
         if (Directory.Exists(hostFolder)) Directory.Delete(hostFolder, true);
         Copy(Path.Combine(RepoRoot, "stubs", "ConfigHost", "content"), hostFolder);

@@ -26,8 +26,6 @@ public class CustomizationTests : EngineTest, IDisposable
 
     public CustomizationTests()
     {
-        if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
-        Directory.CreateDirectory(Application.persistentDataPath);
         if (!Resources.Folders.Contains(ResourcesFolder)) Resources.Folders.Add(ResourcesFolder);
         AssetBundleManager2.SetAssetBundleManifest(Utility.GetPlatformName(), null);
     }

@@ -19,10 +19,6 @@ public class MatchScene
         if (!EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300))
             throw new InvalidOperationException("The bundled configuration did not load.");
         var config = ConfigurationManager.Instance;
-        // The bundled configuration lacks the goal-check switch the live one carries, and the ball reads it.
-        var general = (Dictionary<string, object>)typeof(ConfigurationManager)
-            .GetField("generalDictionary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(config);
-        general["goalCheckFixEnabled"] = new Dictionary<string, object> { { "_value", true } };
         Gameplay = Manager<GameplayManager>.Get();
         Data = Gameplay.GetStateData();
         // The match outlives the stadium scenes that StageGraphicManager loads over it.

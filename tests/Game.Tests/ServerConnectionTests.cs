@@ -25,9 +25,6 @@ public class ServerConnectionTests : EngineTest, IDisposable
         connection = ServerConnection.Instance;
         MatchSceneAsWired();
         Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
-        var general = (Dictionary<string, object>)typeof(ConfigurationManager)
-            .GetField("generalDictionary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ConfigurationManager.Instance);
-        general["goalCheckFixEnabled"] = new Dictionary<string, object> { { "_value", true } };
     }
 
     /// <summary>What the boot scene does not hold yet and the match reaches: the stadium loader, the UI and stage
