@@ -21,9 +21,6 @@ public class MatchScene
         var config = ConfigurationManager.Instance;
         Gameplay = Manager<GameplayManager>.Get();
         Data = Gameplay.GetStateData();
-        // The match outlives the stadium scenes that StageGraphicManager loads over it.
-        UnityEngine.Object.DontDestroyOnLoad(Gameplay.transform.root.gameObject);
-        BootScene.Add<StageGraphicManager>();
         Gameplay.shooterModeMats = new[] { new Material { name = "GoalShooter" }, new Material { name = "NetShooter" } };
         Gameplay.goalKeeperModeMats = new[] { new Material { name = "GoalKeeper" }, new Material { name = "NetKeeper" } };
     }

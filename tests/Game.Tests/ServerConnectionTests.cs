@@ -27,14 +27,11 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
     }
 
-    /// <summary>What the boot scene does not hold yet and the match reaches: the stadium loader, the UI and stage
-    /// kept across the stadium's load, the currency bar's rect, the score slots of the in-game page.</summary>
+    /// <summary>What the boot scene does not hold yet and the match reaches: the stage's empty lists, the
+    /// currency bar's rect, the score slots of the in-game page.</summary>
     static void MatchSceneAsWired()
     {
-        if (StageGraphicManager.Instance == null) BootScene.Add<StageGraphicManager>();
-        UnityEngine.Object.DontDestroyOnLoad(UIManager.Instance.gameObject);
         var stage = Soccer.GameplayManager.Get().transform.root.gameObject;
-        UnityEngine.Object.DontDestroyOnLoad(stage);
         foreach (var c in stage.GetComponentsInChildren<MonoBehaviour>(true)) BootScene.Deserialize(c);
         var bar = (GameObject)typeof(CurrencyBarManager).GetField("currencyBarPrefab", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(CurrencyBarManager.Get());
         if (bar.GetComponent<RectTransform>() == null) bar.AddComponent<RectTransform>();

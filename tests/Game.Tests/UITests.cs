@@ -20,11 +20,6 @@ public class UITests : EngineTest, IDisposable
         port = server.Port;
         BootScene.Build(null, "127.0.0.1:" + port);
         root = UIRoot.Instance;
-        if (StageGraphicManager.Instance == null) BootScene.Add<StageGraphicManager>();
-        // The UI and the stage outlive the stadium's scene load: the UI keeps itself (DontDestroyOnLoad), and
-        // the stadium's objects, which the loaded scene would hold, are the ones built here.
-        UIManager.Instance.gameObject.AddComponent<DontDestroyOnLoad>();
-        Manager<Soccer.GameplayManager>.Get().transform.root.gameObject.AddComponent<DontDestroyOnLoad>();
         BootScene.Deserialize(Manager<Soccer.GameplayManager>.Get());
         // The tier card prefab as its asset holds it: buttons on, and its flip clips.
         var card = Screen<UITiersPage>("TiersPage").tiersScroller.tierItemPrefab;
