@@ -224,23 +224,7 @@ public class UIOpenBagPage : MonoBehaviour
 
     private void BuildCards()
     {
-        ClearCards();
-        foreach (BagsProduct product in items)
-        {
-            GameObject card = cardPrefab != null ? Instantiate(cardPrefab, cardsContainer != null ? cardsContainer : transform, false) : new GameObject("Card");
-            if (cardPrefab == null)
-            {
-                card.transform.SetParent(cardsContainer != null ? cardsContainer : transform, false);
-            }
-            card.name = "Card_" + product.id;
-            Text quantity = card.GetComponentInChildren<Text>();
-            if (quantity != null)
-            {
-                quantity.text = "x" + product.quantity;
-            }
-            card.SetActive(false);
-            cards.Add(card);
-        }
+        BagCards.Build(cards, items, cardPrefab, cardsContainer != null ? cardsContainer : transform);
         shownCards = 0;
         if (backButton != null)
         {
@@ -250,14 +234,7 @@ public class UIOpenBagPage : MonoBehaviour
 
     private void ClearCards()
     {
-        foreach (GameObject card in cards)
-        {
-            if (card != null)
-            {
-                Destroy(card);
-            }
-        }
-        cards.Clear();
+        BagCards.Clear(cards);
         shownCards = 0;
     }
 }

@@ -138,23 +138,7 @@ public class UISpecialEventCupRewardPage : MonoBehaviour
 
     private void BuildCards()
     {
-        ClearCards();
-        foreach (BagsProduct product in products ?? new List<BagsProduct>())
-        {
-            GameObject card = cardPrefab != null ? Instantiate(cardPrefab, cardsContainer != null ? cardsContainer : transform, false) : new GameObject("Card");
-            if (cardPrefab == null)
-            {
-                card.transform.SetParent(cardsContainer != null ? cardsContainer : transform, false);
-            }
-            card.name = "Card_" + product.id;
-            Text quantity = card.GetComponentInChildren<Text>();
-            if (quantity != null)
-            {
-                quantity.text = "x" + product.quantity;
-            }
-            card.SetActive(false);
-            cards.Add(card);
-        }
+        BagCards.Build(cards, products ?? new List<BagsProduct>(), cardPrefab, cardsContainer != null ? cardsContainer : transform);
         shownCards = 0;
         if (backButton != null)
         {
@@ -164,14 +148,7 @@ public class UISpecialEventCupRewardPage : MonoBehaviour
 
     private void ClearCards()
     {
-        foreach (GameObject card in cards)
-        {
-            if (card != null)
-            {
-                Destroy(card);
-            }
-        }
-        cards.Clear();
+        BagCards.Clear(cards);
         shownCards = 0;
     }
 }
