@@ -10,7 +10,7 @@ using Xunit;
 /// The feature screens (shop, balls, language, special events …) driven through their own button handlers,
 /// on the boot scene's managers and the UI objects the screens' scene holds.
 /// </summary>
-public class FeatureScreenTests : EngineTest
+public partial class FeatureScreenTests : EngineTest
 {
     readonly UIRoot root;
 

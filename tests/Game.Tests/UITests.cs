@@ -95,8 +95,6 @@ public class UITests : EngineTest, IDisposable
     void PlayAMatch()
     {
         LogIn();
-        // The bundled configuration holds free-kick tiers only; the live one opens with a shooting-race tier.
-        ConfigurationManager.Instance.tiersData[1].gameplayType = GameManager.GameplayTypes.TargetRace;
 
         Screen<UIMainPage>("MainPage").startPageMenu.Signal_OnPlayRelease();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "TiersPage"), "page " + UIManager.Instance.ActivePageName);
