@@ -559,10 +559,14 @@ public class GameManager : Manager<GameManager>
         return shown;
     }
 
+    // The session state takes the server's bonuses back out of the wallet it sets; the main page pays each one
+    // in again as it shows it.
     public void CheckFacebookLoginPrize()
     {
         if (FacebookLoginPrize > 0 && UIRoot.Instance != null)
         {
+            PlayerData.Instance.AddHardCurrency((int)FacebookLoginPrize);
+            UIRoot.Instance.ShowAcquisitionFeedback(string.Empty, string.Empty, (int)FacebookLoginPrize, true);
             FacebookLoginPrize = 0;
         }
     }
@@ -577,17 +581,33 @@ public class GameManager : Manager<GameManager>
         if (ServerConnection.Instance != null && ServerConnection.Instance.configurationNeedUpdate)
         {
             ServerConnection.Instance.configurationNeedUpdate = false;
+            ConfigurationManager.Instance.CheckConfigurationFile();
         }
     }
 
     public void CheckUpgradeGameInvite()
     {
-        UpgradeGameInvite = false;
+        if (UpgradeGameInvite)
+        {
+            UpgradeGameInvite = false;
+            ShowUpgradeGamePanel(ConfigurationManager.Instance.GetUpgradeCashReward());
+        }
     }
 
     public void CheckUpgradeGamePrize()
     {
-        UpgradeGamePrize = 0;
+        if (UpgradeGamePrize > 0)
+        {
+            PlayerData.Instance.AddHardCurrency((int)UpgradeGamePrize);
+            ShowUpgradeGamePanel((int)UpgradeGamePrize);
+            UpgradeGamePrize = 0;
+        }
+    }
+
+    private static void ShowUpgradeGamePanel(int amount)
+    {
+        LocalizationManager texts = LocalizationManager.Instance;
+        UIRoot.Instance.ShowUpgradeGamePanel(true, texts.GetLocaleString("upgrade_title"), texts.GetLocaleString("upgrade_prize_descr"), texts.GetLocaleString("upgrade_footer"), amount);
     }
 
     public void CheckFirstSessionGift()
@@ -597,12 +617,33 @@ public class GameManager : Manager<GameManager>
 
     public void CheckCompetitionPrize()
     {
+        if (CompetitionAwardResultList == null)
+        {
+            return;
+        }
+        foreach (soccer.leaderboard_result result in CompetitionAwardResultList)
+        {
+            soccer.leaderboard_award award = GetLeaderboardAward(result);
+            if (award.type == soccer.leaderboard_award.result_type.HARD_CURRENCY)
+            {
+                PlayerData.Instance.AddHardCurrency((int)award.amount);
+            }
+            else
+            {
+                PlayerData.Instance.AddSoftCurrency((int)award.amount);
+            }
+        }
+        UIRoot.Instance.ShowCompetitionPrizePanel(CompetitionAwardResultList);
         CompetitionAwardResultList = null;
     }
 
     public void CheckShowLastCompetitionLeagueResult()
     {
-        ShowLastCompetitionLeagueResult = false;
+        if (ShowLastCompetitionLeagueResult)
+        {
+            ShowLastCompetitionLeagueResult = false;
+            UIRoot.Instance.ShowLeaderboardLastResultsPanel(UILeaderboardPopup.LeaderboardCategories.World);
+        }
     }
 
     public void CheckUpgradeInfoPanel()
@@ -621,17 +662,34 @@ public class GameManager : Manager<GameManager>
 
     public void CheckFacebookInviteLogin()
     {
-        ShowFacebookInviteLogin = false;
+        if (ShowFacebookInviteLogin)
+        {
+            ShowFacebookInviteLogin = false;
+            UIRoot.Instance.ShowFacebookInviteLoginPanel();
+        }
     }
 
     public void CheckFacebookInvitePrize()
     {
+        if (FacebookInviteRewardList == null)
+        {
+            return;
+        }
+        foreach (soccer.referral_reward_info reward in FacebookInviteRewardList)
+        {
+            PlayerData.Instance.AddSoftCurrency(reward.coins);
+        }
+        UIRoot.Instance.ShowFacebookInviteRewardPanel(FacebookInviteRewardList);
         FacebookInviteRewardList = null;
     }
 
     public void CheckFreeSpin()
     {
-        CanShowFreeSpinAvailable = false;
+        if (CanShowFreeSpinAvailable)
+        {
+            CanShowFreeSpinAvailable = false;
+            UIRoot.Instance.ShowInfoWheelPanel(true);
+        }
     }
 
     public void CheckRateIt()

@@ -81,6 +81,28 @@ public class PlayerDataTests : EngineTest
     }
 
     [Fact]
+    public void ACompetitionPrizeOfTheSessionIsPaidOnceWhenTheMainPageShowsIt()
+    {
+        var session = Session(3, 500, 20);
+        session.shop_card_data = new soccer.shop_cards();
+        session.tutorial_data = new soccer.tutorial_shown { index = -1 };
+        session.leaderboard_result_data = new soccer.leaderboard_result_info_list { winnings = 300 };
+        session.leaderboard_result_data.leaderboards.Add(new soccer.leaderboard_result
+        {
+            type = soccer.leaderboard_result.result_type.WORLD,
+            award = new soccer.leaderboard_award { type = soccer.leaderboard_award.result_type.SOFT_CURRENCY, amount = 300 },
+        });
+        typeof(ServerConnection).GetMethod("SessionStateReceived", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ServerConnection.Instance, new object[] { session });
+        Assert.Equal(200UL, PlayerData.Instance.userData.softCurrency.Value);
+
+        GameManager.Instance.CheckCompetitionPrize();
+        GameManager.Instance.CheckCompetitionPrize();
+
+        Assert.Equal(500UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.True(UIRoot.Instance.competitionPrizePanel.activeSelf);
+    }
+
+    [Fact]
     public void AnInAppPurchaseEndsUnpaidAndGrantsNothing()
     {
         PlayerData.Instance.Initialize(Session(3, 500, 20));
