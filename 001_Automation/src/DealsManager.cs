@@ -101,9 +101,7 @@ public class DealsManager : Manager<DealsManager>
 
     public void SetupDeals(shop_cards serverData)
     {
-        // The end time uses realtimeSinceStartup, while the ending checks compare it against
-        // TimeManager.time.
-        dealsEndsAtGameTime = Time.realtimeSinceStartup + serverData.seconds_remaining;
+        dealsEndsAtGameTime = TimeManager.time + serverData.seconds_remaining;
 
         thisDealCards = new List<ShopCard>();
         for (int i = 0; i < serverData.cards.Count; i++)
@@ -159,7 +157,7 @@ public class DealsManager : Manager<DealsManager>
     {
         if (thisDealCards != null)
         {
-            return dealsEndsAtGameTime - Time.realtimeSinceStartup;
+            return dealsEndsAtGameTime - TimeManager.time;
         }
         else
         {
