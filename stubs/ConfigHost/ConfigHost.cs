@@ -1,7 +1,8 @@
 // Stand-in for the configuration host (the CDN serving the game's configuration): plain HTTP on
-// 127.0.0.1 serving the files of one folder, e.g. latest.txt, ServerDownInfo.json and
-// <version>/config.zip. A requested .zip that is not a file but names a folder (<version>/config/)
-// is served as that folder zipped.
+// 127.0.0.1 serving the files of one folder, e.g. latest.txt, ServerDownInfo.json,
+// <version>/config.zip and the asset bundles, gfx-1/<manifest>/<manifest> and gfx-1/<manifest>/<bundle>
+// (content/ holds blank placeholders in the engine stand-in's text bundle format). A requested .zip
+// that is not a file but names a folder (<version>/config/) is served as that folder zipped.
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using AssetBundles2;
 using ConfigHost;
-using DALTETEC.JSON;
 using soccer;
 using UnityEngine;
 using Xunit;
@@ -20,44 +18,31 @@ public class CustomizationTests : EngineTest, IDisposable
     const int Striker = PlayerCustomizationData.DataSlot.STRIKER;
     const int WhiteShirt = 120, RedShirt = 121, BlueShirt = 122, LongHair = 111, ShortHair = 110;
 
+    static readonly string[] Manifests = { "Linux", "Linux_stadiums", "Linux_career_snaps", "Linux_se" };
     readonly List<ConfigHostServer> hosts = new List<ConfigHostServer>();
     CharacterCustomizationHandler striker, goalkeeper, opponentStriker;
-    ConfigurationManager configuration;
 
     public CustomizationTests()
     {
-        if (!Resources.Folders.Contains(ResourcesFolder)) Resources.Folders.Add(ResourcesFolder);
-        AssetBundleManager2.SetAssetBundleManifest(Utility.GetPlatformName(), null);
+        foreach (var manifest in Manifests) AssetBundleManager2.SetAssetBundleManifest(manifest, null);
     }
 
     public void Dispose()
     {
-        string manifest = Utility.GetPlatformName();
         string error;
-        var bundle = AssetBundleManager2.GetLoadedAssetBundle(manifest, "customization_base", out error);
+        var bundle = AssetBundleManager2.GetLoadedAssetBundle("Linux", "customization_base", out error);
         if (bundle != null) bundle.Unload(true);
-        AssetBundleManager2.AbortAssetBundleDownload(manifest, "customization_base");
-        AssetBundleManager2.SetAssetBundleManifest(manifest, null);
+        AssetBundleManager2.AbortAssetBundleDownload("Linux", "customization_base");
+        foreach (var manifest in Manifests) AssetBundleManager2.SetAssetBundleManifest(manifest, null);
         EngineLoop.Reset();
         AssetBundleDownloadsManager.PauseAssetBundles();
-        AssetBundleManager2.BaseDownloadingURL = null;
         foreach (var host in hosts) host.Dispose();
         hosts.Clear();
     }
 
-    static string RepoRoot
-    {
-        get
-        {
-            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                if (File.Exists(Path.Combine(dir.FullName, "Game.csproj"))) return dir.FullName;
-            }
-            throw new DirectoryNotFoundException("Game.csproj not found");
-        }
-    }
-
-    static string ResourcesFolder { get { return Path.Combine(RepoRoot, "001_Automation", "Resources"); } }
+    /// <summary>The configuration host's content: the configuration and, under gfx-1, the asset bundles.</summary>
+    static readonly string Content = Path.GetFullPath(Path.Combine(BootScene.ResourcesFolder, "..", "..", "stubs", "ConfigHost", "content"));
+    static readonly string Bundles = Path.Combine(Content, "gfx-1", "Linux");
 
     static int FreePort()
     {
@@ -76,130 +61,26 @@ public class CustomizationTests : EngineTest, IDisposable
         return host.Url;
     }
 
-    static void Set(object o, string field, object value)
+    /// <summary>The start's boot scene against the host, with no game server: once the configuration is
+    /// ready, the calls a login makes set up the balls and the items and let the downloads run.</summary>
+    void Boot(string host)
     {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-    }
-
-    static TextAsset DataFile(string name)
-    {
-        return new TextAsset(File.ReadAllBytes(Path.Combine(ResourcesFolder, name))) { name = Path.GetFileNameWithoutExtension(name) };
-    }
-
-    /// <summary>The shipped game configuration with the shipped customization items in it.</summary>
-    static TextAsset ConfigurationWithCustomization()
-    {
-        var game = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(ResourcesFolder, "GameConfiguration.json")));
-        var custom = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(ResourcesFolder, "CustomizationConfiguration.json")));
-        var config = (Dictionary<string, object>)game["gameConfig"];
-        foreach (var entry in (Dictionary<string, object>)custom["gameConfig"]) config[entry.Key] = entry.Value;
-        return new TextAsset(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(game))) { name = "GameConfiguration" };
-    }
-
-    static List<ServerData> Servers()
-    {
-        var list = new List<ServerData>();
-        foreach (ServerData.ServerCategory category in Enum.GetValues(typeof(ServerData.ServerCategory)))
-        {
-            var data = new ServerData { category = category, url = "127.0.0.1:0" };
-            if (category == ServerData.ServerCategory.Local)
-            {
-                data.defaultForSet1 = BuildConfigurationPredefinedSet.LIVE;
-                data.defaultForSet2 = BuildConfigurationPredefinedSet.DEVELOPMENT;
-                data.defaultForSet3 = BuildConfigurationPredefinedSet.EDITOR;
-            }
-            list.Add(data);
-        }
-        return list;
-    }
-
-    static CharacterCustomizationHandler Handler(string name, CharacterFilterFlag character)
-    {
-        return EngineLoop.SceneObject<CharacterCustomizationHandler>(name, h => h.ThisCharacter = character);
-    }
-
-    /// <summary>The scene's customization objects, then the configuration, whose parse asks for the items'
-    /// bundles from the asset host; the session's start then sets up the balls and the items.</summary>
-    void Boot(string assetHost)
-    {
-        AssetBundleManager2.BaseDownloadingURL = assetHost;
         AssetBundleDownloadsManager.PauseAssetBundles();
-        EngineLoop.SceneObject<TaskExecutorScript>("TaskExecutor", null);
-        EngineLoop.SceneObject<PlayerData>("PlayerData", null);
-        EngineLoop.SceneObject<WeatherManager>("WeatherManager", null);
-        EngineLoop.SceneObject<BallsManager>("BallsManager", null);
-        EngineLoop.SceneObject<DynamicImageCacher>("DynamicImageCacher", c =>
-        {
-            c.allSprites = new List<DynamicImageCacher.SpriteIdentifier>();
-            c.allTextures = new List<DynamicImageCacher.TextureIdentifier>();
-        });
-        EngineLoop.SceneObject<PlayerCustomizationDataHolder>("PlayerCustomizationDataHolder", null);
-        EngineLoop.SceneObject<CharacterCustomizationManager>("CharacterCustomizationManager", m =>
-        {
-            foreach (var tag in new[] { "skin_light", "hair_short", "shirt_white", "trousers_white", "shoes_black", "socks_white", "gloves_green" })
-                m.AllCharacterCustomizationModels.Add(Resources.Load<CharacterCustomizationModelSO>("Customization/Models/" + tag));
-            m.AllBallCustomizationModels.Add(Resources.Load<BallCustomizationModelSO>("Customization/Balls/classic"));
-        });
-        EngineLoop.SceneObject<CustomizationDownloadsManager>("CustomizationDownloadsManager", null);
-        EngineLoop.SceneObject<OfficialKitsDownloadsManager>("OfficialKitsDownloadsManager", null);
-        EngineLoop.SceneObject<TiersAndStadiumsDownloadsManager>("TiersAndStadiumsDownloadsManager", null);
-        EngineLoop.SceneObject<CareerSnapsDownloadsManager>("CareerSnapsDownloadsManager", null);
-        EngineLoop.SceneObject<SpecialEventsDownloadsManager>("SpecialEventsDownloadsManager", null);
-        EngineLoop.SceneObject<BallsCustomizationDataManager>("BallsCustomizationDataManager", null);
-        EngineLoop.SceneObject<ResourcesUnloaderManager>("ResourcesUnloaderManager", null);
-        EngineLoop.SceneObject<RenderTextureGenerator>("RenderTextureGenerator", null);
-        striker = Handler("Striker", CharacterFilterFlag.Striker);
-        goalkeeper = Handler("Goalkeeper", CharacterFilterFlag.Goalkeeper);
-        opponentStriker = Handler("OpponentStriker", CharacterFilterFlag.Striker);
-        var opponentGoalkeeper = Handler("OpponentGoalkeeper", CharacterFilterFlag.Goalkeeper);
-        EngineLoop.SceneObject<PlayerCustomizationDataManager>("PlayerCustomizationDataManager", m => m.AllCustomizationHandlerSlots = new List<CustomizationHandlerSlot>
-        {
-            new CustomizationHandlerSlot { slotId = PlayerCustomizationData.DataSlot.STRIKER, customizationHandler = striker },
-            new CustomizationHandlerSlot { slotId = PlayerCustomizationData.DataSlot.GOALKEEPER, customizationHandler = goalkeeper },
-        });
-        EngineLoop.SceneObject<OpponentCustomizationDataManager>("OpponentCustomizationDataManager", m => m.AllCustomizationHandlerSlots = new List<CustomizationHandlerSlot>
-        {
-            new CustomizationHandlerSlot { slotId = PlayerCustomizationData.DataSlot.STRIKER, customizationHandler = opponentStriker },
-            new CustomizationHandlerSlot { slotId = PlayerCustomizationData.DataSlot.GOALKEEPER, customizationHandler = opponentGoalkeeper },
-        });
-
-        var unzip = EngineLoop.SceneObject<CompressedFileDownloader>("CompressedFileDownloader", null);
-        EngineLoop.SceneObject<ConfigurationDownloader>("ConfigurationDownloader", d =>
-        {
-            Set(d, "compressedFileDownloader", unzip);
-            Set(d, "maxAttemptCount", 1);
-            Set(d, "zipFileName", "config.zip");
-            Set(d, "tempUnzipFolderName", "config_tmp");
-            Set(d, "blackListRules", new string[0]);
-        });
-        EngineLoop.SceneObject<LocalizationManager>("LocalizationManager", null);
-        EngineLoop.SceneObject<SoccerABTests>("SoccerABTests", null);
-        EngineLoop.SceneObject<OfficialKitsManager>("OfficialKitsManager", null);
-        EngineLoop.SceneObject<SoccerPom>("SoccerPom", null);
-        EngineLoop.SceneObject<ClientTriggersManager>("ClientTriggersManager", null);
-        EngineLoop.SceneObject<AchievementsManager>("AchievementsManager", null);
-        EngineLoop.SceneObject<GiftingManager>("GiftingManager", null);
-        EngineLoop.SceneObject<ServerConnection>("ServerConnection", c => c.serverDataList = Servers());
-        BuildConfigurationHandling.ConfigurationData.SetCustomData("http://127.0.0.1:" + FreePort());
-        configuration = EngineLoop.SceneObject<ConfigurationManager>("ConfigurationManager", c =>
-        {
-            c.testConfigurationFile = ConfigurationWithCustomization();
-            c.testValueMapFile = DataFile("ValueMap.json");
-            c.testLocalizationFile = DataFile("translations.xml");
-            c.testTreatABTestConfigFile = DataFile("TreatABTestConfiguration.xml");
-            Set(c, "PromoSystems", new ConfigurationManager.PromoSystemData[0]);
-        });
-        Assert.True(RunUntil(() => configuration.dataReady, 3000), "configuration never became ready");
-        configuration.InitializeBallmanager();
-        configuration.InitializeCharacterCustomizationManager();
+        BootScene.Build(host, null);
+        Assert.True(RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 3000), "configuration never became ready");
+        ConfigurationManager.Instance.InitializeBallmanager();
+        ConfigurationManager.Instance.InitializeCharacterCustomizationManager();
         AssetBundleDownloadsManager.ResumeAssetBundles();
+        striker = PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(Striker);
+        goalkeeper = PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(PlayerCustomizationData.DataSlot.GOALKEEPER);
+        opponentStriker = OpponentCustomizationDataManager.Get().AllCustomizationHandlerSlots[0].customizationHandler;
     }
 
-    /// <summary>Boots against the shipped bundles and, as the shop does before an item is put on, loads the
+    /// <summary>Boots against the host's bundles and, as the shop does before an item is put on, loads the
     /// items' bundle.</summary>
     void BootWithBundles()
     {
-        Boot(Host(Path.Combine(ResourcesFolder, "AssetBundles")));
+        Boot(Host(Content));
         Assert.True(RunUntil(() => CustomizationDownloadsManager.Get().BundleCacheReady()
             && CharacterCustomizationManager.Get().GetCustomizationItem(RedShirt).modelInCache, 900), "the items' bundle never downloaded");
         CharacterCustomizationManager.Get().RequestLoadPackages(new List<string> { "customization_base" });
@@ -248,7 +129,7 @@ public class CustomizationTests : EngineTest, IDisposable
     [Fact]
     public void TheOpponentsCustomizationFromTheServerIsAppliedToTheOpponent()
     {
-        Boot(Host(Path.Combine(ResourcesFolder, "AssetBundles")));
+        Boot(Host(Content));
         Assert.True(RunUntil(() => CustomizationDownloadsManager.Get().BundleCacheReady(), 900), "the manifest never loaded");
         var fromServer = new player_customization();
         fromServer.equipped_items.Add(new customization_info { slot_id = Striker, equipped_items = RedShirt + "," + LongHair });
@@ -280,7 +161,7 @@ public class CustomizationTests : EngineTest, IDisposable
     public void AManifestThatFailsToDownloadIsReportedToTheListeners()
     {
         var changes = new List<AssetBundleDownloadsManager.DownloadManagerState>();
-        Boot(Host(Path.Combine(Application.persistentDataPath)));
+        Boot(Host(Application.persistentDataPath));
         CustomizationDownloadsManager.Get().OnDownloadStateChanged += (sender, e) => changes.Add(e.newState);
 
         Assert.True(EngineLoop.RunUntil(() => changes.Contains(AssetBundleDownloadsManager.DownloadManagerState.Background), 1200), "the failure never reached the listeners");
@@ -310,10 +191,10 @@ public class CustomizationTests : EngineTest, IDisposable
     [Fact]
     public void ABundleOfTheManifestMissingOnTheHostReportsItsErrorWhileTheOthersDownload()
     {
-        string folder = Path.Combine(Application.persistentDataPath, "host");
-        Directory.CreateDirectory(Path.Combine(folder, "Linux"));
-        File.Copy(Path.Combine(ResourcesFolder, "AssetBundles", "Linux", "customization_base"), Path.Combine(folder, "Linux", "customization_base"));
-        File.WriteAllText(Path.Combine(folder, "Linux", "Linux"), File.ReadAllText(Path.Combine(ResourcesFolder, "AssetBundles", "Linux", "Linux"))
+        string folder = Path.Combine(Application.persistentDataPath, "host"), bundles = Path.Combine(folder, "gfx-1", "Linux");
+        Directory.CreateDirectory(bundles);
+        File.Copy(Path.Combine(Bundles, "customization_base"), Path.Combine(bundles, "customization_base"));
+        File.WriteAllText(Path.Combine(bundles, "Linux"), File.ReadAllText(Path.Combine(Bundles, "Linux"))
             + "bundle customization_extra 0cc175b9c0f1b6a831c399e269772661\n");
         var listener = new Listener();
         Boot(Host(folder));
@@ -332,7 +213,7 @@ public class CustomizationTests : EngineTest, IDisposable
     {
         EngineLoop.SceneObject<TaskExecutorScript>("TaskExecutor", null);
         var downloader = EngineLoop.SceneObject<CompressedFileDownloader>("CompressedFileDownloader", null);
-        string url = Host(Path.Combine(ResourcesFolder, "AssetBundles"));
+        string url = Host(Path.GetDirectoryName(Bundles));
         string destination = Path.Combine(Application.persistentDataPath, "unzipped");
         bool done = false;
         string failure = null;
@@ -341,7 +222,7 @@ public class CustomizationTests : EngineTest, IDisposable
 
         Assert.True(RunUntil(() => done, 3000));
         Assert.Null(failure);
-        Assert.Equal(File.ReadAllText(Path.Combine(ResourcesFolder, "AssetBundles", "Linux", "customization_base")),
+        Assert.Equal(File.ReadAllText(Path.Combine(Bundles, "customization_base")),
             File.ReadAllText(Path.Combine(destination, "customization_base")));
     }
 
