@@ -165,6 +165,18 @@ public class GiftingManager : MonoBehaviour
         }
     }
 
+    /// <summary>An accepted gift, request or suggestion leaves the inbox.</summary>
+    public void Accept(GiftToken token)
+    {
+        if (token == null || token.giftId == null)
+        {
+            return;
+        }
+        gifts.Remove(token.giftId);
+        giftRequests.Remove(token.giftId);
+        giftSuggestions.Remove(token.giftId);
+    }
+
     /// <summary>Accepting all gifts and requests empties the inbox.</summary>
     public void OnAcceptAll()
     {

@@ -108,9 +108,13 @@ public class ScrollerController : MonoBehaviour
         maxDragIdx = max;
     }
 
+    /// <summary>
+    /// Scrolls to the item and tells the owner its index, even when it was already the top item.
+    /// </summary>
     public void SetScrollActualItemIdx(int idx)
     {
         position = Mathf.Clamp(idx, Mathf.Max(0f, minDragIdx), Mathf.Max(0f, maxDragIdx));
+        actualItemIdx = -1;
         ApplyPosition();
     }
 

@@ -505,6 +505,25 @@ public partial class ServerConnection
         {
             playerDataHasBeenReceived = true;
             initPlayerDataArrived = true;
+            if (data.user_data != null)
+            {
+                // The player's own records, as the profile shows them.
+                soccer.user_data user = data.user_data;
+                PlayerData.Instance.userData.gamesPlayed = user.games_played;
+                PlayerData.Instance.userData.gamesWon = user.games_won;
+                PlayerData.Instance.userData.goals_scored = user.goals_scored;
+                PlayerData.Instance.userData.tournaments_played = user.tournaments_played;
+                PlayerData.Instance.userData.tournaments_won = user.tournaments_won;
+                PlayerData.Instance.userData.total_winnings = user.total_winnings;
+                PlayerData.Instance.userData.win_streak = user.win_streak;
+                PlayerData.Instance.userData.best_win_streak = user.best_win_streak;
+                PlayerData.Instance.userData.loss_streak = user.loss_streak;
+                PlayerData.Instance.userData.league = user.league;
+                PlayerData.Instance.userData.best_shots = user.best_shots;
+                PlayerData.Instance.userData.best_ad = user.best_ad;
+                PlayerData.Instance.userData.best_rank_global = user.best_rank_global;
+                PlayerData.Instance.userData.best_rank_country = user.best_rank_country;
+            }
             if (UIManager.Instance != null)
             {
                 UIManager.Instance.BroadcastMessage("OnPlayerDataReceived", SendMessageOptions.DontRequireReceiver);
@@ -527,7 +546,8 @@ public partial class ServerConnection
             soccer.user_info_update update = updates[i];
             if (update != null)
             {
-                PlayerData.Instance.UpdateProduct(update.id, update.type, update.delta_amount);
+                // Items are added by their delta; everything else takes the server's final amount.
+                PlayerData.Instance.UpdateProduct(update.id, update.type, update.type == soccer.user_info_update.type_enum.ADD_ITEM ? update.delta_amount : update.final_amount);
             }
         }
     }
@@ -876,6 +896,7 @@ public partial class ServerConnection
     {
         if (data != null)
         {
+            Manager<LuckyShotManager>.Get().OnResultResponse(data);
             GetUserInfo();
         }
     }

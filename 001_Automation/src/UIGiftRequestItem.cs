@@ -60,6 +60,7 @@ public class UIGiftRequestItem : MonoBehaviour
             btAccept.interactable = false;
         }
         GameAudioManager.Instance.PlaySound("click");
+        GiftingManager.Instance.Accept(Token);
         UIPlayWithFriendsInboxSection section = GetComponentInParent<UIPlayWithFriendsInboxSection>();
         if (section != null)
         {

@@ -19,6 +19,8 @@ namespace GameServerStandIn
         public int GamesWon;
         public soccer.create_session.realm_enum Realm;
         public soccer.shop_card Deal = Lobby.NewDeal();
+        public Dictionary<int, int> Products = new Dictionary<int, int>();
+        public long Winnings;
     }
 
     public sealed class QueueEntry
@@ -102,7 +104,26 @@ namespace GameServerStandIn
                         Chat(session, request.chat_message_data);
                         break;
                     case soccer.req.type_enum.OPAQUE_CONTENT_PURCHASE_REQUEST:
-                        BuyDeal(session, request.purchase_other_data);
+                        if (request.purchase_other_data != null && request.purchase_other_data.product_id == "deal_common")
+                        {
+                            BuyDeal(session, request.purchase_other_data);
+                        }
+                        else
+                        {
+                            Shop.UpgradeBall(settings, session, request.purchase_other_data);
+                        }
+                        break;
+                    case soccer.req.type_enum.BAG_REQUEST:
+                        Shop.BuyBag(settings, session, request.bag_request_data);
+                        break;
+                    case soccer.req.type_enum.MINIGAME_RESULT_REQUEST:
+                        LuckyShot.Result(session, request.minigame_result_data);
+                        break;
+                    case soccer.req.type_enum.LUCKY_SHOT_UPDATE_REQUEST:
+                        LuckyShot.SendStatus(session);
+                        break;
+                    case soccer.req.type_enum.LEADERBOARD_REQUEST:
+                        Leaderboards.Send(session, accountsById.Values);
                         break;
                     default:
                         if (session.Match != null)
@@ -144,6 +165,7 @@ namespace GameServerStandIn
                 guestCounter++;
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
+                account.Products = new Dictionary<int, int>(settings.StartingProducts);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -165,8 +187,13 @@ namespace GameServerStandIn
             state.rate_it_enabled = false;
             state.shop_card_data = new soccer.shop_cards { seconds_remaining = 86400f };
             state.shop_card_data.cards.Add(account.Deal);
+            foreach (KeyValuePair<int, int> product in account.Products)
+            {
+                state.products.Add(new soccer.product_info { id = product.Key, quantity = product.Value });
+            }
             // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
             state.tutorial_data = new soccer.tutorial_shown { index = -1 };
+            state.lucky_shot_status = LuckyShot.Status(account);
 
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.session_state_data;
@@ -269,7 +296,10 @@ namespace GameServerStandIn
             }
             soccer.bot_match_reward reward = new soccer.bot_match_reward();
             long coins = data.player_wins > 0 && !data.quit_requested ? data.pot : 0;
-            session.User.Coins += coins;
+            int fee;
+            settings.TierFees.TryGetValue(data.tier_id, out fee);
+            session.User.Coins += coins - fee;
+            session.User.Winnings += coins;
             session.User.Xp += data.player_points;
             session.User.GamesPlayed++;
             if (data.player_wins > 0)
@@ -283,7 +313,8 @@ namespace GameServerStandIn
 
             soccer.user_info_update update = new soccer.user_info_update();
             update.type = soccer.user_info_update.type_enum.SOFT_CURRENCY;
-            update.delta_amount = (int)coins;
+            update.delta_amount = (int)coins - fee;
+            update.final_amount = (int)session.User.Coins;
             soccer.req wallet = new soccer.req();
             wallet.type = soccer.req.type_enum.user_info_update;
             wallet.user_info_update_data.Add(update);

@@ -44,6 +44,42 @@ namespace GameServerStandIn
         public string CertificatePath;
         public string[] Weathers = { "sunny", "rain", "snow" };
 
+        /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level).</summary>
+        public Dictionary<int, int> StartingProducts = new Dictionary<int, int>();
+
+        /// <summary>The upgrade products of the balls by purchase id, priced by the ball's level as the configuration's
+        /// other purchases.</summary>
+        public Dictionary<string, PricedProduct> UpgradeProducts = new Dictionary<string, PricedProduct>
+        {
+            { "5", new PricedProduct { Prices = new[] { 50, 100 }, Currencies = new[] { "coins", "coins" } } },
+            { "6", new PricedProduct { Prices = new[] { 150, 300 }, Currencies = new[] { "coins", "cash" } } },
+        };
+
+        /// <summary>The entry fee of each tier by its id, as the configuration's tiers list them.</summary>
+        public Dictionary<int, int> TierFees = new Dictionary<int, int> { { 1, 100 }, { 2, 500 }, { 3, 2000 }, { 4, 100 } };
+
+        /// <summary>The bags by category, as the configuration's purchases and bags list them.</summary>
+        public Dictionary<string, BagOffer> Bags = new Dictionary<string, BagOffer>
+        {
+            { "common", new BagOffer { Price = 250, Currency = "coins", Cards = 3, CardId = 6000 } },
+            { "premium", new BagOffer { Price = 50, Currency = "cash", Cards = 6, CardId = 6006 } },
+        };
+
+        public sealed class PricedProduct
+        {
+            public int[] Prices;
+            public string[] Currencies;
+        }
+
+        /// <summary>A bag's price and the cards it holds (of one ball, by its quantity id).</summary>
+        public sealed class BagOffer
+        {
+            public int Price;
+            public string Currency;
+            public int Cards;
+            public int CardId;
+        }
+
         public static ServerSettings Parse(string[] args)
         {
             ServerSettings settings = new ServerSettings();

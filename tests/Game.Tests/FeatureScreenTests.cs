@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,15 +12,43 @@ using Xunit;
 /// The feature screens (shop, balls, language, special events …) driven through their own button handlers,
 /// on the boot scene's managers and the UI objects the screens' scene holds.
 /// </summary>
-public partial class FeatureScreenTests : EngineTest
+public partial class FeatureScreenTests : EngineTest, IDisposable
 {
     readonly UIRoot root;
+    GameServer server;
 
     public FeatureScreenTests()
     {
         BootScene.Build(null, null);
         root = UIRoot.Instance;
         Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
+    }
+
+    public void Dispose()
+    {
+        server?.Dispose();
+    }
+
+    /// <summary>Starts the game server stand-in, points the game's server at it (127.0.0.1) and logs in as the
+    /// start does, until the player's data has come with the session.</summary>
+    void LogIn(ServerSettings settings)
+    {
+        settings.Port = 0;
+        server = new GameServer(settings);
+        server.Start();
+        ServerConnection.Instance.serverDataList[0].url = "127.0.0.1:" + server.Port;
+        LoginManager.Instance.PreloaderLogin("test");
+        Assert.True(Wait(() => PlayerData.Instance.dataPlayerReady));
+    }
+
+    static bool Wait(Func<bool> condition, int frames = 1500)
+    {
+        for (var i = 0; i < frames && !condition(); i++)
+        {
+            EngineLoop.Frame();
+            Thread.Sleep(2);
+        }
+        return condition();
     }
 
     /// <summary>A prefab as the project holds it: its inspector fields of engine types point at parts of its own
@@ -99,6 +129,7 @@ public partial class FeatureScreenTests : EngineTest
     [Fact]
     public void TheShopListsTheConfiguredItemsAndABagIsBoughtWithTheWallet()
     {
+        LogIn(new ServerSettings());
         Shop();
         Assert.Equal(new[] { "coins_small", "coins_big" }, ShopItems("Coins").Select(i => i.CurrentData.id));
         var bags = ShopItems("Bags");
@@ -106,10 +137,12 @@ public partial class FeatureScreenTests : EngineTest
         Assert.Equal("250", bags[0].transform.Find("tfProductPrice").GetComponent<Text>().text);
 
         UIOpenBagPage.hasBoughtBag = false;
-        PlayerData.Instance.AddSoftCurrency(250);
+        var cards = Manager<BallsManager>.Get().GetBallByQuantityId(6000);
         bags[0].Signal_OnBuyRelease();
         Assert.True(UIOpenBagPage.hasBoughtBag);
         Assert.Equal(BagData.BagCategory.common, UIShopPopup.SelectedBagCategory);
+        Assert.True(Wait(() => cards.Quantity == 3));
+        Assert.Equal(750UL, PlayerData.Instance.userData.softCurrency.Value);
     }
 
     [Fact]
@@ -140,13 +173,9 @@ public partial class FeatureScreenTests : EngineTest
         Assert.Equal(249UL, PlayerData.Instance.userData.softCurrency.Value);
     }
 
-    /// <summary>A card of the balls panel holding the player's ball at a level, with the cards for the next one.</summary>
-    UIBallItem BallCard(int ballId, int level)
+    /// <summary>A card of the balls panel holding the player's ball.</summary>
+    UIBallItem BallCard(BallObj ball)
     {
-        PlayerData.Instance.initializeForOffline();
-        var balls = Manager<BallsManager>.Get();
-        var ball = balls.GetBall(ballId);
-        balls.UpdateBallQuantity(ballId, level, ball.getQuantityForTheNextLevel(0));
         var container = EngineLoop.SceneObject("BallItemContainer", typeof(RectTransform), typeof(CanvasGroup));
         var prefab = Prefab<UIBallItem>("BallItem", b =>
         {
@@ -163,34 +192,97 @@ public partial class FeatureScreenTests : EngineTest
     [Fact]
     public void ABallUpgradeIsPaidAtItsLevelsCostWhenTheServerConfirmsIt()
     {
-        var card = BallCard(1, 2);
+        // The player holds the classic ball at level 2, with the cards for level 3, and 1000 coins.
+        LogIn(new ServerSettings { StartingProducts = { { 5000, 2 }, { 6000, 5 } } });
+        var card = BallCard(Manager<BallsManager>.Get().GetBall(5000));
         var ball = card.ballObj;
+        Assert.Equal(2, ball.Level);
         Assert.Equal(CostData.CurrencyType.SoftCurrency, ball.CostType);
-        var cost = ball.BallData.UpgradeCosts[1];
-        Assert.Equal(cost, ball.UpgradeCost);
-        PlayerData.Instance.AddSoftCurrency(cost + 10);
+        Assert.Equal(100, ball.UpgradeCost);
 
         card.Signal_OnBallUpgradeRelease();
-        Manager<BallsManager>.Get().OnUpgradeBallResults(new soccer.purchase_other_result
-        {
-            result = soccer.purchase_other_result.result_enum.SUCCESS,
-            purchase_id = ball.ID.ToString(),
-        });
-
-        Assert.Equal(3, ball.Level);
-        Assert.Equal(10UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(2, ball.Level);
+        Assert.True(Wait(() => ball.Level == 3));
+        Assert.Equal(900UL, PlayerData.Instance.userData.softCurrency.Value);
     }
 
     [Fact]
     public void ABallUpgradeTheWalletCannotPayIsRefusedAndOpensTheShop()
     {
-        var card = BallCard(1, 1);
+        PlayerData.Instance.initializeForOffline();
+        var ball = Manager<BallsManager>.Get().GetBall(5000);
+        Manager<BallsManager>.Get().UpdateBallQuantity(ball.ID, 1, ball.getQuantityForTheNextLevel(0));
+        var card = BallCard(ball);
         PlayerData.Instance.AddSoftCurrency(card.ballObj.UpgradeCost - 1);
         card.Signal_OnBallUpgradeRelease();
 
         Assert.Equal("ShopScrollerPage", UIManager.Instance.FrontPopup.name);
         Assert.Equal(1, card.ballObj.Level);
         Assert.Equal((ulong)card.ballObj.UpgradeCost - 1, PlayerData.Instance.userData.softCurrency.Value);
+    }
+
+    [Fact]
+    public void TheLeaderboardOpensFromTheUserPanelAndShowsTheEntriesTheServerSends()
+    {
+        LogIn(new ServerSettings());
+        UIRoot.InputsEnabled = true;
+        UIManager.Instance.GoToPage("MainPage");
+        EngineLoop.Run(5);
+        UIRoot.lastInputTime = -1f;
+        var popup = root.leaderboardPopup;
+        popup.itemPrefab = BootScene.PrefabWith(typeof(UILeaderboardItem), "LeaderboardItem").GetComponent<UILeaderboardItem>();
+        popup.itemPrefab.ranksSprites = new Sprite[3];
+
+        root.MainPage.userPanel.Signal_OnLeaderboardsClick();
+        Assert.Same(popup.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+        Assert.True(Wait(() => popup.ShownEntries == 1));
+        var row = popup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().Single();
+        Assert.Equal(PlayerData.Instance.userData.user_name, row.tfUserName.text);
+    }
+
+    /// <summary>The gift section of the play-with-friends page holding the inbox as the page's scene does: its rows
+    /// in a scroller five rows high.</summary>
+    UIPlayWithFriendsInboxSection Inbox()
+    {
+        var inbox = Prefab<UIPlayWithFriendsInboxSection>("InboxSection", s =>
+        {
+            s.requestItemPrefab = Prefab<UIGiftRequestItem>("GiftRequestItem");
+            s.scrollerController = Part(s.gameObject, "Scroller").AddComponent<ScrollerController>();
+            s.scrollerController.scrollerContent = Part(s.scrollerController.gameObject, "Content");
+            s.scrollerContentTransform = s.scrollerController.scrollerContent.transform;
+            ((RectTransform)s.scrollerController.transform).sizeDelta = new Vector2(600f, 550f);
+            s.coinsAnim = Part(s.gameObject, "CoinsAnim").AddComponent<UIFloatingImageController>();
+            foreach (var button in new[] { s.acceptAllButton, s.inviteButton }) Part(button, "Text").AddComponent<Text>();
+        });
+        inbox.transform.SetParent(root.PlayWithFriendsPage.giftSection.transform, false);
+        inbox.gameObject.SetActive(true);
+        return inbox;
+    }
+
+    [Fact]
+    public void TheGiftsInboxListsTheGiftsHeldAndAnAcceptedOneLeavesIt()
+    {
+        var gifts = GiftingManager.Instance;
+        gifts.OnAcceptAll();
+        gifts.AddGift(new GiftToken { giftType = GiftToken.GiftType.GIFT_TYPE_GIFT, giftId = "g1", displayName = "Ann", amount = 100, isFake = true });
+        gifts.AddGift(new GiftToken { giftType = GiftToken.GiftType.GIFT_TYPE_REQUEST, giftId = "r1", displayName = "Bob", amount = 50, isFake = true });
+        UIManager.Instance.GoToPage("MainPage");
+        EngineLoop.Run(2);
+        UIPlayWithFriendsPage.requestedSection = UIPlayWithFriendsPage.Sections.playSection;
+        UIManager.Instance.GoToPage("PlayWithFriendsPage");
+        var inbox = Inbox();
+
+        root.PlayWithFriendsPage.Signal_OnGiftSectionRelease();
+        EngineLoop.Run(5);
+        var rows = inbox.GetComponentsInChildren<UIGiftRequestItem>().Where(r => r.Token != null).ToList();
+        Assert.Equal(new[] { "Ann", "Bob" }, rows.Select(r => r.tfName.text));
+        Assert.False(root.PlayWithFriendsPage.IsBlocked);
+
+        rows[0].Signal_OnAcceptRelease();
+        Assert.True(EngineLoop.RunUntil(() => !rows[0].gameObject.activeSelf, 60));
+        Assert.Equal(new[] { "r1" }, gifts.GetGifts().Keys.Concat(gifts.GetGiftRequests().Keys));
+        Assert.True(rows[1].gameObject.activeSelf);
+        root.PlayWithFriendsPage.Signal_OnPlaySectionRelease();
     }
 
     [Fact]
