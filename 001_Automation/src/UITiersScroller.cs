@@ -104,6 +104,5 @@ public class UITiersScroller : MonoBehaviour
             }
         }
         items.Clear();
-        ActualIdx = 0;
     }
 }

@@ -107,20 +107,27 @@ public class WclManager : Manager<WclManager>
         {
             return;
         }
+        // The listeners show the stored points plus the new ones, so they hear of them before they are stored.
+        if (OnUserScoredPoints != null)
+        {
+            OnUserScoredPoints(points);
+        }
         userData.winnings += points;
         if (userCountry != null)
         {
             userCountry.winnings += points;
         }
-        if (OnUserScoredPoints != null)
-        {
-            OnUserScoredPoints(points);
-        }
     }
 
+    /// <summary>
+    /// The country's score leaves with the event; the player's own contribution stays for the results screens.
+    /// </summary>
     public void RemoveUserCountryScore()
     {
-        userData.winnings = 0;
+        if (userCountry != null)
+        {
+            userCountry.winnings = 0;
+        }
         SeasonEnded = false;
     }
 
