@@ -40,7 +40,7 @@ public class TierData
     public int stadiumId;
     public int levelLock;
     public Soccer.GameplayManager.MiniGameType miniGameType;
-    public MiniGameData miniGameData;
+    public MiniGameData miniGameData = new MiniGameData();
 
     /// <summary>Players the server reports in this tier; GetTierDisplayPopulation scales it.</summary>
     public int population;

@@ -124,6 +124,11 @@ public class UIAcquisitionFeedbackPopup : MonoBehaviour
         {
             callback();
         }
+        if (pendingForLuckyShot)
+        {
+            pendingForLuckyShot = false;
+            Manager<LuckyShotManager>.Get().OnPrizesCollected(IsBag, BagData.BagCategory.common);
+        }
     }
 
     public void Signal_OnCloseRelease()

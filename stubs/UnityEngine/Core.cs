@@ -317,7 +317,7 @@ namespace UnityEngine.SceneManagement
             var old = active;
             if (mode == LoadSceneMode.Single)
             {
-                foreach (var go in GameObject.All.Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) Object.DestroyImmediate(go);
+                foreach (var go in GameObject.All.Where(g => g.transform.parent == null && !g.dontDestroy && !g.isPrefabAsset).ToArray()) Object.DestroyImmediate(go);
                 sceneUnloaded?.Invoke(old);
                 active = new Scene { name = sceneName, buildIndex = old.buildIndex + 1 };
             }

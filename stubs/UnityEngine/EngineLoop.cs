@@ -119,7 +119,13 @@ namespace UnityEngine
         /// <summary>Empties the scene and the loop, for a fresh start (tests).</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.All.ToArray()) if (go.transform.parent == null) Object.DestroyImmediate(go);
+            // As the engine unloads a scene: a script's fault in OnDisable/OnDestroy is logged, the unload goes on.
+            foreach (var go in GameObject.All.ToArray())
+            {
+                if (go.transform.parent != null) continue;
+                try { Object.DestroyImmediate(go); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             GameObject.All.Clear();
             behaviours.Clear();
             scheduled.Clear();
@@ -164,14 +170,43 @@ namespace UnityEngine
         /// <summary>Gives the null inspector fields of engine types a blank placeholder.</summary>
         internal static void Wire(Component c)
         {
-            for (var type = c.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            Wire(c, c.gameObject, 3);
+        }
+
+        /// <summary>Also the [Serializable] classes the component holds, which the scene saves with it.</summary>
+        static void Wire(object target, GameObject owner, int depth)
+        {
+            for (var type = target.GetType(); type != null && type != typeof(object) && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
             {
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var serialized = f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsDefined(typeof(HideInInspector), false) : f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || f.IsInitOnly || f.GetValue(c) != null) continue;
-                    var blank = Placeholder(f.FieldType, c.gameObject, f.Name);
-                    if (blank != null) f.SetValue(c, blank);
+                    if (!serialized || f.IsInitOnly) continue;
+                    var value = f.GetValue(target);
+                    var ft = f.FieldType;
+                    if (value == null && !(target is Component) && (ft.IsArray || ft == typeof(string)
+                        || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
+                    {
+                        f.SetValue(target, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                    }
+                    else if (value == null && typeof(Object).IsAssignableFrom(ft))
+                    {
+                        var blank = Placeholder(ft, owner, f.Name);
+                        if (blank != null) f.SetValue(target, blank);
+                    }
+                    else if (depth > 1 && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !ft.IsArray && !ft.IsGenericType && ft != typeof(string)
+                        && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft)
+                        && (ft.Assembly == target.GetType().Assembly || ft.Assembly == typeof(Object).Assembly))
+                    {
+                        if (value == null)
+                        {
+                            var ctor = ft.GetConstructor(Type.EmptyTypes);
+                            if (ctor == null) continue;
+                            value = ctor.Invoke(null);
+                            f.SetValue(target, value);
+                        }
+                        if (ft.Assembly != typeof(Object).Assembly) Wire(value, owner, depth - 1);
+                    }
                 }
             }
         }

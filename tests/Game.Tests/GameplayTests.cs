@@ -1,3 +1,4 @@
+using System.Linq;
 using Soccer.Targets;
 using UnityEngine;
 using Xunit;
@@ -51,6 +52,18 @@ public class GameplayTests : EngineTest
         Assert.True(ball.playerStats.score > 0);
     }
 
+    [Fact]
+    public void ShotAtThePostBouncesOffTheGoalFrameBackIntoTheGoal()
+    {
+        scene.PrepareShot();
+        scene.Swipe(-118f, 300f);
+        var ball = scene.Data.ballPhysics;
+        Assert.True(EngineLoop.RunUntil(() => ball.lastHit.colliderType == Soccer.Ball.BallPhysics.ColliderType.Pole, 100));
+
+        Assert.True(ball.transform.position.x > 3f && ball.GetVelocity().x < 0f);
+        Assert.True(scene.Shoot().isGoal);
+    }
+
     [Theory]
     [InlineData(0f, -300f)]
     [InlineData(0f, 5f)]
@@ -86,5 +99,60 @@ public class GameplayTests : EngineTest
         Assert.True(ball.hasHitTarget);
         Assert.Equal(2, tutorial.CurrentStep);
         Assert.True(tutorial.IsInState(typeof(ShootingRaceTutorial)));
+    }
+}
+
+/// <summary>The lucky shot from the main page's button on the boot scene's stage, its result answered by the game
+/// server stand-in.</summary>
+public class LuckyShotTests : EngineTest, System.IDisposable
+{
+    readonly GameServerStandIn.GameServer server;
+    readonly MatchScene scene;
+
+    public LuckyShotTests()
+    {
+        GameManager.BotEnabled = false;
+        server = new GameServerStandIn.GameServer(new GameServerStandIn.ServerSettings { Port = 0 });
+        server.Start();
+        scene = new MatchScene("127.0.0.1:" + server.Port);
+    }
+
+    public void Dispose()
+    {
+        ServerConnection.Instance.DisconnectFromServer();
+        server.Dispose();
+    }
+
+    static bool Wait(System.Func<bool> condition, int frames)
+    {
+        return EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return condition(); }, frames);
+    }
+
+    [Theory]
+    [InlineData(0f, 1)]
+    [InlineData(300f, 0)]
+    public void ShotThatHitsTheTargetWinsItsRingsPrizeAndAMissNothing(float dx, int prizesWon)
+    {
+        LoginManager.Instance.PreloaderLogin("start");
+        Assert.True(Wait(() => ServerConnection.Instance.CurrentState == ClientState.Offgame && ServerConnection.Instance.IsConnected(), 3000));
+        var lucky = Manager<LuckyShotManager>.Get();
+        var popup = UIManager.Instance.GetComponentInChildren<UILuckyShotEnterPopup>(true);
+        var wallet = (ulong)PlayerData.Instance.userData.softCurrency + (ulong)PlayerData.Instance.userData.hardCurrency;
+
+        UIRoot.Instance.MainPage.OnLuckyShot();
+        Assert.True(EngineLoop.RunUntil(() => popup.gameObject.activeInHierarchy, 300));
+        popup.Signal_OnPlayRelease();
+        popup.animationSection.anim.Play("PopupStart");
+        Assert.True(EngineLoop.RunUntil(() => scene.Data.playerInputs.inputsEnabled, 30));
+        scene.Swipe(dx, 300f);
+        var feedback = UIRoot.Instance.GetComponentInChildren<UIAcquisitionFeedbackPopup>(true);
+        Assert.True(Wait(() => popup.gameObject.activeInHierarchy || feedback.gameObject.activeInHierarchy, 3000));
+        if (prizesWon > 0) feedback.Signal_OnCloseRelease();
+        Assert.True(Wait(() => popup.gameObject.activeInHierarchy, 3000));
+
+        var won = Enumerable.Range(0, 3).Where(i => lucky.GetPrizeData(i).collected).ToList();
+        Assert.Equal(prizesWon, won.Count);
+        var prize = (ulong)won.Sum(i => lucky.GetPrizeData(i).prizeAmount);
+        Assert.Equal(wallet + prize, (ulong)PlayerData.Instance.userData.softCurrency + (ulong)PlayerData.Instance.userData.hardCurrency);
     }
 }

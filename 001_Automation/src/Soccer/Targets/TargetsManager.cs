@@ -28,7 +28,7 @@ namespace Soccer.Targets
         readonly List<TargetBase> targets = new List<TargetBase>();
         readonly List<TargetBase> active = new List<TargetBase>();
         GameplayManager.StateData data;
-        bool spawnLogicEnabled = true;
+        bool spawnLogicEnabled;
         System.Random random = new System.Random();
         int nextId;
 
@@ -88,6 +88,7 @@ namespace Soccer.Targets
         {
             cleanAllTarget();
             data = null;
+            spawnLogicEnabled = false;
         }
 
         public void DisableSpawnLogic()
