@@ -12,7 +12,8 @@ using UnityEngine;
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. With --server the game logs in there once its configuration is ready
-/// (the preloader's login); without it no login is made. --play presses Play as a player would.
+/// (the preloader's login); without it no login is made. --play plays a free-kick match as a player would
+/// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after.
 /// </summary>
 public static class Program
 {
@@ -40,6 +41,7 @@ public static class Program
         BootScene.Build(configHost, server);
         UIManager.Instance.OnChangingPage += (sender, e) => Debug.Log("[Start] page " + e.OldPageName + " -> " + e.NewPageName);
         var loginStarted = false;
+        var framesAfterMatch = 150;
         var clock = System.Diagnostics.Stopwatch.StartNew();
         for (var frame = 0; frame < frames; frame++)
         {
@@ -52,6 +54,12 @@ public static class Program
             // The network thread runs in real time: with a server, frames keep pace with the clock.
             if (server != null) Thread.Sleep(Math.Max(1, (int)((frame + 1) * EngineLoop.FrameTime * 1000f - clock.ElapsedMilliseconds)));
             if (play) DevicePlayer.Act();
+            // Back on the main page after the match, a few seconds more show it, then the start ends.
+            if (DevicePlayer.BackOnMainPage && --framesAfterMatch < 0)
+            {
+                frames = frame + 1;
+                break;
+            }
         }
 
         var configuration = ConfigurationManager.Instance;
@@ -70,11 +78,19 @@ public static class Program
     }
 }
 
-/// <summary>With --play, acts as the player on the device would: presses Play on the main page and picks
-/// the first tier card.</summary>
+/// <summary>With --play, acts as the player on the device would: presses Free kicks on the main page, picks
+/// the first tier card, and in the match swipes the ball from its screen point on each of the player's
+/// shooting turns; the game answers with its goalkeeper and plays the opponent's kicks. Each turn's result
+/// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    static bool playPressed, tierPressed;
+    static bool playPressed, tierPressed, resultLogged, backPressed;
+    static int swipeFrame = -1;
+    static Vector2 swipeStart;
+    static bool playerBallFlying, opponentBallFlying;
+    static int playerKicks, opponentKicks, playerGoals, opponentGoals;
+
+    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -82,8 +98,8 @@ static class DevicePlayer
         if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
-            Debug.Log("[Start] pressing Play");
-            UIRoot.Instance.MainPage.startPageMenu.Signal_OnPlayRelease();
+            Debug.Log("[Start] pressing Free kicks");
+            UIRoot.Instance.MainPage.startPageMenu.Signal_OnFreeKicksRelease();
         }
         else if (page == "TiersPage" && !tierPressed)
         {
@@ -91,7 +107,69 @@ static class DevicePlayer
             if (tiers.Count == 0) return;
             tierPressed = true;
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
-            tiers[0].Signal_OnPressed();
+            UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
+        }
+        else if (page == "IngamePage" && tierPressed && !resultLogged)
+        {
+            Play();
+        }
+        else if (page == "RewardPage" && resultLogged && !backPressed && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
+        {
+            backPressed = true;
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + "; pressing back");
+            UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }
+
+    static void Play()
+    {
+        var data = Manager<Soccer.GameplayManager>.Get().GetStateData();
+        if (playerBallFlying && !data.ballPhysics.physicsEnabled)
+        {
+            playerKicks++;
+            if (data.ballPhysics.isGoal) playerGoals++;
+            Debug.Log("[Start] player's kick " + playerKicks + ": " + Outcome(data.ballPhysics) + " (" + playerGoals + "-" + opponentGoals + ")");
+        }
+        if (opponentBallFlying && !data.otherBallPhysics.physicsEnabled)
+        {
+            opponentKicks++;
+            if (data.otherBallPhysics.isGoal) opponentGoals++;
+            Debug.Log("[Start] opponent's kick " + opponentKicks + ": " + Outcome(data.otherBallPhysics) + " (" + playerGoals + "-" + opponentGoals + ")");
+        }
+        playerBallFlying = data.ballPhysics.physicsEnabled;
+        opponentBallFlying = data.otherBallPhysics.physicsEnabled;
+
+        var connection = ServerConnection.Instance;
+        if (connection.IsMatchEnded)
+        {
+            resultLogged = true;
+            var result = connection.CurrentEndGameStatus;
+            Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
+            return;
+        }
+
+        if (swipeFrame < 0)
+        {
+            if (!data.playerInputs.inputsEnabled || !data.ballPhysics.gameObject.activeInHierarchy) return;
+            swipeStart = data.cameraManager.cam.WorldToScreenPoint(data.ballPhysics.transform.position);
+            Input.mousePosition = swipeStart;
+            Input.SetMouseButton(0, true);
+            swipeFrame = 0;
+        }
+        else if (++swipeFrame <= 6)
+        {
+            Input.mousePosition = swipeStart + new Vector2(40f * (playerKicks % 3 - 1), 330f) * (swipeFrame / 6f);
+        }
+        else
+        {
+            Input.SetMouseButton(0, false);
+            swipeFrame = -1;
+        }
+    }
+
+    static string Outcome(Soccer.Ball.BallPhysics ball)
+    {
+        return ball.isGoal ? "goal" : ball.gkCollided ? "saved" : ball.wallCollided ? "wall" : "out";
+    }
 }
+

@@ -1393,9 +1393,7 @@ public class UIIngamePage : MonoBehaviour
         hitShot += score;
         if (isPenaltyKick)
         {
-            // The index is used unwrapped here, so it must be below 5 when a penalty target is
-            // hit.
-            shotResults[shotIndex] = 1;
+            shotResults[shotIndex % 5] = 1;
         }
 
         targetHitIndex++;
@@ -1422,9 +1420,7 @@ public class UIIngamePage : MonoBehaviour
         ShowPointsNoticeOpponent(target, score);
         if (isPenaltyKick)
         {
-            // The index is used unwrapped here, so it must be below 5 when an opponent penalty
-            // target is hit.
-            shotResultsOpp[shotIndexOpp] = 1;
+            shotResultsOpp[shotIndexOpp % 5] = 1;
         }
 
         UpdateTexts();

@@ -1703,7 +1703,7 @@ public class UIRewardPage : MonoBehaviour, FooterHandlerInterface
         timedBagAnimParent.gameObject.SetActive(false);
 
         noTimedBagAnimParent.gameObject.SetActive(false);
-        noTimedBagAnimParent.GetComponentInChildren<Text>().text = LocalizationManager.Instance.GetLocaleString("bags_slots_full");
+        noTimedBagAnimParent.GetComponentInChildren<Text>(true).text = LocalizationManager.Instance.GetLocaleString("bags_slots_full");
         // In test group A, a win with no bag earned still plays the "one more victory" notice. On
         // a loss nothing is shown.
         if(SoccerABTests.Instance.IsAbTestActive("timed_bags_setup") && SoccerABTests.Instance.GetGroupForAbTest("timed_bags_setup") == "A" && !Manager<TimedBagManager>.Get().HaveWonTimedBag && !PlayWithFriendsManager.Instance.ChallengeActive && !Manager<TimedBagManager>.Get().WhouldWonTimedBag && Manager<TutorialManager>.Get().GetStateDone(typeof(OpenTimedBagsTutorial)))

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
@@ -19,31 +18,11 @@ public class ServerConnectionTests : EngineTest, IDisposable
     {
         GameManager.ForceBotEnabled = false;
         GameManager.BotEnabled = false;
-        server = new GameServer(new ServerSettings { Port = 0, BotWaitSeconds = 60f });
+        server = new GameServer(new ServerSettings { Port = 0, BotWaitSeconds = 0.2f });
         server.Start();
         BootScene.Build(null, "127.0.0.1:" + server.Port);
         connection = ServerConnection.Instance;
-        MatchSceneAsWired();
         Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
-    }
-
-    /// <summary>What the boot scene does not hold yet and the match reaches: the stage's empty lists, the
-    /// currency bar's rect, the score slots of the in-game page.</summary>
-    static void MatchSceneAsWired()
-    {
-        var stage = Soccer.GameplayManager.Get().transform.root.gameObject;
-        foreach (var c in stage.GetComponentsInChildren<MonoBehaviour>(true)) BootScene.Deserialize(c);
-        var bar = (GameObject)typeof(CurrencyBarManager).GetField("currencyBarPrefab", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(CurrencyBarManager.Get());
-        if (bar.GetComponent<RectTransform>() == null) bar.AddComponent<RectTransform>();
-        foreach (var container in new[] { UIRoot.Instance.IngamePage.playerScoreContainer, UIRoot.Instance.IngamePage.opponentScoreContainer })
-        {
-            for (int i = container.childCount; i < 5; i++)
-            {
-                var slot = EngineLoop.SceneObject("Slot" + i);
-                slot.transform.SetParent(container, false);
-                EngineLoop.SceneObject("Mark", typeof(UnityEngine.UI.Image)).transform.SetParent(slot.transform, false);
-            }
-        }
     }
 
     public void Dispose()
@@ -120,29 +99,67 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(ended, FakeServer.Instance.CheckPenaltyEnd(player, playerKicks, opponent, opponentKicks, 5));
     }
 
+    /// <summary>Queued for a free-kick tier, the player gets the stand-in's bot after its wait; the player swipes on
+    /// each shooting turn, the bot kicks on the others, until the shoot-out is decided.</summary>
     [Fact]
-    public void BotMatchStartsThroughFakeServerAndEndsWithAResult()
+    public void BotMatchIsPlayedKickByKickToItsResult()
     {
         LogIn();
         TierData tier = null;
         foreach (var t in ConfigurationManager.Instance.tiersData.Values)
             if (t.gameplayType == GameManager.GameplayTypes.Penaltykick) { tier = t; break; }
-        GameManager.ForceBotEnabled = true;
-
+        tier.pointsToWin = 2;  // a short shoot-out: two kicks each, then sudden death
         GameManager.Instance.StartGameplay(tier, tier.id);
-
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
-        Assert.Equal(ClientState.Playing, connection.CurrentState);
         Assert.True(GameManager.BotEnabled);
-        Assert.Equal(FakeServer.Instance.botData.name, TurnManager.Instance.OpponentName);
-        Assert.True(FakeServer.Instance.MatchRunning);
 
-        GameManager.Instance.OnAbortMatch("quit");
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        int[] kicks = new int[2], goals = new int[2];
+        bool[] flying = new bool[2];
+        var balls = new[] { data.ballPhysics, data.otherBallPhysics };
+        for (var frame = 0; frame < 5000 && !connection.IsMatchEnded; frame++)
+        {
+            for (var side = 0; side < 2; side++)
+            {
+                if (flying[side] && !balls[side].physicsEnabled)
+                {
+                    kicks[side]++;
+                    if (balls[side].isGoal) goals[side]++;
+                    Assert.InRange(kicks[0] - kicks[1], 0, 1);
+                }
+                flying[side] = balls[side].physicsEnabled;
+            }
+            if (data.playerInputs.inputsEnabled) Swipe(data, 40f * (frame % 3 - 1));
+            else Step();
+        }
 
+        Assert.True(connection.IsMatchEnded, "kicks " + kicks[0] + "-" + kicks[1] + ", page " + UIManager.Instance.ActivePageName + ", " + connection.CurrentState);
+        Assert.True(kicks[0] >= 2);
+        Assert.NotEqual(goals[0], goals[1]);
+        Assert.Equal(goals[0], (int)connection.CurrentEndGameStatus.playerPoints);
+        Assert.Equal(goals[1], (int)connection.CurrentEndGameStatus.opponentPoints);
+        Assert.Equal(goals[0] > goals[1], connection.CurrentEndGameStatus.GetGameWon());
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300), "page " + UIManager.Instance.ActivePageName);
-        Assert.True(connection.IsMatchEnded);
-        Assert.False(FakeServer.Instance.MatchRunning);
-        Assert.False(connection.CurrentEndGameStatus.GetGameWon());
-        Assert.Contains(FakeServer.Instance.ReceivedRequests, r => r.type == soccer.req.type_enum.END_GAME);
+    }
+
+    /// <summary>A swipe as a finger gives it: from the ball's screen point up the screen over six frames.</summary>
+    static void Swipe(Soccer.GameplayManager.StateData data, float dx)
+    {
+        Vector2 start = data.cameraManager.cam.WorldToScreenPoint(data.ballPhysics.transform.position);
+        Input.mousePosition = start;
+        Input.SetMouseButton(0, true);
+        for (var i = 1; i <= 7; i++)
+        {
+            Step();
+            Input.mousePosition = start + new Vector2(dx, 330f) * Mathf.Min(1f, i / 6f);
+        }
+        Input.SetMouseButton(0, false);
+        Step();
+    }
+
+    static void Step()
+    {
+        EngineLoop.Frame();
+        Thread.Sleep(2);
     }
 }

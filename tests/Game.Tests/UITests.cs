@@ -20,11 +20,6 @@ public class UITests : EngineTest, IDisposable
         port = server.Port;
         BootScene.Build(null, "127.0.0.1:" + port);
         root = UIRoot.Instance;
-        BootScene.Deserialize(Manager<Soccer.GameplayManager>.Get());
-        // The tier card prefab as its asset holds it: buttons on, and its flip clips.
-        var card = Screen<UITiersPage>("TiersPage").tiersScroller.tierItemPrefab;
-        card.btnsEnabled = true;
-        foreach (var clip in new[] { "tier_rot_to_infoes", "tier_rot_to_infoes2" }) card.anim.AddClip(new AnimationClip { name = clip }, clip);
         Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
     }
 
@@ -119,6 +114,7 @@ public class UITests : EngineTest, IDisposable
         var ingame = Screen<UIIngamePage>("IngamePage");
         var pause = Screen<UIPausePopup>("PausePopup");
         var quit = Screen<UIQuitConfirmPopup>("QuitConfirmPopup");
+        Assert.True(Wait(() => !ingame.IsCountdownActive(), 3000), "kick-off countdown");  // pause is ignored until it ends
 
         ingame.Signal_BtPauseRelease();
         Assert.Same(pause.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
@@ -169,5 +165,49 @@ public class UITests : EngineTest, IDisposable
 
         Assert.True(answer);
         Assert.Null(UIManager.Instance.FrontPopup);
+    }
+
+    /// <summary>The end of the match as the server reports it: the final outcome with its winner, then the game's end.</summary>
+    static void EndMatch(string winnerId)
+    {
+        ServerConnection.Instance.OpponentShotOutcome(new soccer.shot_outcome { type = soccer.shot_outcome.type_enum.GAME_END, winner_id = winnerId }, 0f);
+        ServerConnection.Instance.GameEndedReceived(new soccer.game_ended { type = soccer.game_ended.type_enum.ENDED });
+    }
+
+    /// <summary>A won match's end shows the reward page, which pays the tier's prize once (a repeated end and a second
+    /// press pay nothing more), shows the wallet in the currency bar, and goes back to the main page.</summary>
+    [Fact]
+    public void RewardPagePaysAWinsRewardOnce()
+    {
+        PlayAMatch();
+        var wallet = PlayerData.Instance.userData.softCurrency.Value + (ulong)GameManager.Instance.CurrentTierData.GetTierPrizeWithTaxes();
+        var page = Screen<UIRewardPage>("RewardPage");
+        EndMatch(PlayerData.Instance.userData.id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage"), "page " + UIManager.Instance.ActivePageName);
+        EndMatch(PlayerData.Instance.userData.id);
+        Assert.True(Wait(() => page.btBackStandard.gameObject.activeSelf), "no back button");
+
+        Assert.Equal(wallet, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(DALTETEC.Core.StringUtils.FormatGroupSeparator(wallet), Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text);
+        page.Signal_OnBackRelease();
+        page.Signal_OnBackRelease();
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+        Assert.Equal(wallet, PlayerData.Instance.userData.softCurrency.Value);
+    }
+
+    /// <summary>A lost match's reward page pays nothing (no loss-bonus ball) and still leads back to the main page.</summary>
+    [Fact]
+    public void RewardPageAfterALossPaysNothing()
+    {
+        PlayAMatch();
+        var wallet = PlayerData.Instance.userData.softCurrency.Value;
+        var page = Screen<UIRewardPage>("RewardPage");
+        EndMatch(TurnManager.Instance.OpponentId);
+        Assert.True(Wait(() => page.btBackStandard.gameObject.activeSelf), "no back button");
+
+        Assert.Equal(wallet, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(DALTETEC.Core.StringUtils.FormatGroupSeparator(wallet), Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text);
+        page.Signal_OnBackRelease();
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
 }
