@@ -40,6 +40,7 @@ public static class Program
 
         BootScene.Build(configHost, server);
         UIManager.Instance.OnChangingPage += (sender, e) => Debug.Log("[Start] page " + e.OldPageName + " -> " + e.NewPageName);
+        CustomizationDownloadsManager.Get().OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] customization downloads " + e.oldState + " -> " + e.newState + " " + (int)(CustomizationDownloadsManager.Get().GetMandatoryPercentage() * 100f) + "%");
         var loginStarted = false;
         var framesAfterMatch = 150;
         var clock = System.Diagnostics.Stopwatch.StartNew();
