@@ -156,3 +156,46 @@ public class LuckyShotTests : EngineTest, System.IDisposable
         Assert.Equal(wallet + prize, (ulong)PlayerData.Instance.userData.softCurrency + (ulong)PlayerData.Instance.userData.hardCurrency);
     }
 }
+
+/// <summary>A penalty match against the bot, matched and scored by the game server stand-in.</summary>
+public class PenaltyBotMatchTests : EngineTest, System.IDisposable
+{
+    readonly GameServerStandIn.GameServer server;
+    readonly MatchScene scene;
+
+    public PenaltyBotMatchTests()
+    {
+        GameManager.ForceBotEnabled = false;
+        GameManager.BotEnabled = false;
+        server = new GameServerStandIn.GameServer(new GameServerStandIn.ServerSettings { Port = 0, BotWaitSeconds = 0.2f });
+        server.Start();
+        scene = new MatchScene("127.0.0.1:" + server.Port);
+    }
+
+    public void Dispose()
+    {
+        ServerConnection.Instance.DisconnectFromServer();
+        server.Dispose();
+    }
+
+    [Fact]
+    public void ShotStraightAtTheDivingKeeperIsSavedAndSentBackOut()
+    {
+        LoginManager.Instance.PreloaderLogin("start");
+        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ServerConnection.Instance.CurrentState == ClientState.Offgame; }, 3000));
+        var tier = ConfigurationManager.Instance.tiersData.Values.First(t => t.gameplayType == GameManager.GameplayTypes.Penaltykick);
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return scene.Data.playerInputs.inputsEnabled; }, 3000));
+        scene.Data.otherGoalkeeperAI.readChance = new[] { 1f };  // the bot keeper dives where the shot goes
+        Random.InitState(1);
+
+        scene.Swipe(0f, 300f);
+        var ball = scene.Data.ballPhysics;
+        Assert.True(EngineLoop.RunUntil(() => ball.gkCollided || ball.isGoal, 100));
+
+        Assert.True(ball.gkCollided);
+        Assert.True(ball.GetVelocity().z > 5f);
+        Assert.True(EngineLoop.RunUntil(() => !ball.physicsEnabled, 300));
+        Assert.False(ball.isGoal);
+    }
+}

@@ -229,46 +229,54 @@ namespace Soccer.Goalkeeper
             Vector3 position = ball.GetPosition();
             Vector3 forward = GoalForward;
             Vector3 goal = Goal != null ? Goal.position : Vector3.zero;
-            if (Vector3.Dot(position - goal, forward) < -Soccer.ballRadius)
-                return true;
-
             Vector3 hands = HandsPosition;
             float radius = Soccer.ballRadius * ball.transform.localScale.x;
             Vector3 contact = Vector3.zero;
+            Vector3 from = ball.GetPrevPosition();
+            Vector3 at = position;
             bool touched = false;
 
-            if ((position - hands).magnitude < handReach + radius)
+            // The ball's step is swept from where it was, so the touch is taken where it first meets
+            // the hands or body, not where it ends up after passing through them.
+            for (int i = 1; i <= SweepSteps && !touched; i++)
             {
-                contact = hands;
-                touched = true;
-            }
-            else
-            {
-                Vector3 feet = Body.position;
-                Vector3 head = feet + Vector3.up * bodyHeight;
-                Vector3 closest = ClosestOnSegment(feet, head, position);
-                if ((position - closest).magnitude < bodyRadius + radius && !diving)
+                at = Vector3.Lerp(from, position, i / (float)SweepSteps);
+                if ((at - hands).magnitude < handReach + radius)
                 {
-                    contact = closest;
+                    contact = hands;
                     touched = true;
+                }
+                else if (!diving)
+                {
+                    Vector3 closest = ClosestOnSegment(Body.position, Body.position + Vector3.up * bodyHeight, at);
+                    if ((at - closest).magnitude < bodyRadius + radius)
+                    {
+                        contact = closest;
+                        touched = true;
+                    }
                 }
             }
 
             if (touched && Vector3.Dot(ball.GetVelocity(), forward) < 0f)
             {
-                Vector3 normal = (position - contact);
+                Vector3 normal = (at - contact);
                 normal -= Vector3.Project(normal, Vector3.Cross(Vector3.up, forward)) * 0.5f;
                 normal = (normal.sqrMagnitude > 1e-6f ? normal.normalized : forward);
                 if (Vector3.Dot(normal, forward) < 0.2f)
                     normal = (normal + forward).normalized;
-                ball.OnGKImpact(ball.GetPrevPosition(), normal, Time.deltaTime, forward * 1.5f, bounce);
+                ball.OnGKImpact(at, normal, Time.deltaTime, forward * 1.5f, bounce);
                 BallSaved = true;
                 return true;
             }
 
+            if (Vector3.Dot(position - goal, forward) < -Soccer.ballRadius)
+                return true;
+
             float now = TimeManager.Instance != null ? TimeManager.time : Time.time;
             return diving && now - diveStart > diveDuration + 1f;
         }
+
+        const int SweepSteps = 8;
 
         static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
         {
