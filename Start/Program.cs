@@ -8,12 +8,13 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. With --server the game logs in there once its configuration is ready
 /// (the preloader's login); without it no login is made. --play plays a free-kick match as a player would
-/// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after.
+/// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
+/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock.
 /// </summary>
 public static class Program
 {
@@ -30,6 +31,7 @@ public static class Program
                 case "--config-host": configHost = args[++i]; break;
                 case "--server": server = args[++i]; break;
                 case "--play": play = true; break;
+                case "--play-race": play = true; DevicePlayer.Race = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -79,12 +81,13 @@ public static class Program
     }
 }
 
-/// <summary>With --play, acts as the player on the device would: presses Free kicks on the main page, picks
-/// the first tier card, and in the match swipes the ball from its screen point on each of the player's
+/// <summary>With --play, acts as the player on the device would: presses Free kicks (with --play-race, Play) on
+/// the main page, picks the tier card shown, and in the match swipes the ball from its screen point on each of the player's
 /// shooting turns; the game answers with its goalkeeper and plays the opponent's kicks. Each turn's result
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
+    public static bool Race;
     static bool playPressed, tierPressed, resultLogged, backPressed;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
@@ -99,8 +102,9 @@ static class DevicePlayer
         if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
-            Debug.Log("[Start] pressing Free kicks");
-            UIRoot.Instance.MainPage.startPageMenu.Signal_OnFreeKicksRelease();
+            Debug.Log(Race ? "[Start] pressing Play" : "[Start] pressing Free kicks");
+            if (Race) UIRoot.Instance.MainPage.startPageMenu.Signal_OnPlayRelease();
+            else UIRoot.Instance.MainPage.startPageMenu.Signal_OnFreeKicksRelease();
         }
         else if (page == "TiersPage" && !tierPressed)
         {
