@@ -197,6 +197,9 @@ public class FakeServer : MonoBehaviour
             case soccer.req.type_enum.TURN_END:
                 OnTurnEnd(request.turn_end_data, isBot);
                 break;
+            case soccer.req.type_enum.shot_outcome:
+                OnShotOutcome(request.shot_outcome_data, isBot);
+                break;
             case soccer.req.type_enum.END_GAME:
                 OnEndGame();
                 break;
@@ -306,6 +309,23 @@ public class FakeServer : MonoBehaviour
         playerAttacking = true;
         matchDuration = duration;
         ServerConnection.Instance.GameStartedReceived(started);
+    }
+
+    // In a target race a point is scored by each shot that hits a target, as its shot outcome says.
+    private void OnShotOutcome(soccer.shot_outcome outcome, bool isBot)
+    {
+        if (!matchRunning || matchOver || outcome == null || matchGameplay != GameManager.GameplayTypes.TargetRace || outcome.scoring_player_id != "1")
+        {
+            return;
+        }
+        if (isBot)
+        {
+            opponentScore++;
+        }
+        else
+        {
+            playerScore++;
+        }
     }
 
     private void OnTurnEnd(soccer.turn_end turnEnd, bool isBot)
