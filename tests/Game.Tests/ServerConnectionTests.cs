@@ -142,6 +142,40 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300), "page " + UIManager.Instance.ActivePageName);
     }
 
+    /// <summary>A shooting race against the bot runs on its clock; its result counts the shots of each side that
+    /// hit a target.</summary>
+    [Fact]
+    public void BotRaceEndsOnItsClockWithTheTargetsEachSideHit()
+    {
+        LogIn();
+        TierData tier = null;
+        foreach (var t in ConfigurationManager.Instance.tiersData.Values)
+            if (t.gameplayType == GameManager.GameplayTypes.TargetRace) { tier = t; break; }
+        tier.matchDuration = 15;
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
+
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        int[] hits = new int[2];
+        bool[] flying = new bool[2];
+        var balls = new[] { data.ballPhysics, data.otherBallPhysics };
+        for (var frame = 0; frame < 5000 && !connection.IsMatchEnded; frame++)
+        {
+            for (var side = 0; side < 2; side++)
+            {
+                if (flying[side] && !balls[side].physicsEnabled && balls[side].hasHitTarget) hits[side]++;
+                flying[side] = balls[side].physicsEnabled;
+            }
+            if (data.playerInputs.inputsEnabled) Swipe(data, 60f * (frame % 5 - 2));
+            else Step();
+        }
+
+        Assert.True(connection.IsMatchEnded);
+        Assert.True(hits[0] + hits[1] > 0);
+        Assert.Equal(hits[0], (int)connection.CurrentEndGameStatus.playerPoints);
+        Assert.Equal(hits[1], (int)connection.CurrentEndGameStatus.opponentPoints);
+    }
+
     /// <summary>A swipe as a finger gives it: from the ball's screen point up the screen over six frames.</summary>
     static void Swipe(Soccer.GameplayManager.StateData data, float dx)
     {
