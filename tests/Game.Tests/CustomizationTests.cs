@@ -18,14 +18,8 @@ public class CustomizationTests : EngineTest, IDisposable
     const int Striker = PlayerCustomizationData.DataSlot.STRIKER;
     const int WhiteShirt = 120, RedShirt = 121, BlueShirt = 122, LongHair = 111, ShortHair = 110;
 
-    static readonly string[] Manifests = { "Linux", "Linux_stadiums", "Linux_career_snaps", "Linux_se" };
     readonly List<ConfigHostServer> hosts = new List<ConfigHostServer>();
     CharacterCustomizationHandler striker, goalkeeper, opponentStriker;
-
-    public CustomizationTests()
-    {
-        foreach (var manifest in Manifests) AssetBundleManager2.SetAssetBundleManifest(manifest, null);
-    }
 
     public void Dispose()
     {

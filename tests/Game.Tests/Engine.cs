@@ -7,6 +7,8 @@ using Xunit;
 /// <summary>Starts every test from an empty scene, as the start does, with its own empty data folder.</summary>
 public abstract class EngineTest
 {
+    protected static readonly string[] Manifests = { "Linux", "Linux_stadiums", "Linux_career_snaps", "Linux_se" };
+
     protected EngineTest()
     {
         EngineLoop.Reset();
@@ -14,5 +16,10 @@ public abstract class EngineTest
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         Application.persistentDataPath = folder;
         PlayerPrefs.DeleteAll();
+        // What a new process starts without: the first session state and player data of this run, and the
+        // asset bundle manifests it fetched.
+        ServerConnection.initSessionStateArrived = false;
+        ServerConnection.initPlayerDataArrived = false;
+        foreach (var manifest in Manifests) AssetBundles2.AssetBundleManager2.SetAssetBundleManifest(manifest, null);
     }
 }
