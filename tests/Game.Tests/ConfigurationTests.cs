@@ -98,6 +98,7 @@ public class ConfigurationTests : EngineTest, IDisposable
     {
         EngineLoop.Reset();
         EngineLoop.SceneObject<TaskExecutorScript>("TaskExecutor", null);
+        EngineLoop.SceneObject<TimeManager>("TimeManager", null);
         var unzip = EngineLoop.SceneObject<CompressedFileDownloader>("CompressedFileDownloader", null);
         EngineLoop.SceneObject<ConfigurationDownloader>("ConfigurationDownloader", d =>
         {
