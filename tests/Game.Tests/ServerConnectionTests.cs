@@ -105,9 +105,7 @@ public class ServerConnectionTests : EngineTest, IDisposable
     public void BotMatchIsPlayedKickByKickToItsResult()
     {
         LogIn();
-        TierData tier = null;
-        foreach (var t in ConfigurationManager.Instance.tiersData.Values)
-            if (t.gameplayType == GameManager.GameplayTypes.Penaltykick) { tier = t; break; }
+        var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
         tier.pointsToWin = 2;  // a short shoot-out: two kicks each, then sudden death
         GameManager.Instance.StartGameplay(tier, tier.id);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
@@ -148,9 +146,7 @@ public class ServerConnectionTests : EngineTest, IDisposable
     public void BotRaceEndsOnItsClockWithTheTargetsEachSideHit()
     {
         LogIn();
-        TierData tier = null;
-        foreach (var t in ConfigurationManager.Instance.tiersData.Values)
-            if (t.gameplayType == GameManager.GameplayTypes.TargetRace) { tier = t; break; }
+        var tier = FirstTier(GameManager.GameplayTypes.TargetRace);
         tier.matchDuration = 25;
         GameManager.Instance.StartGameplay(tier, tier.id);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
@@ -177,6 +173,13 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(points[0] + points[1] > 0, "no point scored");
         Assert.InRange(points[0], hits[0] - 1, hits[0] + 1);
         Assert.InRange(points[1], hits[1] - 1, hits[1] + 1);
+    }
+
+    static TierData FirstTier(GameManager.GameplayTypes type)
+    {
+        foreach (var t in ConfigurationManager.Instance.tiersData.Values)
+            if (t.gameplayType == type) return t;
+        return null;
     }
 
     /// <summary>A swipe as a finger gives it: from the ball's screen point up the screen over six frames.</summary>
