@@ -149,8 +149,36 @@ public class GiftingManager : MonoBehaviour
         lastGiftTimes[friendId] = DateTime.Now;
     }
 
+    /// <summary>Sends a gift to (or asks one from) each of the friends; the server puts it in their inboxes.</summary>
+    public void SendGifts(List<string> friendIds, bool requesting)
+    {
+        soccer.gift_action data = new soccer.gift_action();
+        data.type = requesting ? soccer.gift_action_type.REQUEST_GIFT : soccer.gift_action_type.SEND_GIFT;
+        data.to_user_ids.AddRange(friendIds);
+        ServerConnection.Instance.SendGiftAction(data);
+        if (!requesting)
+        {
+            foreach (string friendId in friendIds)
+            {
+                MarkGiftSent(friendId);
+            }
+        }
+    }
+
+    /// <summary>A gift or a request from a friend arrives in the inbox.</summary>
     public void OnGiftReceived(soccer.gift_action data)
     {
+        if (data != null && data.from != null)
+        {
+            GiftToken token = new GiftToken();
+            token.giftType = data.type == soccer.gift_action_type.REQUEST_GIFT ? GiftToken.GiftType.GIFT_TYPE_REQUEST : GiftToken.GiftType.GIFT_TYPE_GIFT;
+            token.giftId = data.gift_id;
+            token.amount = data.amount;
+            token.displayName = data.from.display_name;
+            token.userId = data.from.user_id;
+            token.date = DateTime.Now;
+            AddGift(token);
+        }
         if (OnGiftActionReceived != null)
         {
             OnGiftActionReceived(data);
@@ -165,12 +193,20 @@ public class GiftingManager : MonoBehaviour
         }
     }
 
-    /// <summary>An accepted gift, request or suggestion leaves the inbox.</summary>
+    /// <summary>An accepted gift, request or suggestion leaves the inbox; the server pays a gift and answers a
+    /// request with a gift.</summary>
     public void Accept(GiftToken token)
     {
         if (token == null || token.giftId == null)
         {
             return;
+        }
+        if (token.giftType != GiftToken.GiftType.GIFT_TYPE_SUGGESTION)
+        {
+            soccer.gift_action data = new soccer.gift_action();
+            data.type = soccer.gift_action_type.ACCEPT_GIFT;
+            data.gift_id = token.giftId;
+            ServerConnection.Instance.SendGiftAction(data);
         }
         gifts.Remove(token.giftId);
         giftRequests.Remove(token.giftId);
@@ -180,6 +216,14 @@ public class GiftingManager : MonoBehaviour
     /// <summary>Accepting all gifts and requests empties the inbox.</summary>
     public void OnAcceptAll()
     {
+        foreach (GiftToken token in new List<GiftToken>(gifts.Values))
+        {
+            Accept(token);
+        }
+        foreach (GiftToken token in new List<GiftToken>(giftRequests.Values))
+        {
+            Accept(token);
+        }
         gifts.Clear();
         giftRequests.Clear();
     }

@@ -81,7 +81,7 @@ public class LoginManager : MonoBehaviour
 
     public void OnLogin()
     {
-        bool wasFacebook = isLoggingingFacebook;
+        bool wasFacebook = SoccerFacebook.Instance.IsLoggedIn && PlayerData.Instance.loginData.realm == soccer.create_session.realm_enum.FACEBOOK;
         isLoggingingFacebook = false;
         if (facebookLoginCallback != null)
         {

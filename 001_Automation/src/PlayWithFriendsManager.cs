@@ -41,6 +41,7 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
     public void SendFriendsRequest()
     {
         IsFriendsRequesting = true;
+        ServerConnection.Instance.SendFriendsRequest(SoccerFacebook.Instance.FriendIds);
     }
 
     public void ClearFriendsList()
@@ -73,9 +74,14 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
         invitableFriends = users ?? new List<FacebookUser>();
     }
 
+    /// <summary>Invites the given social friends (null: the ones the player picks) through the social app's request dialog.</summary>
     public void InviteFriendsByNativeSelector(List<string> userIds)
     {
-        IsAskingForPendingApprequests = false;
+        IsAskingForPendingApprequests = true;
+        SoccerFacebook.Instance.AppRequest(LocalizationManager.Instance.GetLocaleString("friends_invite_propose_title"), userIds, sent =>
+        {
+            IsAskingForPendingApprequests = false;
+        });
     }
 
     public soccer.friend_info GetFriend(string userId)
@@ -141,6 +147,7 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
         CurrentRequestData.opponent_id = userId;
         CurrentRequestData.tier_id = tierId;
         ChallengeActive = true;
+        ServerConnection.Instance.SendMatchWithFriendRequest(CurrentRequestData);
     }
 
     public bool IsCurrentOpponent(string userId)
@@ -148,8 +155,19 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
         return CurrentRequestData != null && CurrentRequestData.opponent_id == userId;
     }
 
+    /// <summary>A request from the friend challenged is the challenge taken: the match is queued for as
+    /// matchmaking does. Any other is a challenge received.</summary>
     public void PlayWithFriendReceived(soccer.match_request data)
     {
+        if (ChallengeActive && IsCurrentOpponent(data.opponent_id))
+        {
+            TierData tier = ConfigurationManager.Instance.tiersData[CurrentRequestData.tier_id];
+            GameManager.Instance.CurrentTierId = tier.id;
+            UIMatchMakingPage.StageToLoad = tier.stageName;
+            UIMatchMakingPage.StageIsExternal = tier.package != StagePackage.Local;
+            GameManager.Instance.StartGameplay(tier, tier.id);
+            return;
+        }
         receivedRequests.Add(data);
         if (OnChallengeReceived != null)
         {

@@ -83,6 +83,12 @@ public partial class ServerConnection
         soccer.create_session data = new soccer.create_session();
         data.realm = realm;
         data.authentication_token = PlayerPrefs.GetString(realm == soccer.create_session.realm_enum.GUEST ? tokenGuestID : tokenFBID, string.Empty);
+        if (realm == soccer.create_session.realm_enum.FACEBOOK && SoccerFacebook.Instance.IsLoggedIn)
+        {
+            // The social token names the account; the flag that asked for this login is spent.
+            data.authentication_token = SoccerFacebook.Instance.AccessToken;
+            LoginManager.Instance.isLoggingingFacebook = false;
+        }
         data.alternate_token = PlayerPrefs.GetString(alternateTokenID, string.Empty);
         data.client_version = CLIENT_VERSION;
         data.openuid = PluginsUtils.GetUserId();
@@ -489,6 +495,35 @@ public partial class ServerConnection
     private void RefereeRequestGoalkeeperReceived(soccer.referee_request_goalkeeper data)
     {
         refereeShotOwner = data != null ? data.player_id : null;
+    }
+
+    #endregion
+
+    #region friends and gifts
+
+    /// <summary>Asks for the friends who play, naming the player's social friends in add_friend_data.</summary>
+    public void SendFriendsRequest(List<string> facebookFriendIds)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.GET_FRIENDS_REQUEST;
+        req.add_friend_data = string.Join(",", facebookFriendIds.ToArray());
+        SendRequest(req, false, true);
+    }
+
+    public void SendMatchWithFriendRequest(soccer.match_request data)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.match_request;
+        req.match_request_data = data;
+        SendRequest(req, false, true);
+    }
+
+    public void SendGiftAction(soccer.gift_action data)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.gift_action_request;
+        req.gift_action_request_data = data;
+        SendRequest(req, false, true);
     }
 
     #endregion

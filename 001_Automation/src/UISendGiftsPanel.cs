@@ -60,13 +60,15 @@ public class UISendGiftsPanel : MonoBehaviour
     public void Signal_OnSendToAllRelease()
     {
         GameAudioManager.Instance.PlaySound("click");
+        List<string> friendIds = new List<string>();
         foreach (UIFriendData friend in friends)
         {
             if (friend.friendInfo != null)
             {
-                GiftingManager.Instance.MarkGiftSent(friend.friendInfo.user_id);
+                friendIds.Add(friend.friendInfo.user_id);
             }
         }
+        GiftingManager.Instance.SendGifts(friendIds, RequestingGift);
         UIRoot.Instance.RemoveSendGiftsPanel();
     }
 

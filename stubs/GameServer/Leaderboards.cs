@@ -7,8 +7,8 @@ namespace GameServerStandIn
     public static class Leaderboards
     {
         /// <summary>The world and country boards rank every known player (the stand-in holds no countries); the
-        /// friends board holds the player alone (it holds no friends).</summary>
-        public static void Send(ClientSession session, IEnumerable<UserAccount> accounts)
+        /// friends board ranks the player and its friends.</summary>
+        public static void Send(ClientSession session, IEnumerable<UserAccount> accounts, List<UserAccount> friends)
         {
             List<UserAccount> ranked = accounts.OrderByDescending(a => a.Winnings).ThenByDescending(a => a.Xp).ToList();
             soccer.leaderboard board = new soccer.leaderboard();
@@ -17,7 +17,11 @@ namespace GameServerStandIn
                 board.world_leaderboard.Add(Entry(ranked[i], i + 1));
                 board.country_leaderboard.Add(Entry(ranked[i], i + 1));
             }
-            board.friends_leaderboard.Add(Entry(session.User, 1));
+            List<UserAccount> circle = ranked.Where(a => a == session.User || friends.Contains(a)).ToList();
+            for (int i = 0; i < circle.Count; i++)
+            {
+                board.friends_leaderboard.Add(Entry(circle[i], i + 1));
+            }
 
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.get_leaderboard_response;

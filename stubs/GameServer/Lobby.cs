@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace GameServerStandIn
 {
-    public sealed class UserAccount
+    public sealed partial class UserAccount
     {
         public string Id = Guid.NewGuid().ToString();
         public string Token = Guid.NewGuid().ToString("N");
@@ -30,7 +30,7 @@ namespace GameServerStandIn
         public DateTime Since;
     }
 
-    public sealed class Lobby
+    public sealed partial class Lobby
     {
         private readonly ServerSettings settings;
         private readonly object sync = new object();
@@ -91,11 +91,27 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.PING_REQUEST:
                         Pong(session, request);
                         break;
+                    case soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST when request.enter_game_queue_request_data != null && request.enter_game_queue_request_data.is_challenge:
+                        EnterChallenge(session, request.enter_game_queue_request_data);
+                        break;
                     case soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST:
                         EnterQueue(session, request.enter_game_queue_request_data);
                         break;
                     case soccer.req.type_enum.LEAVE_GAME_QUEUE_REQUEST:
                         queue.RemoveAll(e => e.Session == session);
+                        challengeQueue.RemoveAll(e => e.Session == session);
+                        break;
+                    case soccer.req.type_enum.GET_FRIENDS_REQUEST:
+                        SendFriends(session, request.add_friend_data);
+                        break;
+                    case soccer.req.type_enum.match_request when request.match_request_data != null && !request.match_request_data.is_rematch:
+                        Challenge(session, request.match_request_data);
+                        break;
+                    case soccer.req.type_enum.match_request_declined when request.match_request_declined_data != null && !request.match_request_declined_data.is_rematch:
+                        DeclineChallenge(session, request.match_request_declined_data);
+                        break;
+                    case soccer.req.type_enum.gift_action_request:
+                        GiftAction(session, request.gift_action_request_data);
                         break;
                     case soccer.req.type_enum.BOT_MATCH_END_REQUEST:
                         BotMatchEnd(session, request.bot_match_end_data);
@@ -123,7 +139,7 @@ namespace GameServerStandIn
                         LuckyShot.SendStatus(session);
                         break;
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
-                        Leaderboards.Send(session, accountsById.Values);
+                        Leaderboards.Send(session, accountsById.Values, FriendsOf(session.User));
                         break;
                     default:
                         if (session.Match != null)
@@ -140,6 +156,7 @@ namespace GameServerStandIn
             lock (sync)
             {
                 queue.RemoveAll(e => e.Session == session);
+                challengeQueue.RemoveAll(e => e.Session == session);
                 if (session.Match != null)
                 {
                     session.Match.Leave(session);
@@ -154,6 +171,10 @@ namespace GameServerStandIn
             if (!string.IsNullOrEmpty(token))
             {
                 accountsByToken.TryGetValue(token, out account);
+            }
+            if (account == null && data != null && data.realm == soccer.create_session.realm_enum.FACEBOOK)
+            {
+                account = FacebookAccount(token);
             }
             if (account == null)
             {
@@ -204,6 +225,7 @@ namespace GameServerStandIn
             time.type = soccer.req.type_enum.server_time_response;
             time.server_timestamp = Now();
             session.Send(time);
+            SignedIn(session);
         }
 
         private void SendUserInfo(ClientSession session, string userId)

@@ -32,7 +32,7 @@ namespace GameServerStandIn
         }
     }
 
-    public class ServerSettings
+    public partial class ServerSettings
     {
         public int Port = 8443;
         public float BotWaitSeconds = 5f;

@@ -108,7 +108,8 @@ namespace soccer
             MINIGAME_RESULT_REQUEST,
             LUCKY_SHOT_UPDATE_REQUEST,
             BUNDLES_STATUS_REQUEST,
-            BAG_REQUEST
+            BAG_REQUEST,
+            GET_FRIENDS_REQUEST
         }
 
         [ProtoMember(1)]

@@ -1,5 +1,8 @@
 // Stand-in for the social sign-in SDK (Mit_Facebook): the manager the game's wrapper derives from.
-// Nobody is ever logged in: a login attempt fails, a feed post is not made.
+// A login attempt (only ever on the player's press) signs in as the account the FACEBOOK_ACCOUNT environment
+// variable names, "id;name;friendId,friendId"; with none set it fails. The access token it gives is "id;name", which
+// the game server stand-in trusts as the real server trusts Facebook's answer for a token. A feed post is not made;
+// app requests to friends are recorded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +15,10 @@ namespace Mit_Facebook
 
         public readonly List<string> LoggedCalls = new List<string>();
 
+        public const string AccountSetting = "FACEBOOK_ACCOUNT";
+
         bool isInitialized;
+        string[] account;
         string feedLink = string.Empty;
         string feedLinkName = string.Empty;
         string feedPictureLink = string.Empty;
@@ -25,12 +31,22 @@ namespace Mit_Facebook
 
         public bool IsLoggedIn
         {
-            get { return false; }
+            get { return account != null; }
         }
 
         public string UserId
         {
-            get { return string.Empty; }
+            get { return account != null ? account[0] : string.Empty; }
+        }
+
+        public string AccessToken
+        {
+            get { return account != null ? account[0] + ";" + account[1] : string.Empty; }
+        }
+
+        public List<string> FriendIds
+        {
+            get { return account != null ? new List<string>(account[2].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) : new List<string>(); }
         }
 
         public string TokenForBusiness
@@ -81,17 +97,34 @@ namespace Mit_Facebook
         public void LogIn(string permission)
         {
             Record("LogIn " + permission);
-            Game_OnLogInFail("not logged in");
+            string[] named = (Environment.GetEnvironmentVariable(AccountSetting) ?? string.Empty).Split(';');
+            if (named.Length < 2 || named[0].Trim().Length == 0)
+            {
+                Game_OnLogInFail("no account set");
+                return;
+            }
+            account = new[] { named[0].Trim(), named[1].Trim(), named.Length > 2 ? named[2].Trim() : string.Empty };
+            Game_OnLogInSuccess();
         }
 
         public void LogOut()
         {
             Record("LogOut");
+            account = null;
         }
 
         public bool CheckPermission(string permission)
         {
-            return false;
+            return IsLoggedIn;
+        }
+
+        public void AppRequest(string message, List<string> to, Action<bool> callback)
+        {
+            Record("AppRequest " + message + " to " + (to != null ? string.Join(",", to.ToArray()) : "picked friends"));
+            if (callback != null)
+            {
+                callback(IsLoggedIn);
+            }
         }
 
         public void RefreshPermissionsDeclined()
