@@ -230,33 +230,12 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         EngineLoop.Run(5);
         UIRoot.lastInputTime = -1f;
         var popup = root.leaderboardPopup;
-        popup.itemPrefab = BootScene.PrefabWith(typeof(UILeaderboardItem), "LeaderboardItem").GetComponent<UILeaderboardItem>();
-        popup.itemPrefab.ranksSprites = new Sprite[3];
 
         root.MainPage.userPanel.Signal_OnLeaderboardsClick();
         Assert.Same(popup.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
         Assert.True(Wait(() => popup.ShownEntries == 1));
         var row = popup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().Single();
         Assert.Equal(PlayerData.Instance.userData.user_name, row.tfUserName.text);
-    }
-
-    /// <summary>The gift section of the play-with-friends page holding the inbox as the page's scene does: its rows
-    /// in a scroller five rows high.</summary>
-    UIPlayWithFriendsInboxSection Inbox()
-    {
-        var inbox = Prefab<UIPlayWithFriendsInboxSection>("InboxSection", s =>
-        {
-            s.requestItemPrefab = Prefab<UIGiftRequestItem>("GiftRequestItem");
-            s.scrollerController = Part(s.gameObject, "Scroller").AddComponent<ScrollerController>();
-            s.scrollerController.scrollerContent = Part(s.scrollerController.gameObject, "Content");
-            s.scrollerContentTransform = s.scrollerController.scrollerContent.transform;
-            ((RectTransform)s.scrollerController.transform).sizeDelta = new Vector2(600f, 550f);
-            s.coinsAnim = Part(s.gameObject, "CoinsAnim").AddComponent<UIFloatingImageController>();
-            foreach (var button in new[] { s.acceptAllButton, s.inviteButton }) Part(button, "Text").AddComponent<Text>();
-        });
-        inbox.transform.SetParent(root.PlayWithFriendsPage.giftSection.transform, false);
-        inbox.gameObject.SetActive(true);
-        return inbox;
     }
 
     [Fact]
@@ -270,7 +249,7 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         EngineLoop.Run(2);
         UIPlayWithFriendsPage.requestedSection = UIPlayWithFriendsPage.Sections.playSection;
         UIManager.Instance.GoToPage("PlayWithFriendsPage");
-        var inbox = Inbox();
+        var inbox = root.PlayWithFriendsPage.giftSection.GetComponentInChildren<UIPlayWithFriendsInboxSection>(true);
 
         root.PlayWithFriendsPage.Signal_OnGiftSectionRelease();
         EngineLoop.Run(5);
