@@ -58,7 +58,7 @@ public class FriendsTests : EngineTest, IDisposable
     {
         Press(root.MainPage.userPanel.Signal_OnLeaderboardsClick);
         root.leaderboardPopup.Signal_OnCategoryRelease((int)UILeaderboardPopup.LeaderboardCategories.Friends);
-        Assert.True(Wait(() => root.leaderboardPopup.ShownEntries == 2), "DBG " + UIRoot.InputsEnabled + " " + UIManager.Instance.FrontPopup + " " + root.leaderboardPopup.ShownEntries + " " + root.waitConnectionPanelGo.activeSelf);
+        Assert.True(Wait(() => root.leaderboardPopup.ShownEntries == 2));
         return root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().ToList();
     }
 
@@ -101,6 +101,9 @@ public class FriendsTests : EngineTest, IDisposable
         item.Signal_OnAcceptRelease();
         Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == coins + 100UL));
         Assert.Equal(0, GiftingManager.Instance.GetInboxGiftsBadgeCount());
+        inbox.Signal_OnInviteRelease();
+        Assert.Contains(SoccerFacebook.Instance.LoggedCalls, c => c.StartsWith("AppRequest"));
+        Assert.False(PlayWithFriendsManager.Instance.IsAskingForPendingApprequests);
 
         // Ann challenges Bob from the friends list; Bob takes it and both are in the match.
         Press(root.PlayWithFriendsPage.Signal_OnHomeRelease);
