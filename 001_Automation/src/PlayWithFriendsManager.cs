@@ -162,7 +162,6 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
         if (ChallengeActive && IsCurrentOpponent(data.opponent_id))
         {
             TierData tier = ConfigurationManager.Instance.tiersData[CurrentRequestData.tier_id];
-            GameManager.Instance.CurrentTierId = tier.id;
             UIMatchMakingPage.StageToLoad = tier.stageName;
             UIMatchMakingPage.StageIsExternal = tier.package != StagePackage.Local;
             GameManager.Instance.StartGameplay(tier, tier.id);

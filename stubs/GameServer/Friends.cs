@@ -79,9 +79,14 @@ namespace GameServerStandIn
             return FriendsOf(session.User).FirstOrDefault(a => a.Id == userId);
         }
 
+        /// <summary>The friends who play, as the request's social friends name them (a session signed in again
+        /// without the social network names none and keeps the last ones).</summary>
         private void SendFriends(ClientSession session, string facebookFriendIds)
         {
-            session.User.FacebookFriendIds = (facebookFriendIds ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (!string.IsNullOrEmpty(facebookFriendIds))
+            {
+                session.User.FacebookFriendIds = facebookFriendIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            }
             List<soccer.friend_info> friends = new List<soccer.friend_info>();
             foreach (UserAccount friend in FriendsOf(session.User))
             {
