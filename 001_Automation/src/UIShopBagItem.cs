@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class UIShopBagItem : UIShopPurchaseItem
+public class UIShopBagItem : UIShopDefaultItem
 {
     public ParticleSystem starParticle;
 }

@@ -18,8 +18,9 @@ namespace GameServerStandIn
         public int GamesPlayed;
         public int GamesWon;
         public soccer.create_session.realm_enum Realm;
-        public soccer.shop_card Deal = Lobby.NewDeal();
+        public soccer.shop_card Deal;
         public Dictionary<int, int> Products = new Dictionary<int, int>();
+        public Dictionary<int, string> Equipment = new Dictionary<int, string>();
         public long Winnings;
     }
 
@@ -113,6 +114,9 @@ namespace GameServerStandIn
                             Shop.UpgradeBall(settings, session, request.purchase_other_data);
                         }
                         break;
+                    case soccer.req.type_enum.SET_CUSTOMISATION_REQUEST:
+                        session.User.Equipment[request.equipped_items_slot] = request.equipped_items_data;
+                        break;
                     case soccer.req.type_enum.BAG_REQUEST:
                         Shop.BuyBag(settings, session, request.bag_request_data);
                         break;
@@ -166,6 +170,8 @@ namespace GameServerStandIn
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
                 account.Products = new Dictionary<int, int>(settings.StartingProducts);
+                account.Deal = NewDeal(settings.DealBallId);
+                account.Equipment = new Dictionary<int, string>(settings.StartingEquipment);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -190,6 +196,11 @@ namespace GameServerStandIn
             foreach (KeyValuePair<int, int> product in account.Products)
             {
                 state.products.Add(new soccer.product_info { id = product.Key, quantity = product.Value });
+            }
+            state.player_customization = new soccer.player_customization();
+            foreach (KeyValuePair<int, string> slot in account.Equipment)
+            {
+                state.player_customization.equipped_items.Add(new soccer.customization_info { slot_id = slot.Key, equipped_items = slot.Value });
             }
             // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
             state.tutorial_data = new soccer.tutorial_shown { index = -1 };
@@ -322,10 +333,10 @@ namespace GameServerStandIn
             Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
         }
 
-        /// <summary>The deal every account is offered: three buys of cards of ball 2, at 150 coins, 5 cash, then 900 coins.</summary>
-        public static soccer.shop_card NewDeal()
+        /// <summary>The deal every account is offered: three buys of three cards of the ball, at 150 coins, 5 cash, then 900 coins.</summary>
+        public static soccer.shop_card NewDeal(int ballId)
         {
-            soccer.shop_card card = new soccer.shop_card { id = 2, quantity = 3, remaining = 3, max_buyable = 3 };
+            soccer.shop_card card = new soccer.shop_card { id = ballId, quantity = 3, remaining = 3, max_buyable = 3 };
             card.prizes.AddRange(new[] { 150, 5, 900 });
             card.currencies.AddRange(new[] { "coins", "cash", "coins" });
             return card;
@@ -358,6 +369,9 @@ namespace GameServerStandIn
                 account.Coins -= price;
             }
             deal.remaining--;
+            int owned;
+            account.Products.TryGetValue(settings.DealCardId, out owned);
+            account.Products[settings.DealCardId] = owned + deal.quantity;
 
             soccer.purchase_product_result result = new soccer.purchase_product_result();
             result.purchase_id = data.product_id;
@@ -372,7 +386,7 @@ namespace GameServerStandIn
             result.product_updates.Add(new soccer.user_info_update
             {
                 type = soccer.user_info_update.type_enum.ADD_ITEM,
-                product_id = deal.id,
+                product_id = settings.DealCardId,
                 delta_amount = deal.quantity,
                 final_amount = deal.quantity,
             });

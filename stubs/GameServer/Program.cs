@@ -47,6 +47,10 @@ namespace GameServerStandIn
         /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level).</summary>
         public Dictionary<int, int> StartingProducts = new Dictionary<int, int>();
 
+        /// <summary>The items a new account starts with equipped, by customization slot (the ids as a list): the classic
+        /// ball.</summary>
+        public Dictionary<int, string> StartingEquipment = new Dictionary<int, string> { { 1, "5000" } };
+
         /// <summary>The upgrade products of the balls by purchase id, priced by the ball's level as the configuration's
         /// other purchases.</summary>
         public Dictionary<string, PricedProduct> UpgradeProducts = new Dictionary<string, PricedProduct>
@@ -64,6 +68,11 @@ namespace GameServerStandIn
             { "common", new BagOffer { Price = 250, Currency = "coins", Cards = 3, CardId = 6000 } },
             { "premium", new BagOffer { Price = 50, Currency = "cash", Cards = 6, CardId = 6006 } },
         };
+
+        /// <summary>The deal each new account is offered: cards of one ball, named by the ball's id and added by its cards'
+        /// quantity id, as the configuration's balls list them.</summary>
+        public int DealBallId = 5006;
+        public int DealCardId = 6006;
 
         public sealed class PricedProduct
         {

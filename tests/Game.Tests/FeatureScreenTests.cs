@@ -41,6 +41,22 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         Assert.True(Wait(() => PlayerData.Instance.dataPlayerReady));
     }
 
+    /// <summary>Waits for the main page the login ends on once the downloads the stand-in cannot serve time out,
+    /// with the player's equipment (the server's copy) put on.</summary>
+    static void WaitForMainPage()
+    {
+        var frameTime = EngineLoop.FrameTime;
+        EngineLoop.FrameTime = 0.25f;
+        try
+        {
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage" && Manager<BallsManager>.Get().CurrentBall != null));
+        }
+        finally
+        {
+            EngineLoop.FrameTime = frameTime;
+        }
+    }
+
     static bool Wait(Func<bool> condition, int frames = 1500)
     {
         for (var i = 0; i < frames && !condition(); i++)
@@ -105,25 +121,24 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         return go;
     }
 
-    /// <summary>The shop page with the section and item prefabs the configuration names.</summary>
+    /// <summary>The shop as the main page's footer opens it, built with the sections the configuration lists.</summary>
     UIShopScrollerPage Shop()
     {
+        UIRoot.InputsEnabled = true;
+        UIRoot.lastInputTime = -1f;
+        UIManager.Instance.GoToPage("MainPage");
+        EngineLoop.Run(5);
+        FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
         var shop = root.ShopScrollerPage;
-        var section = Prefab<UIShopDefaultSection>("ShopDefaultSection");
-        var item = Prefab<UIShopDefaultItem>("ShopItem");
-        shop.ShopSectionsPrefabs = new List<UIScrollableArea> { section };
-        shop.ShopItemsPrefabs = new List<UIShopPurchaseItem> { item };
-        shop.deafultFallbackShopItem = item;
-        UIShopScrollerPage.shopOpenedFromFooter = false;
-        shop.gameObject.SetActive(true);
-        shop.OnShow();
-        Assert.True(EngineLoop.RunUntil(() => shop.shopScroller.IsBuilt, 30));
+        Assert.Same(shop.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+        Assert.True(EngineLoop.RunUntil(() => shop.shopScroller.IsBuilt, 60));
+        Assert.Equal(3, shop.shopScroller.AreaCount);
         return shop;
     }
 
-    List<UIShopPurchaseItem> ShopItems(string section)
+    List<T> ShopItems<T>(string section) where T : UIShopPurchaseItem
     {
-        return root.ShopScrollerPage.shopScroller.GetArea(section).GetComponentsInChildren<UIShopPurchaseItem>(true).ToList();
+        return root.ShopScrollerPage.shopScroller.GetArea(section).GetComponentsInChildren<T>().ToList();
     }
 
     [Fact]
@@ -131,8 +146,8 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
     {
         LogIn(new ServerSettings());
         Shop();
-        Assert.Equal(new[] { "coins_small", "coins_big" }, ShopItems("Coins").Select(i => i.CurrentData.id));
-        var bags = ShopItems("Bags");
+        Assert.Equal(new[] { "coins_small", "coins_big" }, ShopItems<UIShopPurchaseItem>("Coins").Select(i => i.CurrentData.id));
+        var bags = ShopItems<UIShopPurchaseItem>("Bags");
         Assert.Equal(new[] { "bag_common", "bag_premium" }, bags.Select(i => i.CurrentData.id));
         Assert.Equal("250", bags[0].transform.Find("tfProductPrice").GetComponent<Text>().text);
 
@@ -146,15 +161,48 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void CoinsAreBoughtInTheStoreWhichLeavesAnUnpaidPurchaseWithoutCoins()
+    public void CoinsAreBoughtInTheStoreWhichLeavesAnUnpaidPurchaseWithoutCoinsAndTheFooterLeadsOnToCustomize()
     {
+        LogIn(new ServerSettings());
+        WaitForMainPage();
         Shop();
-        ShopItems("Coins")[0].Signal_OnBuyRelease();
+        ShopItems<UIShopPurchaseItem>("Coins")[0].Signal_OnBuyRelease();
         EngineLoop.Run(30);
 
         Assert.EndsWith("coins_small", Assert.Single(SoccerInApps.Instance.Store.Requests).fullProductId);
-        Assert.Equal(0UL, PlayerData.Instance.userData.softCurrency.Value);
-        Assert.Equal(0UL, PlayerData.Instance.userData.hardCurrency.Value);
+        Assert.Equal(1000UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(10UL, PlayerData.Instance.userData.hardCurrency.Value);
+
+        FooterManager.Instance.Footer.Signal_OnCustomizeButtonRelease();
+        Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.ActivePageName == "HubPage" && UIManager.Instance.FrontPopup == null, 60));
+    }
+
+    [Fact]
+    public void TheShopShowsTheDealWhichIsBoughtWithEitherCurrencyAndRefusedWhenTheWalletIsShort()
+    {
+        LogIn(new ServerSettings());
+        Assert.True(Wait(() => Manager<DealsManager>.Get().GetThisDealNumberOfCards() == 1));
+        Shop();
+        var card = ShopItems<UIShopBallItem>("Deals").Single();
+        var wallet = PlayerData.Instance;
+        Assert.Equal(5006, card.Ball.ID);
+        Assert.Equal("150", card.tfPrice.text);
+
+        card.Signal_OnBuyRelease();
+        Assert.True(Wait(() => card.Ball.Quantity == 3));
+        Assert.Equal(850UL, wallet.userData.softCurrency.Value);
+        Assert.Equal("cash", card.Currency);
+        card.Signal_OnBuyRelease();
+        Assert.True(Wait(() => card.Ball.Quantity == 6));
+        Assert.Equal(5UL, wallet.userData.hardCurrency.Value);
+
+        // The last buy costs 900 coins and the wallet holds 850: the card refuses it and nothing is sent.
+        Assert.Equal("900", card.tfPrice.text);
+        card.Signal_OnBuyRelease();
+        Wait(() => false, 100);
+        Assert.Equal(850UL, wallet.userData.softCurrency.Value);
+        Assert.Equal(6, card.Ball.Quantity);
+        Assert.Equal(1, Manager<DealsManager>.Get().GetThisDealCard(0).GetRemaining());
     }
 
     [Fact]
@@ -165,7 +213,7 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         PlayerData.Instance.AddSoftCurrency(249);
         shop.shopScroller.ScrollTo(500f);
 
-        ShopItems("Bags")[0].Signal_OnBuyRelease();
+        ShopItems<UIShopPurchaseItem>("Bags")[0].Signal_OnBuyRelease();
         EngineLoop.Run(15);
 
         Assert.False(UIOpenBagPage.hasBoughtBag);
@@ -173,52 +221,39 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         Assert.Equal(249UL, PlayerData.Instance.userData.softCurrency.Value);
     }
 
-    /// <summary>A card of the balls panel holding the player's ball.</summary>
-    UIBallItem BallCard(BallObj ball)
-    {
-        var container = EngineLoop.SceneObject("BallItemContainer", typeof(RectTransform), typeof(CanvasGroup));
-        var prefab = Prefab<UIBallItem>("BallItem", b =>
-        {
-            var enter = Part(b.upgradeButton.gameObject, "enter_anim");
-            enter.AddComponent<CanvasGroup>();
-            enter.AddComponent<Animation>();
-        });
-        var card = UnityEngine.Object.Instantiate(prefab, container.transform, false);
-        card.gameObject.SetActive(true);
-        card.ballObj = ball;
-        return card;
-    }
-
     [Fact]
-    public void ABallUpgradeIsPaidAtItsLevelsCostWhenTheServerConfirmsIt()
+    public void TheBallsPanelListsBothBallsEquipsOneAndPaysAnUpgradeOrRefusesOneTheWalletCannotPay()
     {
-        // The player holds the classic ball at level 2, with the cards for level 3, and 1000 coins.
-        LogIn(new ServerSettings { StartingProducts = { { 5000, 2 }, { 6000, 5 } } });
-        var card = BallCard(Manager<BallsManager>.Get().GetBall(5000));
-        var ball = card.ballObj;
-        Assert.Equal(2, ball.Level);
-        Assert.Equal(CostData.CurrencyType.SoftCurrency, ball.CostType);
-        Assert.Equal(100, ball.UpgradeCost);
+        // The player holds both balls at level 2 with the cards for level 3, 1000 coins and 10 cash.
+        LogIn(new ServerSettings { StartingProducts = { { 5000, 2 }, { 6000, 5 }, { 5006, 2 }, { 6006, 5 } } });
+        WaitForMainPage();
+        UIRoot.InputsEnabled = true;
+        UIRoot.lastInputTime = -1f;
+        FooterManager.Instance.Footer.Signal_OnCustomizeButtonRelease();
+        Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.ActivePageName == "HubPage", 30));
+        root.HubPage.Signal_OnBallsRelease();
+        var cards = root.ballsPanel.GetComponent<UIBallsPanel>().newScroller.Items;
+        Assert.True(EngineLoop.RunUntil(() => cards.Count(c => c.gameObject.activeSelf) == 2, 60));
+        var classic = cards.Single(c => c.ballObj.ID == 5000);
+        var flame = cards.Single(c => c.ballObj.ID == 5006);
 
-        card.Signal_OnBallUpgradeRelease();
-        Assert.Equal(2, ball.Level);
-        Assert.True(Wait(() => ball.Level == 3));
+        flame.Signal_OnEquipRelease();
+        Assert.Same(flame.ballObj, Manager<BallsManager>.Get().CurrentBall);
+        Assert.Equal(5006, Manager<BallsCustomizationDataManager>.Get().GetPlayerEquippedBall());
+
+        Assert.Equal(100, classic.ballObj.UpgradeCost);
+        classic.Signal_OnBallUpgradeRelease();
+        Assert.Equal(2, classic.ballObj.Level);
+        Assert.True(Wait(() => classic.ballObj.Level == 3));
         Assert.Equal(900UL, PlayerData.Instance.userData.softCurrency.Value);
-    }
 
-    [Fact]
-    public void ABallUpgradeTheWalletCannotPayIsRefusedAndOpensTheShop()
-    {
-        PlayerData.Instance.initializeForOffline();
-        var ball = Manager<BallsManager>.Get().GetBall(5000);
-        Manager<BallsManager>.Get().UpdateBallQuantity(ball.ID, 1, ball.getQuantityForTheNextLevel(0));
-        var card = BallCard(ball);
-        PlayerData.Instance.AddSoftCurrency(card.ballObj.UpgradeCost - 1);
-        card.Signal_OnBallUpgradeRelease();
-
+        // The flame ball's next level costs 300 cash: refused, and the shop opens.
+        Assert.Equal(CostData.CurrencyType.HardCurrency, flame.ballObj.CostType);
+        flame.Signal_OnBallUpgradeRelease();
         Assert.Equal("ShopScrollerPage", UIManager.Instance.FrontPopup.name);
-        Assert.Equal(1, card.ballObj.Level);
-        Assert.Equal((ulong)card.ballObj.UpgradeCost - 1, PlayerData.Instance.userData.softCurrency.Value);
+        Wait(() => false, 50);
+        Assert.Equal(2, flame.ballObj.Level);
+        Assert.Equal(10UL, PlayerData.Instance.userData.hardCurrency.Value);
     }
 
     [Fact]
@@ -230,14 +265,13 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         EngineLoop.Run(5);
         UIRoot.lastInputTime = -1f;
         var popup = root.leaderboardPopup;
-        popup.itemPrefab = BootScene.PrefabWith(typeof(UILeaderboardItem), "LeaderboardItem").GetComponent<UILeaderboardItem>();
-        popup.itemPrefab.ranksSprites = new Sprite[3];
 
         root.MainPage.userPanel.Signal_OnLeaderboardsClick();
         Assert.Same(popup.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
         Assert.True(Wait(() => popup.ShownEntries == 1));
         var row = popup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().Single();
         Assert.Equal(PlayerData.Instance.userData.user_name, row.tfUserName.text);
+        Assert.Same(popup.itemPrefab.ranksSprites[0], row.importantRankImage.sprite);
     }
 
     /// <summary>The gift section of the play-with-friends page holding the inbox as the page's scene does: its rows
@@ -289,7 +323,6 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
     public void TheLanguagePanelSwitchesTheTexts()
     {
         var panel = root.languagePanel.GetComponent<UILanguagePanel>();
-        panel.LanguageItemPrefab = Prefab<UILanguageItem>("LanguageItem").gameObject;
         LocalizationManager.Instance.ChangeLanguage("en");
         Assert.Equal("Menu shop", LocalizationManager.Instance.GetLocaleString("menu_shop"));
 

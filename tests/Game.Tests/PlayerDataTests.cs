@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
-using GameServerStandIn;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -106,9 +104,7 @@ public class PlayerDataTests : EngineTest
     public void AnInAppPurchaseEndsUnpaidAndGrantsNothing()
     {
         PlayerData.Instance.Initialize(Session(3, 500, 20));
-        var shop = EngineLoop.SceneObject<UIShopScrollerPage>("ShopScrollerPage", null);
-
-        shop.OnCurrencyReleased(ConfigurationManager.Instance.GetProductInfo("coins_small"));
+        UIRoot.Instance.ShopScrollerPage.OnCurrencyReleased(ConfigurationManager.Instance.GetProductInfo("coins_small"));
         EngineLoop.Run(5);
 
         Assert.Equal(500UL, PlayerData.Instance.userData.softCurrency.Value);
@@ -159,68 +155,5 @@ public class PlayerDataTests : EngineTest
         EngineLoop.RunUntil(() => deals.GetThisDealRemainingTime() <= 0f, 400);
         Assert.InRange(deals.GetThisDealRemainingTime(), -0.1f, 0f);
         Assert.Equal(1, listener.ending);
-    }
-}
-
-/// <summary>The shop's deal card bought through the game server stand-in: the player logs in, the deal comes with
-/// the session and the card's buy button sends the purchase.</summary>
-public class ShopPurchaseTests : EngineTest, IDisposable
-{
-    readonly GameServer server;
-
-    public ShopPurchaseTests()
-    {
-        server = new GameServer(new ServerSettings { Port = 0 });
-        server.Start();
-        BootScene.Build(null, "127.0.0.1:" + server.Port);
-        Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
-    }
-
-    public void Dispose()
-    {
-        server.Dispose();
-    }
-
-    static bool Wait(Func<bool> condition, int frames = 1500)
-    {
-        for (var i = 0; i < frames && !condition(); i++)
-        {
-            EngineLoop.Frame();
-            Thread.Sleep(2);
-        }
-        return condition();
-    }
-
-    [Fact]
-    public void BuyingADealWithEitherCurrencyTakesItsCostAndGivesTheItemAndIsRefusedWhenTheWalletIsShort()
-    {
-        LoginManager.Instance.PreloaderLogin("test");
-        Assert.True(Wait(() => PlayerData.Instance.dataPlayerReady && Manager<DealsManager>.Get().GetThisDealNumberOfCards() == 1));
-        var wallet = PlayerData.Instance;
-        Assert.Equal(1000UL, wallet.userData.softCurrency.Value);
-
-        var section = EngineLoop.SceneObject<UIShopDealSection>("DealsSection", s =>
-            s.shopBallItemPrefab = BootScene.PrefabWith(typeof(UIShopBallItem), "ShopBallItem").GetComponent<UIShopBallItem>());
-        section.OnCreate(new ShopSectionData(), null);
-        section.OnInstantiate(0);
-        var card = ((List<UIShopBallItem>)typeof(UIShopDealSection).GetField("allShopBallItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(section))[0];
-
-        card.Signal_OnBuyRelease();
-        Assert.True(Wait(() => wallet.userData.softCurrency.Value != 1000UL));
-        Assert.Equal(850UL, wallet.userData.softCurrency.Value);
-        Assert.True(wallet.OwnProduct(2));
-
-        Assert.Equal("cash", card.Currency);
-        card.Signal_OnBuyRelease();
-        Assert.True(Wait(() => wallet.userData.hardCurrency.Value != 10UL));
-        Assert.Equal(5UL, wallet.userData.hardCurrency.Value);
-        Assert.Equal(850UL, wallet.userData.softCurrency.Value);
-
-        // The last buy costs 900 coins and the wallet holds 850: the card refuses it and nothing is sent.
-        Assert.Equal(900, card.Price);
-        card.Signal_OnBuyRelease();
-        Wait(() => false, 100);
-        Assert.Equal(850UL, wallet.userData.softCurrency.Value);
-        Assert.Equal(1, Manager<DealsManager>.Get().GetThisDealCard(0).GetRemaining());
     }
 }
