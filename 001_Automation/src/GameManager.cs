@@ -133,7 +133,7 @@ public class GameManager : Manager<GameManager>
 
     public bool IsInPracticeGameplay
     {
-        get { return CurrentGameplay == GameplayTypes.Practice || CurrentGameplay == GameplayTypes.AlwaysSaveTiming; }
+        get { return !IsOffgame && (CurrentGameplay == GameplayTypes.Practice || CurrentGameplay == GameplayTypes.AlwaysSaveTiming); }
     }
 
     public bool IsGameplayWithTurn

@@ -365,6 +365,7 @@ public partial class ServerConnection
         CurrentState = ClientState.Offline;
         if (UIManager.Instance != null)
         {
+            UIRoot.Instance.RemoveWaitingPanel();
             UIManager.Instance.GoToPage("LoginPage");
         }
         if (GameManager.Instance != null)

@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The customization of one character (striker or goalkeeper): its item cells; back returns to
-/// the page it was opened from.
+/// The customization of one character (striker or goalkeeper): a cell for each item the player owns for
+/// it; the picked item is put on the character, saved and sent to the server. Back returns to the page it
+/// was opened from.
 /// </summary>
 public class UICustomizePage : MonoBehaviour
 {
@@ -18,6 +21,10 @@ public class UICustomizePage : MonoBehaviour
 
     public Transform itemsContainer;
 
+    public UIItemPickerItem itemPrefab;
+
+    private readonly List<UIGenericItem> items = new List<UIGenericItem>();
+
     public SlotEnum CurrentSlot { get; private set; }
 
     private void Signal_OnShow(UIPage page)
@@ -29,17 +36,28 @@ public class UICustomizePage : MonoBehaviour
 
     private void Signal_OnHide(UIPage page)
     {
-        foreach (UIGenericItem item in Items())
-        {
-            item.OnWillDestroy();
-        }
+        ClearItems();
     }
 
+    /// <summary>
+    /// Lists the slot's owned items of every group (narrowed by the debug search), the equipped ones
+    /// selected.
+    /// </summary>
     public void RefreshScroller()
     {
-        foreach (UIGenericItem item in Items())
+        ClearItems();
+        CharacterFilterFlag character = CurrentSlot == SlotEnum.striker ? CharacterFilterFlag.Striker : CharacterFilterFlag.Goalkeeper;
+        Transform root = itemsContainer != null ? itemsContainer : transform;
+        foreach (CharacterCustomizationModelSO.EquipmentUIGroups group in Enum.GetValues(typeof(CharacterCustomizationModelSO.EquipmentUIGroups)))
         {
-            item.RefreshBundleData();
+            foreach (CustomizationItemData data in Manager<CharacterCustomizationManager>.Get().GetFilteredItems(character, group, true, true, true, UIDebugSearchItems.GetSearchString()))
+            {
+                UIItemPickerItem item = Instantiate(itemPrefab, root, false);
+                item.gameObject.SetActive(true);
+                item.SetupById(data.id, soccer.PlayerCustomizationDataManager.Get().IsEquipped(DataSlot(), data.id, true));
+                item.ItemClicked += OnItemClicked;
+                items.Add(item);
+            }
         }
     }
 
@@ -58,9 +76,33 @@ public class UICustomizePage : MonoBehaviour
         UIManager.Instance.GoToPage(page);
     }
 
-    private UIGenericItem[] Items()
+    private void OnItemClicked(object sender, EventArgs e)
     {
-        Transform root = itemsContainer != null ? itemsContainer : transform;
-        return root.GetComponentsInChildren<UIGenericItem>(true);
+        GameAudioManager.Instance.PlaySound("click");
+        soccer.PlayerCustomizationDataManager customization = soccer.PlayerCustomizationDataManager.Get();
+        if (!customization.Equip(DataSlot(), ((UIGenericItem)sender).ItemId))
+        {
+            return;
+        }
+        customization.SynchServer();
+        foreach (UIGenericItem item in items)
+        {
+            item.SetSelectFeedback(customization.IsEquipped(DataSlot(), item.ItemId, true));
+        }
+    }
+
+    private int DataSlot()
+    {
+        return CurrentSlot == SlotEnum.striker ? soccer.PlayerCustomizationData.DataSlot.STRIKER : soccer.PlayerCustomizationData.DataSlot.GOALKEEPER;
+    }
+
+    private void ClearItems()
+    {
+        foreach (UIGenericItem item in items)
+        {
+            item.OnWillDestroy();
+            Destroy(item.gameObject);
+        }
+        items.Clear();
     }
 }

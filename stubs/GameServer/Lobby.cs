@@ -20,6 +20,8 @@ namespace GameServerStandIn
         public soccer.create_session.realm_enum Realm;
         public soccer.shop_card Deal = Lobby.NewDeal();
         public Dictionary<int, int> Products = new Dictionary<int, int>();
+        /// <summary>The equipped items the player last sent, by customization slot (ids comma separated).</summary>
+        public Dictionary<int, string> Customization = new Dictionary<int, string>();
         public long Winnings;
     }
 
@@ -125,6 +127,9 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
                         Leaderboards.Send(session, accountsById.Values);
                         break;
+                    case soccer.req.type_enum.SET_CUSTOMISATION_REQUEST:
+                        session.User.Customization[request.equipped_items_slot] = request.equipped_items_data;
+                        break;
                     default:
                         if (session.Match != null)
                         {
@@ -166,6 +171,7 @@ namespace GameServerStandIn
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
                 account.Products = new Dictionary<int, int>(settings.StartingProducts);
+                account.Customization = new Dictionary<int, string>(settings.StartingCustomization);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -190,6 +196,11 @@ namespace GameServerStandIn
             foreach (KeyValuePair<int, int> product in account.Products)
             {
                 state.products.Add(new soccer.product_info { id = product.Key, quantity = product.Value });
+            }
+            state.player_customization = new soccer.player_customization();
+            foreach (KeyValuePair<int, string> slot in account.Customization)
+            {
+                state.player_customization.equipped_items.Add(new soccer.customization_info { slot_id = slot.Key, equipped_items = slot.Value });
             }
             // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
             state.tutorial_data = new soccer.tutorial_shown { index = -1 };

@@ -44,8 +44,15 @@ namespace GameServerStandIn
         public string CertificatePath;
         public string[] Weathers = { "sunny", "rain", "snow" };
 
-        /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level).</summary>
-        public Dictionary<int, int> StartingProducts = new Dictionary<int, int>();
+        /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level): the
+        /// customization items the configuration marks as owned by default.</summary>
+        public Dictionary<int, int> StartingProducts = new Dictionary<int, int>
+        {
+            { 100, 1 }, { 110, 1 }, { 120, 1 }, { 130, 1 }, { 140, 1 }, { 150, 1 }, { 160, 1 },
+        };
+
+        /// <summary>The equipped items a new account starts with, by customization slot: the configuration's first ball.</summary>
+        public Dictionary<int, string> StartingCustomization = new Dictionary<int, string> { { soccer.PlayerCustomizationData.DataSlot.BALL, "5000" } };
 
         /// <summary>The upgrade products of the balls by purchase id, priced by the ball's level as the configuration's
         /// other purchases.</summary>
