@@ -93,8 +93,10 @@ public class BootScreensTests : EngineTest, IDisposable
         Boot(new ServerSettings(), false);
         LoginManager.Instance.PreloaderLogin("test");
         var error = root.networkErrorGo.GetComponent<UINetworkError>();
-        Assert.True(Wait(() => root.networkErrorGo.activeSelf), "no network error");
+        Assert.True(Wait(() => error.tfRetryLabel.text != ""), "no network error");
         EngineLoop.Run(5);
+
+        Assert.True(root.networkErrorGo.activeSelf);
 
         Assert.True(error.btRetry.gameObject.activeInHierarchy);
         Assert.True(error.btPracticeOffline.gameObject.activeInHierarchy);
