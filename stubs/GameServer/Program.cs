@@ -44,12 +44,16 @@ namespace GameServerStandIn
         public string CertificatePath;
         public string[] Weathers = { "sunny", "rain", "snow" };
 
-        /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level).</summary>
-        public Dictionary<int, int> StartingProducts = new Dictionary<int, int>();
+        /// <summary>The products a new account starts with (product id to quantity; a ball's quantity is its level): the
+        /// customization items the configuration marks as owned by default.</summary>
+        public Dictionary<int, int> StartingProducts = new Dictionary<int, int>
+        {
+            { 100, 1 }, { 110, 1 }, { 120, 1 }, { 130, 1 }, { 140, 1 }, { 150, 1 }, { 160, 1 },
+        };
 
         /// <summary>The items a new account starts with equipped, by customization slot (the ids as a list): the classic
         /// ball.</summary>
-        public Dictionary<int, string> StartingEquipment = new Dictionary<int, string> { { 1, "5000" } };
+        public Dictionary<int, string> StartingEquipment = new Dictionary<int, string> { { soccer.PlayerCustomizationData.DataSlot.BALL, "5000" } };
 
         /// <summary>The upgrade products of the balls by purchase id, priced by the ball's level as the configuration's
         /// other purchases.</summary>
