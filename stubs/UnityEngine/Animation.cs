@@ -1,5 +1,5 @@
 // Stand-in for the engine's animation, particles and audio components: plain state (what is set reads back;
-// nothing is animated, emitted or played).
+// nothing is animated, emitted or played), but for an Animator with a controller, which follows its states.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,9 +7,25 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>A plain controller of one layer: a state for each clip, named as it is (the first is the default
+    /// state), and the transitions between them.</summary>
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        internal readonly List<Transition> transitions = new List<Transition>();
+
+        internal class Transition
+        {
+            public string From, To, Parameter;
+            public bool Value;
+        }
+
+        /// <summary>A transition taken on the first frame the bool parameter has the value (a trigger: is set,
+        /// and it is used up); with no parameter, once the state's clip has played to its end.</summary>
+        public void AddTransition(string from, string to, string parameter = null, bool value = true)
+        {
+            transitions.Add(new Transition { From = from, To = to, Parameter = parameter, Value = value });
+        }
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -45,8 +61,22 @@ namespace UnityEngine
         readonly HashSet<int> triggers = new HashSet<int>();
         readonly Dictionary<int, KeyValuePair<int, int>> layerStates = new Dictionary<int, KeyValuePair<int, int>>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        RuntimeAnimatorController controller;
+        AnimationClip clip;
+        float stateTime;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        /// <summary>With a controller the animator starts in its default state and follows it each frame.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return controller; }
+            set
+            {
+                controller = value;
+                if (value == null) return;
+                EngineLoop.Register(this);
+                if (value.animationClips.Length > 0) Play(value.animationClips[0].name);
+            }
+        }
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
@@ -86,6 +116,8 @@ namespace UnityEngine
             var shortName = dot < 0 ? stateName : stateName.Substring(dot + 1);
             var fullPath = dot < 0 ? "Base Layer." + stateName : stateName;
             layerStates[Math.Max(layer, 0)] = new KeyValuePair<int, int>(StringToHash(shortName), StringToHash(fullPath));
+            clip = controller?.animationClips.FirstOrDefault(c => c.name == shortName);
+            stateTime = clip != null ? normalizedTime * clip.length : 0f;
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { layerStates[Math.Max(layer, 0)] = new KeyValuePair<int, int>(stateNameHash, stateNameHash); }
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
@@ -95,7 +127,27 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             layerStates.TryGetValue(layerIndex, out var h);
+            if (clip != null && layerIndex == 0)
+                return new AnimatorStateInfo { nameHash = h.Key, pathHash = h.Value, normalizedTime = stateTime / clip.length, length = clip.length, speed = speed };
             return new AnimatorStateInfo { nameHash = h.Key, pathHash = h.Value, normalizedTime = 1f, length = 1f, speed = speed };
+        }
+
+        /// <summary>The frame's step of the controller: the state's clip plays on, then the first transition out
+        /// of the state whose condition holds is taken.</summary>
+        internal void Step(float deltaTime)
+        {
+            if (clip == null || !isActiveAndEnabled) return;
+            stateTime += deltaTime * speed;
+            foreach (var t in controller.transitions)
+            {
+                if (t.From != clip.name) continue;
+                var hash = StringToHash(t.Parameter);
+                var set = triggers.Contains(hash) || GetBool(hash);
+                if (t.Parameter == null ? stateTime < clip.length : set != t.Value) continue;
+                triggers.Remove(hash);
+                Play(t.To);
+                return;
+            }
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public bool IsInTransition(int layerIndex) { return false; }

@@ -18,6 +18,7 @@ namespace UnityEngine
         }
 
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly List<Animator> animators = new List<Animator>();
         static readonly List<KeyValuePair<float, Action>> scheduled = new List<KeyValuePair<float, Action>>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<Coroutine> endOfFrame = new List<Coroutine>();
@@ -26,7 +27,7 @@ namespace UnityEngine
         /// <summary>Game seconds that one frame lasts (before Time.timeScale).</summary>
         public static float FrameTime = 1f / 30f;
 
-        /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
+        /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, animators, LateUpdate, end of frame, destruction.</summary>
         public static void Frame()
         {
             Time.Advance(FrameTime);
@@ -53,6 +54,7 @@ namespace UnityEngine
             foreach (var b in Live())
                 foreach (var co in b.Coroutines.ToArray())
                     if (!co.AtEndOfFrame) co.Step();
+            foreach (var a in animators.ToArray()) a.Step(Time.deltaTime);
             foreach (var b in Live()) if (b.isActiveAndEnabled && b.started) b.CallMethod("LateUpdate");
             foreach (var co in endOfFrame.ToArray())
             {
@@ -63,6 +65,7 @@ namespace UnityEngine
             foreach (var o in destroyQueue.ToArray()) Object.DestroyImmediate(o);
             destroyQueue.Clear();
             behaviours.RemoveAll(b => b.destroyed);
+            animators.RemoveAll(a => a.destroyed);
             Input.EndFrame();
         }
 
@@ -128,6 +131,7 @@ namespace UnityEngine
             }
             GameObject.All.Clear();
             behaviours.Clear();
+            animators.Clear();
             scheduled.Clear();
             destroyQueue.Clear();
             endOfFrame.Clear();
@@ -146,6 +150,7 @@ namespace UnityEngine
         static List<MonoBehaviour> Live() { return behaviours.Where(b => !b.destroyed).ToList(); }
 
         internal static void Register(MonoBehaviour b) { if (!behaviours.Contains(b)) behaviours.Add(b); }
+        internal static void Register(Animator a) { if (!animators.Contains(a)) animators.Add(a); }
         internal static void Schedule(float time, Action action) { scheduled.Add(new KeyValuePair<float, Action>(time, action)); }
         internal static void DestroyAtFrameEnd(Object o) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
         internal static void WaitForEndOfFrame(Coroutine co) { co.AtEndOfFrame = true; endOfFrame.Add(co); }

@@ -225,8 +225,9 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             var received = false;
-            foreach (var mb in ComponentList.OfType<MonoBehaviour>().ToArray())
-                received |= mb.CallMethod(methodName, value);
+            if (activeInHierarchy)
+                foreach (var mb in ComponentList.OfType<MonoBehaviour>().ToArray())
+                    received |= mb.CallMethod(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
@@ -447,7 +448,14 @@ namespace UnityEngine
                     ?? methods.FirstOrDefault(m => m.GetParameters().Length == args.Length)
                     ?? methods.FirstOrDefault(m => m.GetParameters().Length == 0);
                 if (method == null) continue;
-                var result = method.Invoke(this, method.GetParameters().Length == 0 ? null : args);
+                // As the engine calls a script's messages: a fault is logged and the caller goes on.
+                object result;
+                try { result = method.Invoke(this, method.GetParameters().Length == 0 ? null : args); }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                    return true;
+                }
                 if (result is IEnumerator routine) StartCoroutine(routine);
                 return true;
             }

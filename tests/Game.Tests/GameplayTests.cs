@@ -142,8 +142,8 @@ public class LuckyShotTests : EngineTest, System.IDisposable
         UIRoot.Instance.MainPage.OnLuckyShot();
         Assert.True(EngineLoop.RunUntil(() => popup.gameObject.activeInHierarchy, 300));
         popup.Signal_OnPlayRelease();
-        popup.animationSection.anim.Play("PopupStart");
         Assert.True(EngineLoop.RunUntil(() => scene.Data.playerInputs.inputsEnabled, 30));
+        Assert.True(UIManager.Instance.GetPage("LuckyShotIngame").transform.Find("WindGroup").gameObject.activeInHierarchy, "no wind shown");
         scene.Swipe(dx, 300f);
         var feedback = UIRoot.Instance.GetComponentInChildren<UIAcquisitionFeedbackPopup>(true);
         Assert.True(Wait(() => popup.gameObject.activeInHierarchy || feedback.gameObject.activeInHierarchy, 3000));

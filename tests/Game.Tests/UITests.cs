@@ -77,13 +77,12 @@ public class UITests : EngineTest, IDisposable
         }
     }
 
-    /// <summary>The popups leave once their exit animation is back at its start state, which the stand-in's
-    /// Animator reads back as played.</summary>
-    static void EndExitAnimation(Animator anim)
+    /// <summary>The device's back button, pressed for one frame.</summary>
+    static void PressBack()
     {
-        EngineLoop.Run(2);
-        anim.Play("PopupStart");
-        EngineLoop.Run(2);
+        Input.SetKey(KeyCode.Escape, true);
+        EngineLoop.Frame();
+        Input.SetKey(KeyCode.Escape, false);
     }
 
     /// <summary>Play on the main page, then the first tier's card, as the player would.</summary>
@@ -120,20 +119,30 @@ public class UITests : EngineTest, IDisposable
         Assert.Same(pause.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
         EngineLoop.Frame();
         pause.Signal_BtContinueRelease();
-        EndExitAnimation(pause.anim);
-        Assert.Null(UIManager.Instance.FrontPopup);
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == null, 30), "pause stays after Continue");
+
+        ingame.Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        PressBack();
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == null, 30), "pause stays after back");
 
         ingame.Signal_BtPauseRelease();
         EngineLoop.Frame();
         pause.Signal_BtQuitRelease();
-        EndExitAnimation(pause.anim);
-        Assert.Same(quit.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == quit.GetComponent<UIPopup>(), 30), "no quit confirm");
         quit.Signal_BtKeepPlayingRelease();
-        EndExitAnimation(quit.anim);
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == null, 30), "quit confirm stays");
 
-        Assert.Null(UIManager.Instance.FrontPopup);
         Assert.Equal("IngamePage", UIManager.Instance.ActivePageName);
         Assert.Equal(ClientState.Playing, ServerConnection.Instance.CurrentState);
+
+        ingame.Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        pause.Signal_BtQuitRelease();
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == quit.GetComponent<UIPopup>(), 30), "no quit confirm");
+        quit.Signal_BtQuitRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName != "IngamePage", 300), "the match goes on after quit");
+        Assert.Null(UIManager.Instance.FrontPopup);
     }
 
     [Fact]
@@ -161,9 +170,47 @@ public class UITests : EngineTest, IDisposable
         popup.Signal_BtYesRelease();
         EngineLoop.Run(2);
         Assert.Null(answer);
-        EndExitAnimation(popup.anim);
+        Assert.True(Wait(() => answer != null, 30));
 
         Assert.True(answer);
+        Assert.Null(UIManager.Instance.FrontPopup);
+    }
+
+    /// <summary>The player's data, fetched again on the main page (as after a match) and broadcast to the UI,
+    /// reaches the active screens only: the wait-connection panel, hidden since the login, starts nothing.</summary>
+    [Fact]
+    public void PlayerDataReachesActiveScreensOnly()
+    {
+        LogIn();
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+        Application.logMessageReceived += log;
+        PlayerData.Instance.userData.gamesPlayed = -1;
+        ServerConnection.Instance.GetUserInfo();
+        var received = Wait(() => PlayerData.Instance.userData.gamesPlayed >= 0, 100);
+        Application.logMessageReceived -= log;
+
+        Assert.True(received, "no player data");
+        Assert.DoesNotContain(errors, e => e.Contains("is inactive"));
+    }
+
+    /// <summary>A fault in the answer's handler, which the popup runs from its Update, is logged with its stack and
+    /// the frames go on with the popup gone.</summary>
+    [Fact]
+    public void AFaultyAnswerHandlerIsLoggedAndTheGameGoesOn()
+    {
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text + stack); };
+        root.ShowYesOrNo("title", "descr", null, null, yes => { throw new InvalidOperationException("faulty handler"); });
+        Application.logMessageReceived += log;
+        Screen<UIYesOrNoPopup>("YesOrNoPopup").Signal_BtNoRelease();
+        var frames = Wait(() => faults.Count > 0, 30);
+        EngineLoop.Run(2);
+        Application.logMessageReceived -= log;
+
+        Assert.True(frames, "no fault logged");
+        Assert.Contains("faulty handler", faults[0]);
+        Assert.Contains("UIYesOrNoPopup.Update", faults[0]);
         Assert.Null(UIManager.Instance.FrontPopup);
     }
 
