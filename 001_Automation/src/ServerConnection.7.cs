@@ -25,6 +25,7 @@ public partial class ServerConnection
     private soccer.user_info_result lastOpponentInfo;
     private List<soccer.kv_map> serverProps;
     private soccer.friend_online lastFriendOnline;
+    private TimedBag timedBagOpenedNow;
 
     public List<soccer.kv_map> ServerProps
     {
@@ -755,10 +756,47 @@ public partial class ServerConnection
         }
     }
 
+    public void StartTimedBag(int slot)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.START_TIMED_BAG_FOR_SLOT_REQUEST;
+        req.start_timed_bag_for_slot_request_data = new soccer.start_timed_bag_for_slot_request { slot_id = slot };
+        SendRequest(req, false, true);
+    }
+
+    public void OpenReadyTimedBag(int slot)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.OPEN_TIMED_BAG_FOR_SLOT_REQUEST;
+        req.open_timed_bag_for_slot_request_data = new soccer.open_timed_bag_for_slot_request { slot_id = slot };
+        SendRequest(req, false, true);
+    }
+
+    /// <summary>Asks to open a bag before its time for bucks; the bag opens on the open bag page if the server
+    /// takes the price.</summary>
+    public void OpenTimedBagNow(TimedBag bag)
+    {
+        timedBagOpenedNow = bag;
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST;
+        req.open_timed_bag_for_product_request_data = new soccer.open_timed_bag_for_product_request { slot_id = bag.slotId };
+        SendRequest(req, false, true);
+    }
+
+    private void UpdateTimedBags(List<soccer.user_timed_bag> slots)
+    {
+        Manager<TimedBagManager>.Get().Initialize(slots);
+        if (UIRoot.Instance.MainPage.timedBagsBar != null)
+        {
+            UIRoot.Instance.MainPage.timedBagsBar.OnShow();
+        }
+    }
+
     private void ReceivedStartTimedBagResponse(soccer.start_timed_bag_for_slot_response data)
     {
         if (data != null)
         {
+            UpdateTimedBags(data.user_timed_bags);
             GetUserInfo();
         }
     }
@@ -767,6 +805,11 @@ public partial class ServerConnection
     {
         if (data != null)
         {
+            UpdateTimedBags(data.user_timed_bags);
+            if (data.bag_response_data != null)
+            {
+                ReceiveBagResponse(data.bag_response_data);
+            }
             GetUserInfo();
         }
     }
@@ -775,6 +818,13 @@ public partial class ServerConnection
     {
         if (data != null)
         {
+            UpdateTimedBags(data.user_timed_bags);
+            if (data.bag_response_data != null && timedBagOpenedNow != null)
+            {
+                UIRoot.Instance.MainPage.GoToOpenBagPage(timedBagOpenedNow);
+                ReceiveBagResponse(data.bag_response_data);
+            }
+            timedBagOpenedNow = null;
             GetUserInfo();
         }
     }

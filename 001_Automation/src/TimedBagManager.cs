@@ -41,7 +41,7 @@ public class TimedBagManager : Manager<TimedBagManager>
         for (int i = 0; i < userBags.Count; i++)
         {
             soccer.user_timed_bag bag = userBags[i];
-            if (bag == null)
+            if (bag == null || bag.id == 0)
             {
                 continue;
             }

@@ -38,6 +38,28 @@ public class UIInfoTimedBagsPanel : MonoBehaviour
         }
     }
 
+    public void Signal_OnStartRelease()
+    {
+        if (Bag == null || Bag.state != TimedBag.TimedBagState.collected)
+        {
+            return;
+        }
+        GameAudioManager.Instance.PlaySound("click");
+        ServerConnection.Instance.StartTimedBag(Bag.slotId);
+        UIRoot.Instance.RemoveInfoTimedBagPanel();
+    }
+
+    public void Signal_OnOpenNowRelease()
+    {
+        if (Bag == null || Bag.state == TimedBag.TimedBagState.ready)
+        {
+            return;
+        }
+        GameAudioManager.Instance.PlaySound("click");
+        ServerConnection.Instance.OpenTimedBagNow(Bag);
+        UIRoot.Instance.RemoveInfoTimedBagPanel();
+    }
+
     public void OnHide()
     {
         Bag = null;

@@ -1053,6 +1053,7 @@ public class UIMainPage : MonoBehaviour, FooterHandlerInterface
 	public void GoToOpenBagPage(TimedBag slot)
 	{
 		UIShopPopup.SelectedBagCategory = slot.data.Category;
+		UIOpenBagPage.TimedBagSlot = slot.slotId;
 		UIManager.Instance.GoToPage("OpenBagPage");
 		GameManager.Instance.OnChangingToPage("OpenBagPage");
 	}

@@ -20,6 +20,9 @@ public class UIOpenBagPage : MonoBehaviour
 
     public static SpinAndWinBagReward LastLuckyShotBagReward;
 
+    /// <summary>The timed bag slot whose bag the page opens; -1 for a bag of the shop.</summary>
+    public static int TimedBagSlot = -1;
+
     public Animator BagAnim;
 
     public Text tfOpenBag;
@@ -105,6 +108,7 @@ public class UIOpenBagPage : MonoBehaviour
         FromLuckyShot = false;
         FromReward = false;
         hasBoughtBag = false;
+        TimedBagSlot = -1;
     }
 
     /// <summary>
@@ -138,6 +142,11 @@ public class UIOpenBagPage : MonoBehaviour
         if (items != null)
         {
             BuildCards();
+        }
+        else if (!requestSent && TimedBagSlot >= 0)
+        {
+            requestSent = true;
+            ServerConnection.Instance.OpenReadyTimedBag(TimedBagSlot);
         }
         else if (!requestSent && OwnedBags(UIShopPopup.SelectedBagCategory) > 0)
         {

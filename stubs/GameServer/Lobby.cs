@@ -21,6 +21,8 @@ namespace GameServerStandIn
         public soccer.shop_card Deal = Lobby.NewDeal();
         public Dictionary<int, int> Products = new Dictionary<int, int>();
         public long Winnings;
+        public TimedBagSlot[] TimedBags = new TimedBagSlot[4];
+        public bool UpgradeBonusPaid;
     }
 
     public sealed class QueueEntry
@@ -122,6 +124,15 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.LUCKY_SHOT_UPDATE_REQUEST:
                         LuckyShot.SendStatus(session);
                         break;
+                    case soccer.req.type_enum.START_TIMED_BAG_FOR_SLOT_REQUEST:
+                        TimedBags.Start(settings, session, request.start_timed_bag_for_slot_request_data);
+                        break;
+                    case soccer.req.type_enum.OPEN_TIMED_BAG_FOR_SLOT_REQUEST:
+                        TimedBags.OpenReady(settings, session, request.open_timed_bag_for_slot_request_data);
+                        break;
+                    case soccer.req.type_enum.OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST:
+                        TimedBags.OpenNow(settings, session, request.open_timed_bag_for_product_request_data);
+                        break;
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
                         Leaderboards.Send(session, accountsById.Values);
                         break;
@@ -184,7 +195,8 @@ namespace GameServerStandIn
             state.user_bucks = (ulong)account.Bucks;
             state.server_timestamp = Now();
             state.secs_until_next_free_bonus_spin = 3600;
-            state.rate_it_enabled = false;
+            SessionSettings(state, account);
+            state.user_timed_bags.AddRange(TimedBags.Slots(account));
             state.shop_card_data = new soccer.shop_cards { seconds_remaining = 86400f };
             state.shop_card_data.cards.Add(account.Deal);
             foreach (KeyValuePair<int, int> product in account.Products)
@@ -204,6 +216,29 @@ namespace GameServerStandIn
             time.type = soccer.req.type_enum.server_time_response;
             time.server_timestamp = Now();
             session.Send(time);
+        }
+
+        /// <summary>What the server's settings switch on for every session.</summary>
+        private void SessionSettings(soccer.session_state state, UserAccount account)
+        {
+            state.rate_it_enabled = settings.RateItEnabled;
+            state.is_client_update_available = settings.ClientUpdateAvailable;
+            if (settings.UpgradeBonus > 0 && !account.UpgradeBonusPaid)
+            {
+                account.UpgradeBonusPaid = true;
+                account.Bucks += settings.UpgradeBonus;
+                state.user_bucks = (ulong)account.Bucks;
+                state.upgrade_bonus = new soccer.user_info_update { type = soccer.user_info_update.type_enum.CURRENCY_TYPE_HARD, delta_amount = settings.UpgradeBonus };
+            }
+            foreach (KeyValuePair<string, string> test in settings.AbTests)
+            {
+                state.user_abtests.Add(new soccer.ab_test_info { name = test.Key, group = test.Value });
+            }
+            if (settings.VideoAds || settings.Interstitials)
+            {
+                state.video_ads_status = new soccer.video_ads { video_ads_enabled = settings.VideoAds, interstitials_enabled = settings.Interstitials };
+            }
+            state.daily_bonus_quantity = settings.DailyBonus;
         }
 
         private void SendUserInfo(ClientSession session, string userId)
@@ -295,6 +330,10 @@ namespace GameServerStandIn
                 return;
             }
             soccer.bot_match_reward reward = new soccer.bot_match_reward();
+            if (data.player_wins > 0 && !data.quit_requested)
+            {
+                reward.timed_bag_info = TimedBags.Award(settings, session.User, data.tier_id);
+            }
             long coins = data.player_wins > 0 && !data.quit_requested ? data.pot : 0;
             int fee;
             settings.TierFees.TryGetValue(data.tier_id, out fee);

@@ -222,6 +222,10 @@ namespace GameServerStandIn
                 soccer.game_ended ended = new soccer.game_ended();
                 ended.type = soccer.game_ended.type_enum.ENDED;
                 ended.opponent_points = scores[1 - i];
+                if (scores[i] > scores[1 - i])
+                {
+                    ended.timed_bag_info = TimedBags.Award(lobby.Settings, players[i].User, requests[i] != null ? requests[i].tier_id : 0);
+                }
                 soccer.req message = new soccer.req();
                 message.type = soccer.req.type_enum.game_ended;
                 message.game_ended_data = ended;

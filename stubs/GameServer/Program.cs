@@ -65,6 +65,23 @@ namespace GameServerStandIn
             { "premium", new BagOffer { Price = 50, Currency = "cash", Cards = 6, CardId = 6006 } },
         };
 
+        /// <summary>The timed bags by id, as the configuration's timed bags list them: the lowest tier whose won matches
+        /// give one, its unlock time, the bucks per started span of time to open it early, and what it holds.</summary>
+        public Dictionary<int, TimedBagOffer> TimedBags = new Dictionary<int, TimedBagOffer>
+        {
+            { 1, new TimedBagOffer { TierId = 1, Seconds = 3600, PricePerTime = 1, TimePerPrice = 600, Cards = 3, CardId = 6000, CoinsMin = 50, CoinsMax = 100 } },
+        };
+
+        /// <summary>The session's switches: the rate prompt, an update of the client to invite to (and the bucks given
+        /// for it), the A/B test groups (test name to group), video ads and interstitials, and the daily bonus.</summary>
+        public bool RateItEnabled;
+        public bool ClientUpdateAvailable;
+        public int UpgradeBonus;
+        public Dictionary<string, string> AbTests = new Dictionary<string, string>();
+        public bool VideoAds;
+        public bool Interstitials;
+        public long DailyBonus;
+
         public sealed class PricedProduct
         {
             public int[] Prices;
@@ -78,6 +95,19 @@ namespace GameServerStandIn
             public string Currency;
             public int Cards;
             public int CardId;
+        }
+
+        /// <summary>A timed bag's tier, unlock time, early opening price and contents.</summary>
+        public sealed class TimedBagOffer
+        {
+            public int TierId;
+            public int Seconds;
+            public int PricePerTime;
+            public int TimePerPrice;
+            public int Cards;
+            public int CardId;
+            public int CoinsMin;
+            public int CoinsMax;
         }
 
         public static ServerSettings Parse(string[] args)
@@ -114,6 +144,33 @@ namespace GameServerStandIn
                         break;
                     case "--certificate":
                         settings.CertificatePath = value;
+                        break;
+                    case "--timed-bag-seconds":
+                        foreach (TimedBagOffer bag in settings.TimedBags.Values)
+                        {
+                            bag.Seconds = int.Parse(value);
+                        }
+                        break;
+                    case "--rate-it":
+                        settings.RateItEnabled = bool.Parse(value);
+                        break;
+                    case "--client-update":
+                        settings.ClientUpdateAvailable = bool.Parse(value);
+                        break;
+                    case "--upgrade-bonus":
+                        settings.UpgradeBonus = int.Parse(value);
+                        break;
+                    case "--abtest":
+                        settings.AbTests[value.Split('=')[0]] = value.Substring(value.IndexOf('=') + 1);
+                        break;
+                    case "--video-ads":
+                        settings.VideoAds = bool.Parse(value);
+                        break;
+                    case "--interstitials":
+                        settings.Interstitials = bool.Parse(value);
+                        break;
+                    case "--daily-bonus":
+                        settings.DailyBonus = long.Parse(value);
                         break;
                     default:
                         throw new ArgumentException("unknown option " + args[i]);

@@ -5,5 +5,7 @@ namespace soccer
     [ProtoContract]
     public class open_timed_bag_for_product_request
     {
+        [ProtoMember(1)]
+        public int slot_id;
     }
 }

@@ -108,7 +108,10 @@ namespace soccer
             MINIGAME_RESULT_REQUEST,
             LUCKY_SHOT_UPDATE_REQUEST,
             BUNDLES_STATUS_REQUEST,
-            BAG_REQUEST
+            BAG_REQUEST,
+            START_TIMED_BAG_FOR_SLOT_REQUEST,
+            OPEN_TIMED_BAG_FOR_SLOT_REQUEST,
+            OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST
         }
 
         [ProtoMember(1)]
@@ -362,5 +365,14 @@ namespace soccer
 
         [ProtoMember(207)]
         public bag_request bag_request_data;
+
+        [ProtoMember(1801)]
+        public start_timed_bag_for_slot_request start_timed_bag_for_slot_request_data;
+
+        [ProtoMember(1802)]
+        public open_timed_bag_for_slot_request open_timed_bag_for_slot_request_data;
+
+        [ProtoMember(1803)]
+        public open_timed_bag_for_product_request open_timed_bag_for_product_request_data;
     }
 }
