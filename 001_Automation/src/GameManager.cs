@@ -283,6 +283,11 @@ public class GameManager : Manager<GameManager>
         isInSpecialEventMode = true;
         GameplayTypeForOffgame = targetRace ? GameplayTypes.TargetRace : GameplayTypes.Penaltykick;
         TierData tier = CurrentTierData;
+        // Free kicks are tier 4's, as the main page plays them; a race stays in the race tier last played.
+        if (tier == null || tier.gameplayType != GameplayTypeForOffgame)
+        {
+            ConfigurationManager.Instance.tiersData.TryGetValue(targetRace ? 1 : 4, out tier);
+        }
         if (tier != null)
         {
             StartGameplay(tier, tier.id);

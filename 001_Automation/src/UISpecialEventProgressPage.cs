@@ -114,6 +114,17 @@ public class UISpecialEventProgressPage : MonoBehaviour
         }
     }
 
+    /// <summary>The run's next match: free kicks or a shooting race.</summary>
+    public void Signal_OnPlayRelease(bool targetRace)
+    {
+        if (!UIRoot.IsInputValid || !UIRoot.InputsEnabled || activeEvent == null || !activeEvent.IsPlaying())
+        {
+            return;
+        }
+        GameAudioManager.Instance.PlaySound("click");
+        GameManager.Instance.StartSpecialEventGame(targetRace);
+    }
+
     public virtual void OnPopupClosed()
     {
         UIRoot.InputsEnabled = true;

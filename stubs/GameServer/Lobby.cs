@@ -23,6 +23,8 @@ namespace GameServerStandIn
         public long Winnings;
         public TimedBagSlot[] TimedBags = new TimedBagSlot[4];
         public bool UpgradeBonusPaid;
+        public string Country;
+        public EventProgress Event;
     }
 
     public sealed class QueueEntry
@@ -133,6 +135,18 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST:
                         TimedBags.OpenNow(settings, session, request.open_timed_bag_for_product_request_data);
                         break;
+                    case soccer.req.type_enum.SPECIAL_EVENT_STATUS_REQUEST:
+                        SpecialEvents.SendStatus(settings, session);
+                        break;
+                    case soccer.req.type_enum.SEASONAL_ENTRY_REQUEST:
+                        SpecialEvents.Enter(settings, session);
+                        break;
+                    case soccer.req.type_enum.SEASONAL_WINNER_REQUEST:
+                        SpecialEvents.Award(settings, session);
+                        break;
+                    case soccer.req.type_enum.SEASONAL_LEADERBOARD_REQUEST:
+                        SpecialEvents.Leaderboard(settings, session, accountsById.Values);
+                        break;
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
                         Leaderboards.Send(session, accountsById.Values);
                         break;
@@ -177,6 +191,7 @@ namespace GameServerStandIn
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
                 account.Products = new Dictionary<int, int>(settings.StartingProducts);
+                account.Country = settings.Country;
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -197,6 +212,12 @@ namespace GameServerStandIn
             state.secs_until_next_free_bonus_spin = 3600;
             SessionSettings(state, account);
             state.user_timed_bags.AddRange(TimedBags.Slots(account));
+            state.country_code = account.Country;
+            soccer.cup_event_status_data eventStatus = SpecialEvents.Status(settings, account);
+            if (eventStatus != null)
+            {
+                state.cup_event_status_list.Add(new soccer.cup_event_wrapped_data { cup_event_type = "current", cup_event_status = eventStatus });
+            }
             state.shop_card_data = new soccer.shop_cards { seconds_remaining = 86400f };
             state.shop_card_data.cards.Add(account.Deal);
             foreach (KeyValuePair<int, int> product in account.Products)
@@ -334,9 +355,13 @@ namespace GameServerStandIn
             {
                 reward.timed_bag_info = TimedBags.Award(settings, session.User, data.tier_id);
             }
-            long coins = data.player_wins > 0 && !data.quit_requested ? data.pot : 0;
-            int fee;
-            settings.TierFees.TryGetValue(data.tier_id, out fee);
+            bool eventMatch = SpecialEvents.MatchEnded(settings, session, data.career_stage, data.player_wins > 0 && !data.quit_requested);
+            long coins = data.player_wins > 0 && !data.quit_requested && !eventMatch ? data.pot : 0;
+            int fee = 0;
+            if (!eventMatch)
+            {
+                settings.TierFees.TryGetValue(data.tier_id, out fee);
+            }
             session.User.Coins += coins - fee;
             session.User.Winnings += coins;
             session.User.Xp += data.player_points;

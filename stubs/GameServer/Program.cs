@@ -82,6 +82,19 @@ namespace GameServerStandIn
         public bool Interstitials;
         public long DailyBonus;
 
+        /// <summary>The cup event under way (0: none), as the configuration's cup events list them (2 is the weekly
+        /// competition), open for entries for EventSeconds from the server's start, its results shown EventResultsSeconds
+        /// more; the players' country.</summary>
+        public int CurrentEvent;
+        public int EventSeconds = 7 * 24 * 3600;
+        public int EventResultsSeconds = 24 * 3600;
+        public string Country = "US";
+        public Dictionary<int, CupEvent> Events = new Dictionary<int, CupEvent>
+        {
+            { 1, new CupEvent { Id = 1, Lives = 3, Fee = 100, Stages = new[] { 1, 2, 3 }, Prizes = new Dictionary<int, int> { { 2, 150 }, { 3, 500 } } } },
+            { 2, new CupEvent { Id = 2, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
+        };
+
         public sealed class PricedProduct
         {
             public int[] Prices;
@@ -108,6 +121,16 @@ namespace GameServerStandIn
             public int CardId;
             public int CoinsMin;
             public int CoinsMax;
+        }
+
+        /// <summary>A cup event's lives, entry fee, stages in order and the coins of the stages that give a prize.</summary>
+        public sealed class CupEvent
+        {
+            public int Id;
+            public int Lives;
+            public int Fee;
+            public int[] Stages;
+            public Dictionary<int, int> Prizes;
         }
 
         public static ServerSettings Parse(string[] args)
@@ -168,6 +191,12 @@ namespace GameServerStandIn
                         break;
                     case "--interstitials":
                         settings.Interstitials = bool.Parse(value);
+                        break;
+                    case "--event":
+                        settings.CurrentEvent = int.Parse(value);
+                        break;
+                    case "--event-seconds":
+                        settings.EventSeconds = int.Parse(value);
                         break;
                     case "--daily-bonus":
                         settings.DailyBonus = long.Parse(value);

@@ -1,57 +1,16 @@
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The special event, tiers, profile and debug screens, through their own button handlers.</summary>
 public partial class FeatureScreenTests
 {
-    /// <summary>The server's status of a configured event: under way, in its last chance once entries close, or
-    /// ended for the screens.</summary>
-    static soccer.cup_event_status_data EventStatus(bool playing = false, int stage = 1, int lives = 3, bool lastChance = false, int previousStage = 1, int eventId = 1, bool ended = false)
-    {
-        return new soccer.cup_event_status_data
-        {
-            current_chapter_id = eventId,
-            is_playing = playing,
-            current_stage_id = stage,
-            previous_stage_id = previousStage,
-            lives = lives,
-            secs_to_end = lastChance || ended ? 0 : 3600,
-            secs_to_end_session = 7200,
-            secs_to_ui_end = ended ? 0 : 7200,
-        };
-    }
-
     void ShowMainPage()
     {
         UIRoot.InputsEnabled = true;
         UIRoot.lastInputTime = -1f;
         UIManager.Instance.GoToPage("MainPage");
         EngineLoop.Run(5);
-    }
-
-    [Fact]
-    public void TheEventsBadgeAndProgressPageFollowTheEventsState()
-    {
-        ShowMainPage();
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus());
-        var badge = root.MainPage.spEventBadge;
-        Assert.True(badge.gameObject.activeInHierarchy);
-        Assert.Equal("special_event_ends_in", badge.dueDateLabel.localizationId);
-        badge.Signal_OnEventTap();
-        Assert.Equal("SpecialEventEnterPopup", UIManager.Instance.FrontPopup.name);
-
-        UIManager.Instance.PopPopup();
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus(playing: true, stage: 2, lives: 2));
-        badge.Signal_OnEventTap(true);
-        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
-        var progress = UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>();
-        Assert.Equal(2, progress.specialEventProgressPanel.ShownStagePosition);
-        Assert.Equal(2, progress.specialEventProgressPanel.ShownLives);
-        Assert.Equal("special_event_ends_in", progress.endLabel.localizationId);
-
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus(playing: true, stage: 2, lives: 2, lastChance: true));
-        Assert.Equal("pom_lastchance", progress.endLabel.localizationId);
-        Assert.Equal("pom_lastchance", badge.dueDateLabel.localizationId);
     }
 
     /// <summary>The events' look and cup loaded from their packages, on the main page.</summary>
@@ -67,21 +26,70 @@ public partial class FeatureScreenTests
         return events;
     }
 
-    /// <summary>The player in the event, just past stage 2.</summary>
+    /// <summary>Logged in while the server runs a cup event (2: the weekly competition), entered from its badge's
+    /// popup for its fee, on the event's progress page.</summary>
+    SpecialEventsManager EnteredEvent(int eventId)
+    {
+        LogIn(new ServerSettings { CurrentEvent = eventId });
+        var events = EventsLoaded();
+        UIRoot.lastInputTime = -1f;
+        var badge = root.MainPage.spEventBadge;
+        Assert.True(badge.gameObject.activeInHierarchy);
+        Assert.Equal("special_event_ends_in", badge.dueDateLabel.localizationId);
+        badge.Signal_OnEventTap();
+        Assert.Equal("SpecialEventEnterPopup", UIManager.Instance.FrontPopup.name);
+        UIRoot.lastInputTime = -1f;
+        UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnEnterRelease();
+        var page = eventId == 2 ? "WCProgressPage" : "SpecialEventProgressPage";
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == page), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal(900UL, PlayerData.Instance.userData.softCurrency.Value);
+        return events;
+    }
+
+    /// <summary>The run's next match from the progress page (where the reward page leads back), ended with its result.</summary>
+    SpecialEventsManager PlayEventMatch(SpecialEventsManager events, bool won)
+    {
+        var stage = events.GetActiveEvent().currentProgress.currentStageId;
+        var lives = events.GetActiveEvent().currentProgress.lifesRemaining;
+        UIManager.Instance.GoToPage(Manager<CustomViewManager>.Get().GetSpecialEventProgressPageName(events.GetActiveEvent().thisEvent.customEventTag));
+        UIRoot.InputsEnabled = true;
+        UIRoot.lastInputTime = -1f;
+        UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
+        Assert.Equal("MatchMakingPage", UIManager.Instance.ActivePageName);
+        ServerConnection.Instance.SendBotMatchEnded(won ? 1 : 0, won ? 3 : 1, won ? 1 : 3, 0, 0, false);
+        Assert.True(Wait(() => events.GetActiveEvent().currentProgress.currentStageId != stage || events.GetActiveEvent().currentProgress.lifesRemaining != lives));
+        return events;
+    }
+
+    [Fact]
+    public void AnEventIsEnteredFromItsBadgeAndALostMatchCostsALife()
+    {
+        var events = EnteredEvent(1);
+        var progress = UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>();
+        Assert.Equal(1, progress.specialEventProgressPanel.ShownStagePosition);
+        Assert.Equal(3, progress.specialEventProgressPanel.ShownLives);
+        Assert.Equal("special_event_ends_in", progress.endLabel.localizationId);
+
+        PlayEventMatch(events, false);
+        Assert.Equal(2, events.GetActiveEvent().currentProgress.lifesRemaining);
+        Assert.Equal(1, events.GetActiveEvent().currentProgress.currentStageId);
+        Assert.True(events.GetActiveEvent().IsPlaying());
+    }
+
+    /// <summary>The player in the event, just past stage 2 with its prize paid.</summary>
     SpecialEventsManager EventPlayedToStage3()
     {
-        var events = EventsLoaded();
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus(playing: true, stage: 3, previousStage: 2));
-        return events;
+        return PlayEventMatch(PlayEventMatch(EnteredEvent(1), true), true);
     }
 
     [Fact]
     public void TheCollectPopupShowsTheStagesCupAndPrizeThenOpensTheCupReward()
     {
         var events = EventPlayedToStage3();
-        ServerConnection.Instance.OnSpecialEventReward(new soccer.bag_response());
+        Assert.True(Wait(() => events.GetActiveEvent().GetLastCupReward() != null));
+        Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
 
-        UISpecialEventCupCollectPopup.stageDescription = events.GetActiveEvent().thisEvent.GetStageById(2);
+        UISpecialEventCupCollectPopup.stageDescription = events.GetActiveEvent().thisEvent.GetStageById(events.GetActiveEvent().previousProgress.currentStageId);
         UIManager.Instance.PushPopup("SpecialEventCupCollectPopup");
         var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>();
         Assert.True(popup.rootWithCupGO.activeSelf);
@@ -98,6 +106,7 @@ public partial class FeatureScreenTests
     public void TheInfoPopupListsThePrizesFromTheCurrentStageOn()
     {
         EventPlayedToStage3();
+        UIManager.Instance.GoToPage("MainPage");
         var popup = root.transform.Find("SpecialEventCupInfoPopup").GetComponent<UISpecialEventCupInfoPopup>();
         popup.prizesPool.Add(Prefab<SpecialEventCupPrizeInfo>("Prize1"));
         popup.prizesPool.Add(Prefab<SpecialEventCupPrizeInfo>("Prize2"));
@@ -113,48 +122,31 @@ public partial class FeatureScreenTests
         Assert.Null(UIManager.Instance.FrontPopup);
     }
 
+    /// <summary>The weekly competition: its progress page counts the points of the passed stages; at its end the
+    /// results wait, then the award of the player's points is paid once.</summary>
     [Fact]
-    public void TheCompetitionsProgressPageCountsThePlayersPointsUntilItEndsIntoTheResultsWait()
+    public void TheCompetitionCountsThePlayersPointsAndPaysThemAsItsAwardOnce()
     {
-        SessionAtLevel(2);
-        var events = EventsLoaded();
-        var competition = EventStatus(stage: 12, previousStage: 11, eventId: 2);
-        ServerConnection.Instance.OnSpecialEventUpdate(competition);
-        var wcl = Manager<WclManager>.Get();
-        wcl.userData.winnings = 120;
-        UISpecialEventEnterPopup.ShouldShowProgressPage = true;
-        competition.is_playing = true;
-        ServerConnection.Instance.OnSpecialEventUpdate(competition);
-
-        Assert.Equal("WCProgressPage", UIManager.Instance.ActivePageName);
+        var events = EnteredEvent(2);
         var points = UIManager.Instance.ActivePage.transform.Find("pointCount").GetComponent<AnimatedTextUpdater>();
-        Assert.Equal(120, points.ShownValue);
-        wcl.OnPlayerHasWonRewards(events.GetActiveEvent().GetRewards(2));
+        PlayEventMatch(PlayEventMatch(events, true), true);
+        UIManager.Instance.GoToPage("WCProgressPage");
+        Manager<WclManager>.Get().OnPlayerHasWonRewards(events.GetActiveEvent().GetRewards(2));
         EngineLoop.Run(60);
-        Assert.Equal(270, points.ShownValue);
+        Assert.Equal(150, points.ShownValue);
 
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus(playing: true, stage: 12, eventId: 2, ended: true));
-        Assert.Equal("WCBufferRewardPage", UIManager.Instance.ActivePageName);
-        Assert.Equal("270", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
-    }
+        server.Lobby.Settings.EventSeconds = 0;
+        ServerConnection.Instance.SpecialEventStatusRequest();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCBufferRewardPage"), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
 
-    [Fact]
-    public void AnEventsEndAwardIsPaidIntoTheWalletOnce()
-    {
-        ShowMainPage();
-        ServerConnection.Instance.OnSpecialEventUpdate(EventStatus());
-        root.OnSpecialEventEndReward();
-        Assert.Equal("WCEndRewardPage", UIManager.Instance.ActivePageName);
+        UIWCEndRewardPage.SendServerRequest = true;
+        UIManager.Instance.GoToPage("WCEndRewardPage");
         var page = UIManager.Instance.ActivePage.GetComponent<UIWCEndRewardPage>();
-        ServerConnection.Instance.SpecialEventAwardResponse(new soccer.seasonal_leaderboard_result
-        {
-            award = new soccer.leaderboard_award { type = soccer.leaderboard_award.result_type.SOFT_CURRENCY, amount = 300 },
-        });
-
+        Assert.True(Wait(() => page.ShowCollect));
         page.Signal_OnCollectRelease();
         page.Signal_OnCollectRelease();
-
-        Assert.Equal(300UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(1350UL, PlayerData.Instance.userData.softCurrency.Value);
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
 

@@ -1,0 +1,196 @@
+// Stands in for the game server's special (cup) events and the weekly competition: the status of the event under
+// way, its entry fee, each event match's progress and lives, the prize of a passed stage, the competition's
+// leaderboard of the players' countries and its award at the end.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServerStandIn
+{
+    /// <summary>An account's run in an event: the stage it stands on, the stage before it, its lives left.</summary>
+    public sealed class EventProgress
+    {
+        public int EventId;
+        public bool Playing;
+        public int Stage;
+        public int PreviousStage;
+        public int Lives;
+        public int Attempts;
+        public int StartLevel;
+        public int Points;
+        public bool Awarded;
+    }
+
+    public static class SpecialEvents
+    {
+        private static readonly DateTime started = DateTime.UtcNow;
+
+        /// <summary>The event under way, as the session and the status updates carry it; null with none.</summary>
+        public static soccer.cup_event_status_data Status(ServerSettings settings, UserAccount account)
+        {
+            ServerSettings.CupEvent cup;
+            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup))
+            {
+                return null;
+            }
+            EventProgress progress = Progress(settings, account);
+            long left = Math.Max(0, (long)(started.AddSeconds(settings.EventSeconds) - DateTime.UtcNow).TotalSeconds);
+            soccer.cup_event_status_data status = new soccer.cup_event_status_data
+            {
+                current_chapter_id = cup.Id,
+                is_playing = progress.Playing,
+                current_stage_id = cup.Stages[progress.Stage],
+                previous_stage_id = cup.Stages[progress.PreviousStage],
+                max_stage_id = cup.Stages[cup.Stages.Length - 1],
+                lives = progress.Lives,
+                attempt_count = progress.Attempts,
+                start_level = progress.StartLevel,
+                custom_fee = cup.Fee,
+                secs_to_end = left,
+                secs_to_ui_end = left,
+                secs_to_end_session = left + settings.EventResultsSeconds,
+            };
+            return status;
+        }
+
+        private static EventProgress Progress(ServerSettings settings, UserAccount account)
+        {
+            if (account.Event == null || account.Event.EventId != settings.CurrentEvent)
+            {
+                account.Event = new EventProgress { EventId = settings.CurrentEvent, Lives = settings.Events[settings.CurrentEvent].Lives };
+            }
+            return account.Event;
+        }
+
+        public static void SendStatus(ServerSettings settings, ClientSession session)
+        {
+            soccer.req update = new soccer.req();
+            update.type = soccer.req.type_enum.cup_event_status_update;
+            update.cup_event_status_update_data = Status(settings, session.User);
+            session.Send(update);
+        }
+
+        /// <summary>Entering takes the event's fee and starts a run from its first stage with all its lives; refused
+        /// while the wallet is short, the event is closed or a run is under way.</summary>
+        public static void Enter(ServerSettings settings, ClientSession session)
+        {
+            UserAccount account = session.User;
+            soccer.cup_event_status_data status = Status(settings, account);
+            if (status == null)
+            {
+                return;
+            }
+            ServerSettings.CupEvent cup = settings.Events[settings.CurrentEvent];
+            EventProgress progress = Progress(settings, account);
+            if (!progress.Playing && status.secs_to_end > 0 && account.Coins >= cup.Fee)
+            {
+                account.Coins -= cup.Fee;
+                Wallet(session, -cup.Fee);
+                progress.Playing = true;
+                progress.Stage = progress.PreviousStage = 0;
+                progress.Lives = cup.Lives;
+                progress.Attempts++;
+                progress.StartLevel = account.Level;
+            }
+            SendStatus(settings, session);
+        }
+
+        /// <summary>A match of the run (played at its stage): won, the run moves on a stage and the passed stage's
+        /// prize is paid (a cup's stage ends the run at the last one); lost, a life goes, and the run ends with the
+        /// last. True when the match was the event's.</summary>
+        public static bool MatchEnded(ServerSettings settings, ClientSession session, int stageId, bool won)
+        {
+            UserAccount account = session.User;
+            ServerSettings.CupEvent cup;
+            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup) || account.Event == null || !account.Event.Playing
+                || account.Event.EventId != cup.Id || cup.Stages[account.Event.Stage] != stageId)
+            {
+                return false;
+            }
+            EventProgress progress = account.Event;
+            progress.PreviousStage = progress.Stage;
+            int prize = 0;
+            if (won)
+            {
+                cup.Prizes.TryGetValue(stageId, out prize);
+                progress.Stage = Math.Min(progress.Stage + 1, cup.Stages.Length - 1);
+                progress.Playing = progress.Stage != progress.PreviousStage;
+            }
+            else if (--progress.Lives <= 0)
+            {
+                progress.Playing = false;
+            }
+            SendStatus(settings, session);
+            if (prize > 0)
+            {
+                account.Coins += prize;
+                progress.Points += prize;
+                Wallet(session, prize);
+                soccer.req reward = new soccer.req();
+                reward.type = soccer.req.type_enum.bag_for_seasonal_leaderboard_award;
+                reward.bag_response_data = new soccer.bag_response();
+                reward.bag_response_data.items_won.Add(new soccer.item_won { items_id = 8000, quantity = prize });
+                session.Send(reward);
+            }
+            return true;
+        }
+
+        /// <summary>The competition's award once it has ended: the points the player won in it, paid once.</summary>
+        public static void Award(ServerSettings settings, ClientSession session)
+        {
+            UserAccount account = session.User;
+            soccer.cup_event_status_data status = Status(settings, account);
+            if (status == null || status.secs_to_end > 0 || account.Event.Awarded)
+            {
+                return;
+            }
+            account.Event.Awarded = true;
+            account.Coins += account.Event.Points;
+            Wallet(session, account.Event.Points);
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.seasonal_leaderboard_result;
+            response.seasonal_leaderboard_result_data = new soccer.seasonal_leaderboard_result
+            {
+                award = new soccer.leaderboard_award { type = soccer.leaderboard_award.result_type.SOFT_CURRENCY, amount = account.Event.Points },
+            };
+            session.Send(response);
+        }
+
+        /// <summary>The players' countries ranked by the points their players won in the event under way.</summary>
+        public static void Leaderboard(ServerSettings settings, ClientSession session, IEnumerable<UserAccount> accounts)
+        {
+            List<soccer.leaderboard_country_entry> countries = accounts
+                .Where(a => a.Event != null && a.Event.EventId == settings.CurrentEvent)
+                .GroupBy(a => a.Country ?? "")
+                .Select(g => new soccer.leaderboard_country_entry { country_code = g.Key, winnings = g.Sum(a => a.Event.Points) })
+                .OrderByDescending(c => c.winnings)
+                .ToList();
+            for (int i = 0; i < countries.Count; i++)
+            {
+                countries[i].rank = (uint)(i + 1);
+            }
+            soccer.seasonal_leaderboard_response leaderboard = new soccer.seasonal_leaderboard_response();
+            leaderboard.country_leaderboard.AddRange(countries);
+            leaderboard.user_leaderboard = countries.Find(c => c.country_code == (session.User.Country ?? ""));
+            soccer.req response = new soccer.req();
+            response.type = soccer.req.type_enum.seasonal_leaderboard_response;
+            response.seasonal_leaderboard_response_data = leaderboard;
+            session.Send(response);
+        }
+
+        private static void Wallet(ClientSession session, int delta)
+        {
+            soccer.req wallet = new soccer.req();
+            wallet.type = soccer.req.type_enum.user_info_update;
+            wallet.user_info_update_data.Add(new soccer.user_info_update
+            {
+                type = soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
+                id = "8000",
+                product_id = 8000,
+                delta_amount = delta,
+                final_amount = (int)session.User.Coins,
+            });
+            session.Send(wallet);
+        }
+    }
+}
