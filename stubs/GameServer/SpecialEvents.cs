@@ -91,6 +91,7 @@ namespace GameServerStandIn
                 progress.Lives = cup.Lives;
                 progress.Attempts++;
                 progress.StartLevel = account.Level;
+                Console.WriteLine("GameServer: " + account.DisplayName + " entered event " + cup.Id + " for " + cup.Fee + " coins");
             }
             SendStatus(settings, session);
         }
@@ -120,6 +121,7 @@ namespace GameServerStandIn
             {
                 progress.Playing = false;
             }
+            Console.WriteLine("GameServer: " + account.DisplayName + " " + (won ? "won" : "lost") + " the match of stage " + stageId + " of event " + cup.Id + ": stage " + cup.Stages[progress.Stage] + ", " + progress.Lives + " lives" + (prize > 0 ? ", prize " + prize : ""));
             SendStatus(settings, session);
             if (prize > 0)
             {

@@ -64,6 +64,7 @@ namespace GameServerStandIn
             }
             account.TimedBags[slot] = new TimedBagSlot { BagId = bagId };
             info.new_user_timed_bag = Slot(account, slot);
+            Console.WriteLine("GameServer: " + account.DisplayName + " won timed bag " + bagId + " into slot " + slot);
             return info;
         }
 
@@ -143,6 +144,7 @@ namespace GameServerStandIn
             UserAccount account = session.User;
             ServerSettings.TimedBagOffer offer = settings.TimedBags[account.TimedBags[slot].BagId];
             account.TimedBags[slot] = null;
+            Console.WriteLine("GameServer: " + account.DisplayName + " opened the timed bag of slot " + slot);
             int coins = random.Next(offer.CoinsMin, offer.CoinsMax + 1);
             account.Coins += coins;
             Wallet(session, false, coins);
