@@ -62,7 +62,7 @@ public partial class FeatureScreenTests
     }
 
     [Fact]
-    public void AnEventIsEnteredFromItsBadgeAndALostMatchCostsALife()
+    public void AnEventIsEnteredFromItsBadgeAndEachLostMatchCostsALifeUntilTheRunEnds()
     {
         var events = EnteredEvent(1);
         var progress = UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>();
@@ -71,9 +71,13 @@ public partial class FeatureScreenTests
         Assert.Equal("special_event_ends_in", progress.endLabel.localizationId);
 
         PlayEventMatch(events, false);
-        Assert.Equal(2, events.GetActiveEvent().currentProgress.lifesRemaining);
         Assert.Equal(1, events.GetActiveEvent().currentProgress.currentStageId);
         Assert.True(events.GetActiveEvent().IsPlaying());
+        UIManager.Instance.GoToPage("SpecialEventProgressPage");
+        Assert.Equal(2, progress.specialEventProgressPanel.ShownLives);
+
+        PlayEventMatch(PlayEventMatch(events, false), false);
+        Assert.False(events.GetActiveEvent().IsPlaying());
     }
 
     /// <summary>The player in the event, just past stage 2 with its prize paid.</summary>
