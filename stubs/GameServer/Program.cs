@@ -77,6 +77,35 @@ namespace GameServerStandIn
         /// quantity id, as the configuration's balls list them.</summary>
         public int DealBallId = 5006;
         public int DealCardId = 6006;
+        /// <summary>The timed bags by id, as the configuration's timed bags list them: the lowest tier whose won matches
+        /// give one, its unlock time, the bucks per started span of time to open it early, and what it holds.</summary>
+        public Dictionary<int, TimedBagOffer> TimedBags = new Dictionary<int, TimedBagOffer>
+        {
+            { 1, new TimedBagOffer { TierId = 1, Seconds = 3600, PricePerTime = 1, TimePerPrice = 600, Cards = 3, CardId = 6000, CoinsMin = 50, CoinsMax = 100 } },
+        };
+
+        /// <summary>The session's switches: the rate prompt, an update of the client to invite to (and the bucks given
+        /// for it), the A/B test groups (test name to group), video ads and interstitials, and the daily bonus.</summary>
+        public bool RateItEnabled;
+        public bool ClientUpdateAvailable;
+        public int UpgradeBonus;
+        public Dictionary<string, string> AbTests = new Dictionary<string, string>();
+        public bool VideoAds;
+        public bool Interstitials;
+        public long DailyBonus;
+
+        /// <summary>The cup event under way (0: none), as the configuration's cup events list them (2 is the weekly
+        /// competition), open for entries for EventSeconds from the server's start, its results shown EventResultsSeconds
+        /// more; the players' country.</summary>
+        public int CurrentEvent;
+        public int EventSeconds = 7 * 24 * 3600;
+        public int EventResultsSeconds = 24 * 3600;
+        public string Country = "US";
+        public Dictionary<int, CupEvent> Events = new Dictionary<int, CupEvent>
+        {
+            { 1, new CupEvent { Id = 1, Lives = 3, Fee = 100, Stages = new[] { 1, 2, 3 }, Prizes = new Dictionary<int, int> { { 2, 150 }, { 3, 500 } } } },
+            { 2, new CupEvent { Id = 2, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
+        };
 
         public sealed class PricedProduct
         {
@@ -91,6 +120,29 @@ namespace GameServerStandIn
             public string Currency;
             public int Cards;
             public int CardId;
+        }
+
+        /// <summary>A timed bag's tier, unlock time, early opening price and contents.</summary>
+        public sealed class TimedBagOffer
+        {
+            public int TierId;
+            public int Seconds;
+            public int PricePerTime;
+            public int TimePerPrice;
+            public int Cards;
+            public int CardId;
+            public int CoinsMin;
+            public int CoinsMax;
+        }
+
+        /// <summary>A cup event's lives, entry fee, stages in order and the coins of the stages that give a prize.</summary>
+        public sealed class CupEvent
+        {
+            public int Id;
+            public int Lives;
+            public int Fee;
+            public int[] Stages;
+            public Dictionary<int, int> Prizes;
         }
 
         public static ServerSettings Parse(string[] args)
@@ -127,6 +179,39 @@ namespace GameServerStandIn
                         break;
                     case "--certificate":
                         settings.CertificatePath = value;
+                        break;
+                    case "--timed-bag-seconds":
+                        foreach (TimedBagOffer bag in settings.TimedBags.Values)
+                        {
+                            bag.Seconds = int.Parse(value);
+                        }
+                        break;
+                    case "--rate-it":
+                        settings.RateItEnabled = bool.Parse(value);
+                        break;
+                    case "--client-update":
+                        settings.ClientUpdateAvailable = bool.Parse(value);
+                        break;
+                    case "--upgrade-bonus":
+                        settings.UpgradeBonus = int.Parse(value);
+                        break;
+                    case "--abtest":
+                        settings.AbTests[value.Split('=')[0]] = value.Substring(value.IndexOf('=') + 1);
+                        break;
+                    case "--video-ads":
+                        settings.VideoAds = bool.Parse(value);
+                        break;
+                    case "--interstitials":
+                        settings.Interstitials = bool.Parse(value);
+                        break;
+                    case "--event":
+                        settings.CurrentEvent = int.Parse(value);
+                        break;
+                    case "--event-seconds":
+                        settings.EventSeconds = int.Parse(value);
+                        break;
+                    case "--daily-bonus":
+                        settings.DailyBonus = long.Parse(value);
                         break;
                     default:
                         throw new ArgumentException("unknown option " + args[i]);
