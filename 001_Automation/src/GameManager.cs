@@ -133,7 +133,7 @@ public class GameManager : Manager<GameManager>
 
     public bool IsInPracticeGameplay
     {
-        get { return CurrentGameplay == GameplayTypes.Practice || CurrentGameplay == GameplayTypes.AlwaysSaveTiming; }
+        get { return !IsOffgame && (CurrentGameplay == GameplayTypes.Practice || CurrentGameplay == GameplayTypes.AlwaysSaveTiming); }
     }
 
     public bool IsGameplayWithTurn
@@ -250,13 +250,11 @@ public class GameManager : Manager<GameManager>
             case GameplayTypes.Penaltykick:
             case GameplayTypes.FriendlyMatch:
                 return Soccer.GameplayManager.GameType.PenaltyKicks;
-            case GameplayTypes.TargetRace:
-            case GameplayTypes.Shootout:
-                return Soccer.GameplayManager.GameType.Targets;
             case GameplayTypes.MiniGame:
                 return Soccer.GameplayManager.GameType.MiniGame;
             default:
-                return Soccer.GameplayManager.GameType.Default;
+                // Target races, shootouts, practice and the tutorial are all shot at the targets.
+                return Soccer.GameplayManager.GameType.Targets;
         }
     }
 
