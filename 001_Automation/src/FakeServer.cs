@@ -287,11 +287,12 @@ public class FakeServer : MonoBehaviour
         starting.game_metadata = new soccer.game_metadata();
         starting.game_metadata.weather_condition = weatherCondition;
         starting.game_metadata.tier_id = GameManager.Instance != null ? GameManager.Instance.CurrentTierId : 0;
-        if (request != null)
-        {
-            starting.opponent_customization = request.player_customization;
-            starting.opponent_back_writing = request.player_back_writing;
-        }
+        // The bot wears its own ball and outfit, drawn for its level as a mini game's fake opponent's are.
+        CustomizationBotConfiguration botConfiguration = Manager<CharacterCustomizationManager>.Get().FindBotConfiguration(CharacterFilterFlag.All, botData.botId);
+        starting.opponent_customization = new soccer.player_customization();
+        starting.opponent_customization.equipped_items.Add(new soccer.customization_info { slot_id = soccer.PlayerCustomizationData.DataSlot.BALL, equipped_items = Manager<BallsManager>.Get().ChooseBallForBot(botData.botId, botConfiguration, Manager<Soccer.GameplayManager>.Get().GetStateData().otherPlayerAI.skillLevel).ToString() });
+        for (int i = soccer.PlayerCustomizationData.DataSlot.STRIKER; i <= soccer.PlayerCustomizationData.DataSlot.GOALKEEPER; i++)
+            starting.opponent_customization.equipped_items.Add(new soccer.customization_info { slot_id = i, equipped_items = Manager<CharacterCustomizationManager>.Get().GenerateRandomEquipmentSetCSV(i == soccer.PlayerCustomizationData.DataSlot.STRIKER ? CharacterFilterFlag.Male : CharacterFilterFlag.Female, botData.botId, false) });
         ServerConnection.Instance.GameStartingReceived(starting);
 
         yield return new WaitForSeconds(gameStartDelay);
@@ -451,6 +452,7 @@ public class FakeServer : MonoBehaviour
             matchRunning = false;
             ServerConnection.Instance.OpponentShotOutcome(outcome, 0f);
             ServerConnection.Instance.SendBotMatchEnded(playerWin, finalPlayer, finalOpponent, finalPlayer, finalOpponent, false);
+            ServerConnection.Instance.RemovePendingMatch(ServerConnection.PendingMatch.Bot);
         });
     }
 
@@ -467,6 +469,7 @@ public class FakeServer : MonoBehaviour
         Schedule(() =>
         {
             ServerConnection.Instance.SendBotMatchEnded(0, finalPlayer, finalOpponent, finalPlayer, finalOpponent, true);
+            ServerConnection.Instance.RemovePendingMatch(ServerConnection.PendingMatch.Bot);
         });
     }
 
