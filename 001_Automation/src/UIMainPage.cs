@@ -307,6 +307,7 @@ public class UIMainPage : MonoBehaviour, FooterHandlerInterface
 		Manager<CurrencyBarManager>.Get().CurrencyBar.StopSoftCurrencyAnim();
 		Manager<CurrencyBarManager>.Get().CurrencyBar.StopHardCurrencyAnim();
 		Manager<CurrencyBarManager>.Get().CurrencyBar.SetSoftCurrencyValue(PlayerData.Instance.userData.softCurrency.Value);
+		Manager<CurrencyBarManager>.Get().CurrencyBar.SetHardCurrencyValue(PlayerData.Instance.userData.hardCurrency.Value);
 
 
 		shopButton.Setup();
