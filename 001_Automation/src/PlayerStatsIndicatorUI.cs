@@ -30,7 +30,7 @@ public class PlayerStatsIndicatorUI : MonoBehaviour
     public void UpdateSkillsValues()
     {
         List<Skill> skills = SkillsManager.Instance.GetAllSkills();
-        BallObj ballObj = Manager<BallsManager>.Get().CurrentBall;
+        BallObj ballObj = Manager<BallsManager>.Get().CurrentBall ?? Manager<BallsManager>.Get().GetBallList().Find(ball => ball.IsOwned());
         // skills is read by fixed index: 0 power, 1 accuracy, 2 curve, 3 goalkeeping; the list
         // needs at least four entries. Goalkeeping gets no ball bonus.
         UpdateSkillValueInternal(accuracy, skills[1].Level, ballObj.SkillAccuracy);
