@@ -68,7 +68,7 @@ namespace Soccer.Goalkeeper
             if (data == null || data.cameraManager == null || data.cameraManager.cam == null || data.goalCenter == null)
                 return;
             Ray ray = data.cameraManager.cam.ScreenPointToRay(screen);
-            Plane plane = new Plane(data.goalCenter.forward, data.goalCenter.position);
+            Plane plane = new Plane(data.goalCenter.forward, data.goalCenter.position + data.goalCenter.forward * data.goalkeeper.lineOffset);
             float distance;
             if (plane.Raycast(ray, out distance))
                 RequestPlunge(ray.GetPoint(distance));
