@@ -125,9 +125,7 @@ namespace Soccer
 
         public void ShowWall(WallData wallData)
         {
-            Vector3 start = Vector3.zero;
-            if (data != null && data.playerShots != null)
-                start = data.playerShots.startPosition;
+            Vector3 start = (data ?? Manager<GameplayManager>.Get().GetStateData()).playerShots.startPosition;
             int players = wallData.configuration != null && wallData.configuration.Count > 0 ? wallData.configuration.Count : defaultPlayers;
             ShowWall(start, wallData.position, players, wallData.isMoving, wallData.speed, wallData.displacement);
         }
