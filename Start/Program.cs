@@ -11,8 +11,9 @@ using UnityEngine;
 ///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
-/// running the bundled files are used. With --server the game logs in there once its configuration is ready
-/// (the preloader's login); without it no login is made. --play plays a free-kick match as a player would
+/// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
+/// login page and logs in again a player who logged in before (at --server, or 127.0.0.1:0 where nothing
+/// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock.
 /// </summary>
@@ -43,17 +44,11 @@ public static class Program
         BootScene.Build(configHost, server);
         UIManager.Instance.OnChangingPage += (sender, e) => Debug.Log("[Start] page " + e.OldPageName + " -> " + e.NewPageName);
         CustomizationDownloadsManager.Get().OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] customization downloads " + e.oldState + " -> " + e.newState + " " + (int)(CustomizationDownloadsManager.Get().GetMandatoryPercentage() * 100f) + "%");
-        var loginStarted = false;
         var framesAfterMatch = 150;
         var clock = System.Diagnostics.Stopwatch.StartNew();
         for (var frame = 0; frame < frames; frame++)
         {
             EngineLoop.Frame();
-            if (server != null && !loginStarted && ConfigurationManager.Instance.dataReady)
-            {
-                loginStarted = true;
-                LoginManager.Instance.PreloaderLogin("start");
-            }
             // The network thread runs in real time: with a server, frames keep pace with the clock.
             if (server != null) Thread.Sleep(Math.Max(1, (int)((frame + 1) * EngineLoop.FrameTime * 1000f - clock.ElapsedMilliseconds)));
             if (play) DevicePlayer.Act();
@@ -81,14 +76,14 @@ public static class Program
     }
 }
 
-/// <summary>With --play, acts as the player on the device would: presses Free kicks (with --play-race, Play) on
+/// <summary>With --play, acts as the player on the device would: presses Guest on the login page, Free kicks (with --play-race, Play) on
 /// the main page, picks the tier card shown, and in the match swipes the ball from its screen point on each of the player's
 /// shooting turns; the game answers with its goalkeeper and plays the opponent's kicks. Each turn's result
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
     public static bool Race;
-    static bool playPressed, tierPressed, resultLogged, backPressed;
+    static bool guestPressed, playPressed, tierPressed, resultLogged, backPressed;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying;
@@ -99,7 +94,13 @@ static class DevicePlayer
     public static void Act()
     {
         var page = UIManager.Instance.ActivePageName;
-        if (page == "MainPage" && !playPressed)
+        if (page == "LoginPage" && !guestPressed && !UIRoot.Instance.waitConnectionPanelGo.activeSelf)
+        {
+            guestPressed = true;
+            Debug.Log("[Start] pressing Guest");
+            UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
             Debug.Log(Race ? "[Start] pressing Play" : "[Start] pressing Free kicks");
