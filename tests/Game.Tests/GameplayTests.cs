@@ -144,6 +144,10 @@ public class LuckyShotTests : EngineTest, System.IDisposable
         popup.Signal_OnPlayRelease();
         popup.animationSection.anim.Play("PopupStart");
         Assert.True(EngineLoop.RunUntil(() => scene.Data.playerInputs.inputsEnabled, 30));
+        // The configured wall stands between the kick spot and the goal (at the origin, facing +z).
+        var wall = Manager<Soccer.WallManager>.Get().wallTransform;
+        Assert.True(wall.gameObject.activeSelf);
+        Assert.InRange(wall.position.z, 1f, scene.Data.ballPhysics.transform.position.z - 1f);
         scene.Swipe(dx, 300f);
         var feedback = UIRoot.Instance.GetComponentInChildren<UIAcquisitionFeedbackPopup>(true);
         Assert.True(Wait(() => popup.gameObject.activeInHierarchy || feedback.gameObject.activeInHierarchy, 3000));
@@ -197,5 +201,32 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
         Assert.True(ball.GetVelocity().z > 5f);
         Assert.True(EngineLoop.RunUntil(() => !ball.physicsEnabled, 300));
         Assert.False(ball.isGoal);
+    }
+
+    /// <summary>On the player's keeping turn a tap where the bot's shot will cross the keeper's plane sends the
+    /// keeper's hands to that point.</summary>
+    [Fact]
+    public void TapOnTheKeepingTurnDivesToThePointTapped()
+    {
+        LoginManager.Instance.PreloaderLogin("start");
+        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ServerConnection.Instance.CurrentState == ClientState.Offgame; }, 3000));
+        var tier = ConfigurationManager.Instance.tiersData.Values.First(t => t.gameplayType == GameManager.GameplayTypes.Penaltykick);
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return scene.Data.playerInputs.inputsEnabled; }, 3000));
+        scene.Swipe(0f, 300f);
+        Random.InitState(1);
+        var ball = scene.Data.otherBallPhysics;
+        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ball.transform.position.z < 8f && scene.Data.goalkeeperInputs.inputsEnabled; }, 3000));
+
+        var velocity = ball.GetVelocity();
+        var t = (ball.transform.position.z - scene.Data.goalkeeper.lineOffset) / -velocity.z;
+        var crossing = ball.transform.position + velocity * t + Physics.gravity * (0.5f * t * t);
+        Input.mousePosition = scene.Data.cameraManager.cam.WorldToScreenPoint(crossing);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, false);
+        Assert.True(EngineLoop.RunUntil(() => !ball.physicsEnabled, 200));
+
+        Assert.True((scene.Data.goalkeeper.HandsPosition - crossing).magnitude < 0.1f, "hands " + scene.Data.goalkeeper.HandsPosition + " tap " + crossing);
     }
 }

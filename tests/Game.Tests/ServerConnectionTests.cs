@@ -110,6 +110,8 @@ public class ServerConnectionTests : EngineTest, IDisposable
         GameManager.Instance.StartGameplay(tier, tier.id);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
         Assert.True(GameManager.BotEnabled);
+        var outfits = Manager<soccer.PlayerCustomizationDataHolder>.Get();
+        Assert.NotEqual(outfits.GetDataList(soccer.PlayerCustomizationData.DataSlot.STRIKER), outfits.GetOpponentDataList(soccer.PlayerCustomizationData.DataSlot.STRIKER));
 
         var data = Soccer.GameplayManager.Get().GetStateData();
         int[] kicks = new int[2], goals = new int[2];
@@ -138,6 +140,12 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(goals[1], (int)connection.CurrentEndGameStatus.opponentPoints);
         Assert.Equal(goals[0] > goals[1], connection.CurrentEndGameStatus.GetGameWon());
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300), "page " + UIManager.Instance.ActivePageName);
+
+        // The next login resends nothing and charges no second fee.
+        var coins = PlayerData.Instance.userData.softCurrency.Value;
+        LoginManager.Instance.PreloaderLogin("again");
+        Wait(() => false, 300);
+        Assert.Equal(coins, PlayerData.Instance.userData.softCurrency.Value);
     }
 
     /// <summary>A shooting race against the bot runs on its clock; its result counts the shots of each side that

@@ -40,7 +40,7 @@ public class UITests : EngineTest, IDisposable
         return root.transform.Find(name).GetComponent<T>();
     }
 
-    static bool Wait(Func<bool> condition, int frames = 600)
+    public static bool Wait(Func<bool> condition, int frames = 600)
     {
         for (var i = 0; i < frames; i++)
         {
@@ -96,6 +96,56 @@ public class UITests : EngineTest, IDisposable
         Screen<UITiersPage>("TiersPage").GetActualTiers().Signal_OnPressed();
         Assert.Equal("MatchMakingPage", UIManager.Instance.ActivePageName);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 900), "page " + UIManager.Instance.ActivePageName);
+    }
+
+    /// <summary>The currency bar shows both wallets after login; the main page's Practice plays shots at the targets.</summary>
+    [Fact]
+    public void PracticeFromTheMainPagePlaysShotsAfterALoginThatShowsTheWallet()
+    {
+        LogIn();
+        var bar = Manager<CurrencyBarManager>.Get().CurrencyBar;
+        Assert.Equal(DALTETEC.Core.StringUtils.FormatGroupSeparator((int)PlayerData.Instance.userData.hardCurrency.Value), bar.tfHardCurrency.text);
+
+        PlayPractice(() => Screen<UIMainPage>("MainPage").startPageMenu.Signal_OnPracticeRelease());
+    }
+
+    /// <summary>Practice starts from the press, shooting at the targets with no opponent; a swipe shoots.</summary>
+    public static void PlayPractice(Action press)
+    {
+        press();
+        var data = Manager<Soccer.GameplayManager>.Get().GetStateData();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage" && data.playerInputs.inputsEnabled, 900), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(GameManager.Instance.IsInPracticeGameplay);
+        Assert.Equal(Soccer.GameplayManager.GameType.Targets, data.gameType);
+
+        Vector2 start = data.cameraManager.cam.WorldToScreenPoint(data.ballPhysics.transform.position);
+        Input.mousePosition = start;
+        Input.SetMouseButton(0, true);
+        for (var i = 1; i <= 7; i++)
+        {
+            EngineLoop.Frame();
+            Input.mousePosition = start + new Vector2(0f, 300f) * Mathf.Min(1f, i / 6f);
+        }
+        Input.SetMouseButton(0, false);
+        Assert.True(Wait(() => data.ballPhysics.playerStats.shots == 1, 100));
+    }
+
+    /// <summary>The first start shows the login page by itself and logs in on Guest; a second start with the same
+    /// data folder logs in by itself and shows the main page.</summary>
+    [Fact]
+    public void SecondStartLogsInByItself()
+    {
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "LoginPage"), "page " + UIManager.Instance.ActivePageName);
+        Screen<UILoginPage>("LoginPage").Signal_OnGuestRelease();
+        WaitForMainPage();
+
+        ServerConnection.Instance.DisconnectFromServer();
+        EngineLoop.Reset();
+        ServerConnection.initSessionStateArrived = false;
+        ServerConnection.initPlayerDataArrived = false;
+        foreach (var manifest in Manifests) AssetBundles2.AssetBundleManager2.SetAssetBundleManifest(manifest, null);
+        BootScene.Build(null, "127.0.0.1:" + port);
+        WaitForMainPage();
     }
 
     [Fact]
@@ -209,5 +259,26 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal(DALTETEC.Core.StringUtils.FormatGroupSeparator(wallet), Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text);
         page.Signal_OnBackRelease();
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+    }
+}
+
+/// <summary>With no server: the login page shows by itself; Guest shows the network error with Retry and Practice
+/// offline, which opens the main page, whose Play starts practice.</summary>
+public class OfflineStartTests : EngineTest
+{
+    [Fact]
+    public void GuestShowsTheNetworkErrorAndPracticeOfflinePlays()
+    {
+        UIRoot.lastInputTime = -1f;
+        UIRoot.InputsEnabled = true;
+        BootScene.Build(null, null);
+        Assert.True(UITests.Wait(() => UIManager.Instance.ActivePageName == "LoginPage"), "page " + UIManager.Instance.ActivePageName);
+        UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        var error = UIRoot.Instance.networkErrorGo.GetComponent<UINetworkError>();
+        Assert.True(UITests.Wait(() => error.gameObject.activeSelf && error.btRetry.gameObject.activeSelf && error.btPracticeOffline.gameObject.activeSelf), "no network error");
+
+        error.Signal_OnPracticeOfflineRelease();
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+        UITests.PlayPractice(() => UIRoot.Instance.MainPage.startPageMenu.Signal_OnPlayRelease());
     }
 }
