@@ -204,9 +204,9 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
     }
 
     /// <summary>On the player's keeping turn a tap where the bot's shot will cross the keeper's plane sends the
-    /// keeper's hands to that point.</summary>
+    /// keeper's hands there in time: the shot is saved and no goal.</summary>
     [Fact]
-    public void TapOnTheKeepingTurnDivesToThePointTapped()
+    public void TapWhereTheBotsShotCrossesSavesIt()
     {
         LoginManager.Instance.PreloaderLogin("start");
         Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ServerConnection.Instance.CurrentState == ClientState.Offgame; }, 3000));
@@ -228,5 +228,7 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
         Assert.True(EngineLoop.RunUntil(() => !ball.physicsEnabled, 200));
 
         Assert.True((scene.Data.goalkeeper.HandsPosition - crossing).magnitude < 0.1f, "hands " + scene.Data.goalkeeper.HandsPosition + " tap " + crossing);
+        Assert.True(ball.gkCollided);
+        Assert.False(ball.isGoal, "goal after the save at " + ball.transform.position);
     }
 }

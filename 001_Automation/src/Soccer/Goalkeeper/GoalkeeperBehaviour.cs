@@ -162,7 +162,7 @@ namespace Soccer.Goalkeeper
             float height = Mathf.Clamp(onPlane.y - home.y, 0f, Soccer.goalHeight);
             diveTarget = home + side * lateral + Vector3.up * height;
             diveStart = TimeManager.Instance != null ? TimeManager.time : Time.time;
-            diveDuration = Mathf.Max(duration, 0.05f);
+            diveDuration = Mathf.Max(duration - Time.deltaTime, 0.05f);
             diving = true;
 
             Animator animator = Body.GetComponent<Animator>();
