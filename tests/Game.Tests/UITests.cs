@@ -130,6 +130,20 @@ public class UITests : EngineTest, IDisposable
         Assert.True(Wait(() => data.ballPhysics.playerStats.shots == 1, 100));
     }
 
+    /// <summary>The hub (the main page's Customize) opens for a new player who owns a ball but has none equipped.</summary>
+    [Fact]
+    public void HubOpensForANewPlayer()
+    {
+        server.Dispose();
+        server = new GameServer(new ServerSettings { Port = port, StartingProducts = { { 5000, 1 } } });
+        server.Start();
+        LogIn();
+
+        Screen<UIMainPage>("MainPage").Signal_OnCustomizeRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "HubPage"), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(Screen<UIHubPage>("HubPage").ElementsEnabled);
+    }
+
     /// <summary>The first start shows the login page by itself and logs in on Guest; a second start with the same
     /// data folder logs in by itself and shows the main page.</summary>
     [Fact]
