@@ -250,13 +250,11 @@ public class GameManager : Manager<GameManager>
             case GameplayTypes.Penaltykick:
             case GameplayTypes.FriendlyMatch:
                 return Soccer.GameplayManager.GameType.PenaltyKicks;
-            case GameplayTypes.TargetRace:
-            case GameplayTypes.Shootout:
-                return Soccer.GameplayManager.GameType.Targets;
             case GameplayTypes.MiniGame:
                 return Soccer.GameplayManager.GameType.MiniGame;
             default:
-                return Soccer.GameplayManager.GameType.Default;
+                // Target races, shootouts, practice and the tutorial are all shot at the targets.
+                return Soccer.GameplayManager.GameType.Targets;
         }
     }
 
