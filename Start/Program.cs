@@ -43,6 +43,8 @@ public static class Program
         BootScene.Build(configHost, server);
         UIManager.Instance.OnChangingPage += (sender, e) => Debug.Log("[Start] page " + e.OldPageName + " -> " + e.NewPageName);
         CustomizationDownloadsManager.Get().OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] customization downloads " + e.oldState + " -> " + e.newState + " " + (int)(CustomizationDownloadsManager.Get().GetMandatoryPercentage() * 100f) + "%");
+        foreach (var downloads in new AssetBundleDownloadsManager[] { TiersAndStadiumsDownloadsManager.Get(), CareerSnapsDownloadsManager.Get(), SpecialEventsDownloadsManager.Get() })
+            downloads.OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] " + downloads.GetType().Name + " " + e.oldState + " -> " + e.newState + " " + (int)(downloads.GetMandatoryPercentage() * 100f) + "%");
         var loginStarted = false;
         var framesAfterMatch = 150;
         var clock = System.Diagnostics.Stopwatch.StartNew();

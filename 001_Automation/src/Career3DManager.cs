@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 // The 3D career map: loaded on demand, drawn only while shown, and updated with the stage just
-// played (won or not, stars).
+// played (won or not, stars): a better result raises the stage's and its chapter's stars.
 public class Career3DManager : Manager<Career3DManager>
 {
     public Camera career3DCamera;
@@ -73,5 +73,12 @@ public class Career3DManager : Manager<Career3DManager>
         LastStage = stage;
         LastStageWon = won;
         LastStageStars = stars;
+        if (stage != null && stars > stage.stars)
+        {
+            CareerChapterData chapter = CareerManager.Instance.GetChapterData(stage.chapterID);
+            if (chapter != null)
+                chapter.stars += stars - stage.stars;
+            stage.stars = stars;
+        }
     }
 }

@@ -209,6 +209,17 @@ public class GameManager : Manager<GameManager>
         {
             return;
         }
+        // A career mini stage is played as its own mini game, whichever tier its card shows.
+        if (isInCareerMode && CurrentCareerStageData != null && CurrentCareerStageData.stageType == CareerManager.CareerStageTypes.mini && tier.gameplayType != GameplayTypes.MiniGame)
+        {
+            TierData stageTier = new TierData();
+            stageTier.id = tier.id;
+            stageTier.gameplayType = GameplayTypes.MiniGame;
+            stageTier.miniGameType = CurrentCareerStageData.minigameData.minigameType;
+            stageTier.miniGameData = CurrentCareerStageData.minigameData;
+            ServerConnection.Instance.CurrentState = ClientState.Playing;
+            tier = stageTier;
+        }
         CurrentTierId = tier.id;
         CurrentGameplay = tier.gameplayType;
         IsOffgame = false;

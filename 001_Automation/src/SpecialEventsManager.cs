@@ -55,6 +55,7 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
     {
         eventsData = events ?? new Dictionary<int, SpecialEventDescription>();
         cupTypesData = cupTypes ?? new Dictionary<string, CupTypeDescription>();
+        RequestPackages();
         AttachDescription(activeEvent);
         AttachDescription(nextEvent);
         if (visibleEvent != null && visibleEvent.thisEvent == null)
@@ -353,6 +354,43 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
         if (OnExtraDataLoaded != null)
         {
             OnExtraDataLoaded(packageName, data);
+        }
+    }
+
+    /// <summary>The events' and cups' packages are downloaded as soon as the configuration names them.</summary>
+    private void RequestPackages()
+    {
+        SpecialEventsDownloadsManager downloads = SpecialEventsDownloadsManager.Get();
+        if (downloads == null)
+        {
+            return;
+        }
+        List<string> packages = new List<string>();
+        foreach (SpecialEventDescription description in eventsData.Values)
+        {
+            AddPackage(packages, description.assetBundlePackageName);
+            AddPackage(packages, description.extraDataPackageName);
+        }
+        foreach (CupTypeDescription cupType in cupTypesData.Values)
+        {
+            AddPackage(packages, cupType.assetBundlePackageName);
+        }
+        if (packages.Count > 0)
+        {
+            downloads.LoadRequest(packages);
+            downloads.SetRequestsAsDownloadable(packages, true);
+        }
+        else
+        {
+            downloads.SetNoNewRequests();
+        }
+    }
+
+    private static void AddPackage(List<string> packages, string package)
+    {
+        if (!string.IsNullOrEmpty(package) && package != "none" && !packages.Contains(package))
+        {
+            packages.Add(package);
         }
     }
 

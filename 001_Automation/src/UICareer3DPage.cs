@@ -34,8 +34,23 @@ public class UICareer3DPage : MonoBehaviour
         }
     }
 
+    /// <summary>A stage of the map pressed: its card opens in the career tier panel.</summary>
+    public void Signal_OnStageRelease(int stageId)
+    {
+        CareerStageData stage = CareerManager.Instance.GetStageData(stageId);
+        if (!canTap || stage == null)
+        {
+            return;
+        }
+        GameAudioManager.Instance.PlaySound("click");
+        CareerManager.Instance.UpdateCareerStatus(stage.ID, stage.chapterID);
+        UIRoot.Instance.ShowCareerTierPanel(stage);
+    }
+
     private void Signal_OnShow(UIPage page)
     {
+        GameManager.isInCareerMode = true;
+        Manager<Career3DManager>.Get().Load();
         int chapterId = 0;
         if (CareerManager.Instance != null)
         {
@@ -65,6 +80,7 @@ public class UICareer3DPage : MonoBehaviour
             return;
         }
         GameAudioManager.Instance.PlaySound("click");
+        GameManager.isInCareerMode = false;
         GameManager.Instance.OnChangingToPage("MainPage");
         UIManager.Instance.GoToPage("MainPage");
     }
