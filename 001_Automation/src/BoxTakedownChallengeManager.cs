@@ -4,7 +4,8 @@ using Soccer;
 using Soccer.Ball;
 
 // The box takedown minigame: a stack of boxes to knock down shot by shot. A new stack spawns when
-// the last one is down; a shot that knocks nothing down costs a life.
+// the last one is down; each box down is a point of the in-game page's score, and a shot that knocks
+// nothing down costs a life.
 public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
 {
     public MinigameBox boxPrefab;
@@ -68,6 +69,8 @@ public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
         int down = CountDown();
         BoxesDown += Mathf.Max(0, down - downBeforeShot);
         downBeforeShot = down;
+        UIRoot.Instance.IngamePage.PlayerHits = BoxesDown;
+        UIRoot.Instance.IngamePage.UpdateTexts();
         if (boxes.Count > 0 && down == boxes.Count)
             SpawnStack();
     }

@@ -2,7 +2,8 @@ using UnityEngine;
 using Soccer;
 
 // The crossbar challenge: hit the crossbar a number of times (within the time limit, if any).
-// Counts the shots and the crossbar hits; off challenge it counts nothing.
+// Counts the shots and the crossbar hits, each a point of the in-game page's score; off challenge it
+// counts nothing.
 public class CrossbarChallengeManager : Manager<CrossbarChallengeManager>
 {
     public Transform goalCenter;
@@ -74,6 +75,8 @@ public class CrossbarChallengeManager : Manager<CrossbarChallengeManager>
             return false;
         shotHitBar = true;
         ++Hits;
+        UIRoot.Instance.IngamePage.PlayerHits = Hits;
+        UIRoot.Instance.IngamePage.UpdateTexts();
         return true;
     }
 

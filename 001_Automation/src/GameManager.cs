@@ -234,8 +234,9 @@ public class GameManager : Manager<GameManager>
             {
                 flags |= Soccer.GameplayManager.GameStartFlags.Practice;
             }
-            ShowIngamePage();
+            // The match is set up before its page shows, as the page's show reads the mini game's state.
             StartGameplayManager(flags, tier);
+            ShowIngamePage();
         }
         else if (ServerConnection.Instance != null)
         {

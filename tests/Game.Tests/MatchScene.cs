@@ -13,9 +13,9 @@ public class MatchScene
     public GameplayManager Gameplay;
     public GameplayManager.StateData Data;
 
-    public MatchScene(string server = null)
+    public MatchScene(string server = null, string configHost = null)
     {
-        BootScene.Build(null, server);
+        BootScene.Build(configHost, server);
         if (!EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300))
             throw new InvalidOperationException("The bundled configuration did not load.");
         var config = ConfigurationManager.Instance;
