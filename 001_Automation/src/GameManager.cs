@@ -187,12 +187,12 @@ public class GameManager : Manager<GameManager>
         }
     }
 
+    /// <summary>
+    /// Back off the match. The bot stays set until the next queue clears it, as the reward page's
+    /// chat and rematch read it after this, so keepBot changes nothing.
+    /// </summary>
     public void SetupForOffgame(bool keepCareer = false, bool keepBot = false)
     {
-        if (!keepBot)
-        {
-            BotEnabled = false;
-        }
         if (!keepCareer && !isInCareerMode)
         {
             wasInCareerModeBefore = false;
@@ -218,6 +218,7 @@ public class GameManager : Manager<GameManager>
             stageTier.miniGameType = CurrentCareerStageData.minigameData.minigameType;
             stageTier.miniGameData = CurrentCareerStageData.minigameData;
             ServerConnection.Instance.CurrentState = ClientState.Playing;
+            StageGraphicManager.Instance.LoadStage(UIMatchMakingPage.StageToLoad, true);
             tier = stageTier;
         }
         CurrentTierId = tier.id;
@@ -284,6 +285,10 @@ public class GameManager : Manager<GameManager>
     private void StartGameplayManager(Soccer.GameplayManager.GameStartFlags flags, TierData tier)
     {
         Soccer.GameplayManager gameplay = Manager<Soccer.GameplayManager>.Get();
+        if (StageGraphicManager.Instance != null)
+        {
+            StageGraphicManager.Instance.SetStageActive(true);
+        }
         if (gameplay != null && tier != null)
         {
             gameplay.StartGame(ToGameType(CurrentGameplay), flags, tier);

@@ -29,12 +29,6 @@ public class StadiumPersonalization : Manager<StadiumPersonalization>
 
     public int currentStadiumNumber = -1;
 
-    public Renderer flagRenderer;
-    public Renderer bannerRenderer;
-    public Renderer fieldRenderer;
-    // Each named after the tint group that colours it.
-    public List<Renderer> tintedRenderers = new List<Renderer>();
-
     private readonly Dictionary<int, StadiumConfiguration> configurations = new Dictionary<int, StadiumConfiguration>();
 
     public void OnConfigDataParsed(List<StadiumConfiguration> stadiumConfigurations)
@@ -58,53 +52,64 @@ public class StadiumPersonalization : Manager<StadiumPersonalization>
     }
 
     /// <summary>
-    /// Dresses the loaded stage as the stadium's configuration says: the flag, banner and field
-    /// textures from the stadium bundles and the colours of each tint group.
+    /// Dresses the loaded stage as the stadium's configuration says: its flag, banner and field
+    /// take their textures from the stadium bundles, and the parts named after a tint group take
+    /// that group's colours.
     /// </summary>
     public void UpdateStadiumPerosnalization(int stadiumNumber)
     {
         currentStadiumNumber = stadiumNumber;
         StadiumConfiguration configuration = GetStadiumConfiguration(stadiumNumber);
-        if (configuration == null)
+        GameObject stage = StageGraphicManager.Instance != null ? StageGraphicManager.Instance.LoadedStage : null;
+        if (configuration == null || stage == null)
         {
             return;
         }
-        configuration.smallFlagTexture = SetTexture(flagRenderer, configuration.flagTextureId);
-        SetTexture(bannerRenderer, configuration.bannerTextureId);
-        SetTexture(fieldRenderer, configuration.fieldTextureId);
-        if (configuration.tintGroups == null)
+        configuration.smallFlagTexture = FindTexture(configuration.flagTextureId);
+        foreach (Renderer part in stage.GetComponentsInChildren<Renderer>(true))
         {
-            return;
-        }
-        foreach (StadiumConfiguration.RGBMaskTintGroup group in configuration.tintGroups)
-        {
-            foreach (Renderer tinted in tintedRenderers)
+            if (part.name == "Flag")
             {
-                if (tinted != null && tinted.name == group.groupTag)
+                SetTexture(part, configuration.smallFlagTexture);
+            }
+            else if (part.name == "Banner")
+            {
+                SetTexture(part, FindTexture(configuration.bannerTextureId));
+            }
+            else if (part.name == "Field")
+            {
+                SetTexture(part, FindTexture(configuration.fieldTextureId));
+            }
+            else if (configuration.tintGroups != null)
+            {
+                StadiumConfiguration.RGBMaskTintGroup group = configuration.tintGroups.Find(g => g.groupTag == part.name);
+                if (group != null)
                 {
-                    tinted.material.SetColor("_Color1", group.tint1);
-                    tinted.material.SetColor("_Color2", group.tint2);
-                    tinted.material.SetColor("_Color3", group.tint3);
+                    part.material.SetColor("_Color1", group.tint1);
+                    part.material.SetColor("_Color2", group.tint2);
+                    part.material.SetColor("_Color3", group.tint3);
                 }
             }
         }
     }
 
-    private static Texture SetTexture(Renderer target, string textureId)
+    private static void SetTexture(Renderer part, Texture texture)
     {
-        Texture texture = null;
+        if (texture != null)
+        {
+            part.material.mainTexture = texture;
+        }
+    }
+
+    private static Texture FindTexture(string textureId)
+    {
         foreach (DynamicImageCacher.TextureIdentifier cached in Manager<DynamicImageCacher>.Get().allTextures)
         {
             if (cached != null && cached.id == textureId)
             {
-                texture = cached.texture;
-                break;
+                return cached.texture;
             }
         }
-        if (target != null && texture != null)
-        {
-            target.material.mainTexture = texture;
-        }
-        return texture;
+        return null;
     }
 }

@@ -10,21 +10,21 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The career from the main page's button, with the configuration host's bundles and the game server stand-in:
-/// its chapters and stages, a stage card opened from the map and played as its mini game until its clock ends, the
-/// reward page recording its stars, and the refill panel when no life is left.</summary>
-public class CareerTests : EngineTest, IDisposable
+/// <summary>The jobs the configuration's sections drive, from the start with the configuration host's bundles and the game
+/// server stand-in: the career, the stadium, career snap and special event downloads, the stadium's dressing, the bot's
+/// chat and the official kit in the shop.</summary>
+public class ConfiguredJobsTests : EngineTest, IDisposable
 {
     static readonly string[][] Bundles = { new[] { "Linux_stadiums", "stadiums_base" }, new[] { "Linux_career_snaps", "career_snaps_base" }, new[] { "Linux_se", "se_base" } };
     readonly GameServer server;
     readonly ConfigHostServer host;
     readonly MatchScene scene;
 
-    public CareerTests()
+    public ConfiguredJobsTests()
     {
         GameManager.ForceBotEnabled = false;
         GameManager.BotEnabled = false;
-        server = new GameServer(new ServerSettings { Port = 0 });
+        server = new GameServer(new ServerSettings { Port = 0, BotWaitSeconds = 0.2f });
         server.Start();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -56,11 +56,19 @@ public class CareerTests : EngineTest, IDisposable
         server.Dispose();
     }
 
+    static void Step()
+    {
+        EngineLoop.Frame();
+        Thread.Sleep(2);
+    }
+
     static bool Wait(Func<bool> condition, int frames)
     {
         return EngineLoop.RunUntil(() => { Thread.Sleep(2); return condition(); }, frames);
     }
 
+    /// <summary>The career map lists its chapters and stages; a stage card opened from the map is played as its mini
+    /// game until its clock ends, the reward page records its stars, and with no life left playing again offers the refill.</summary>
     [Theory]
     [InlineData(1, Soccer.GameplayManager.MiniGameType.Crossbar)]
     [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown)]
@@ -92,5 +100,39 @@ public class CareerTests : EngineTest, IDisposable
         career.Health = 0;
         root.RewardPage.Signal_OnPlayAgainRelease();
         Assert.True(root.careerRefillPanel.activeSelf);
+    }
+
+    /// <summary>The bundles download once the configuration names them; a free-kick bot match is played on its tier's
+    /// stadium, dressed from the stadium bundle, and on the reward page the bot answers the player's chat phrase.</summary>
+    [Fact]
+    public void BotMatchOnItsDressedStadiumEndsWithTheBotAnsweringAChatPhrase()
+    {
+        Assert.True(Wait(() => TiersAndStadiumsDownloadsManager.Get().GetIsRequestInRam("stadiums_base")
+            && SpecialEventsDownloadsManager.Get().GetIsRequestInCache("se_base"), 900));
+        var root = UIRoot.Instance;
+        root.MainPage.startPageMenu.Signal_OnFreeKicksRelease();
+        Assert.True(Wait(() => root.TiersPage.tiersScroller.Items.Count > 0, 300));
+        var tier = ConfigurationManager.Instance.tiersData[GameManager.Instance.CurrentTierId];
+        tier.pointsToWin = 2;
+        root.TiersPage.GetActualTiers().Signal_OnPressed();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 3000), "page " + UIManager.Instance.ActivePageName);
+
+        var stadium = StageGraphicManager.Instance.LoadedStage;
+        Assert.True(Wait(() => StadiumPersonalization.Get().currentStadiumNumber == tier.stadiumId, 100));
+        Assert.Equal("flag_" + tier.stadiumId, stadium.transform.Find("Flag").GetComponent<Renderer>().material.mainTexture.name);
+        Assert.Equal(StadiumPersonalization.Get().GetStadiumConfiguration(tier.stadiumId).tintGroups[0].tint1,
+            stadium.transform.Find("seats").GetComponent<Renderer>().material.GetColor("_Color1"));
+
+        var data = scene.Data;
+        for (var frame = 0; frame < 9000 && UIManager.Instance.ActivePageName != "RewardPage"; frame++)
+        {
+            if (data.playerInputs.inputsEnabled) scene.Swipe(40f * (frame % 3 - 1), 330f);
+            else Step();
+        }
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 600), "page " + UIManager.Instance.ActivePageName + " ended " + ServerConnection.Instance.IsMatchEnded + " " + root.IngamePage.PlayerHits + "-" + root.IngamePage.OpponentHits);
+        var chat = root.RewardPage.chatMenu;
+        chat.Signal_OnChatRelease((int)ChatManager.ChatIDs.chat_fk_1);
+        Assert.True(Wait(() => chat.opponentBalloon.gameObject.activeSelf, 600));
+        Assert.NotEqual(ChatManager.ChatIDs.chat_fk_1, chat.LastShownChat);
     }
 }
