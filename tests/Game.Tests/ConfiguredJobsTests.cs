@@ -135,4 +135,27 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         Assert.True(Wait(() => chat.opponentBalloon.gameObject.activeSelf, 600));
         Assert.NotEqual(ChatManager.ChatIDs.chat_fk_1, chat.LastShownChat);
     }
+
+    /// <summary>The footer's kit button opens the shop on its kits section, which shows the configured kit's product; putting
+    /// on one of the kit's items puts on the whole kit.</summary>
+    [Fact]
+    public void OfficialKitShowsInTheShopAndGoesOnWhole()
+    {
+        var kit = OfficialKitsManager.Get().GetOfficialKitDescription(1);
+        FooterManager.Instance.Footer.Signal_OnShopButtonReleaseOfficialKit(kit.id);
+        var shop = UIRoot.Instance.ShopScrollerPage;
+        Assert.True(Wait(() => shop.gameObject.activeInHierarchy && shop.shopScroller.GetArea("Kits") != null, 300));
+        var kitsSection = shop.shopScroller.GetArea("Kits");
+        Assert.True(Wait(() => kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Length > 0, 300));
+        Assert.Equal(kit.purchaseId, kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Single().CurrentData.id);
+
+        var items = CharacterCustomizationManager.Get().GetCustomizationItemsOfOfficialKit(kit.hash).Select(i => i.id).ToArray();
+        Assert.Equal(kit.itemIds, items);
+        Assert.True(Wait(() => CustomizationDownloadsManager.Get().BundleCacheReady() && CharacterCustomizationManager.Get().GetCustomizationItem(items[0]).modelInCache, 900));
+        CharacterCustomizationManager.Get().RequestLoadPackages(new System.Collections.Generic.List<string> { "customization_base" });
+        Assert.True(Wait(() => CustomizationDownloadsManager.Get().GetIsRequestInRam("customization_base"), 300));
+        Assert.True(soccer.PlayerCustomizationDataManager.Get().Equip(soccer.PlayerCustomizationData.DataSlot.STRIKER, items[0]));
+        var striker = soccer.PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(soccer.PlayerCustomizationData.DataSlot.STRIKER);
+        Assert.Subset(new System.Collections.Generic.HashSet<int>(striker.GetEquippedItems()), new System.Collections.Generic.HashSet<int>(items));
+    }
 }
