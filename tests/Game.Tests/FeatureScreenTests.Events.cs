@@ -60,8 +60,8 @@ public partial class FeatureScreenTests
         var events = Manager<SpecialEventsManager>.Get();
         var look = ScriptableObject.CreateInstance<SpecialEventDataSO>();
         look.badgeBgs = new Sprite[3];
-        events.OnEventRamDataLoaded("special_event_1", look);
-        events.OnCupRamDataLoaded("special_event_cups", new System.Collections.Generic.List<SpecialEventCupSO> { ScriptableObject.CreateInstance<SpecialEventCupSO>() });
+        events.OnEventRamDataLoaded("se_base", look);
+        events.OnCupRamDataLoaded("se_base", new System.Collections.Generic.List<SpecialEventCupSO> { ScriptableObject.CreateInstance<SpecialEventCupSO>() });
         UIRoot.InputsEnabled = true;
         UIManager.Instance.GoToPage("MainPage");
         return events;
