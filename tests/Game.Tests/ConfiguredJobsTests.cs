@@ -133,7 +133,9 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         var chat = root.RewardPage.chatMenu;
         chat.Signal_OnChatRelease((int)ChatManager.ChatIDs.chat_fk_1);
         Assert.True(Wait(() => chat.opponentBalloon.gameObject.activeSelf, 600));
-        Assert.NotEqual(ChatManager.ChatIDs.chat_fk_1, chat.LastShownChat);
+        var botPhrases = new[] { BotChatAI.wonEmoticons, BotChatAI.wonPhrasesFK, BotChatAI.loseEmoticons, BotChatAI.losePhrasesFK }.SelectMany(p => p);
+        Assert.Contains((int)chat.LastShownChat, botPhrases);
+        Assert.Equal(LocalizationManager.Instance.GetLocaleString(chat.LastShownChat.ToString()), chat.opponentBalloon.text);
     }
 
     /// <summary>The footer's kit button opens the shop on its kits section, which shows the configured kit's product; putting
