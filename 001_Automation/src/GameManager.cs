@@ -187,12 +187,12 @@ public class GameManager : Manager<GameManager>
         }
     }
 
+    /// <summary>
+    /// Back off the match. The bot stays set until the next queue clears it, as the reward page's
+    /// chat and rematch read it after this, so keepBot changes nothing.
+    /// </summary>
     public void SetupForOffgame(bool keepCareer = false, bool keepBot = false)
     {
-        if (!keepBot)
-        {
-            BotEnabled = false;
-        }
         if (!keepCareer && !isInCareerMode)
         {
             wasInCareerModeBefore = false;
@@ -209,6 +209,18 @@ public class GameManager : Manager<GameManager>
         {
             return;
         }
+        // A career mini stage is played as its own mini game, whichever tier its card shows.
+        if (isInCareerMode && CurrentCareerStageData != null && CurrentCareerStageData.stageType == CareerManager.CareerStageTypes.mini && tier.gameplayType != GameplayTypes.MiniGame)
+        {
+            TierData stageTier = new TierData();
+            stageTier.id = tier.id;
+            stageTier.gameplayType = GameplayTypes.MiniGame;
+            stageTier.miniGameType = CurrentCareerStageData.minigameData.minigameType;
+            stageTier.miniGameData = CurrentCareerStageData.minigameData;
+            ServerConnection.Instance.CurrentState = ClientState.Playing;
+            StageGraphicManager.Instance.LoadStage(UIMatchMakingPage.StageToLoad, true);
+            tier = stageTier;
+        }
         CurrentTierId = tier.id;
         CurrentGameplay = tier.gameplayType;
         IsOffgame = false;
@@ -223,8 +235,9 @@ public class GameManager : Manager<GameManager>
             {
                 flags |= Soccer.GameplayManager.GameStartFlags.Practice;
             }
-            ShowIngamePage();
+            // The match is set up before its page shows, as the page's show reads the mini game's state.
             StartGameplayManager(flags, tier);
+            ShowIngamePage();
         }
         else if (ServerConnection.Instance != null)
         {
@@ -270,6 +283,10 @@ public class GameManager : Manager<GameManager>
     private void StartGameplayManager(Soccer.GameplayManager.GameStartFlags flags, TierData tier)
     {
         Soccer.GameplayManager gameplay = Manager<Soccer.GameplayManager>.Get();
+        if (StageGraphicManager.Instance != null)
+        {
+            StageGraphicManager.Instance.SetStageActive(true);
+        }
         if (gameplay != null && tier != null)
         {
             gameplay.StartGame(ToGameType(CurrentGameplay), flags, tier);

@@ -51,8 +51,65 @@ public class StadiumPersonalization : Manager<StadiumPersonalization>
         return configuration;
     }
 
+    /// <summary>
+    /// Dresses the loaded stage as the stadium's configuration says: its flag, banner and field
+    /// take their textures from the stadium bundles, and the parts named after a tint group take
+    /// that group's colours.
+    /// </summary>
     public void UpdateStadiumPerosnalization(int stadiumNumber)
     {
         currentStadiumNumber = stadiumNumber;
+        StadiumConfiguration configuration = GetStadiumConfiguration(stadiumNumber);
+        GameObject stage = StageGraphicManager.Instance != null ? StageGraphicManager.Instance.LoadedStage : null;
+        if (configuration == null || stage == null)
+        {
+            return;
+        }
+        configuration.smallFlagTexture = FindTexture(configuration.flagTextureId);
+        foreach (Renderer part in stage.GetComponentsInChildren<Renderer>(true))
+        {
+            if (part.name == "Flag")
+            {
+                SetTexture(part, configuration.smallFlagTexture);
+            }
+            else if (part.name == "Banner")
+            {
+                SetTexture(part, FindTexture(configuration.bannerTextureId));
+            }
+            else if (part.name == "Field")
+            {
+                SetTexture(part, FindTexture(configuration.fieldTextureId));
+            }
+            else if (configuration.tintGroups != null)
+            {
+                StadiumConfiguration.RGBMaskTintGroup group = configuration.tintGroups.Find(g => g.groupTag == part.name);
+                if (group != null)
+                {
+                    part.material.SetColor("_Color1", group.tint1);
+                    part.material.SetColor("_Color2", group.tint2);
+                    part.material.SetColor("_Color3", group.tint3);
+                }
+            }
+        }
+    }
+
+    private static void SetTexture(Renderer part, Texture texture)
+    {
+        if (texture != null)
+        {
+            part.material.mainTexture = texture;
+        }
+    }
+
+    private static Texture FindTexture(string textureId)
+    {
+        foreach (DynamicImageCacher.TextureIdentifier cached in Manager<DynamicImageCacher>.Get().allTextures)
+        {
+            if (cached != null && cached.id == textureId)
+            {
+                return cached.texture;
+            }
+        }
+        return null;
     }
 }
