@@ -147,7 +147,7 @@ public class UIManager : Manager<UIManager>
 
     /// <summary>
     /// Hides the active page and shows the named one; listeners of OnChangingPage hear of it
-    /// first. Going to the page already shown does nothing.
+    /// first. Going to the page already shown only tells it again that it shows.
     /// </summary>
     public void GoToPage(string pageName)
     {
@@ -159,6 +159,7 @@ public class UIManager : Manager<UIManager>
         }
         if (page == ActivePage)
         {
+            page.Show();
             return;
         }
 

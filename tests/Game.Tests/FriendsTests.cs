@@ -68,10 +68,10 @@ public class FriendsTests : EngineTest, IDisposable
         bob = new Friend(server.Port, "fb2;Bob", "fb1");
         Environment.SetEnvironmentVariable(SoccerFacebook.AccountSetting, "fb1;Ann;fb2");
         root.MainPage.LoginWithFacebookWithPrize();
-        Assert.True(Wait(() => PlayWithFriendsManager.Instance.IsFriend(bob.Id)));
+        Assert.True(Wait(() => PlayWithFriendsManager.Instance.IsFriend(bob.Id) && UIRoot.InputsEnabled));
+        Assert.Equal(StateManagement.State.MainPage, StateManagement.AppStateManager.Get().CurrentMajor);
         Assert.Equal("Ann", PlayerData.Instance.userData.diplay_name);
         string ann = PlayerData.Instance.userData.id;
-        UIRoot.InputsEnabled = true;  // as after the guest login: the main page shown again doesn't re-enter
         var row = FriendsList().Single(r => r.leaderboardEntry.user_id == bob.Id);
         Assert.Equal("Bob", row.tfUserNameTripleLine.text);
         Assert.True(row.challengeBtnsGroup.activeSelf && row.btChallenge.interactable);
