@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The stadium choice for a challenge sent to a friend: the tier cards, flagged for challenge,
-/// send the request instead of starting a match.
+/// The stadium choice for a challenge sent to a friend: the free kicks tier cards, flagged for
+/// challenge, send the request instead of starting a match.
 /// </summary>
 public class UIChallengeTiersPage : MonoBehaviour
 {
@@ -13,7 +13,7 @@ public class UIChallengeTiersPage : MonoBehaviour
 
     private void Signal_OnShow(UIPage page)
     {
-        GameManager.GameplayTypes type = GameManager.Instance.GameplayTypeForOffgame;
+        GameManager.GameplayTypes type = GameManager.GameplayTypes.Penaltykick;
         List<TierData> tiers = UITiersPage.GetTiers(type);
         tiersScroller.gameObject.SetActive(true);
         tiersScroller.Setup(type, tiers, 0);

@@ -105,16 +105,13 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Contains(SoccerFacebook.Instance.LoggedCalls, c => c.StartsWith("AppRequest"));
         Assert.False(PlayWithFriendsManager.Instance.IsAskingForPendingApprequests);
 
-        // Ann challenges Bob from the friends list; Bob takes it and both are in the match.
+        // Ann challenges Bob to free kicks from the friends list; Bob takes it and both are in the match.
         Press(root.PlayWithFriendsPage.Signal_OnHomeRelease);
-        Press(root.MainPage.startPageMenu.Signal_OnPlayRelease);  // the mode played last: the tiers' shooting races
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "TiersPage", 300));
-        Press(root.TiersPage.Signal_OnBackRelease);
         Press(FriendsList().Single(r => r.leaderboardEntry.user_id == bob.Id).Signal_OnChallengeRelease);
         Assert.Equal("ChallengeTiersPage", UIManager.Instance.ActivePageName);
         Press(root.GetComponentInChildren<UIChallengeTiersPage>().GetActualTiers().Signal_OnPressed);
         var challenge = bob.WaitFor(req.type_enum.match_request).match_request_data;
-        Assert.Equal(ann, challenge.opponent_id);
+        Assert.Equal((ann, GameManager.GameplayTypes.Penaltykick), (challenge.opponent_id, ConfigurationManager.Instance.tiersData[challenge.tier_id].gameplayType));
         bob.Send(new req { type = req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new enter_game_queue_request { tier_id = challenge.tier_id, opponent_id = ann, is_challenge = true } });
         Assert.Equal(ann, bob.WaitFor(req.type_enum.game_starting).game_starting_data.opponent_id);
         bob.Send(new req { type = req.type_enum.match_routine_ready });
