@@ -132,7 +132,7 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         var shop = root.ShopScrollerPage;
         Assert.Same(shop.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
         Assert.True(EngineLoop.RunUntil(() => shop.shopScroller.IsBuilt, 60));
-        Assert.Equal(3, shop.shopScroller.AreaCount);
+        Assert.Equal(4, shop.shopScroller.AreaCount);
         return shop;
     }
 
