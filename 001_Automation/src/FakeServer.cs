@@ -311,7 +311,7 @@ public class FakeServer : MonoBehaviour
         ServerConnection.Instance.GameStartedReceived(started);
     }
 
-    // In a target race a point is scored by each shot that hits a target, as its shot outcome says.
+    // In a target race each shot that hits a target scores the target's points, as the ingame page counts them.
     private void OnShotOutcome(soccer.shot_outcome outcome, bool isBot)
     {
         if (!matchRunning || matchOver || outcome == null || matchGameplay != GameManager.GameplayTypes.TargetRace || outcome.scoring_player_id != "1")
@@ -320,11 +320,11 @@ public class FakeServer : MonoBehaviour
         }
         if (isBot)
         {
-            opponentScore++;
+            opponentScore = ingamePage.OpponentHits;
         }
         else
         {
-            playerScore++;
+            playerScore = ingamePage.PlayerHits;
         }
     }
 

@@ -140,10 +140,10 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300), "page " + UIManager.Instance.ActivePageName);
     }
 
-    /// <summary>A shooting race against the bot runs on its clock; its result counts the shots of each side that
-    /// hit a target.</summary>
+    /// <summary>A shooting race against the bot runs on its clock; its result is each side's points as the ingame
+    /// page counts them: the hit targets' points for their colour and ring, with the ball's bonuses.</summary>
     [Fact]
-    public void BotRaceEndsOnItsClockWithTheTargetsEachSideHit()
+    public void BotRaceEndsOnItsClockWithThePointsOfTheTargetsEachSideHit()
     {
         LogIn();
         var tier = FirstTier(GameManager.GameplayTypes.TargetRace);
@@ -152,27 +152,28 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
 
         var data = Soccer.GameplayManager.Get().GetStateData();
-        int[] hits = new int[2];
+        int[] points = new int[2];
         bool[] flying = new bool[2];
         var balls = new[] { data.ballPhysics, data.otherBallPhysics };
-        for (var frame = 0; frame < 5000 && !connection.IsMatchEnded; frame++)
+        for (var frame = 0; frame < 5000 && !FakeServer.Instance.MatchOver; frame++)
         {
             for (var side = 0; side < 2; side++)
             {
-                if (flying[side] && !balls[side].physicsEnabled && balls[side].hasHitTarget) hits[side]++;
+                if (flying[side] && !balls[side].physicsEnabled && balls[side].hasHitTarget)
+                    points[side] += ConfigurationManager.Instance.GetTargetPoints(balls[side].lastHit.targetType, balls[side].lastHit.targetPart);
                 flying[side] = balls[side].physicsEnabled;
             }
             if (data.playerInputs.inputsEnabled) Swipe(data, 60f * (frame % 5 - 2));
             else Step();
         }
+        var page = new[] { UIRoot.Instance.IngamePage.PlayerHits, UIRoot.Instance.IngamePage.OpponentHits };
 
-        Assert.True(connection.IsMatchEnded, "hits " + hits[0] + "-" + hits[1]);
-        Assert.True(hits[0] + hits[1] > 0, "no target hit");
-        // A shot still in flight when the clock ends may count on either side of the end.
-        var points = new[] { (int)connection.CurrentEndGameStatus.playerPoints, (int)connection.CurrentEndGameStatus.opponentPoints };
-        Assert.True(points[0] + points[1] > 0, "no point scored");
-        Assert.InRange(points[0], hits[0] - 1, hits[0] + 1);
-        Assert.InRange(points[1], hits[1] - 1, hits[1] + 1);
+        Assert.True(Wait(() => connection.IsMatchEnded), "points " + points[0] + "-" + points[1]);
+        Assert.True(points[0] + points[1] > 0, "no target hit");
+        Assert.Equal(page[0], (int)connection.CurrentEndGameStatus.playerPoints);
+        Assert.Equal(page[1], (int)connection.CurrentEndGameStatus.opponentPoints);
+        // A shot still in flight when the clock ends has its points on the page but not yet in points.
+        Assert.True(page[0] >= points[0] && page[1] >= points[1], "page " + page[0] + "-" + page[1]);
     }
 
     static TierData FirstTier(GameManager.GameplayTypes type)
