@@ -37,8 +37,7 @@ public class BootScreensTests : EngineTest, IDisposable
     }
 
     /// <summary>The boot scene against the game server (stopped at once when not running) and the configuration
-    /// host, if any. The asset bundle manifests wait, as CustomizationTests hold them, until the balls are set up as
-    /// a login sets them up.</summary>
+    /// host, if any.</summary>
     void Boot(ServerSettings settings, bool serverRunning = true, string configHost = null)
     {
         UIRoot.lastInputTime = -1f;
@@ -48,15 +47,11 @@ public class BootScreensTests : EngineTest, IDisposable
         server.Start();
         var port = server.Port;
         if (!serverRunning) server.Dispose();
-        var paused = AssetBundleDownloadsManager.AreAssetBundlesPaused();
-        AssetBundleDownloadsManager.PauseAssetBundles();
         BootScene.Build(configHost, "127.0.0.1:" + port);
         root = UIRoot.Instance;
         Assert.True(Wait(() => root.waitingPanelGo.activeSelf || ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady));
         Assert.Equal(configHost != null, root.waitingPanelGo.activeSelf);
         Assert.True(Wait(() => ConfigurationManager.Instance.dataReady), "configuration never ready");
-        ConfigurationManager.Instance.InitializeBallmanager();
-        if (!paused) AssetBundleDownloadsManager.ResumeAssetBundles();
     }
 
     static bool Wait(Func<bool> condition, int frames = 1500)
@@ -197,5 +192,29 @@ public class BootScreensTests : EngineTest, IDisposable
         ServerConnection.Instance.RestartGame();
         LoginManager.Instance.PreloaderLogin("again");
         Assert.True(Wait(() => holder.GetDataList(striker).Contains(121)), "the server did not keep the outfit");
+    }
+
+    /// <summary>The asset bundle manifests may load before the login: the outfit the server keeps is put on once both
+    /// are there, with no script fault.</summary>
+    [Fact]
+    public void TheSavedOutfitIsPutOnWhenTheManifestsLoadBeforeTheLogin()
+    {
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        try
+        {
+            Boot(new ServerSettings { StartingProducts = { { 121, 1 } }, StartingEquipment = { { soccer.PlayerCustomizationData.DataSlot.STRIKER, "121" } } }, true, Host());
+            AssetBundleDownloadsManager.ResumeAssetBundles();
+            Assert.True(Wait(() => CustomizationDownloadsManager.Get().BundleCacheReady()), "the manifest never loaded");
+            LoginManager.Instance.PreloaderLogin("test");
+            var striker = soccer.PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(soccer.PlayerCustomizationData.DataSlot.STRIKER);
+            Assert.True(Wait(() => striker.GetEquippedItems() != null && striker.GetEquippedItems().Contains(121)), "the saved shirt was not put on");
+            Assert.Empty(faults);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
     }
 }

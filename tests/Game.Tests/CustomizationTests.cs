@@ -56,7 +56,8 @@ public class CustomizationTests : EngineTest, IDisposable
     }
 
     /// <summary>The start's boot scene against the host, with no game server: once the configuration is
-    /// ready, the calls a login makes set up the balls and the items and let the downloads run.</summary>
+    /// ready, the calls an offline login makes set up the balls and the items and read the saved outfit, and the
+    /// downloads run.</summary>
     void Boot(string host)
     {
         AssetBundleDownloadsManager.PauseAssetBundles();
@@ -64,6 +65,7 @@ public class CustomizationTests : EngineTest, IDisposable
         Assert.True(RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 3000), "configuration never became ready");
         ConfigurationManager.Instance.InitializeBallmanager();
         ConfigurationManager.Instance.InitializeCharacterCustomizationManager();
+        Manager<PlayerCustomizationDataHolder>.Get().ReadPlayerDataFromPrefs(true);
         AssetBundleDownloadsManager.ResumeAssetBundles();
         striker = PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(Striker);
         goalkeeper = PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(PlayerCustomizationData.DataSlot.GOALKEEPER);

@@ -41,6 +41,8 @@ namespace soccer
         {
             base.Awake();
             ReadPlayerDataFromPrefs(false);
+            // The data is ready once a login or the offline mode reads it, after the balls are set up.
+            playerDataReady = false;
         }
 
         public bool PlayerDataReady()
