@@ -88,7 +88,8 @@ public static class Program
 static class DevicePlayer
 {
     public static bool Race;
-    static bool playPressed, tierPressed, resultLogged, backPressed;
+    static bool playPressed, tierPressed, resultLogged, backPressed, chatSent;
+    static int chatWait = 300;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying;
@@ -118,12 +119,36 @@ static class DevicePlayer
         {
             Play();
         }
-        else if (page == "RewardPage" && resultLogged && !backPressed && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
+        else if (page == "RewardPage" && tierPressed && !resultLogged)
+        {
+            LogResult();
+        }
+        else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
         {
             backPressed = true;
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
+    }
+
+    /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the
+    /// opponent's; true once done.</summary>
+    static bool Chat(UIChatMenu chat)
+    {
+        if (!chat.btShowChat.activeSelf) return true;
+        if (!chatSent)
+        {
+            chatSent = true;
+            chat.Signal_OnShowChatRelease();
+            chat.Signal_OnChatRelease((int)ChatManager.ChatIDs.chat_fk_1);
+            Debug.Log("[Start] reward page: saying " + chat.playerBalloon.text);
+        }
+        if (chat.opponentBalloon.gameObject.activeSelf)
+        {
+            Debug.Log("[Start] reward page: the opponent says " + chat.opponentBalloon.text);
+            chatWait = 0;
+        }
+        return --chatWait < 0;
     }
 
     static void Play()
@@ -147,9 +172,7 @@ static class DevicePlayer
         var connection = ServerConnection.Instance;
         if (connection.IsMatchEnded)
         {
-            resultLogged = true;
-            var result = connection.CurrentEndGameStatus;
-            Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
+            LogResult();
             return;
         }
 
@@ -170,6 +193,13 @@ static class DevicePlayer
             Input.SetMouseButton(0, false);
             swipeFrame = -1;
         }
+    }
+
+    static void LogResult()
+    {
+        resultLogged = true;
+        var result = ServerConnection.Instance.CurrentEndGameStatus;
+        Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
     }
 
     static string Outcome(Soccer.Ball.BallPhysics ball)

@@ -21,6 +21,10 @@ namespace GameServerStandIn
         public soccer.shop_card Deal = Lobby.NewDeal();
         public Dictionary<int, int> Products = new Dictionary<int, int>();
         public long Winnings;
+        public int TutorialState;
+        public List<int> TutorialDone = new List<int>();
+        public soccer.player_customization Customization = new soccer.player_customization();
+        public soccer.player_customization BackWriting = new soccer.player_customization();
     }
 
     public sealed class QueueEntry
@@ -125,6 +129,12 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
                         Leaderboards.Send(session, accountsById.Values);
                         break;
+                    case soccer.req.type_enum.SET_CUSTOMISATION_REQUEST:
+                        SetSlot(session.User.Customization, request.equipped_items_slot, request.equipped_items_data);
+                        break;
+                    case soccer.req.type_enum.SET_PLAYER_BACKWRITING_REQUEST:
+                        SetSlot(session.User.BackWriting, request.equipped_items_slot, request.equipped_items_data);
+                        break;
                     default:
                         if (session.Match != null)
                         {
@@ -166,6 +176,8 @@ namespace GameServerStandIn
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
                 account.Products = new Dictionary<int, int>(settings.StartingProducts);
+                StartTutorial(account);
+                EquipFirstBall(account);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -191,8 +203,10 @@ namespace GameServerStandIn
             {
                 state.products.Add(new soccer.product_info { id = product.Key, quantity = product.Value });
             }
-            // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
-            state.tutorial_data = new soccer.tutorial_shown { index = -1 };
+            state.tutorial_data = new soccer.tutorial_shown { index = account.TutorialState };
+            state.tutorial_data.completed_states.AddRange(account.TutorialDone);
+            state.player_customization = account.Customization;
+            state.player_back_writing = account.BackWriting;
             state.lucky_shot_status = LuckyShot.Status(account);
 
             soccer.req response = new soccer.req();
@@ -306,6 +320,10 @@ namespace GameServerStandIn
             {
                 session.User.GamesWon++;
             }
+            if (!data.quit_requested)
+            {
+                AdvanceTutorial(session.User);
+            }
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.bot_match_reward_response;
             response.bot_match_reward_data = reward;
@@ -320,6 +338,60 @@ namespace GameServerStandIn
             wallet.user_info_update_data.Add(update);
             session.Send(wallet);
             Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+        }
+
+        private void StartTutorial(UserAccount account)
+        {
+            account.TutorialState = settings.NewAccountTutorialState;
+            for (int i = 0; i < Math.Min(account.TutorialState, settings.TutorialStates); i++)
+            {
+                account.TutorialDone.Add(i);
+            }
+        }
+
+        /// <summary>A finished bot match during the tutorial ends its next match state and the states before it (the
+        /// last match all of them); the account goes on at the first state not done, past the last once all are.</summary>
+        private void AdvanceTutorial(UserAccount account)
+        {
+            if (account.TutorialState >= settings.TutorialStates)
+            {
+                return;
+            }
+            int[] matches = Array.FindAll(settings.TutorialMatchStates, s => !account.TutorialDone.Contains(s));
+            int end = matches.Length > 1 ? matches[0] : settings.TutorialStates - 1;
+            for (int i = 0; i <= end; i++)
+            {
+                if (!account.TutorialDone.Contains(i))
+                {
+                    account.TutorialDone.Add(i);
+                }
+            }
+            account.TutorialState = 0;
+            while (account.TutorialDone.Contains(account.TutorialState))
+            {
+                account.TutorialState++;
+            }
+            Console.WriteLine("GameServer: " + account.DisplayName + " goes on in the tutorial at state " + account.TutorialState);
+        }
+
+        /// <summary>A new account's customization: the first of the balls it owns (products 5000-5999, as the game
+        /// numbers its balls) in the balls' slot.</summary>
+        private static void EquipFirstBall(UserAccount account)
+        {
+            foreach (int id in new SortedSet<int>(account.Products.Keys))
+            {
+                if (id >= 5000 && id < 6000 && account.Products[id] > 0)
+                {
+                    SetSlot(account.Customization, 1, id.ToString());
+                    return;
+                }
+            }
+        }
+
+        private static void SetSlot(soccer.player_customization customization, int slot, string items)
+        {
+            customization.equipped_items.RemoveAll(i => i.slot_id == slot);
+            customization.equipped_items.Add(new soccer.customization_info { slot_id = slot, equipped_items = items });
         }
 
         /// <summary>The deal every account is offered: three buys of cards of ball 2, at 150 coins, 5 cash, then 900 coins.</summary>

@@ -1,5 +1,5 @@
-// Stands in for the game server's match room: two clients, turns and shots relayed between them, the
-// score kept from their turn ends, and the result sent to both.
+// Stands in for the game server's match room: two clients of one tier, turns and shots relayed between them, the
+// score kept by the tier's rules, and the result sent to both, their wallets paid.
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +15,11 @@ namespace GameServerStandIn
         private readonly bool[] turnEnded = new bool[2];
         private readonly bool[] ready = new bool[2];
         private readonly int seed;
+        private readonly int tier;
+        private readonly ServerSettings.TierRule rule;
+        private readonly bool[] shotPending = new bool[2];
+        private bool extraTime;
+        private DateTime endAt = DateTime.MaxValue;
         private int attacker;
         private bool started;
         private bool over;
@@ -29,6 +34,8 @@ namespace GameServerStandIn
             players[1] = second;
             requests[0] = firstRequest;
             requests[1] = secondRequest;
+            tier = firstRequest != null ? firstRequest.tier_id : 0;
+            rule = lobby.Settings.Rule(tier);
             this.seed = seed;
         }
 
@@ -51,8 +58,11 @@ namespace GameServerStandIn
         {
             players[0].Match = this;
             players[1].Match = this;
+            int fee;
+            lobby.Settings.TierFees.TryGetValue(tier, out fee);
             for (int i = 0; i < 2; i++)
             {
+                players[i].User.Coins -= fee;
                 ClientSession other = players[1 - i];
                 soccer.game_starting starting = new soccer.game_starting();
                 starting.user_id = i;
@@ -61,15 +71,13 @@ namespace GameServerStandIn
                 starting.opponent_display_name = other.User.DisplayName;
                 starting.opponent_level = other.User.Level;
                 starting.opponent_client_version = "100";
-                starting.match_duration = lobby.Settings.MatchDurationSeconds;
+                starting.match_duration = rule.Duration;
                 starting.position_pattern = seed % 2;
                 starting.game_metadata = new soccer.game_metadata();
                 starting.game_metadata.weather_condition = lobby.Settings.Weathers[seed % lobby.Settings.Weathers.Length];
-                if (requests[1 - i] != null)
-                {
-                    starting.opponent_customization = requests[1 - i].player_customization;
-                    starting.opponent_back_writing = requests[1 - i].player_back_writing;
-                }
+                starting.game_metadata.tier_id = tier;
+                starting.opponent_customization = other.User.Customization;
+                starting.opponent_back_writing = other.User.BackWriting;
                 soccer.req message = new soccer.req();
                 message.type = soccer.req.type_enum.game_starting;
                 message.game_starting_data = starting;
@@ -96,7 +104,11 @@ namespace GameServerStandIn
                 message.game_started_data = data;
                 players[i].Send(message);
             }
-            turnDeadline = DateTime.UtcNow.AddMilliseconds(lobby.Settings.TurnTimeoutMs + 3000 + 5000);
+            if (!rule.Race)
+            {
+                turnDeadline = DateTime.UtcNow.AddMilliseconds(lobby.Settings.TurnTimeoutMs + 3000 + 5000);
+            }
+            endAt = DateTime.UtcNow.AddSeconds(3 + rule.Duration);
         }
 
         public void Handle(ClientSession session, soccer.req request)
@@ -118,6 +130,7 @@ namespace GameServerStandIn
                     break;
                 case soccer.req.type_enum.SHOT_TAKEN:
                 {
+                    shotPending[index] = true;
                     soccer.req relay = new soccer.req();
                     relay.type = soccer.req.type_enum.shot_taken;
                     relay.shot_taken_data = request.shot_taken_data;
@@ -127,6 +140,16 @@ namespace GameServerStandIn
                 }
                 case soccer.req.type_enum.shot_outcome:
                 {
+                    // In a race each side's own shot scores when it hits a target; the outcome the other side sends
+                    // of the same shot comes after it.
+                    if (rule.Race && shotPending[index] && request.shot_outcome_data != null)
+                    {
+                        shotPending[index] = false;
+                        if (request.shot_outcome_data.scoring_player_id == "1")
+                        {
+                            scores[index]++;
+                        }
+                    }
                     soccer.req relay = new soccer.req();
                     relay.type = soccer.req.type_enum.shot_outcome;
                     relay.shot_outcome_data = request.shot_outcome_data;
@@ -145,15 +168,24 @@ namespace GameServerStandIn
 
         private void OnTurnEnd(int index, soccer.turn_end data)
         {
-            if (!started)
+            if (!started || rule.Race)
             {
                 return;
             }
-            if (index == attacker && data != null && data.type == soccer.turn_end.turn_end_type.ANNOUNCE && !turnEnded[index])
+            // The keeper's side, where the dive is played, tells whether the kick went in.
+            if (index != attacker && data != null && data.type == soccer.turn_end.turn_end_type.ANNOUNCE && !turnEnded[index])
             {
                 scores[attacker]++;
             }
             turnEnded[index] = true;
+            if (index == attacker && data != null && data.type == soccer.turn_end.turn_end_type.TIMEOUT && !turnEnded[1 - index])
+            {
+                // No kick comes: the keeper's side is told so and ends the turn too.
+                soccer.req timeout = new soccer.req();
+                timeout.type = soccer.req.type_enum.turn_time_out;
+                timeout.turn_timeout_data = new soccer.turn_timeout { player_id = players[index].User.Id };
+                players[1 - index].Send(timeout);
+            }
             if (turnEnded[0] && turnEnded[1])
             {
                 NextTurn();
@@ -176,6 +208,8 @@ namespace GameServerStandIn
                 soccer.turn_start data = new soccer.turn_start();
                 data.swap_roles = true;
                 data.turn_timeout = lobby.Settings.TurnTimeoutMs;
+                data.player_points = scores[i];
+                data.opponent_points = scores[1 - i];
                 soccer.req message = new soccer.req();
                 message.type = soccer.req.type_enum.turn_start;
                 message.turn_start_data = data;
@@ -186,12 +220,12 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Decided when one side can no longer catch up within the kicks left, or after the regular
+        /// A shoot-out is decided when one side can no longer catch up within the kicks left, or after the regular
         /// kicks, once both have kicked equally often and the scores differ.
         /// </summary>
         private bool IsDecided()
         {
-            int kicks = lobby.Settings.PenaltyKicks;
+            int kicks = rule.Kicks;
             if (shots[0] <= kicks && shots[1] <= kicks)
             {
                 if (scores[0] + (kicks - shots[0]) < scores[1] || scores[1] + (kicks - shots[1]) < scores[0])
@@ -226,11 +260,14 @@ namespace GameServerStandIn
                 message.type = soccer.req.type_enum.game_ended;
                 message.game_ended_data = ended;
                 players[i].Send(message);
-                players[i].Match = null;
-                players[i].User.GamesPlayed++;
+                UserAccount account = players[i].User;
+                account.GamesPlayed++;
+                account.Xp += scores[i] > scores[1 - i] ? rule.XpWin : rule.XpLose;
                 if (scores[i] > scores[1 - i])
                 {
-                    players[i].User.GamesWon++;
+                    account.GamesWon++;
+                    account.Coins += rule.Prize;
+                    account.Winnings += rule.Prize;
                 }
             }
             Console.WriteLine("GameServer: match ended " + scores[0] + "-" + scores[1]);
@@ -281,9 +318,32 @@ namespace GameServerStandIn
             {
                 SendStarted();
             }
+            else if (started && now >= endAt)
+            {
+                OnClockEnd(now);
+            }
             else if (started && now >= turnDeadline)
             {
                 NextTurn();
+            }
+        }
+
+        /// <summary>A level race gets its extra time once; otherwise the clock ends the match as it stands.</summary>
+        private void OnClockEnd(DateTime now)
+        {
+            if (!rule.Race || extraTime || scores[0] != scores[1])
+            {
+                End();
+                return;
+            }
+            extraTime = true;
+            endAt = now.AddSeconds(lobby.Settings.ExtraTimeSeconds);
+            for (int i = 0; i < 2; i++)
+            {
+                soccer.req message = new soccer.req();
+                message.type = soccer.req.type_enum.shot_outcome;
+                message.shot_outcome_data = new soccer.shot_outcome { type = soccer.shot_outcome.type_enum.EXTRA_TURN };
+                players[i].Send(message);
             }
         }
     }

@@ -58,6 +58,47 @@ namespace GameServerStandIn
         /// <summary>The entry fee of each tier by its id, as the configuration's tiers list them.</summary>
         public Dictionary<int, int> TierFees = new Dictionary<int, int> { { 1, 100 }, { 2, 500 }, { 3, 2000 }, { 4, 100 } };
 
+        /// <summary>The rules of each tier by its id, as the configuration's tiers give them; a tier not listed plays a
+        /// shoot-out of PenaltyKicks kicks on a clock of MatchDurationSeconds.</summary>
+        public Dictionary<int, TierRule> TierRules = new Dictionary<int, TierRule>
+        {
+            { 1, new TierRule { Race = true, Prize = 162 } },
+            { 2, new TierRule { Race = true, Prize = 810 } },
+            { 3, new TierRule { Race = true, Prize = 3240 } },
+            { 4, new TierRule { Prize = 162 } },
+        };
+
+        /// <summary>A level shooting race gets this much extra time once.</summary>
+        public int ExtraTimeSeconds = 10;
+
+        /// <summary>The tutorial state a new account starts in (the game's tutorial counts its states from 0); from
+        /// TutorialStates on, a new account has the tutorial done.</summary>
+        public int NewAccountTutorialState = 8;
+
+        /// <summary>The states of the game's tutorial, and those that end with a finished bot match (the shooting
+        /// race match; the free-kick match with its goalkeeping): by then the states before each are done too.</summary>
+        public int TutorialStates = 8;
+        public int[] TutorialMatchStates = { 1, 6 };
+
+        /// <summary>A tier's match: a shooting race on its clock (extra time once when level) or a shoot-out of Kicks
+        /// kicks each, then sudden death, ended level by its clock; the winner's prize (after the tier's taxes) and
+        /// the xp of a win and a loss.</summary>
+        public sealed class TierRule
+        {
+            public bool Race;
+            public int Kicks = 5;
+            public int Duration = 180;
+            public int Prize;
+            public int XpWin = 20;
+            public int XpLose = 5;
+        }
+
+        public TierRule Rule(int tier)
+        {
+            TierRule rule;
+            return TierRules.TryGetValue(tier, out rule) ? rule : new TierRule { Kicks = PenaltyKicks, Duration = MatchDurationSeconds };
+        }
+
         /// <summary>The bags by category, as the configuration's purchases and bags list them.</summary>
         public Dictionary<string, BagOffer> Bags = new Dictionary<string, BagOffer>
         {
@@ -82,7 +123,8 @@ namespace GameServerStandIn
 
         public static ServerSettings Parse(string[] args)
         {
-            ServerSettings settings = new ServerSettings();
+            // The program's new players start the tutorial, owning the classic ball as the configuration's balls start it.
+            ServerSettings settings = new ServerSettings { NewAccountTutorialState = 0, StartingProducts = { { 5000, 1 } } };
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 string value = args[i + 1];
@@ -111,6 +153,9 @@ namespace GameServerStandIn
                         break;
                     case "--weathers":
                         settings.Weathers = value.Split(',');
+                        break;
+                    case "--tutorial-state":
+                        settings.NewAccountTutorialState = int.Parse(value);
                         break;
                     case "--certificate":
                         settings.CertificatePath = value;

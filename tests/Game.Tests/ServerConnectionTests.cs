@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Threading;
+using ProtoBuf;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -173,6 +177,110 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(points[0] + points[1] > 0, "no point scored");
         Assert.InRange(points[0], hits[0] - 1, hits[0] + 1);
         Assert.InRange(points[1], hits[1] - 1, hits[1] + 1);
+    }
+
+    /// <summary>The second player of a 1v1, speaking the envelopes to the stand-in as its client would: its kicks
+    /// time out, as the keeper it lets every kick in, and it answers a chat with a chat.</summary>
+    sealed class Opponent
+    {
+        static readonly GameDTO Model = new GameDTO();
+        readonly SslStream stream;
+        public string Id;
+        public soccer.shot_outcome Result;
+        public soccer.leaderboard Board;
+        public bool Chatted, Attacking;
+
+        public Opponent(int port, int tier, string ball)
+        {
+            stream = new SslStream(new TcpClient("127.0.0.1", port).GetStream(), false, (a, b, c, d) => true);
+            stream.AuthenticateAsClient("127.0.0.1");
+            new Thread(Read) { IsBackground = true }.Start();
+            Send(new soccer.req { type = soccer.req.type_enum.session_token_request, create_session_data = new soccer.create_session() });
+            Send(new soccer.req { type = soccer.req.type_enum.SET_CUSTOMISATION_REQUEST, equipped_items_slot = 1, equipped_items_data = ball });
+            Send(new soccer.req { type = soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new soccer.enter_game_queue_request { tier_id = tier } });
+        }
+
+        public void Send(soccer.req message)
+        {
+            lock (stream) Model.SerializeWithLengthPrefix(stream, ClientSession.Wrap(message), typeof(soccer.envelope), PrefixStyle.Fixed32BigEndian, 0);
+        }
+
+        void TurnEnd(soccer.turn_end.turn_end_type type)
+        {
+            Send(new soccer.req { type = soccer.req.type_enum.TURN_END, turn_end_data = new soccer.turn_end { type = type } });
+        }
+
+        void Read()
+        {
+            while (true)
+            {
+                var m = ClientSession.Open((soccer.envelope)Model.DeserializeWithLengthPrefix(stream, null, typeof(soccer.envelope), PrefixStyle.Fixed32BigEndian, 0));
+                if (m.type == soccer.req.type_enum.session_state_data) Id = m.session_state_data.user_id;
+                if (m.type == soccer.req.type_enum.game_starting) Send(new soccer.req { type = soccer.req.type_enum.match_routine_ready });
+                if (m.type == soccer.req.type_enum.game_started) Attacking = m.game_started_data.starting_player_id == Id;
+                if (m.type == soccer.req.type_enum.turn_start) Attacking = !Attacking;
+                if ((m.type == soccer.req.type_enum.game_started || m.type == soccer.req.type_enum.turn_start) && Attacking)
+                {
+                    Thread.Sleep(m.type == soccer.req.type_enum.game_started ? 5000 : 1500);
+                    TurnEnd(soccer.turn_end.turn_end_type.TIMEOUT);
+                }
+                if (m.type == soccer.req.type_enum.shot_taken) TurnEnd(soccer.turn_end.turn_end_type.ANNOUNCE);
+                if (m.type == soccer.req.type_enum.shot_outcome && m.shot_outcome_data.type == soccer.shot_outcome.type_enum.GAME_END) Result = m.shot_outcome_data;
+                if (m.type == soccer.req.type_enum.get_leaderboard_response) Board = m.get_leaderboard_response_data;
+                if (m.type == soccer.req.type_enum.chat_message_notification)
+                {
+                    Chatted = true;
+                    Send(new soccer.req { type = soccer.req.type_enum.SEND_CHAT_MESSAGE_REQUEST, chat_message_data = new soccer.chat_message { message_type = (int)ChatManager.ChatIDs.chat_fk_2 } });
+                }
+            }
+        }
+    }
+
+    /// <summary>A free-kick 1v1 of two kicks each against a second player: the game sees its opponent's ball,
+    /// both sides get the same result, the winner's prize moves the leaderboard, and the reward page's chat goes
+    /// both ways.</summary>
+    [Fact]
+    public void OnlineMatchEndsWithOneResultForBothAndTheirChat()
+    {
+        LogIn();
+        var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
+        var settings = server.Lobby.Settings;
+        settings.BotWaitSeconds = 60f;
+        settings.TurnTimeoutMs = 6000;
+        settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 2, Prize = 162 };
+        var opponent = new Opponent(server.Port, tier.id, "5006");
+        Assert.True(Wait(() => opponent.Id != null));
+        Thread.Sleep(200);
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
+        Assert.False(GameManager.BotEnabled);
+        Assert.Equal(new List<int> { 5006 }, Manager<soccer.PlayerCustomizationDataHolder>.Get().GetOpponentDataList(1));
+
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        for (var frame = 0; frame < 6000 && !connection.IsMatchEnded; frame++)
+        {
+            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) Swipe(data, 0f);
+            else Step();
+        }
+
+        Assert.True(connection.IsMatchEnded);
+        Assert.True(Wait(() => opponent.Result != null));
+        Assert.Equal(new[] { 1, 0 }, new[] { (int)connection.CurrentEndGameStatus.playerPoints, (int)connection.CurrentEndGameStatus.opponentPoints });
+        Assert.True(connection.CurrentEndGameStatus.GetGameWon());
+        Assert.Equal(new[] { 0, 1 }, new[] { opponent.Result.final_player_points, opponent.Result.final_opponent_points });
+        Assert.Equal(PlayerData.Instance.userData.id, opponent.Result.winner_id);
+        opponent.Send(new soccer.req { type = soccer.req.type_enum.LEADERBOARD_REQUEST });
+        Assert.True(Wait(() => opponent.Board != null));
+        Assert.Equal(new ulong[] { 162, 0 }, opponent.Board.world_leaderboard.Select(e => e.winnings).ToArray());
+        Assert.Equal(PlayerData.Instance.userData.id, opponent.Board.world_leaderboard[0].user_id);
+
+        var chat = UIRoot.Instance.RewardPage.chatMenu;
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage" && chat.btShowChat.activeSelf, 600), "page " + UIManager.Instance.ActivePageName);
+        chat.Signal_OnShowChatRelease();
+        chat.Signal_OnChatRelease((int)ChatManager.ChatIDs.chat_fk_1);
+        Assert.True(Wait(() => chat.opponentBalloon.gameObject.activeSelf));
+        Assert.True(opponent.Chatted);
+        Assert.Equal(ChatManager.ChatIDs.chat_fk_2, chat.LastShownChat);
     }
 
     static TierData FirstTier(GameManager.GameplayTypes type)
