@@ -143,7 +143,7 @@ static class DevicePlayer
             chat.Signal_OnChatRelease((int)ChatManager.ChatIDs.chat_fk_1);
             Debug.Log("[Start] reward page: saying " + chat.playerBalloon.text);
         }
-        if (chat.opponentBalloon.gameObject.activeSelf)
+        if (chatWait > 0 && chat.opponentBalloon.gameObject.activeSelf)
         {
             Debug.Log("[Start] reward page: the opponent says " + chat.opponentBalloon.text);
             chatWait = 0;

@@ -106,12 +106,14 @@ public class TutorialManager : Manager<TutorialManager>
     {
         bool same = current != null && current.GetType() == type;
         current = GetState(type);
+        current.enabled = true;
         if (!same)
             step = -1;
         current.OnEnter();
     }
 
-    // Moves the current state one step on; past its last step the state is done and left.
+    // Moves the current state one step on; past its last step the state is done and left, for the
+    // state it goes to itself or else the next one in order not yet done.
     public void Step()
     {
         if (current == null)
@@ -123,7 +125,13 @@ public class TutorialManager : Manager<TutorialManager>
             done.Add(finished.GetType());
             finished.OnExit();
             if (current == finished)
-                current = null;
+            {
+                int next = IndexOf(finished.GetType()) + 1;
+                if (next > 0 && next < StateOrder.Length && !done.Contains(StateOrder[next]))
+                    GoToState(StateOrder[next]);
+                else
+                    current = null;
+            }
             return;
         }
         current.OnStep(step);

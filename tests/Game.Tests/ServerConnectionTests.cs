@@ -186,16 +186,21 @@ public class ServerConnectionTests : EngineTest, IDisposable
         static readonly GameDTO Model = new GameDTO();
         readonly SslStream stream;
         public string Id;
+        public soccer.session_state State;
         public soccer.shot_outcome Result;
         public soccer.leaderboard Board;
         public bool Chatted, Attacking;
 
-        public Opponent(int port, int tier, string ball)
+        public Opponent(int port, string token = null)
         {
             stream = new SslStream(new TcpClient("127.0.0.1", port).GetStream(), false, (a, b, c, d) => true);
             stream.AuthenticateAsClient("127.0.0.1");
             new Thread(Read) { IsBackground = true }.Start();
-            Send(new soccer.req { type = soccer.req.type_enum.session_token_request, create_session_data = new soccer.create_session() });
+            Send(new soccer.req { type = soccer.req.type_enum.session_token_request, create_session_data = new soccer.create_session { authentication_token = token } });
+        }
+
+        public void Queue(int tier, string ball)
+        {
             Send(new soccer.req { type = soccer.req.type_enum.SET_CUSTOMISATION_REQUEST, equipped_items_slot = 1, equipped_items_data = ball });
             Send(new soccer.req { type = soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new soccer.enter_game_queue_request { tier_id = tier } });
         }
@@ -215,6 +220,7 @@ public class ServerConnectionTests : EngineTest, IDisposable
             while (true)
             {
                 var m = ClientSession.Open((soccer.envelope)Model.DeserializeWithLengthPrefix(stream, null, typeof(soccer.envelope), PrefixStyle.Fixed32BigEndian, 0));
+                if (m.type == soccer.req.type_enum.session_state_data) State = m.session_state_data;
                 if (m.type == soccer.req.type_enum.session_state_data) Id = m.session_state_data.user_id;
                 if (m.type == soccer.req.type_enum.game_starting) Send(new soccer.req { type = soccer.req.type_enum.match_routine_ready });
                 if (m.type == soccer.req.type_enum.game_started) Attacking = m.game_started_data.starting_player_id == Id;
@@ -248,8 +254,9 @@ public class ServerConnectionTests : EngineTest, IDisposable
         settings.BotWaitSeconds = 60f;
         settings.TurnTimeoutMs = 6000;
         settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 2, Prize = 162 };
-        var opponent = new Opponent(server.Port, tier.id, "5006");
+        var opponent = new Opponent(server.Port);
         Assert.True(Wait(() => opponent.Id != null));
+        opponent.Queue(tier.id, "5006");
         Thread.Sleep(200);
         GameManager.Instance.StartGameplay(tier, tier.id);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
@@ -281,6 +288,47 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.True(Wait(() => chat.opponentBalloon.gameObject.activeSelf));
         Assert.True(opponent.Chatted);
         Assert.Equal(ChatManager.ChatIDs.chat_fk_2, chat.LastShownChat);
+    }
+
+    /// <summary>A new player starts in the tutorial's shooting practice: a shot that breaks the target and the
+    /// continue button lead to its race against the bot; once played, a new login goes on past the practice.</summary>
+    [Fact]
+    public void NewPlayerGetsTheTutorialAndItIsRemembered()
+    {
+        server.Lobby.Settings.NewAccountTutorialState = 0;
+        ConfigurationManager.Instance.tiersData[1].matchDuration = 20;
+        LogIn();
+        var tutorial = Manager<TutorialManager>.Get();
+        Assert.True(tutorial.IsInState(typeof(ShootingRaceTutorial)));
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "TutorialInGamePage" && !ShootingRaceTutorial.loading, 4000), "page " + UIManager.Instance.ActivePageName);
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        // The player tries swipes from the ball towards the target, as the tutorial's hand shows it, until one breaks it.
+        for (var frame = 0; frame < 6000 && tutorial.CurrentStep < 2; frame++)
+        {
+            if (data.playerInputs.inputsEnabled) Swipe(data, 20f + 5f * (frame % 9));
+            else Step();
+        }
+        Assert.True(UIRoot.Instance.TutorialPage.button.gameObject.activeSelf, "step " + tutorial.CurrentStep);
+
+        UIRoot.Instance.TutorialPage.Signal_OnButtonRelease();
+        Assert.True(tutorial.GetStateDone(typeof(ShootingRaceTutorial)));
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(tutorial.IsInState(typeof(MatchWithBotShootingRace)));
+        for (var frame = 0; frame < 5000 && !connection.IsMatchEnded; frame++)
+        {
+            if (data.playerInputs.inputsEnabled) Swipe(data, 0f);
+            else Step();
+        }
+        Assert.True(Wait(() => tutorial.IsInState(typeof(FreeKicksUnlocked)), 600));
+
+        // The next login of the account gets the states done back, and the manager goes on past them.
+        var next = new Opponent(server.Port, PlayerData.Instance.loginData.authentication_token);
+        Assert.True(Wait(() => next.State != null));
+        Assert.Equal(PlayerData.Instance.userData.id, next.State.user_id);
+        tutorial.SessionStart(next.State.tutorial_data.index, next.State.tutorial_data.completed_states);
+        Assert.True(tutorial.GetStateDone(typeof(MatchWithBotShootingRace)));
+        Assert.True(tutorial.IsInState(typeof(BeforeTimedBagsTutorial)));
+        Assert.False(tutorial.IsInHardTutorial());
     }
 
     static TierData FirstTier(GameManager.GameplayTypes type)
