@@ -331,6 +331,22 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.False(tutorial.IsInHardTutorial());
     }
 
+    /// <summary>A new account comes with the first of its balls equipped; the ball the player equips is kept for
+    /// the account's next login.</summary>
+    [Fact]
+    public void TheEquippedBallIsKeptPerAccount()
+    {
+        server.Lobby.Settings.StartingProducts = new Dictionary<int, int> { { 5006, 1 }, { 5000, 1 } };
+        LogIn();
+        Assert.Equal(new List<int> { 5000 }, Manager<soccer.PlayerCustomizationDataHolder>.Get().GetDataList(1));
+
+        Manager<BallsManager>.Get().onEquipBall(5006);
+        Thread.Sleep(300);
+        var next = new Opponent(server.Port, PlayerData.Instance.loginData.authentication_token);
+        Assert.True(Wait(() => next.State != null));
+        Assert.Equal("5006", next.State.player_customization.equipped_items.Single(i => i.slot_id == 1).equipped_items);
+    }
+
     static TierData FirstTier(GameManager.GameplayTypes type)
     {
         foreach (var t in ConfigurationManager.Instance.tiersData.Values)
