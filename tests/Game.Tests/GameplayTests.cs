@@ -83,8 +83,6 @@ public class GameplayTests : EngineTest
     public void TutorialShotThatHitsTheTargetMovesOnToTheClosingTip()
     {
         var tutorial = Manager<TutorialManager>.Get();
-        tutorial.gameObject.AddComponent<ShootingRaceTutorial>().brokenTargetPrefab =
-            BootScene.PrefabWith(typeof(BrokenTarget), "BrokenTarget").transform;
         tutorial.GoToState(typeof(ShootingRaceTutorial));
         Assert.Equal(-1, tutorial.CurrentStep);
         tutorial.Step();
