@@ -20,12 +20,15 @@ namespace GameServerStandIn
         public soccer.create_session.realm_enum Realm;
         public soccer.shop_card Deal;
         public Dictionary<int, int> Products = new Dictionary<int, int>();
-        public Dictionary<int, string> Equipment = new Dictionary<int, string>();
         public long Winnings;
         public TimedBagSlot[] TimedBags = new TimedBagSlot[4];
         public bool UpgradeBonusPaid;
         public string Country;
         public EventProgress Event;
+        public int TutorialState;
+        public List<int> TutorialDone = new List<int>();
+        public soccer.player_customization Customization = new soccer.player_customization();
+        public soccer.player_customization BackWriting = new soccer.player_customization();
     }
 
     public sealed class QueueEntry
@@ -134,9 +137,6 @@ namespace GameServerStandIn
                             Shop.UpgradeBall(settings, session, request.purchase_other_data);
                         }
                         break;
-                    case soccer.req.type_enum.SET_CUSTOMISATION_REQUEST:
-                        session.User.Equipment[request.equipped_items_slot] = request.equipped_items_data;
-                        break;
                     case soccer.req.type_enum.BAG_REQUEST:
                         Shop.BuyBag(settings, session, request.bag_request_data);
                         break;
@@ -169,6 +169,12 @@ namespace GameServerStandIn
                         break;
                     case soccer.req.type_enum.LEADERBOARD_REQUEST:
                         Leaderboards.Send(session, accountsById.Values, FriendsOf(session.User));
+                        break;
+                    case soccer.req.type_enum.SET_CUSTOMISATION_REQUEST:
+                        SetSlot(session.User.Customization, request.equipped_items_slot, request.equipped_items_data);
+                        break;
+                    case soccer.req.type_enum.SET_PLAYER_BACKWRITING_REQUEST:
+                        SetSlot(session.User.BackWriting, request.equipped_items_slot, request.equipped_items_data);
                         break;
                     default:
                         if (session.Match != null)
@@ -217,8 +223,13 @@ namespace GameServerStandIn
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
                 account.Products = new Dictionary<int, int>(settings.StartingProducts);
                 account.Deal = NewDeal(settings.DealBallId);
-                account.Equipment = new Dictionary<int, string>(settings.StartingEquipment);
                 account.Country = settings.Country;
+                StartTutorial(account);
+                foreach (KeyValuePair<int, string> slot in settings.StartingEquipment)
+                {
+                    SetSlot(account.Customization, slot.Key, slot.Value);
+                }
+                EquipFirstBall(account);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -251,13 +262,10 @@ namespace GameServerStandIn
             {
                 state.products.Add(new soccer.product_info { id = product.Key, quantity = product.Value });
             }
-            state.player_customization = new soccer.player_customization();
-            foreach (KeyValuePair<int, string> slot in account.Equipment)
-            {
-                state.player_customization.equipped_items.Add(new soccer.customization_info { slot_id = slot.Key, equipped_items = slot.Value });
-            }
-            // The stand-in's players have passed the first-match tutorial: no tutorial state is pending.
-            state.tutorial_data = new soccer.tutorial_shown { index = -1 };
+            state.tutorial_data = new soccer.tutorial_shown { index = account.TutorialState };
+            state.tutorial_data.completed_states.AddRange(account.TutorialDone);
+            state.player_customization = account.Customization;
+            state.player_back_writing = account.BackWriting;
             state.lucky_shot_status = LuckyShot.Status(account);
 
             soccer.req response = new soccer.req();
@@ -403,6 +411,10 @@ namespace GameServerStandIn
             {
                 session.User.GamesWon++;
             }
+            if (!data.quit_requested)
+            {
+                AdvanceTutorial(session.User);
+            }
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.bot_match_reward_response;
             response.bot_match_reward_data = reward;
@@ -417,6 +429,60 @@ namespace GameServerStandIn
             wallet.user_info_update_data.Add(update);
             session.Send(wallet);
             Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+        }
+
+        private void StartTutorial(UserAccount account)
+        {
+            account.TutorialState = settings.NewAccountTutorialState;
+            for (int i = 0; i < Math.Min(account.TutorialState, settings.TutorialStates); i++)
+            {
+                account.TutorialDone.Add(i);
+            }
+        }
+
+        /// <summary>A finished bot match during the tutorial ends its next match state and the states before it (the
+        /// last match all of them); the account goes on at the first state not done, past the last once all are.</summary>
+        private void AdvanceTutorial(UserAccount account)
+        {
+            if (account.TutorialState >= settings.TutorialStates)
+            {
+                return;
+            }
+            int[] matches = Array.FindAll(settings.TutorialMatchStates, s => !account.TutorialDone.Contains(s));
+            int end = matches.Length > 1 ? matches[0] : settings.TutorialStates - 1;
+            for (int i = 0; i <= end; i++)
+            {
+                if (!account.TutorialDone.Contains(i))
+                {
+                    account.TutorialDone.Add(i);
+                }
+            }
+            account.TutorialState = 0;
+            while (account.TutorialDone.Contains(account.TutorialState))
+            {
+                account.TutorialState++;
+            }
+            Console.WriteLine("GameServer: " + account.DisplayName + " goes on in the tutorial at state " + account.TutorialState);
+        }
+
+        /// <summary>A new account's customization: the first of the balls it owns (products 5000-5999, as the game
+        /// numbers its balls) in the balls' slot.</summary>
+        private static void EquipFirstBall(UserAccount account)
+        {
+            foreach (int id in new SortedSet<int>(account.Products.Keys))
+            {
+                if (id >= 5000 && id < 6000 && account.Products[id] > 0)
+                {
+                    SetSlot(account.Customization, 1, id.ToString());
+                    return;
+                }
+            }
+        }
+
+        private static void SetSlot(soccer.player_customization customization, int slot, string items)
+        {
+            customization.equipped_items.RemoveAll(i => i.slot_id == slot);
+            customization.equipped_items.Add(new soccer.customization_info { slot_id = slot, equipped_items = items });
         }
 
         /// <summary>The deal every account is offered: three buys of three cards of the ball, at 150 coins, 5 cash, then 900 coins.</summary>
