@@ -40,7 +40,7 @@ namespace GameServerStandIn
             if (account == null)
             {
                 account = new UserAccount { FacebookId = parts[0], DisplayName = parts[1], Realm = soccer.create_session.realm_enum.FACEBOOK };
-                account.Products = new Dictionary<int, int>(settings.StartingProducts);
+                SetUpNewAccount(account);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }

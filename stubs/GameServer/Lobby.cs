@@ -221,15 +221,7 @@ namespace GameServerStandIn
                 guestCounter++;
                 account.DisplayName = "Guest_" + guestCounter;
                 account.Realm = data != null ? data.realm : soccer.create_session.realm_enum.GUEST;
-                account.Products = new Dictionary<int, int>(settings.StartingProducts);
-                account.Deal = NewDeal(settings.DealBallId);
-                account.Country = settings.Country;
-                StartTutorial(account);
-                foreach (KeyValuePair<int, string> slot in settings.StartingEquipment)
-                {
-                    SetSlot(account.Customization, slot.Key, slot.Value);
-                }
-                EquipFirstBall(account);
+                SetUpNewAccount(account);
                 accountsByToken[account.Token] = account;
                 accountsById[account.Id] = account;
             }
@@ -429,6 +421,20 @@ namespace GameServerStandIn
             wallet.user_info_update_data.Add(update);
             session.Send(wallet);
             Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+        }
+
+        /// <summary>What a new account starts with: the starting products, equipment and tutorial state, the deal and the country.</summary>
+        private void SetUpNewAccount(UserAccount account)
+        {
+            account.Products = new Dictionary<int, int>(settings.StartingProducts);
+            account.Deal = NewDeal(settings.DealBallId);
+            account.Country = settings.Country;
+            StartTutorial(account);
+            foreach (KeyValuePair<int, string> slot in settings.StartingEquipment)
+            {
+                SetSlot(account.Customization, slot.Key, slot.Value);
+            }
+            EquipFirstBall(account);
         }
 
         private void StartTutorial(UserAccount account)
