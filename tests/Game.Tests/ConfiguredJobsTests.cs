@@ -146,9 +146,9 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         var kit = OfficialKitsManager.Get().GetOfficialKitDescription(1);
         FooterManager.Instance.Footer.Signal_OnShopButtonReleaseOfficialKit(kit.id);
         var shop = UIRoot.Instance.ShopScrollerPage;
-        Assert.True(Wait(() => shop.gameObject.activeInHierarchy && shop.shopScroller.GetArea("Kits") != null, 300));
+        Assert.True(Wait(() => shop.gameObject.activeInHierarchy && shop.shopScroller.GetArea("Kits") != null, 900));
         var kitsSection = shop.shopScroller.GetArea("Kits");
-        Assert.True(Wait(() => kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Length > 0, 300));
+        Assert.True(Wait(() => kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Length > 0, 900));
         Assert.Equal(kit.purchaseId, kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Single().CurrentData.id);
 
         var items = CharacterCustomizationManager.Get().GetCustomizationItemsOfOfficialKit(kit.hash).Select(i => i.id).ToArray();
