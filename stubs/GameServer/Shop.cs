@@ -50,18 +50,7 @@ namespace GameServerStandIn
             {
                 return;
             }
-            bool cash = bag.Currency == "cash";
-            soccer.req wallet = new soccer.req();
-            wallet.type = soccer.req.type_enum.user_info_update;
-            wallet.user_info_update_data.Add(new soccer.user_info_update
-            {
-                type = cash ? soccer.user_info_update.type_enum.CURRENCY_TYPE_HARD : soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
-                id = cash ? "8001" : "8000",
-                product_id = cash ? 8001 : 8000,
-                delta_amount = -bag.Price,
-                final_amount = (int)(cash ? session.User.Bucks : session.User.Coins),
-            });
-            session.Send(wallet);
+            Wallet(session, bag.Currency == "cash", -bag.Price);
             int owned;
             session.User.Products.TryGetValue(bag.CardId, out owned);
             session.User.Products[bag.CardId] = owned + bag.Cards;
@@ -72,6 +61,22 @@ namespace GameServerStandIn
             response.type = soccer.req.type_enum.bag_response;
             response.bag_response_data = result;
             session.Send(response);
+        }
+
+        /// <summary>Tells the player the wallet's change in coins or bucks and its new total.</summary>
+        public static void Wallet(ClientSession session, bool cash, int delta)
+        {
+            soccer.req wallet = new soccer.req();
+            wallet.type = soccer.req.type_enum.user_info_update;
+            wallet.user_info_update_data.Add(new soccer.user_info_update
+            {
+                type = cash ? soccer.user_info_update.type_enum.CURRENCY_TYPE_HARD : soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
+                id = cash ? "8001" : "8000",
+                product_id = cash ? 8001 : 8000,
+                delta_amount = delta,
+                final_amount = (int)(cash ? session.User.Bucks : session.User.Coins),
+            });
+            session.Send(wallet);
         }
 
         /// <summary>Takes the price from the wallet; false when it is short.</summary>

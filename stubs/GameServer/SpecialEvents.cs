@@ -85,7 +85,7 @@ namespace GameServerStandIn
             if (!progress.Playing && status.secs_to_end > 0 && account.Coins >= cup.Fee)
             {
                 account.Coins -= cup.Fee;
-                Wallet(session, -cup.Fee);
+                Shop.Wallet(session, false, -cup.Fee);
                 progress.Playing = true;
                 progress.Stage = progress.PreviousStage = 0;
                 progress.Lives = cup.Lives;
@@ -127,7 +127,7 @@ namespace GameServerStandIn
             {
                 account.Coins += prize;
                 progress.Points += prize;
-                Wallet(session, prize);
+                Shop.Wallet(session, false, prize);
                 soccer.req reward = new soccer.req();
                 reward.type = soccer.req.type_enum.bag_for_seasonal_leaderboard_award;
                 reward.bag_response_data = new soccer.bag_response();
@@ -148,7 +148,7 @@ namespace GameServerStandIn
             }
             account.Event.Awarded = true;
             account.Coins += account.Event.Points;
-            Wallet(session, account.Event.Points);
+            Shop.Wallet(session, false, account.Event.Points);
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.seasonal_leaderboard_result;
             response.seasonal_leaderboard_result_data = new soccer.seasonal_leaderboard_result
@@ -178,21 +178,6 @@ namespace GameServerStandIn
             response.type = soccer.req.type_enum.seasonal_leaderboard_response;
             response.seasonal_leaderboard_response_data = leaderboard;
             session.Send(response);
-        }
-
-        private static void Wallet(ClientSession session, int delta)
-        {
-            soccer.req wallet = new soccer.req();
-            wallet.type = soccer.req.type_enum.user_info_update;
-            wallet.user_info_update_data.Add(new soccer.user_info_update
-            {
-                type = soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
-                id = "8000",
-                product_id = 8000,
-                delta_amount = delta,
-                final_amount = (int)session.User.Coins,
-            });
-            session.Send(wallet);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace GameServerStandIn
                 if (account.Bucks >= price)
                 {
                     account.Bucks -= price;
-                    Wallet(session, true, -price);
+                    Shop.Wallet(session, true, -price);
                     result.bag_response_data = Open(settings, session, slot);
                 }
                 else
@@ -147,28 +147,13 @@ namespace GameServerStandIn
             Console.WriteLine("GameServer: " + account.DisplayName + " opened the timed bag of slot " + slot);
             int coins = random.Next(offer.CoinsMin, offer.CoinsMax + 1);
             account.Coins += coins;
-            Wallet(session, false, coins);
+            Shop.Wallet(session, false, coins);
             int owned;
             account.Products.TryGetValue(offer.CardId, out owned);
             account.Products[offer.CardId] = owned + offer.Cards;
             soccer.bag_response bag = new soccer.bag_response();
             bag.items_won.Add(new soccer.item_won { items_id = offer.CardId, quantity = offer.Cards });
             return bag;
-        }
-
-        private static void Wallet(ClientSession session, bool cash, int delta)
-        {
-            soccer.req wallet = new soccer.req();
-            wallet.type = soccer.req.type_enum.user_info_update;
-            wallet.user_info_update_data.Add(new soccer.user_info_update
-            {
-                type = cash ? soccer.user_info_update.type_enum.CURRENCY_TYPE_HARD : soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT,
-                id = cash ? "8001" : "8000",
-                product_id = cash ? 8001 : 8000,
-                delta_amount = delta,
-                final_amount = (int)(cash ? session.User.Bucks : session.User.Coins),
-            });
-            session.Send(wallet);
         }
     }
 }
