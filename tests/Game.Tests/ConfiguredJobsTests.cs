@@ -68,11 +68,12 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
     }
 
     /// <summary>The career map lists its chapters and stages; a stage card opened from the map is played as its mini
-    /// game until its clock ends, the reward page records its stars, and with no life left playing again offers the refill.</summary>
+    /// game until its clock ends, a shot at the crossbar scores a hit, the reward page records the stars the score is
+    /// worth, and with no life left playing again offers the refill.</summary>
     [Theory]
-    [InlineData(1, Soccer.GameplayManager.MiniGameType.Crossbar)]
-    [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown)]
-    public void StagePressedOnTheMapIsPlayedAsItsMiniGameToItsStars(int stageId, Soccer.GameplayManager.MiniGameType type)
+    [InlineData(1, Soccer.GameplayManager.MiniGameType.Crossbar, 540f, 1, 2)]
+    [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown, 0f, 0, 1)]
+    public void StagePressedOnTheMapIsPlayedAsItsMiniGameToItsStars(int stageId, Soccer.GameplayManager.MiniGameType type, float swipe, int score, int stars)
     {
         var root = UIRoot.Instance;
         root.MainPage.PlayCareerClick();
@@ -91,11 +92,17 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         Assert.Equal(type, scene.Data.miniGameType);
         Assert.True(type == Soccer.GameplayManager.MiniGameType.Crossbar ? CrossbarChallengeManager.Get().ChallengeOngoing() : BoxTakedownChallengeManager.Get().ChallengeOngoing());
 
-        // No shot is taken: the stage's clock runs out, and finishing it is worth its first star.
+        // The stage's clock runs out; finishing it is worth its first star, and each scored point reaches the next.
+        if (swipe > 0f)
+        {
+            Assert.True(Wait(() => scene.Data.playerInputs.inputsEnabled, 300));
+            scene.Swipe(0f, swipe);
+        }
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 12000), "page " + UIManager.Instance.ActivePageName);
-        Assert.Equal(1, stage.starsWon);
-        Assert.Equal(1, stage.stars);
-        Assert.Equal(1, career.GetChapterData(0).stars);
+        Assert.Equal(score, (int)GameManager.Instance.PlayerHits);
+        Assert.Equal(stars, stage.starsWon);
+        Assert.Equal(stars, stage.stars);
+        Assert.Equal(stars, career.GetChapterData(0).stars);
 
         career.Health = 0;
         root.RewardPage.Signal_OnPlayAgainRelease();
