@@ -12,10 +12,12 @@ public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
     public Transform spawnPoint;
     public int rows = 3;
     public float boxSize = 0.5f;
+    public float settledSpeed = 0.1f;
 
     readonly List<MinigameBox> boxes = new List<MinigameBox>();
     MiniGameData data;
     bool ongoing;
+    bool shotOngoing;
     int downBeforeShot;
 
     public int BoxesDown { get; private set; }
@@ -31,6 +33,7 @@ public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
     {
         ongoing = true;
         BoxesDown = Stacks = Misses = 0;
+        Ball.OnChallengeStarting();
         SpawnStack();
     }
 
@@ -41,15 +44,36 @@ public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
 
     public void EndChallenge()
     {
-        ongoing = false;
+        ongoing = shotOngoing = false;
         ClearBoxes();
+        Ball.SetUnityPhysics(false);
+        Ball.OnChallengeEnded();
     }
 
     public void OnShotStart()
     {
         if (!ongoing)
             return;
+        Ball.OnShotStarting();
         downBeforeShot = CountDown();
+        shotOngoing = true;
+    }
+
+    // A shot that hits a box hands the ball to the engine's physics; it ends once the ball settles.
+    void Update()
+    {
+        if (!shotOngoing)
+            return;
+        Rigidbody body = Ball.GetComponent<Rigidbody>();
+        if (body == null || body.isKinematic || body.velocity.sqrMagnitude > settledSpeed * settledSpeed)
+            return;
+        shotOngoing = false;
+        Ball.OnShotEnded();
+    }
+
+    BallPhysics Ball
+    {
+        get { return Manager<GameplayManager>.Get().GetStateData().ballPhysics; }
     }
 
     public void OnShotMiss()
@@ -119,6 +143,7 @@ public class BoxTakedownChallengeManager : Manager<BoxTakedownChallengeManager>
                     go.AddComponent<Rigidbody>();
                     box = go.AddComponent<MinigameBox>();
                 }
+                box.gameObject.SetActive(true);
                 box.isBase = row == 0;
                 box.transform.SetParent(transform, true);
                 box.transform.position = origin + new Vector3((i - (count - 1) * 0.5f) * boxSize, (row + 0.5f) * boxSize, 0f);

@@ -344,6 +344,12 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
 
+        /// <summary>The spin that friction at a contact (offset from the center) gives a body of that radius, with a solid sphere's inertia.</summary>
+        internal static Vector3 Turn(Vector3 offset, float radius, Vector3 friction)
+        {
+            return radius > 1e-4f ? Vector3.Cross(offset, friction) / (0.4f * radius * radius) : Vector3.zero;
+        }
+
         internal void Integrate(float dt)
         {
             if (useGravity) velocity += Physics.gravity * dt;
@@ -481,7 +487,12 @@ namespace UnityEngine
                     var relative = rbA.velocity - (rbB != null ? rbB.velocity : Vector3.zero);
                     if (!rbA.isKinematic)
                     {
-                        rbA.transform.position += normal * depth;
+                        // A dynamic pair shares the push and the impulse by mass; the impulse at the contact
+                        // turns each body by its offset from the body's center.
+                        var dynamicB = rbB != null && !rbB.isKinematic;
+                        var shareA = dynamicB ? rbB.mass / (rbA.mass + rbB.mass) : 1f;
+                        rbA.transform.position += normal * depth * shareA;
+                        if (dynamicB) rbB.transform.position -= normal * depth * (1f - shareA);
                         var vn = Vector3.Dot(relative, normal);
                         if (vn < 0f)
                         {
@@ -489,8 +500,16 @@ namespace UnityEngine
                             var mb = b.sharedMaterial ?? new PhysicMaterial();
                             var e = PhysicMaterial.Combine(ma.bounceCombine > mb.bounceCombine ? ma.bounceCombine : mb.bounceCombine, ma.bounciness, mb.bounciness);
                             var f = PhysicMaterial.Combine(ma.frictionCombine > mb.frictionCombine ? ma.frictionCombine : mb.frictionCombine, ma.dynamicFriction, mb.dynamicFriction);
-                            var tangent = relative - normal * vn;
-                            rbA.velocity += -normal * vn * (1f + Mathf.Clamp01(e)) - tangent * Mathf.Clamp01(f * step * 10f);
+                            var friction = -(relative - normal * vn) * Mathf.Clamp01(f * step * 10f);
+                            var change = -normal * vn * (1f + Mathf.Clamp01(e)) + friction;
+                            rbA.velocity += change * shareA;
+                            rbA.angularVelocity += Rigidbody.Turn(surface - center, radius, friction * shareA);
+                            if (dynamicB)
+                            {
+                                b.BoundingSphere(out var centerB, out var radiusB);
+                                rbB.velocity -= change * (1f - shareA);
+                                rbB.angularVelocity += Rigidbody.Turn(surface - centerB, radiusB, friction * (shareA - 1f));
+                            }
                         }
                     }
                     if (!contacts.Contains(pair))

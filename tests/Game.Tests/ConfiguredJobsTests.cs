@@ -68,11 +68,11 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
     }
 
     /// <summary>The career map lists its chapters and stages; a stage card opened from the map is played as its mini
-    /// game until its clock ends, a shot at the crossbar scores a hit, the reward page records the stars the score is
-    /// worth, and with no life left playing again offers the refill.</summary>
+    /// game until its clock ends, a shot at the crossbar scores a hit and one into the box stack each box it knocks
+    /// down, the reward page records the stars the score is worth, and with no life left playing again offers the refill.</summary>
     [Theory]
     [InlineData(1, Soccer.GameplayManager.MiniGameType.Crossbar, 540f, 1, 2)]
-    [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown, 0f, 0, 1)]
+    [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown, 150f, 6, 3)]
     public void StagePressedOnTheMapIsPlayedAsItsMiniGameToItsStars(int stageId, Soccer.GameplayManager.MiniGameType type, float swipe, int score, int stars)
     {
         var root = UIRoot.Instance;
