@@ -153,17 +153,17 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         var kit = OfficialKitsManager.Get().GetOfficialKitDescription(1);
         FooterManager.Instance.Footer.Signal_OnShopButtonReleaseOfficialKit(kit.id);
         var shop = UIRoot.Instance.ShopScrollerPage;
-        Assert.True(Wait(() => shop.gameObject.activeInHierarchy && shop.shopScroller.GetArea("Kits") != null, 900));
+        Assert.True(Wait(() => shop.gameObject.activeInHierarchy && shop.shopScroller.GetArea("Kits") != null, 900), "kits section");
         var kitsSection = shop.shopScroller.GetArea("Kits");
-        Assert.True(Wait(() => kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Length > 0, 900));
+        Assert.True(Wait(() => kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Length > 0, 900), "kit item");
         Assert.Equal(kit.purchaseId, kitsSection.GetComponentsInChildren<UIShopDefaultItem>(true).Single().CurrentData.id);
 
         var items = CharacterCustomizationManager.Get().GetCustomizationItemsOfOfficialKit(kit.hash).Select(i => i.id).ToArray();
         Assert.Equal(kit.itemIds, items);
-        Assert.True(Wait(() => CustomizationDownloadsManager.Get().BundleCacheReady() && CharacterCustomizationManager.Get().GetCustomizationItem(items[0]).modelInCache, 900));
+        Assert.True(Wait(() => CustomizationDownloadsManager.Get().BundleCacheReady() && CharacterCustomizationManager.Get().GetCustomizationItem(items[0]).modelInCache, 900), "kit model");
         CharacterCustomizationManager.Get().RequestLoadPackages(new System.Collections.Generic.List<string> { "customization_base" });
-        Assert.True(Wait(() => CustomizationDownloadsManager.Get().GetIsRequestInRam("customization_base"), 300));
-        Assert.True(soccer.PlayerCustomizationDataManager.Get().Equip(soccer.PlayerCustomizationData.DataSlot.STRIKER, items[0]));
+        Assert.True(Wait(() => CustomizationDownloadsManager.Get().GetIsRequestInRam("customization_base"), 300), "kit bundle");
+        Assert.True(soccer.PlayerCustomizationDataManager.Get().Equip(soccer.PlayerCustomizationData.DataSlot.STRIKER, items[0]), "kit equipped");
         var striker = soccer.PlayerCustomizationDataManager.Get().GetCustomizationHandlerForSlot(soccer.PlayerCustomizationData.DataSlot.STRIKER);
         Assert.Subset(new System.Collections.Generic.HashSet<int>(striker.GetEquippedItems()), new System.Collections.Generic.HashSet<int>(items));
     }
