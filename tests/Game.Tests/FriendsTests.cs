@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Security;
-using System.Net.Sockets;
 using System.Threading;
 using GameServerStandIn;
-using ProtoBuf;
 using soccer;
 using UnityEngine;
 using Xunit;
@@ -18,7 +15,7 @@ public class FriendsTests : EngineTest, IDisposable
 {
     readonly GameServer server;
     readonly UIRoot root;
-    Friend bob;
+    Opponent bob;
 
     public FriendsTests()
     {
@@ -65,7 +62,9 @@ public class FriendsTests : EngineTest, IDisposable
     [Fact]
     public void SignedInPlayerSeesTheFriendSwapsGiftsAndPlaysTheChallenge()
     {
-        bob = new Friend(server.Port, "fb2;Bob", "fb1");
+        bob = new Opponent(server.Port, "fb2;Bob", create_session.realm_enum.FACEBOOK);
+        Assert.True(Wait(() => bob.Id != null));
+        bob.Send(new req { type = req.type_enum.GET_FRIENDS_REQUEST, add_friend_data = "fb1" });
         Environment.SetEnvironmentVariable(SoccerFacebook.AccountSetting, "fb1;Ann;fb2");
         root.MainPage.LoginWithFacebookWithPrize();
         Assert.True(Wait(() => PlayWithFriendsManager.Instance.IsFriend(bob.Id) && UIRoot.InputsEnabled));
@@ -105,7 +104,7 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Contains(SoccerFacebook.Instance.LoggedCalls, c => c.StartsWith("AppRequest"));
         Assert.False(PlayWithFriendsManager.Instance.IsAskingForPendingApprequests);
 
-        // Ann challenges Bob to free kicks from the friends list; Bob takes it and both are in the match.
+        // Ann challenges Bob to free kicks from the friends list; Bob takes it and both play it to one result.
         Press(root.PlayWithFriendsPage.Signal_OnHomeRelease);
         Press(FriendsList().Single(r => r.leaderboardEntry.user_id == bob.Id).Signal_OnChallengeRelease);
         Assert.Equal("ChallengeTiersPage", UIManager.Instance.ActivePageName);
@@ -114,10 +113,19 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Equal((ann, GameManager.GameplayTypes.Penaltykick), (challenge.opponent_id, ConfigurationManager.Instance.tiersData[challenge.tier_id].gameplayType));
         bob.Send(new req { type = req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new enter_game_queue_request { tier_id = challenge.tier_id, opponent_id = ann, is_challenge = true } });
         Assert.Equal(ann, bob.WaitFor(req.type_enum.game_starting).game_starting_data.opponent_id);
-        bob.Send(new req { type = req.type_enum.match_routine_ready });
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage" && ServerConnection.Instance.CurrentState == ClientState.Playing, 900), "page " + UIManager.Instance.ActivePageName);
         Assert.Equal(bob.Id, TurnManager.Instance.OpponentId);
         Assert.NotNull(bob.WaitFor(req.type_enum.game_started));
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        for (var frame = 0; frame < 6000 && !ServerConnection.Instance.IsMatchEnded; frame++)
+        {
+            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, 0f);
+            else ServerConnectionTests.Step();
+        }
+        var end = ServerConnection.Instance.CurrentEndGameStatus;
+        Assert.True(ServerConnection.Instance.IsMatchEnded && Wait(() => bob.Result != null));
+        Assert.Equal(((int)end.playerPoints, (int)end.opponentPoints), (bob.Result.final_opponent_points, bob.Result.final_player_points));
+        Assert.Equal(end.GetGameWon() ? ann : bob.Id, bob.Result.winner_id);
     }
 
     [Fact]
@@ -131,65 +139,5 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Equal(ClientState.Offgame, ServerConnection.Instance.CurrentState);
         Press(root.MainPage.userPanel.Signal_OnLeaderboardsClick);
         Assert.Same(root.leaderboardPopup.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
-    }
-
-    /// <summary>A second player's client: signs in with its social token, names its social friends, and reads
-    /// what the server sends it.</summary>
-    sealed class Friend
-    {
-        static readonly GameDTO Model = new GameDTO();
-        readonly TcpClient client;
-        readonly SslStream stream;
-        readonly List<req> received = new List<req>();
-        public readonly string Id;
-
-        public Friend(int port, string token, string friends)
-        {
-            client = new TcpClient("127.0.0.1", port);
-            stream = new SslStream(client.GetStream(), false, (s, c, ch, e) => true);
-            stream.AuthenticateAsClient("127.0.0.1");
-            new Thread(Read) { IsBackground = true }.Start();
-            Send(new req { type = req.type_enum.session_token_request, create_session_data = new create_session { realm = create_session.realm_enum.FACEBOOK, authentication_token = token } });
-            Id = WaitFor(req.type_enum.session_state_data).session_state_data.user_id;
-            Send(new req { type = req.type_enum.GET_FRIENDS_REQUEST, add_friend_data = friends });
-        }
-
-        public void Send(req message)
-        {
-            Model.SerializeWithLengthPrefix(stream, ClientSession.Wrap(message), typeof(envelope), PrefixStyle.Fixed32BigEndian, 0);
-        }
-
-        void Read()
-        {
-            try
-            {
-                while (true)
-                {
-                    var message = ClientSession.Open((envelope)Model.DeserializeWithLengthPrefix(stream, null, typeof(envelope), PrefixStyle.Fixed32BigEndian, 0));
-                    lock (received) received.Add(message);
-                }
-            }
-            catch (Exception) { }
-        }
-
-        /// <summary>Takes the first message of the type not taken yet, waiting (with the game's frames running) up to
-        /// five seconds.</summary>
-        public req WaitFor(req.type_enum type)
-        {
-            req found = null;
-            Wait(() =>
-            {
-                lock (received) found = received.FirstOrDefault(m => m.type == type);
-                return found != null;
-            }, 2500);
-            Assert.True(found != null, "no " + type);
-            lock (received) received.Remove(found);
-            return found;
-        }
-
-        public void Close()
-        {
-            client.Close();
-        }
     }
 }
