@@ -8,14 +8,15 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
 /// login page and logs in again a player who logged in before (at --server, or 127.0.0.1:0 where nothing
 /// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
-/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock.
+/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
+/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
 /// </summary>
 public static class Program
 {
@@ -33,6 +34,7 @@ public static class Program
                 case "--server": server = args[++i]; break;
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
+                case "--play-event": play = true; DevicePlayer.Event = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -84,14 +86,15 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race;
-    static bool guestPressed, playPressed, tierPressed, resultLogged, backPressed;
+    public static bool Race, Event;
+    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed;
+    static string homePage = "MainPage";
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == homePage; } }
 
     public static void Act()
     {
@@ -101,6 +104,26 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (page == "MainPage" && !playPressed && Event)
+        {
+            if (!UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy) return;
+            playPressed = true;
+            Debug.Log("[Start] pressing the event badge");
+            UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();
+        }
+        else if (Event && !enterPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "SpecialEventEnterPopup")
+        {
+            enterPressed = true;
+            Debug.Log("[Start] enter popup: pressing Enter");
+            UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnEnterRelease();
+        }
+        else if (Event && !tierPressed && (page == "SpecialEventProgressPage" || page == "WCProgressPage"))
+        {
+            tierPressed = true;
+            homePage = page;
+            Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + "; pressing Play");
+            UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
         }
         else if (page == "MainPage" && !playPressed)
         {
@@ -124,7 +147,7 @@ static class DevicePlayer
         else if (page == "RewardPage" && resultLogged && !backPressed && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }
@@ -173,6 +196,12 @@ static class DevicePlayer
             Input.SetMouseButton(0, false);
             swipeFrame = -1;
         }
+    }
+
+    static string EventProgress()
+    {
+        var progress = Manager<SpecialEventsManager>.Get().GetActiveEvent().currentProgress;
+        return "event stage " + progress.currentStageId + ", " + progress.lifesRemaining + " lives";
     }
 
     static string Outcome(Soccer.Ball.BallPhysics ball)
