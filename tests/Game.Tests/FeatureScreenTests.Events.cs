@@ -114,6 +114,8 @@ public partial class FeatureScreenTests
         BackFromRewardPage();
         LoseEventMatch();
         Assert.False(events.GetActiveEvent().IsPlaying());
+        // Later tests play online, as a new start does.
+        GameManager.BotEnabled = false;
     }
 
     /// <summary>The player in the event, just past stage 2 with its prize paid.</summary>
