@@ -16,10 +16,12 @@ public abstract class EngineTest
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
         Application.persistentDataPath = folder;
         PlayerPrefs.DeleteAll();
-        // What a new process starts without: the first session state and player data of this run, and the
-        // asset bundle manifests it fetched.
+        // What a new process starts without: the first session state and player data of this run, the UI's input
+        // lock, and the asset bundle manifests it fetched.
         ServerConnection.initSessionStateArrived = false;
         ServerConnection.initPlayerDataArrived = false;
+        UIRoot.inputsEnabled = true;
+        UIRoot.lastInputTime = -1f;
         foreach (var manifest in Manifests) AssetBundles2.AssetBundleManager2.SetAssetBundleManifest(manifest, null);
     }
 }
