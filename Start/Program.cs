@@ -8,15 +8,14 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
 /// login page and logs in again a player who logged in before (at --server, or 127.0.0.1:0 where nothing
 /// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
-/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
-/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock.
 /// </summary>
 public static class Program
 {
@@ -34,7 +33,6 @@ public static class Program
                 case "--server": server = args[++i]; break;
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
-                case "--play-event": play = true; DevicePlayer.Event = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -86,16 +84,15 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent;
+    public static bool Race;
+    static bool guestPressed, playPressed, tierPressed, resultLogged, backPressed, chatSent;
     static int chatWait = 300;
-    static string homePage = "MainPage";
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == homePage; } }
+    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -105,26 +102,6 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
-        }
-        else if (page == "MainPage" && !playPressed && Event)
-        {
-            if (!UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy) return;
-            playPressed = true;
-            Debug.Log("[Start] pressing the event badge");
-            UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();
-        }
-        else if (Event && !enterPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "SpecialEventEnterPopup")
-        {
-            enterPressed = true;
-            Debug.Log("[Start] enter popup: pressing Enter");
-            UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnEnterRelease();
-        }
-        else if (Event && !tierPressed && (page == "SpecialEventProgressPage" || page == "WCProgressPage"))
-        {
-            tierPressed = true;
-            homePage = page;
-            Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + "; pressing Play");
-            UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
         }
         else if (page == "MainPage" && !playPressed)
         {
@@ -152,7 +129,7 @@ static class DevicePlayer
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }
@@ -226,12 +203,6 @@ static class DevicePlayer
         resultLogged = true;
         var result = ServerConnection.Instance.CurrentEndGameStatus;
         Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
-    }
-
-    static string EventProgress()
-    {
-        var progress = Manager<SpecialEventsManager>.Get().GetActiveEvent().currentProgress;
-        return "event stage " + progress.currentStageId + ", " + progress.lifesRemaining + " lives";
     }
 
     static string Outcome(Soccer.Ball.BallPhysics ball)

@@ -61,61 +61,23 @@ public partial class FeatureScreenTests
         return events;
     }
 
-    /// <summary>A lost match of the run from the progress page's Play, on to its reward page: a bot match with a wide
-    /// swipe on each of the player's kicks.</summary>
-    void LoseEventMatch()
-    {
-        UIRoot.lastInputTime = -1f;
-        UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
-        var data = Soccer.GameplayManager.Get().GetStateData();
-        for (var frame = 0; frame < 5000 && !ServerConnection.Instance.IsMatchEnded; frame++)
-        {
-            Wait(() => false, 1);
-            if (!data.playerInputs.inputsEnabled || !data.ballPhysics.gameObject.activeInHierarchy) continue;
-            Vector2 start = data.cameraManager.cam.WorldToScreenPoint(data.ballPhysics.transform.position);
-            Input.mousePosition = start;
-            Input.SetMouseButton(0, true);
-            for (var i = 1; i <= 7; i++)
-            {
-                Wait(() => false, 1);
-                Input.mousePosition = start + new Vector2(400f, 330f) * Mathf.Min(1f, i / 6f);
-            }
-            Input.SetMouseButton(0, false);
-        }
-        Assert.False(ServerConnection.Instance.CurrentEndGameStatus.GetGameWon());
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage"), "page " + UIManager.Instance.ActivePageName);
-    }
-
-    /// <summary>The reward page's back, once the page shows it, leads back to the event's progress page.</summary>
-    void BackFromRewardPage()
-    {
-        Assert.True(Wait(() => root.RewardPage.btBackStandard.gameObject.activeSelf));
-        root.RewardPage.Signal_OnBackRelease();
-        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
-    }
-
     [Fact]
     public void AnEventIsEnteredFromItsBadgeAndEachLostMatchCostsALifeUntilTheRunEnds()
     {
         var events = EnteredEvent(1);
-        server.Lobby.Settings.BotWaitSeconds = server.Lobby.Settings.MatchStartDelaySeconds = 0.2f;
         var progress = UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>();
         Assert.Equal(1, progress.specialEventProgressPanel.ShownStagePosition);
         Assert.Equal(3, progress.specialEventProgressPanel.ShownLives);
         Assert.Equal("special_event_ends_in", progress.endLabel.localizationId);
 
-        LoseEventMatch();
-        BackFromRewardPage();
+        PlayEventMatch(events, false);
         Assert.Equal(1, events.GetActiveEvent().currentProgress.currentStageId);
         Assert.True(events.GetActiveEvent().IsPlaying());
+        UIManager.Instance.GoToPage("SpecialEventProgressPage");
         Assert.Equal(2, progress.specialEventProgressPanel.ShownLives);
 
-        LoseEventMatch();
-        BackFromRewardPage();
-        LoseEventMatch();
+        PlayEventMatch(PlayEventMatch(events, false), false);
         Assert.False(events.GetActiveEvent().IsPlaying());
-        // Later tests play online, as a new start does.
-        GameManager.BotEnabled = false;
     }
 
     /// <summary>The player in the event, just past stage 2 with its prize paid.</summary>
