@@ -202,7 +202,7 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
     }
 
     /// <summary>On the player's keeping turn a tap where the bot's shot will cross the keeper's plane sends the
-    /// keeper's hands there in time and the keeper touches the shot.</summary>
+    /// keeper's hands there in time: the shot is saved and no goal.</summary>
     [Fact]
     public void TapWhereTheBotsShotCrossesSavesIt()
     {
@@ -227,5 +227,6 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
 
         Assert.True((scene.Data.goalkeeper.HandsPosition - crossing).magnitude < 0.1f, "hands " + scene.Data.goalkeeper.HandsPosition + " tap " + crossing);
         Assert.True(ball.gkCollided);
+        Assert.False(ball.isGoal, "goal after the save at " + ball.transform.position);
     }
 }

@@ -195,15 +195,16 @@ namespace Soccer.Goalkeeper
         // Where the keeper's hands are now.
         public Vector3 HandsPosition
         {
-            get
-            {
-                Vector3 rest = home + Vector3.up * 1.1f;
-                if (!diving)
-                    return rest;
-                float now = TimeManager.Instance != null ? TimeManager.time : Time.time;
-                float t = Mathf.Clamp01((now - diveStart) / diveDuration);
-                return Vector3.Lerp(rest, diveTarget, t);
-            }
+            get { return HandsAt(TimeManager.Instance != null ? TimeManager.time : Time.time); }
+        }
+
+        Vector3 HandsAt(float time)
+        {
+            Vector3 rest = home + Vector3.up * 1.1f;
+            if (!diving)
+                return rest;
+            float t = Mathf.Clamp01((time - diveStart) / diveDuration);
+            return Vector3.Lerp(rest, diveTarget, t);
         }
 
         void Update()
@@ -229,18 +230,19 @@ namespace Soccer.Goalkeeper
             Vector3 position = ball.GetPosition();
             Vector3 forward = GoalForward;
             Vector3 goal = Goal != null ? Goal.position : Vector3.zero;
-            Vector3 hands = HandsPosition;
             float radius = Soccer.ballRadius * ball.transform.localScale.x;
             Vector3 contact = Vector3.zero;
-            Vector3 from = ball.GetPrevPosition();
+            Vector3 to = ball.GetNextPosition(Time.deltaTime);
             Vector3 at = position;
             bool touched = false;
+            float now = TimeManager.Instance != null ? TimeManager.time : Time.time;
 
-            // The ball's step is swept from where it was, so the touch is taken where it first meets
-            // the hands or body, not where it ends up after passing through them.
+            // This runs before the ball's move of the frame: the path it is about to take is swept
+            // against the hands as they will be, so a touch is taken before the goal line is judged.
             for (int i = 1; i <= SweepSteps && !touched; i++)
             {
-                at = Vector3.Lerp(from, position, i / (float)SweepSteps);
+                at = Vector3.Lerp(position, to, i / (float)SweepSteps);
+                Vector3 hands = HandsAt(now + Time.deltaTime * i / SweepSteps);
                 if ((at - hands).magnitude < handReach + radius)
                 {
                     contact = hands;
@@ -272,7 +274,6 @@ namespace Soccer.Goalkeeper
             if (Vector3.Dot(position - goal, forward) < -Soccer.ballRadius)
                 return true;
 
-            float now = TimeManager.Instance != null ? TimeManager.time : Time.time;
             return diving && now - diveStart > diveDuration + 1f;
         }
 
