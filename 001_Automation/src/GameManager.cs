@@ -714,6 +714,7 @@ public class GameManager : Manager<GameManager>
 
     public void CheckRateIt()
     {
+        SoccerRateIt.Instance.ShowPopupIfConditionsAreMet();
     }
 
     private void Update()

@@ -1,5 +1,6 @@
-// Stand-in for the rating service (Mit_McServices.Rate): decides from the game's hooks when to ask for a
-// rating. Asking records and logs the call; the native popup and the store page are not shown.
+// Stand-in for the rating service (Mit_McServices.Rate): counts the session's active time and starts and, when
+// the game checks, decides from its hooks whether to ask for a rating. Asking records and logs the call; the
+// native popup and the store page are not shown.
 using System;
 using System.Collections.Generic;
 using Mit_McServices.Rate.ManagerDelegate;
@@ -99,12 +100,17 @@ namespace Mit_McServices.Rate
 
         void Update()
         {
-            if (!isInitialized || isShowingPopup)
+            if (isInitialized && !isShowingPopup)
             {
-                return;
+                activeTime += Time.unscaledDeltaTime;
             }
-            activeTime += Time.unscaledDeltaTime;
-            if (uiFlowLocksRate || activeTime < settings.MinimumActiveTimePerSession || sessionStarts < settings.MinimumSessionStarts)
+        }
+
+        /// <summary>Asks for the rating (the intermediate popup first when the game wants it) once the session's
+        /// active time, session starts, the version's limit, the UI flow and the game's conditions allow.</summary>
+        public void ShowPopupIfConditionsAreMet()
+        {
+            if (!isInitialized || isShowingPopup || uiFlowLocksRate || activeTime < settings.MinimumActiveTimePerSession || sessionStarts < settings.MinimumSessionStarts)
             {
                 return;
             }
