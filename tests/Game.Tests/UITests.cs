@@ -37,7 +37,7 @@ public class UITests : EngineTest, IDisposable
 
     T Screen<T>(string name) where T : Component
     {
-        return root.transform.Find(name).GetComponent<T>();
+        return UIRoot.Instance.transform.Find(name).GetComponent<T>();
     }
 
     public static bool Wait(Func<bool> condition, int frames = 600)
@@ -89,7 +89,11 @@ public class UITests : EngineTest, IDisposable
     void PlayAMatch()
     {
         LogIn();
+        PlayFromTheMainPage();
+    }
 
+    void PlayFromTheMainPage()
+    {
         Screen<UIMainPage>("MainPage").startPageMenu.Signal_OnPlayRelease();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "TiersPage"), "page " + UIManager.Instance.ActivePageName);
         Screen<UITiersPage>("TiersPage").GetActualTiers().Signal_OnPressed();
@@ -152,6 +156,12 @@ public class UITests : EngineTest, IDisposable
         Screen<UILoginPage>("LoginPage").Signal_OnGuestRelease();
         WaitForMainPage();
 
+        StartAgain();
+    }
+
+    /// <summary>A new start of the game with the same data folder, which logs in by itself.</summary>
+    void StartAgain()
+    {
         ServerConnection.Instance.DisconnectFromServer();
         EngineLoop.Reset();
         ServerConnection.initSessionStateArrived = false;
@@ -159,6 +169,35 @@ public class UITests : EngineTest, IDisposable
         foreach (var manifest in Manifests) AssetBundles2.AssetBundleManager2.SetAssetBundleManifest(manifest, null);
         BootScene.Build(null, "127.0.0.1:" + port);
         WaitForMainPage();
+    }
+
+    /// <summary>With the server's rate setting on, the main page asks for a rating by the configuration's rules: from
+    /// the second start on, after the fifth won match, the last one won; the first start's win and the fourth win ask
+    /// nothing.</summary>
+    [Fact]
+    public void MainPageAsksForARatingAfterTheFifthWinFromTheSecondStart()
+    {
+        server.Dispose();
+        server = new GameServer(new ServerSettings { Port = port, BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f, RateItEnabled = true });
+        server.Start();
+        PlayAMatch();
+        Assert.False(WinAndGoBackAsksForARating());
+        StartAgain();
+        for (var win = 2; win <= 5; win++)
+        {
+            PlayFromTheMainPage();
+            Assert.True(win == 5 == WinAndGoBackAsksForARating(), "win " + win);
+        }
+    }
+
+    bool WinAndGoBackAsksForARating()
+    {
+        var page = Screen<UIRewardPage>("RewardPage");
+        EndMatch(PlayerData.Instance.userData.id);
+        Assert.True(Wait(() => page.btBackStandard.gameObject.activeSelf), "no back button");
+        page.Signal_OnBackRelease();
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+        return Wait(() => UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "UserRatePopup", 200);
     }
 
     [Fact]
