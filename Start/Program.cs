@@ -8,14 +8,15 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
 /// login page and logs in again a player who logged in before (at --server, or 127.0.0.1:0 where nothing
 /// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
-/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock.
+/// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
+/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
 /// </summary>
 public static class Program
 {
@@ -33,6 +34,7 @@ public static class Program
                 case "--server": server = args[++i]; break;
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
+                case "--play-event": play = true; DevicePlayer.Event = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -84,15 +86,15 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race;
-    static bool guestPressed, playPressed, tierPressed, resultLogged, backPressed, chatSent;
-    static int chatWait = 300;
+    public static bool Race, Event;
+    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, EventOver;
+    static int chatWait = 300, eventMatches;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
-    static bool playerBallFlying, opponentBallFlying;
+    static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event ? EventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -102,6 +104,49 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (page == "MainPage" && !playPressed && Event)
+        {
+            if (!UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy) return;
+            playPressed = true;
+            Debug.Log("[Start] pressing the event badge");
+            UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();
+        }
+        else if (Event && !enterPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "SpecialEventEnterPopup")
+        {
+            enterPressed = true;
+            Debug.Log("[Start] enter popup: pressing Enter");
+            UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnEnterRelease();
+        }
+        else if (Event && (!tierPressed || backPressed) && !EventOver && (page == "SpecialEventProgressPage" || page == "WCProgressPage"))
+        {
+            EventOver = !Manager<SpecialEventsManager>.Get().GetActiveEvent().IsPlaying();
+            Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + (EventOver ? "; the run is over" : "; pressing Play"));
+            if (EventOver) return;
+            tierPressed = true;
+            resultLogged = backPressed = chatSent = collectPressed = false;
+            chatWait = 300;
+            playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
+            eventMatches++;
+            UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
+        }
+        else if (Event && !collectPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "SpecialEventCupCollectPopup")
+        {
+            collectPressed = true;
+            var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>();
+            Debug.Log("[Start] collect popup: " + (popup.prize.ShowsCup ? "the " + UISpecialEventCupCollectPopup.stageDescription.cup + " cup and " : "") + popup.prize.Coins + " coins; pressing Collect");
+            popup.Signal_OnCollectRelease();
+        }
+        else if (Event && page == "SpecialEventCupRewardPage")
+        {
+            var reward = UIRoot.Instance.SpecialEventCupReward;
+            if (!reward.ShownAllCards())
+            {
+                reward.TapCards();
+                return;
+            }
+            Debug.Log("[Start] cup reward page: " + (reward.ReceivesCup ? reward.Cup + " cup, " : "") + reward.Coins + " coins, wallet " + PlayerData.Instance.userData.softCurrency + "; pressing back");
+            reward.Signal_OnBackRelease();
         }
         else if (page == "MainPage" && !playPressed)
         {
@@ -126,10 +171,11 @@ static class DevicePlayer
         {
             LogResult();
         }
-        else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
+        else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu)
+            && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }
@@ -171,6 +217,17 @@ static class DevicePlayer
         }
         playerBallFlying = data.ballPhysics.physicsEnabled;
         opponentBallFlying = data.otherBallPhysics.physicsEnabled;
+        // In goal, one tap where the opponent's shot will cross the keeper's line (the event's lost first match excepted).
+        var shot = data.otherBallPhysics;
+        if (keeperTapped && Input.GetMouseButton(0)) Input.SetMouseButton(0, false);
+        else if (!opponentBallFlying) keeperTapped = false;
+        else if (!keeperTapped && !(Event && eventMatches == 1) && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
+        {
+            keeperTapped = true;
+            var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;
+            Input.mousePosition = data.cameraManager.cam.WorldToScreenPoint(shot.transform.position + shot.GetVelocity() * t + Physics.gravity * (0.5f * t * t));
+            Input.SetMouseButton(0, true);
+        }
 
         var connection = ServerConnection.Instance;
         if (connection.IsMatchEnded)
@@ -189,7 +246,8 @@ static class DevicePlayer
         }
         else if (++swipeFrame <= 6)
         {
-            Input.mousePosition = swipeStart + new Vector2(40f * (playerKicks % 3 - 1), 330f) * (swipeFrame / 6f);
+            // The event's first match is shot wide, which costs the run a life.
+            Input.mousePosition = swipeStart + new Vector2(Event && eventMatches == 1 ? 400f : 40f * (playerKicks % 3 - 1), 330f) * (swipeFrame / 6f);
         }
         else
         {
@@ -203,6 +261,12 @@ static class DevicePlayer
         resultLogged = true;
         var result = ServerConnection.Instance.CurrentEndGameStatus;
         Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
+    }
+
+    static string EventProgress()
+    {
+        var progress = Manager<SpecialEventsManager>.Get().GetActiveEvent().currentProgress;
+        return "event stage " + progress.currentStageId + ", " + progress.lifesRemaining + " lives";
     }
 
     static string Outcome(Soccer.Ball.BallPhysics ball)

@@ -2,6 +2,7 @@
 // a download fetched. No real bundle is read: a stand-in bundle is UTF-8 text, one entry a line:
 //   name <bundle name>                 the bundle's name (else the file's name)
 //   asset <type> <asset name>          an asset: a blank object of the type (a ScriptableObject, Sprite, Texture2D ...)
+//   field <asset name> <field> <name>… the asset's field (an array: one element a name) set to the bundle's assets named
 //   bundle <bundle name> <hash>        a bundle of the manifest the bundle holds as "AssetBundleManifest"
 // Bytes of another form make a bundle without assets.
 // Also the engine's Gradient, Cubemap, lightmaps, UnityEngine.Analytics and UnityEngine.Rendering's lighting types.
@@ -17,6 +18,7 @@ namespace UnityEngine
     {
         static readonly List<AssetBundle> loaded = new List<AssetBundle>();
         readonly List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
+        readonly List<string[]> fields = new List<string[]>();
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         AssetBundleManifest manifest;
 
@@ -34,6 +36,7 @@ namespace UnityEngine
                 var parts = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 if (parts.Length >= 2 && parts[0] == "name") bundle.name = parts[1];
                 else if (parts.Length >= 3 && parts[0] == "asset") bundle.entries.Add(new KeyValuePair<string, string>(parts[2], parts[1]));
+                else if (parts.Length >= 4 && parts[0] == "field") bundle.fields.Add(parts);
                 else if (parts.Length >= 3 && parts[0] == "bundle")
                 {
                     if (bundle.manifest == null) bundle.manifest = new AssetBundleManifest { name = "AssetBundleManifest" };
@@ -75,6 +78,18 @@ namespace UnityEngine
             else return null;
             o.name = assetName;
             assets[assetName] = o;
+            foreach (var f in fields.Where(f => string.Equals(f[1], assetName, StringComparison.OrdinalIgnoreCase)))
+            {
+                var field = type.GetField(f[2]);
+                var values = f.Skip(3).Select(n => LoadAsset<Object>(n)).ToArray();
+                if (!field.FieldType.IsArray) field.SetValue(o, values[0]);
+                else
+                {
+                    var array = Array.CreateInstance(field.FieldType.GetElementType(), values.Length);
+                    Array.Copy(values, array, values.Length);
+                    field.SetValue(o, array);
+                }
+            }
             return o;
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -13,24 +14,26 @@ public partial class FeatureScreenTests
         EngineLoop.Run(5);
     }
 
-    /// <summary>The events' look and cup loaded from their packages, on the main page.</summary>
+    /// <summary>The events' look and cup as the downloads hand them over from the package the asset host serves.</summary>
     static SpecialEventsManager EventsLoaded()
     {
         var events = Manager<SpecialEventsManager>.Get();
-        var look = ScriptableObject.CreateInstance<SpecialEventDataSO>();
-        look.badgeBgs = new Sprite[3];
-        events.OnEventRamDataLoaded("se_base", look);
-        events.OnCupRamDataLoaded("se_base", new System.Collections.Generic.List<SpecialEventCupSO> { ScriptableObject.CreateInstance<SpecialEventCupSO>() });
+        var bundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(BootScene.ResourcesFolder, "..", "..", "stubs", "ConfigHost", "content", "gfx-1", "Linux_se", "se_base"));
+        var assets = bundle.LoadAllAssetsAsync().allAssets;
+        bundle.Unload(false);
+        events.OnEventRamDataLoaded("se_base", assets.OfType<SpecialEventDataSO>().Single());
+        events.OnCupRamDataLoaded("se_base", assets.OfType<SpecialEventCupSO>().ToList());
         UIRoot.InputsEnabled = true;
         UIManager.Instance.GoToPage("MainPage");
         return events;
     }
 
     /// <summary>Logged in while the server runs a cup event (2: the weekly competition), entered from its badge's
-    /// popup for its fee, on the event's progress page.</summary>
+    /// popup for its fee, on the event's progress page; its free-kick matches are of two kicks each.</summary>
     SpecialEventsManager EnteredEvent(int eventId)
     {
-        LogIn(new ServerSettings { CurrentEvent = eventId });
+        LogIn(new ServerSettings { CurrentEvent = eventId, BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f });
+        ConfigurationManager.Instance.tiersData[4].pointsToWin = 2;
         var events = EventsLoaded();
         UIRoot.lastInputTime = -1f;
         var badge = root.MainPage.spEventBadge;
@@ -46,19 +49,35 @@ public partial class FeatureScreenTests
         return events;
     }
 
-    /// <summary>The run's next match from the progress page (where the reward page leads back), ended with its result.</summary>
-    SpecialEventsManager PlayEventMatch(SpecialEventsManager events, bool won)
+    /// <summary>The run's next match from the progress page's Play, played with the game's input to its reward page:
+    /// to win, each kick to a corner the bot's keeper doesn't read and in goal a tap where the bot's shot crosses the keeper's line;
+    /// to lose, each kick wide and no tap. Then the reward page's back, once its event panel shows.</summary>
+    void PlayEventMatch(bool win)
     {
-        var stage = events.GetActiveEvent().currentProgress.currentStageId;
-        var lives = events.GetActiveEvent().currentProgress.lifesRemaining;
-        UIManager.Instance.GoToPage(Manager<CustomViewManager>.Get().GetSpecialEventProgressPageName(events.GetActiveEvent().thisEvent.customEventTag));
-        UIRoot.InputsEnabled = true;
         UIRoot.lastInputTime = -1f;
         UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
-        Assert.Equal("MatchMakingPage", UIManager.Instance.ActivePageName);
-        ServerConnection.Instance.SendBotMatchEnded(won ? 1 : 0, won ? 3 : 1, won ? 1 : 3, 0, 0, false);
-        Assert.True(Wait(() => events.GetActiveEvent().currentProgress.currentStageId != stage || events.GetActiveEvent().currentProgress.lifesRemaining != lives));
-        return events;
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        var shot = data.otherBallPhysics;
+        data.otherGoalkeeperAI.readChance = new[] { win ? 0f : 1f };
+        for (var frame = 0; frame < 5000 && !ServerConnection.Instance.IsMatchEnded; frame++)
+        {
+            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, win ? 100f * (frame % 2 * 2 - 1) : 400f);
+            else if (win && shot.physicsEnabled && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
+            {
+                var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;
+                Input.mousePosition = data.cameraManager.cam.WorldToScreenPoint(shot.transform.position + shot.GetVelocity() * t + Physics.gravity * (0.5f * t * t));
+                Input.SetMouseButton(0, true);
+                ServerConnectionTests.Step();
+                Input.SetMouseButton(0, false);
+                Wait(() => !shot.physicsEnabled);
+            }
+            else ServerConnectionTests.Step();
+        }
+        var end = ServerConnection.Instance.CurrentEndGameStatus;
+        Assert.True(win == end.GetGameWon(), end.playerPoints + "-" + end.opponentPoints);
+        var panel = root.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage" && !panel.GetCurrentAnimatorStateInfo(0).IsName("disabled")));
+        root.RewardPage.Signal_OnBackRelease();
     }
 
     [Fact]
@@ -70,60 +89,63 @@ public partial class FeatureScreenTests
         Assert.Equal(3, progress.specialEventProgressPanel.ShownLives);
         Assert.Equal("special_event_ends_in", progress.endLabel.localizationId);
 
-        PlayEventMatch(events, false);
+        PlayEventMatch(false);
+        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
         Assert.Equal(1, events.GetActiveEvent().currentProgress.currentStageId);
-        Assert.True(events.GetActiveEvent().IsPlaying());
-        UIManager.Instance.GoToPage("SpecialEventProgressPage");
         Assert.Equal(2, progress.specialEventProgressPanel.ShownLives);
 
-        PlayEventMatch(PlayEventMatch(events, false), false);
+        PlayEventMatch(false);
+        PlayEventMatch(false);
         Assert.False(events.GetActiveEvent().IsPlaying());
     }
 
-    /// <summary>The player in the event, just past stage 2 with its prize paid.</summary>
-    SpecialEventsManager EventPlayedToStage3()
+    /// <summary>The cup info popup from the progress page's info button: the stages with a prize from the current one on.</summary>
+    void InfoShowsPrizes(params int[] coins)
     {
-        return PlayEventMatch(PlayEventMatch(EnteredEvent(1), true), true);
+        UIRoot.lastInputTime = -1f;
+        UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnInfoRelease();
+        var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupInfoPopup>();
+        Assert.Equal(coins, popup.prizesPool.Where(p => p.gameObject.activeSelf).Select(p => p.Coins));
+        popup.Signal_OnCloseRelease();
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == null));
     }
 
-    [Fact]
-    public void TheCollectPopupShowsTheStagesCupAndPrizeThenOpensTheCupReward()
+    /// <summary>Passing a prize stage opens the collect popup with the stage's cup and coins; Collect leads to the cup
+    /// reward page, whose back (once its cards are turned) returns to the progress page.</summary>
+    void CollectCup(int coins)
     {
-        var events = EventPlayedToStage3();
-        Assert.True(Wait(() => events.GetActiveEvent().GetLastCupReward() != null));
-        Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
-
-        UISpecialEventCupCollectPopup.stageDescription = events.GetActiveEvent().thisEvent.GetStageById(events.GetActiveEvent().previousProgress.currentStageId);
-        UIManager.Instance.PushPopup("SpecialEventCupCollectPopup");
+        var ev = Manager<SpecialEventsManager>.Get().GetActiveEvent();
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup != null), "page " + UIManager.Instance.ActivePageName + ev.previousProgress.currentStageId + ">" + ev.currentProgress.currentStageId + " " + ev.thisEvent.GetStageById(ev.previousProgress.currentStageId).stagePosition + " " + ev.StageHasAnyPrize(ev.thisEvent.GetStageById(ev.previousProgress.currentStageId).stagePosition, true) + (ev.GetLastCupReward() != null) + (Manager<SpecialEventsManager>.Get().GetEventRamData(ev.thisEventId, null).data != null));
         var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>();
         Assert.True(popup.rootWithCupGO.activeSelf);
-        Assert.Equal(150, popup.prize.Coins);
+        Assert.Equal(coins, popup.prize.Coins);
         Assert.True(popup.prize.ShowsCup);
-
         popup.Signal_OnCollectRelease();
-        EngineLoop.Run(60);
-        Assert.Equal("SpecialEventCupRewardPage", UIManager.Instance.ActivePageName);
-        Assert.Null(UIManager.Instance.FrontPopup);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "SpecialEventCupRewardPage" && UIManager.Instance.FrontPopup == null));
+        var page = root.SpecialEventCupReward;
+        Assert.Equal(coins, page.Coins);
+        Assert.True(page.ReceivesCup);
+        while (!page.ShownAllCards()) page.TapCards();
+        page.Signal_OnBackRelease();
     }
 
     [Fact]
-    public void TheInfoPopupListsThePrizesFromTheCurrentStageOn()
+    public void AWonRunPaysEachPrizeStagesCupAndCoinsThroughItsCollectPopupAndRewardPage()
     {
-        EventPlayedToStage3();
-        UIManager.Instance.GoToPage("MainPage");
-        var popup = root.transform.Find("SpecialEventCupInfoPopup").GetComponent<UISpecialEventCupInfoPopup>();
-        popup.prizesPool.Add(Prefab<SpecialEventCupPrizeInfo>("Prize1"));
-        popup.prizesPool.Add(Prefab<SpecialEventCupPrizeInfo>("Prize2"));
-        UIManager.Instance.PushPopup("SpecialEventCupInfoPopup");
+        var events = EnteredEvent(1);
+        InfoShowsPrizes(150, 500);
+        PlayEventMatch(true);
+        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
+        PlayEventMatch(true);
+        CollectCup(150);
+        Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
+        InfoShowsPrizes(500);
 
-        Assert.True(popup.prizesPool[0].gameObject.activeSelf);
-        Assert.Equal(3, popup.prizesPool[0].StagePosition);
-        Assert.Equal(500, popup.prizesPool[0].Coins);
-        Assert.False(popup.prizesPool[1].gameObject.activeSelf);
-
-        popup.Signal_OnCloseRelease();
-        EngineLoop.Run(2);
-        Assert.Null(UIManager.Instance.FrontPopup);
+        PlayEventMatch(true);
+        CollectCup(500);
+        Assert.Equal(1550UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.False(events.GetActiveEvent().IsPlaying());
     }
 
     /// <summary>The weekly competition: its progress page counts the points of the passed stages; at its end the
@@ -133,7 +155,8 @@ public partial class FeatureScreenTests
     {
         var events = EnteredEvent(2);
         var points = UIManager.Instance.ActivePage.transform.Find("pointCount").GetComponent<AnimatedTextUpdater>();
-        PlayEventMatch(PlayEventMatch(events, true), true);
+        PlayEventMatch(true);
+        PlayEventMatch(true);
         UIManager.Instance.GoToPage("WCProgressPage");
         Manager<WclManager>.Get().OnPlayerHasWonRewards(events.GetActiveEvent().GetRewards(2));
         EngineLoop.Run(60);
