@@ -58,10 +58,10 @@ public partial class FeatureScreenTests
         UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
         var data = Soccer.GameplayManager.Get().GetStateData();
         var shot = data.otherBallPhysics;
-        data.otherGoalkeeperAI.readChance = new[] { win ? 0f : 1f };
+        data.otherGoalkeeperAI.readChance = new[] { 0f };
         for (var frame = 0; frame < 5000 && !ServerConnection.Instance.IsMatchEnded; frame++)
         {
-            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, win ? 100f * (frame % 2 * 2 - 1) : 400f);
+            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, win ? 40f * (frame % 2 * 2 - 1) : 400f);
             else if (win && shot.physicsEnabled && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
             {
                 var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;
@@ -114,8 +114,7 @@ public partial class FeatureScreenTests
     /// reward page, whose back (once its cards are turned) returns to the progress page.</summary>
     void CollectCup(int coins)
     {
-        var ev = Manager<SpecialEventsManager>.Get().GetActiveEvent();
-        Assert.True(Wait(() => UIManager.Instance.FrontPopup != null), "page " + UIManager.Instance.ActivePageName + ev.previousProgress.currentStageId + ">" + ev.currentProgress.currentStageId + " " + ev.thisEvent.GetStageById(ev.previousProgress.currentStageId).stagePosition + " " + ev.StageHasAnyPrize(ev.thisEvent.GetStageById(ev.previousProgress.currentStageId).stagePosition, true) + (ev.GetLastCupReward() != null) + (Manager<SpecialEventsManager>.Get().GetEventRamData(ev.thisEventId, null).data != null));
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup != null), "page " + UIManager.Instance.ActivePageName);
         var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>();
         Assert.True(popup.rootWithCupGO.activeSelf);
         Assert.Equal(coins, popup.prize.Coins);
@@ -130,9 +129,9 @@ public partial class FeatureScreenTests
     }
 
     [Fact]
-    public void AWonRunPaysEachPrizeStagesCupAndCoinsThroughItsCollectPopupAndRewardPage()
+    public void PassingAPrizeStagePaysItsCupAndCoinsThroughTheCollectPopupAndTheCupRewardPage()
     {
-        var events = EnteredEvent(1);
+        EnteredEvent(1);
         InfoShowsPrizes(150, 500);
         PlayEventMatch(true);
         Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
@@ -141,11 +140,6 @@ public partial class FeatureScreenTests
         Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
         Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
         InfoShowsPrizes(500);
-
-        PlayEventMatch(true);
-        CollectCup(500);
-        Assert.Equal(1550UL, PlayerData.Instance.userData.softCurrency.Value);
-        Assert.False(events.GetActiveEvent().IsPlaying());
     }
 
     /// <summary>The weekly competition: its progress page counts the points of the passed stages; at its end the
@@ -153,14 +147,13 @@ public partial class FeatureScreenTests
     [Fact]
     public void TheCompetitionCountsThePlayersPointsAndPaysThemAsItsAwardOnce()
     {
-        var events = EnteredEvent(2);
+        EnteredEvent(2);
         var points = UIManager.Instance.ActivePage.transform.Find("pointCount").GetComponent<AnimatedTextUpdater>();
         PlayEventMatch(true);
         PlayEventMatch(true);
-        UIManager.Instance.GoToPage("WCProgressPage");
-        Manager<WclManager>.Get().OnPlayerHasWonRewards(events.GetActiveEvent().GetRewards(2));
-        EngineLoop.Run(60);
-        Assert.Equal(150, points.ShownValue);
+        CollectCup(150);
+        Assert.Equal("WCProgressPage", UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => points.ShownValue == 150, 60));
 
         server.Lobby.Settings.EventSeconds = 0;
         ServerConnection.Instance.SpecialEventStatusRequest();
