@@ -217,11 +217,11 @@ static class DevicePlayer
         }
         playerBallFlying = data.ballPhysics.physicsEnabled;
         opponentBallFlying = data.otherBallPhysics.physicsEnabled;
-        // In goal, one tap where the opponent's shot will cross the keeper's line (the event's lost first match excepted).
+        // In the event's matches after the first, one tap in goal where the opponent's shot will cross the keeper's line.
         var shot = data.otherBallPhysics;
         if (keeperTapped && Input.GetMouseButton(0)) Input.SetMouseButton(0, false);
         else if (!opponentBallFlying) keeperTapped = false;
-        else if (!keeperTapped && !(Event && eventMatches == 1) && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
+        else if (!keeperTapped && Event && eventMatches > 1 && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
         {
             keeperTapped = true;
             var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;

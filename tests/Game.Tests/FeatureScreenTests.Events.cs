@@ -155,15 +155,24 @@ public partial class FeatureScreenTests
         Assert.Equal("WCProgressPage", UIManager.Instance.ActivePageName);
         Assert.True(Wait(() => points.ShownValue == 150, 60));
 
-        server.Lobby.Settings.EventSeconds = 0;
+        server.Lobby.Settings.EventSeconds = server.Lobby.Settings.EventResultsSeconds = 0;
         ServerConnection.Instance.SpecialEventStatusRequest();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCBufferRewardPage"), "page " + UIManager.Instance.ActivePageName);
         Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
 
-        UIWCEndRewardPage.SendServerRequest = true;
-        UIManager.Instance.GoToPage("WCEndRewardPage");
-        var page = UIManager.Instance.ActivePage.GetComponent<UIWCEndRewardPage>();
-        Assert.True(Wait(() => page.ShowCollect));
+        // The results page follows half a minute or more later.
+        var page = root.GetComponentInChildren<UIWCEndRewardPage>(true);
+        var frameTime = EngineLoop.FrameTime;
+        EngineLoop.FrameTime = 0.25f;
+        try
+        {
+            Assert.True(Wait(() => page.ShowCollect, 600), "page " + UIManager.Instance.ActivePageName);
+        }
+        finally
+        {
+            EngineLoop.FrameTime = frameTime;
+        }
+        Assert.Equal("WCEndRewardPage", UIManager.Instance.ActivePageName);
         page.Signal_OnCollectRelease();
         page.Signal_OnCollectRelease();
         Assert.Equal(1350UL, PlayerData.Instance.userData.softCurrency.Value);
