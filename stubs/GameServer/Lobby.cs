@@ -247,6 +247,7 @@ namespace GameServerStandIn
             if (eventStatus != null)
             {
                 state.cup_event_status_list.Add(new soccer.cup_event_wrapped_data { cup_event_type = "current", cup_event_status = eventStatus });
+                state.cup_event_visibility = new soccer.cup_event_visible_data { visible_chapter_id = eventStatus.current_chapter_id, secs_to_end_visibility = eventStatus.secs_to_end_session };
             }
             state.shop_card_data = new soccer.shop_cards { seconds_remaining = 86400f };
             state.shop_card_data.cards.Add(account.Deal);

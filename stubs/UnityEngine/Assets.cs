@@ -122,6 +122,11 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest(All().ToArray()); }
 
+        public static void UnloadAllAssetBundles(bool unloadAllObjects)
+        {
+            foreach (var bundle in loaded.ToArray()) bundle.Unload(unloadAllObjects);
+        }
+
         /// <summary>Unloads the bundle (a bundle of the same name can then be loaded); with true its assets are destroyed too.</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {

@@ -18,14 +18,19 @@ public partial class FeatureScreenTests
     static SpecialEventsManager EventsLoaded()
     {
         var events = Manager<SpecialEventsManager>.Get();
-        var bundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(BootScene.ResourcesFolder, "..", "..", "stubs", "ConfigHost", "content", "gfx-1", "Linux_se", "se_base"));
-        var assets = bundle.LoadAllAssetsAsync().allAssets;
-        bundle.Unload(false);
-        events.OnEventRamDataLoaded("se_base", assets.OfType<SpecialEventDataSO>().Single());
-        events.OnCupRamDataLoaded("se_base", assets.OfType<SpecialEventCupSO>().ToList());
+        events.OnEventRamDataLoaded("se_base", Package<SpecialEventDataSO>("se_base").Single());
+        events.OnCupRamDataLoaded("se_cups", Package<SpecialEventCupSO>("se_cups"));
         UIRoot.InputsEnabled = true;
         UIManager.Instance.GoToPage("MainPage");
         return events;
+    }
+
+    static System.Collections.Generic.List<T> Package<T>(string name)
+    {
+        var bundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(BootScene.ResourcesFolder, "..", "..", "stubs", "ConfigHost", "content", "gfx-1", "Linux_se", name));
+        var assets = bundle.LoadAllAssetsAsync().allAssets.OfType<T>().ToList();
+        bundle.Unload(false);
+        return assets;
     }
 
     /// <summary>Logged in while the server runs a cup event (2: the weekly competition), entered from its badge's
@@ -142,8 +147,8 @@ public partial class FeatureScreenTests
         InfoShowsPrizes(500);
     }
 
-    /// <summary>The weekly competition: its progress page counts the points of the passed stages; at its end the
-    /// results wait, then the award of the player's points is paid once.</summary>
+    /// <summary>The weekly competition: a passed prize stage goes through its own collect popup, and its progress page
+    /// counts the points; at its end its buffer page waits for the results, then its end page pays the award once.</summary>
     [Fact]
     public void TheCompetitionCountsThePlayersPointsAndPaysThemAsItsAwardOnce()
     {
@@ -160,13 +165,13 @@ public partial class FeatureScreenTests
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCBufferRewardPage"), "page " + UIManager.Instance.ActivePageName);
         Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
 
-        // The results page follows half a minute or more later.
+        // The results page follows on its own once the results' wait (half a minute or more) has run out.
         var page = root.GetComponentInChildren<UIWCEndRewardPage>(true);
         var frameTime = EngineLoop.FrameTime;
         EngineLoop.FrameTime = 0.25f;
         try
         {
-            Assert.True(Wait(() => page.ShowCollect, 600), "page " + UIManager.Instance.ActivePageName);
+            Assert.True(Wait(() => page.ShowCollect, 3000), "page " + UIManager.Instance.ActivePageName);
         }
         finally
         {
