@@ -130,7 +130,7 @@ static class DevicePlayer
             eventMatches++;
             UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
         }
-        else if (Event && !collectPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "SpecialEventCupCollectPopup")
+        else if (Event && !collectPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>() != null)
         {
             collectPressed = true;
             var popup = UIManager.Instance.FrontPopup.GetComponent<UISpecialEventCupCollectPopup>();
