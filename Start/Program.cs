@@ -87,14 +87,14 @@ public static class Program
 static class DevicePlayer
 {
     public static bool Race, Event;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, EventOver;
+    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
     static int chatWait = 300, eventMatches;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event ? EventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -118,11 +118,11 @@ static class DevicePlayer
             Debug.Log("[Start] enter popup: pressing Enter");
             UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnEnterRelease();
         }
-        else if (Event && (!tierPressed || backPressed) && !EventOver && (page == "SpecialEventProgressPage" || page == "WCProgressPage"))
+        else if (Event && (!tierPressed || backPressed) && !eventOver && (page == "SpecialEventProgressPage" || page == "WCProgressPage"))
         {
-            EventOver = !Manager<SpecialEventsManager>.Get().GetActiveEvent().IsPlaying();
-            Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + (EventOver ? "; the run is over" : "; pressing Play"));
-            if (EventOver) return;
+            eventOver = !Manager<SpecialEventsManager>.Get().GetActiveEvent().IsPlaying();
+            Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + (eventOver ? "; the run is over" : "; pressing Play"));
+            if (eventOver) return;
             tierPressed = true;
             resultLogged = backPressed = chatSent = collectPressed = false;
             chatWait = 300;
