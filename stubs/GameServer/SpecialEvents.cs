@@ -97,7 +97,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>A match of the run (played at its stage): won, the run moves on a stage and the passed stage's
-        /// prize is paid (a cup's stage ends the run at the last one); lost, a life goes, and the run ends with the
+        /// prize is paid (the run ends on reaching the last stage, which has no match); lost, a life goes, and the run ends with the
         /// last. True when the match was the event's.</summary>
         public static bool MatchEnded(ServerSettings settings, ClientSession session, int stageId, bool won)
         {
@@ -114,8 +114,8 @@ namespace GameServerStandIn
             if (won)
             {
                 cup.Prizes.TryGetValue(stageId, out prize);
-                progress.Stage = Math.Min(progress.Stage + 1, cup.Stages.Length - 1);
-                progress.Playing = progress.Stage != progress.PreviousStage;
+                progress.Stage++;
+                progress.Playing = progress.Stage < cup.Stages.Length - 1;
             }
             else if (--progress.Lives <= 0)
             {

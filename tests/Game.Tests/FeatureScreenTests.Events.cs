@@ -136,7 +136,7 @@ public partial class FeatureScreenTests
     [Fact]
     public void PassingAPrizeStagePaysItsCupAndCoinsThroughTheCollectPopupAndTheCupRewardPage()
     {
-        EnteredEvent(1);
+        var events = EnteredEvent(1);
         InfoShowsPrizes(150, 500);
         PlayEventMatch(true);
         Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
@@ -145,6 +145,10 @@ public partial class FeatureScreenTests
         Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
         Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
         InfoShowsPrizes(500);
+        PlayEventMatch(true);
+        CollectCup(500);
+        Assert.Equal(1550UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.True(events.GetActiveEvent().IsCompleted());
     }
 
     /// <summary>The weekly competition: a passed prize stage goes through its own collect popup, and its progress page
@@ -154,6 +158,10 @@ public partial class FeatureScreenTests
     {
         EnteredEvent(2);
         var points = UIManager.Instance.ActivePage.transform.Find("pointCount").GetComponent<AnimatedTextUpdater>();
+        UIManager.Instance.ActivePage.GetComponent<UIWCProgressPage>().Signal_OnInfoRelease();
+        Assert.Equal("wcInfoPopup", UIManager.Instance.FrontPopup.name);
+        UIManager.Instance.FrontPopup.GetComponent<UIWCInfoPopup>().Signal_OnCloseRelease();
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == null));
         PlayEventMatch(true);
         PlayEventMatch(true);
         CollectCup(150);
