@@ -257,10 +257,8 @@ public partial class FeatureScreenTests
         UIDebugPage.ENABLE_DEBUG = true;
         try
         {
-            var debug = Prefab<UIDebugPage>("DebugPage");
-            debug.transform.SetParent(root.transform, false);
+            var debug = root.DebugPage;
             debug.gameObject.SetActive(true);
-            root.DebugPage = debug;
             EngineLoop.Run(2);
             for (var i = 0; i < 5; i++) debug.OnCheatLevelClick();
 

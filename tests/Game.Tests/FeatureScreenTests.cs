@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
@@ -65,60 +64,6 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
             Thread.Sleep(2);
         }
         return condition();
-    }
-
-    /// <summary>A prefab as the project holds it: its inspector fields of engine types point at parts of its own
-    /// hierarchy, the inspector sets the rest.</summary>
-    static T Prefab<T>(string name, Action<T> inspector = null) where T : Component
-    {
-        var go = EngineLoop.SceneObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        Fill(c, go, 3);
-        inspector?.Invoke(c);
-        return c;
-    }
-
-    static void Fill(object target, GameObject owner, int depth)
-    {
-        for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-        {
-            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                var t = f.FieldType;
-                if (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
-                if (t.IsValueType && t.IsSerializable && !t.IsPrimitive && !t.IsEnum && t.Assembly == target.GetType().Assembly && depth > 0)
-                {
-                    var boxed = f.GetValue(target);
-                    Fill(boxed, owner, depth - 1);
-                    f.SetValue(target, boxed);
-                }
-                if (f.GetValue(target) != null) continue;
-                if (t == typeof(GameObject)) f.SetValue(target, Part(owner, f.Name));
-                else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract)
-                {
-                    var part = Part(owner, f.Name);
-                    f.SetValue(target, t == typeof(Transform) || t == typeof(RectTransform) ? part.GetComponent(t) : part.AddComponent(t));
-                }
-                else if (t == typeof(string)) f.SetValue(target, "");
-                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
-                else if (depth > 0 && t.IsClass && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-                    && t.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    var value = Activator.CreateInstance(t);
-                    Fill(value, owner, depth - 1);
-                    f.SetValue(target, value);
-                }
-            }
-        }
-    }
-
-    static GameObject Part(GameObject owner, string name)
-    {
-        var go = EngineLoop.SceneObject(name, typeof(RectTransform));
-        go.transform.SetParent(owner.transform, false);
-        return go;
     }
 
     /// <summary>The shop as the main page's footer opens it, built with the sections the configuration lists.</summary>
