@@ -180,14 +180,20 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
         server.Dispose();
     }
 
-    [Fact]
-    public void ShotStraightAtTheDivingKeeperIsSavedAndSentBackOut()
+    /// <summary>Logs in offline and starts a penalty bot match, up to the player's first kick.</summary>
+    void StartPenaltyBotMatch()
     {
         LoginManager.Instance.PreloaderLogin("start");
         Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ServerConnection.Instance.CurrentState == ClientState.Offgame; }, 3000));
         var tier = ConfigurationManager.Instance.tiersData.Values.First(t => t.gameplayType == GameManager.GameplayTypes.Penaltykick);
         GameManager.Instance.StartGameplay(tier, tier.id);
         Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return scene.Data.playerInputs.inputsEnabled; }, 3000));
+    }
+
+    [Fact]
+    public void ShotStraightAtTheDivingKeeperIsSavedAndSentBackOut()
+    {
+        StartPenaltyBotMatch();
         scene.Data.otherGoalkeeperAI.readChance = new[] { 1f };  // the bot keeper dives where the shot goes
         Random.InitState(1);
 
@@ -206,11 +212,7 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
     [Fact]
     public void TapWhereTheBotsShotCrossesSavesIt()
     {
-        LoginManager.Instance.PreloaderLogin("start");
-        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return ServerConnection.Instance.CurrentState == ClientState.Offgame; }, 3000));
-        var tier = ConfigurationManager.Instance.tiersData.Values.First(t => t.gameplayType == GameManager.GameplayTypes.Penaltykick);
-        GameManager.Instance.StartGameplay(tier, tier.id);
-        Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(3); return scene.Data.playerInputs.inputsEnabled; }, 3000));
+        StartPenaltyBotMatch();
         scene.Swipe(0f, 300f);
         Random.InitState(1);
         var ball = scene.Data.otherBallPhysics;
