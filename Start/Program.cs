@@ -8,7 +8,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -17,6 +17,7 @@ using UnityEngine;
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
 /// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --try presses one job's buttons from the main page on (see Tryout).
 /// </summary>
 public static class Program
 {
@@ -35,6 +36,7 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--try": Tryout.Name = args[++i]; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -56,6 +58,7 @@ public static class Program
             // The network thread runs in real time: with a server, frames keep pace with the clock.
             if (server != null) Thread.Sleep(Math.Max(1, (int)((frame + 1) * EngineLoop.FrameTime * 1000f - clock.ElapsedMilliseconds)));
             if (play) DevicePlayer.Act();
+            if (Tryout.Name != null) Tryout.Act();
             // Back on the main page after the match, a few seconds more show it, then the start ends.
             if (DevicePlayer.BackOnMainPage && --framesAfterMatch < 0)
             {

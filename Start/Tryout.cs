@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>With --try NAME, acts as the player on the device would for one job once the main page shows (after Guest
+/// on the login page, or with no server Practice offline on the network error), through the screens' own buttons,
+/// logging each press and what shows: profile (a leaderboard row of another player), practice-quit (Practice, then
+/// pause and Quit), shop-bag (the shop's first bag, opened and its cards turned), language (options, language, es),
+/// event-close (the event badge, Close on its popup, then the main page's options).</summary>
+static class Tryout
+{
+    public static string Name;
+    static bool guestPressed;
+    static int step, frames;
+
+    static UIMainPage Main { get { return UIRoot.Instance.MainPage; } }
+
+    static string Page { get { return UIManager.Instance.ActivePageName; } }
+
+    static string Popup { get { return UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"; } }
+
+    public static void Act()
+    {
+        var root = UIRoot.Instance;
+        var error = root.networkErrorGo.GetComponent<UINetworkError>();
+        if (Page == "LoginPage" && !guestPressed && !root.waitConnectionPanelGo.activeSelf)
+        {
+            guestPressed = true;
+            Press("pressing Guest", root.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease);
+        }
+        else if (error.gameObject.activeSelf && error.btPracticeOffline.gameObject.activeSelf)
+        {
+            Press("network error: pressing Practice offline", error.Signal_OnPracticeOfflineRelease);
+        }
+        var steps = Steps();
+        // Each step waits a second after the last, as a player looks before pressing.
+        if (++frames > 60 && step < steps.Length && steps[step]())
+        {
+            step++;
+            frames = 0;
+        }
+    }
+
+    static Func<bool>[] Steps()
+    {
+        var root = UIRoot.Instance;
+        Func<bool> onMainPage = () => Page == "MainPage" && Popup == "none" && UIRoot.InputsEnabled;
+        switch (Name)
+        {
+            case "profile":
+                var panel = root.userDataPanel.GetComponent<UIUserDataPanel>();
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("pressing the leaderboards", Main.userPanel.Signal_OnLeaderboardsClick),
+                    () => root.leaderboardPopup.ShownEntries > 1 && Press("leaderboard shows " + root.leaderboardPopup.ShownEntries + " players; pressing another's row", root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().First(r => r.leaderboardEntry.user_id != PlayerData.Instance.userData.id).Signal_OnClickRelease),
+                    () => (panel.userDataHeader.Data != null || frames > 720) && Log("profile: name '" + panel.userDataHeader.tfName.text + "' level '" + panel.userDataHeader.tfLevel.text + "' games played '" + panel.userDataContent.tfGamesPlayed.text + "' won '" + panel.userDataContent.tfGamesWon.text + "'"),
+                };
+            case "practice-quit":
+                var data = Manager<Soccer.GameplayManager>.Get().GetStateData();
+                var pause = root.GetComponentInChildren<UIPausePopup>(true);
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("pressing Practice", Main.startPageMenu.Signal_OnPracticeRelease),
+                    () => Page == "IngamePage" && data.playerInputs.inputsEnabled && Press("practice under way; pressing pause", root.GetComponentInChildren<UIIngamePage>(true).Signal_BtPauseRelease),
+                    () => Popup == "PausePopup" && Press("pause popup: pressing Quit", pause.Signal_BtQuitRelease),
+                    () => Page != "IngamePage" || frames > 600 && Log("quit leaves the player on " + Page),
+                    () => Log("after quit: page " + Page + ", popup " + Popup + ", gameplay started " + Manager<Soccer.GameplayManager>.Get().IsGameStarted()),
+                };
+            case "shop-bag":
+                var bag = root.OpenBagMenu;
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("coins " + PlayerData.Instance.userData.softCurrency + "; pressing the footer's shop", FooterManager.Instance.Footer.Signal_OnShopButtonRelease),
+                    () => root.ShopScrollerPage.shopScroller.IsBuilt && Press("shop: pressing Buy on " + ShopBag().CurrentData.id, ShopBag().Signal_OnBuyRelease),
+                    () => Page == "OpenBagPage" && Press("open-bag page; tapping the bag", bag.OpenBag) || frames > 600 && Log("after the buy: page " + Page + ", popup " + Popup + ", coins " + PlayerData.Instance.userData.softCurrency),
+                    () => bag.isBagCardsReady() && Press("the bag's cards: " + string.Join(", ", bag.Items.Select(c => c.id + " x" + c.quantity)) + "; tapping them", () => { while (!bag.isBagCardOpen()) bag.TapCards(); }),
+                    () => Log("cards turned " + bag.ShownCards + ", back shown " + bag.backButton.gameObject.activeSelf + ", coins " + PlayerData.Instance.userData.softCurrency),
+                };
+            case "language":
+                var languages = root.languagePanel.GetComponent<UILanguagePanel>();
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("labels: " + Labels() + "; pressing options", Main.Signal_OnOptionsRelease),
+                    () => Popup == "OptionsPopup" && Press("options popup: pressing Language", UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease),
+                    () => root.languagePanel.activeSelf && Press("language panel: choosing es and Confirm", () => { languages.languageItems.Single(i => i.langId == "es").Signal_OnClick(); languages.Signal_OnConfirmRelease(); }),
+                    () => !root.languagePanel.activeSelf && Log("language " + LocalizationManager.Instance.CurrentLangId + "; labels: " + Labels()),
+                };
+            case "event-close":
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Main.spEventBadge.gameObject.activeInHierarchy && Press("pressing the event badge", Main.spEventBadge.Signal_OnEventTap),
+                    () => Popup == "SpecialEventEnterPopup" && Press("enter popup: pressing Close", UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnCloseRelease),
+                    () => Popup == "none" && Press("popup closed, inputs enabled " + UIRoot.InputsEnabled + "; pressing options", Main.Signal_OnOptionsRelease),
+                    () => Log("after options: popup " + Popup),
+                };
+        }
+        return new Func<bool>[0];
+    }
+
+    static UIShopPurchaseItem ShopBag()
+    {
+        return UIRoot.Instance.ShopScrollerPage.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0];
+    }
+
+    static string Labels()
+    {
+        return "connect '" + Main.tfConnectBtnLabel.text + "', promo '" + Main.tfPromoBtnLabel.text + "', footer shop '" + FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text + "'";
+    }
+
+    static bool Press(string what, Action button)
+    {
+        Log(what);
+        button();
+        return true;
+    }
+
+    static bool Log(string what)
+    {
+        Debug.Log("[Start] " + what);
+        return true;
+    }
+}
