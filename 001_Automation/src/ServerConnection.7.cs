@@ -569,6 +569,11 @@ public partial class ServerConnection
         {
             lastOpponentInfo = data;
         }
+        // An open profile waits for its player's data, whoever it is.
+        if (data.user_data != null && UIRoot.Instance != null && UIRoot.Instance.userDataPanel.activeSelf)
+        {
+            UIRoot.Instance.userDataPanel.GetComponent<UIUserDataPanel>().OnDataReceived(data.user_data, data.user_data.equipped_ball);
+        }
     }
 
     private void UserInfoUpdated(List<soccer.user_info_update> updates)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using GameServerStandIn;
 using UnityEngine;
@@ -359,6 +360,27 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal(DALTETEC.Core.StringUtils.FormatGroupSeparator(wallet), Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text);
         page.Signal_OnBackRelease();
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+    }
+
+    // Second round of mends found by use (issue 23), each through the screens' own buttons.
+
+    /// <summary>A leaderboard row opens that player's profile, filled with their name, level and stats.</summary>
+    [Fact]
+    public void ALeaderboardRowOpensThatPlayersProfile()
+    {
+        var other = new Opponent(port);
+        Assert.True(Wait(() => other.Id != null), "no other player");
+        LogIn();
+        root.MainPage.userPanel.Signal_OnLeaderboardsClick();
+        Assert.True(Wait(() => root.leaderboardPopup.ShownEntries == 2), "no leaderboard");
+        var row = root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().Single(r => r.leaderboardEntry.user_id == other.Id);
+        row.Signal_OnClickRelease();
+        var panel = root.userDataPanel.GetComponent<UIUserDataPanel>();
+        Assert.True(Wait(() => panel.userDataHeader.Data != null, 300), "profile stays blank");
+        Assert.Equal(row.leaderboardEntry.display_name, panel.userDataHeader.tfName.text);
+        Assert.Equal("1", panel.userDataHeader.tfLevel.text);
+        Assert.Equal("0", panel.userDataContent.tfGamesPlayed.text);
+        other.Close();
     }
 }
 
