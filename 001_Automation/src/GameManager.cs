@@ -425,11 +425,19 @@ public class GameManager : Manager<GameManager>
 
     public void OnAbortMatch(string reason)
     {
+        bool practice = IsInPracticeGameplay;
         if (ServerConnection.Instance != null)
         {
             ServerConnection.Instance.EndGame();
         }
         EndGameplay(true);
+        // A match ends on the server's answer; practice has none, so it goes back where its mode's exits go.
+        if (practice && UIManager.Instance != null)
+        {
+            string page = isInCareerMode ? "Career3DPage" : "MainPage";
+            OnChangingToPage(page);
+            UIManager.Instance.GoToPage(page);
+        }
     }
 
     /// <summary>

@@ -382,6 +382,20 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal("0", panel.userDataContent.tfGamesPlayed.text);
         other.Close();
     }
+
+    /// <summary>Quit from the pause popup in practice goes back to the main page practice came from.</summary>
+    [Fact]
+    public void QuitFromPracticeGoesBackToTheMainPage()
+    {
+        LogIn();
+        PlayPractice(() => Screen<UIMainPage>("MainPage").startPageMenu.Signal_OnPracticeRelease());
+        Screen<UIIngamePage>("IngamePage").Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        Screen<UIPausePopup>("PausePopup").Signal_BtQuitRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage", 300), "page " + UIManager.Instance.ActivePageName);
+        Assert.Null(UIManager.Instance.FrontPopup);
+        Assert.False(Manager<Soccer.GameplayManager>.Get().IsGameStarted());
+    }
 }
 
 /// <summary>With no server: the login page shows by itself; Guest shows the network error with Retry and Practice
