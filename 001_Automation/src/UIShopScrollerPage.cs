@@ -126,8 +126,8 @@ public class UIShopScrollerPage : MonoBehaviour, FooterHandlerInterface {
         }
         UIShopPopup.SelectedBagCategory = selectedBagData.category;
         UIOpenBagPage.hasBoughtBag = true;
-        // With no owned bag of this category a new one is bought through GameManager; otherwise
-        // the owned bag is opened directly.
+        // With no owned bag of this category a new one is bought through GameManager (its items
+        // come with the server's answer); either way the open-bag page shows.
         if (quantity == 0)
         {
             switch (selectedBagData.category) 
@@ -144,10 +144,7 @@ public class UIShopScrollerPage : MonoBehaviour, FooterHandlerInterface {
                     break;
             }
         }
-        else
-        {
-            OnBagBought();
-        }
+        OnBagBought();
 
 
 

@@ -396,6 +396,21 @@ public class UITests : EngineTest, IDisposable
         Assert.Null(UIManager.Instance.FrontPopup);
         Assert.False(Manager<Soccer.GameplayManager>.Get().IsGameStarted());
     }
+
+    /// <summary>The common bag bought in the shop opens on the open-bag page with its cards (three of a ball).</summary>
+    [Fact]
+    public void ABagBoughtInTheShopOpensOnTheOpenBagPage()
+    {
+        LogIn();
+        FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+        var shop = root.ShopScrollerPage;
+        Assert.True(Wait(() => shop.shopScroller.IsBuilt), "no shop");
+        shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0].Signal_OnBuyRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "OpenBagPage"), "page " + UIManager.Instance.ActivePageName);
+        root.OpenBagMenu.OpenBag();
+        Assert.True(Wait(() => root.OpenBagMenu.isBagCardsReady()), "no cards");
+        Assert.Equal(3, root.OpenBagMenu.Items.Sum(card => card.quantity));
+    }
 }
 
 /// <summary>With no server: the login page shows by itself; Guest shows the network error with Retry and Practice
