@@ -94,6 +94,10 @@ public class LocalizationManager : MonoBehaviour
         PlayerPrefs.SetString(SAVED_LANGUAGE_KEY, langId);
         PlayerPrefs.Save();
         RefreshLocalizedTexts();
+        if (UIManager.Instance != null)
+        {
+            UIManager.Instance.BroadcastMessage("OnChangeLanguage", SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public void ReloadTexts()

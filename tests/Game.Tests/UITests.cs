@@ -411,6 +411,20 @@ public class UITests : EngineTest, IDisposable
         Assert.True(Wait(() => root.OpenBagMenu.isBagCardsReady()), "no cards");
         Assert.Equal(3, root.OpenBagMenu.Items.Sum(card => card.quantity));
     }
+
+    /// <summary>es chosen in the language panel (from the main page's options) re-labels the main page.</summary>
+    [Fact]
+    public void TheLanguageSwitchReLabelsTheMainPage()
+    {
+        LogIn();
+        Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
+        UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease();
+        var panel = root.languagePanel.GetComponent<UILanguagePanel>();
+        panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
+        panel.Signal_OnConfirmRelease();
+        Assert.Equal("[es] Options connect", root.MainPage.tfConnectBtnLabel.text);
+        Assert.Equal("[es] Menu shop", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
+    }
 }
 
 /// <summary>With no server: the login page shows by itself; Guest shows the network error with Retry and Practice
