@@ -383,8 +383,8 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
         }
         else if (activeEvent.IsInOngoingState() && (!activeEvent.IsCompleted() || activeEvent.IsEndless))
         {
-            // Input is turned off before the entry screen opens, presumably to block double taps.
-            // The code shown here never turns it back on.
+            // Input is turned off before the entry screen opens, presumably to block double taps;
+            // the entry popup turns it back on as it closes.
             UIRoot.InputsEnabled = false;
 
             string specialEventEnterPopupName = Manager<CustomViewManager>.Get().GetSpecialEventEnterPopupName(activeEvent.thisEvent.customEventTag);

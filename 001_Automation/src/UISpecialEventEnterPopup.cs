@@ -78,6 +78,7 @@ public class UISpecialEventEnterPopup : MonoBehaviour
     private void Close()
     {
         exiting = true;
+        UIRoot.InputsEnabled = true;
         UIManager.Instance.RemovePopupFromStack(name);
     }
 }

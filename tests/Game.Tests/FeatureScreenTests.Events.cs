@@ -15,7 +15,7 @@ public partial class FeatureScreenTests
     }
 
     /// <summary>The events' look and cup as the downloads hand them over from the package the asset host serves.</summary>
-    static SpecialEventsManager EventsLoaded()
+    internal static SpecialEventsManager EventsLoaded()
     {
         var events = Manager<SpecialEventsManager>.Get();
         events.OnEventRamDataLoaded("se_base", Package<SpecialEventDataSO>("se_base").Single());

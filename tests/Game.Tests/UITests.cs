@@ -425,6 +425,25 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal("[es] Options connect", root.MainPage.tfConnectBtnLabel.text);
         Assert.Equal("[es] Menu shop", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
     }
+
+    /// <summary>Closing the event's entry popup without entering leaves the main page's buttons working.</summary>
+    [Fact]
+    public void ClosingTheEventPopupLeavesTheMainPageWorking()
+    {
+        server.Dispose();
+        server = new GameServer(new ServerSettings { Port = port, CurrentEvent = 1 });
+        server.Start();
+        LogIn();
+        FeatureScreenTests.EventsLoaded();
+        EngineLoop.Run(5);
+        UIRoot.lastInputTime = -1f;
+        root.MainPage.spEventBadge.Signal_OnEventTap();
+        UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnCloseRelease();
+        Assert.Null(UIManager.Instance.FrontPopup);
+        UIRoot.lastInputTime = -1f;
+        Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
+        Assert.Equal("OptionsPopup", UIManager.Instance.FrontPopup?.name);
+    }
 }
 
 /// <summary>With no server: the login page shows by itself; Guest shows the network error with Retry and Practice
