@@ -161,17 +161,45 @@ public class PlayWithFriendsManager : Manager<PlayWithFriendsManager>
     {
         if (ChallengeActive && IsCurrentOpponent(data.opponent_id))
         {
-            TierData tier = ConfigurationManager.Instance.tiersData[CurrentRequestData.tier_id];
-            UIMatchMakingPage.StageToLoad = tier.stageName;
-            UIMatchMakingPage.StageIsExternal = tier.package != StagePackage.Local;
-            GameManager.Instance.StartGameplay(tier, tier.id);
+            PlayChallenge();
             return;
         }
         receivedRequests.Add(data);
+        SoccerNotification.NotificationsManager.Instance.EnqueueNotification(new SoccerNotification.ChallengeReceivedNotifData(data, 0f, 10f));
         if (OnChallengeReceived != null)
         {
             OnChallengeReceived(data);
         }
+    }
+
+    /// <summary>A received challenge taken: its tier is queued for with the challenger, as the challenger does.</summary>
+    public void AcceptChallenge(soccer.match_request data)
+    {
+        OnChallengeAnswered(data, "accepted");
+        CurrentRequestData = data;
+        ChallengeActive = true;
+        PlayChallenge();
+    }
+
+    public void DeclineChallenge(soccer.match_request data)
+    {
+        OnChallengeAnswered(data, "declined");
+        ServerConnection.Instance.SendMatchWithFriendDeclined(data.opponent_id);
+    }
+
+    private void OnChallengeAnswered(soccer.match_request data, string action)
+    {
+        receivedRequests.Remove(data);
+        TierData tier = ConfigurationManager.Instance.tiersData[data.tier_id];
+        SoccerAnalyticsEvents.Instance.OnFacebookChallengeReceived(tier.gameplayType == GameManager.GameplayTypes.Penaltykick, tier.id, GameManager.Instance.IsOffgame, false, action);
+    }
+
+    private void PlayChallenge()
+    {
+        TierData tier = ConfigurationManager.Instance.tiersData[CurrentRequestData.tier_id];
+        UIMatchMakingPage.StageToLoad = tier.stageName;
+        UIMatchMakingPage.StageIsExternal = tier.package != StagePackage.Local;
+        GameManager.Instance.StartGameplay(tier, tier.id);
     }
 
     public List<soccer.match_request> GetReceivedRequests()

@@ -519,6 +519,15 @@ public partial class ServerConnection
         SendRequest(req, false, true);
     }
 
+    public void SendMatchWithFriendDeclined(string opponentId)
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.match_request_declined;
+        req.match_request_declined_data = new soccer.match_request_declined();
+        req.match_request_declined_data.opponent_id = opponentId;
+        SendRequest(req, false, true);
+    }
+
     public void SendGiftAction(soccer.gift_action data)
     {
         soccer.req req = new soccer.req();

@@ -128,6 +128,39 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Equal(end.GetGameWon() ? ann : bob.Id, bob.Result.winner_id);
     }
 
+    /// <summary>Bob's challenge shows on Ann's side as a notification: declined, it goes back to him; the next one accepted,
+    /// Ann queues for its tier with him and the server starts the 1v1.</summary>
+    [Fact]
+    public void AFriendsChallengeShowsAsANotificationAndIsDeclinedOrAcceptedIntoTheMatch()
+    {
+        bob = new Opponent(server.Port, "fb2;Bob", create_session.realm_enum.FACEBOOK);
+        Assert.True(Wait(() => bob.Id != null));
+        Environment.SetEnvironmentVariable(SoccerFacebook.AccountSetting, "fb1;Ann;fb2");
+        root.MainPage.LoginWithFacebookWithPrize();
+        Assert.True(Wait(() => PlayWithFriendsManager.Instance.IsFriend(bob.Id) && UIRoot.InputsEnabled));
+        string ann = PlayerData.Instance.userData.id;
+        int tier = ConfigurationManager.Instance.tiersData.Values.First(t => t.gameplayType == GameManager.GameplayTypes.Penaltykick).id;
+        var notifications = SoccerNotification.NotificationsManager.Instance;
+        var challenge = new req { type = req.type_enum.match_request, match_request_data = new match_request { opponent_id = ann, tier_id = tier } };
+
+        bob.Send(challenge);
+        Assert.True(Wait(() => notifications.Current is SoccerNotification.ChallengeReceivedNotifData));
+        notifications.Signal_OnDeclineRelease();
+        Assert.Equal(ann, bob.WaitFor(req.type_enum.match_request_declined).match_request_declined_data.opponent_id);
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+
+        bob.Send(challenge);
+        Assert.True(Wait(() => notifications.Current is SoccerNotification.ChallengeReceivedNotifData));
+        notifications.Signal_OnAcceptRelease();
+        var taken = bob.WaitFor(req.type_enum.match_request).match_request_data;
+        Assert.Equal((ann, tier), (taken.opponent_id, taken.tier_id));
+        bob.Send(new req { type = req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new enter_game_queue_request { tier_id = tier, opponent_id = ann, is_challenge = true } });
+        Assert.Equal(ann, bob.WaitFor(req.type_enum.game_starting).game_starting_data.opponent_id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 900), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal((bob.Id, tier), (TurnManager.Instance.OpponentId, GameManager.Instance.CurrentTierId));
+        Assert.Equal(new object[] { "declined", "accepted" }, SoccerGoliath.Instance.PostedEvents.Where(e => e.Name == "facebook_challenge").Select(e => e.Parameters["action"]));
+    }
+
     [Fact]
     public void WithNoAccountSetTheSignInIsRefusedAndTheGameGoesOn()
     {

@@ -21,5 +21,13 @@ namespace SoccerNotification
         {
             return string.Empty;
         }
+
+        public virtual void Accept()
+        {
+        }
+
+        public virtual void Decline()
+        {
+        }
     }
 }

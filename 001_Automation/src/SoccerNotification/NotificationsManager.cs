@@ -57,6 +57,36 @@ namespace SoccerNotification
             }
         }
 
+        /// <summary>The answer buttons of the notification shown: it is answered and goes.</summary>
+        public void Signal_OnAcceptRelease()
+        {
+            Answer(true);
+        }
+
+        public void Signal_OnDeclineRelease()
+        {
+            Answer(false);
+        }
+
+        private void Answer(bool accept)
+        {
+            NotifData answered = Current;
+            if (answered == null)
+            {
+                return;
+            }
+            current = null;
+            showing = false;
+            if (accept)
+            {
+                answered.Accept();
+            }
+            else
+            {
+                answered.Decline();
+            }
+        }
+
         private void Update()
         {
             if (current == null)
