@@ -38,7 +38,8 @@ public class UICareer3DPage : MonoBehaviour
     public void Signal_OnStageRelease(int stageId)
     {
         CareerStageData stage = CareerManager.Instance.GetStageData(stageId);
-        if (!canTap || stage == null)
+        CareerChapterData chapter = stage != null ? CareerManager.Instance.GetChapterData(stage.chapterID) : null;
+        if (!canTap || stage == null || chapter != null && CareerManager.Instance.GetPlayerStars() < chapter.requiredStars)
         {
             return;
         }

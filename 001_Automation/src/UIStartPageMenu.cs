@@ -50,7 +50,7 @@ public class UIStartPageMenu : MonoBehaviour
         Connected = connected;
         SetInteractable(playButton, true);
         SetInteractable(freeKicksButton, connected);
-        SetInteractable(careerButton, true);
+        SetInteractable(careerButton, PlayerData.Instance.userData.level >= CareerManager.CAREER_UNLOCK_LEVEL);
         SetInteractable(friendsButton, connected);
         SetInteractable(luckyShotButton, connected);
         SetInteractable(minigamesButton, true);

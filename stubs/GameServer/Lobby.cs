@@ -427,6 +427,7 @@ namespace GameServerStandIn
         /// <summary>What a new account starts with: the starting products, equipment and tutorial state, the deal and the country.</summary>
         private void SetUpNewAccount(UserAccount account)
         {
+            account.Level = settings.NewAccountLevel;
             account.Products = new Dictionary<int, int>(settings.StartingProducts);
             account.Deal = NewDeal(settings.DealBallId);
             account.Country = settings.Country;

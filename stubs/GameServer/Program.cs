@@ -83,6 +83,9 @@ namespace GameServerStandIn
         /// TutorialStates on, a new account has the tutorial done.</summary>
         public int NewAccountTutorialState = 8;
 
+        /// <summary>The level a new account starts at.</summary>
+        public int NewAccountLevel = 1;
+
         /// <summary>The states of the game's tutorial, and those that end with a finished bot match (the shooting
         /// race match; the free-kick match with its goalkeeping): by then the states before each are done too.</summary>
         public int TutorialStates = 8;
@@ -221,6 +224,9 @@ namespace GameServerStandIn
                         break;
                     case "--tutorial-state":
                         settings.NewAccountTutorialState = int.Parse(value);
+                        break;
+                    case "--level":
+                        settings.NewAccountLevel = int.Parse(value);
                         break;
                     case "--certificate":
                         settings.CertificatePath = value;
