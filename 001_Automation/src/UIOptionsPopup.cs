@@ -1,7 +1,8 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The options popup of the main page (sound, music, language, credits, privacy). Heavy elements
+/// The options popup of the main page (sound, music, language, credits, privacy, social sign-in). Heavy elements
 /// are hidden while a full-screen panel covers it.
 /// </summary>
 public class UIOptionsPopup : MonoBehaviour
@@ -11,6 +12,8 @@ public class UIOptionsPopup : MonoBehaviour
     public UIToggleGameObjectSwapper soundToggle;
 
     public UIToggleGameObjectSwapper musicToggle;
+
+    public Button btConnect;
 
     private void OnEnter(UIPopup popup)
     {
@@ -22,6 +25,7 @@ public class UIOptionsPopup : MonoBehaviour
         {
             musicToggle.IsOn = GameAudioManager.Instance.MusicsEnabled;
         }
+        btConnect.gameObject.SetActive(!SoccerFacebook.Instance.IsLoggedIn);
         ReEnableElementsForFPS();
     }
 
@@ -71,6 +75,20 @@ public class UIOptionsPopup : MonoBehaviour
     {
         GameAudioManager.Instance.PlaySound("click");
         UIRoot.Instance.ShowCreditsPanel();
+    }
+
+    public void Signal_OnConnectRelease()
+    {
+        if (!UIRoot.InputsEnabled)
+        {
+            return;
+        }
+        GameAudioManager.Instance.PlaySound("click");
+        // The wait panel shows first, so its close can run when the sign-in answers at once.
+        UIWaitConnectionPanel.connectionSituation = LoginManager.ConnectionSituation.FacebookFromOptions;
+        UIRoot.InputsEnabled = false;
+        UIRoot.Instance.ShowWaitConnectionPanel(false);
+        LoginManager.Instance.LoginWithFacebook(LoginManager.ConnectionSituation.FacebookFromOptions);
     }
 
     public void Signal_OnCloseRelease()
