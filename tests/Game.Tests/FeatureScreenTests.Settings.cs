@@ -1,3 +1,4 @@
+using System;
 using GameServerStandIn;
 using Xunit;
 
@@ -15,5 +16,63 @@ public partial class FeatureScreenTests
         panel.GetComponent<UIUpgradeGamePanel>().Signal_OnCloseRelease();
         Assert.Equal(15UL, PlayerData.Instance.userData.hardCurrency.Value);
         Assert.False(Wait(() => panel.activeSelf, 30));
+    }
+
+    /// <summary>An account at the career's unlock level enters the career; on its map a chapter's stage opens only with the
+    /// stars the chapter needs; below the unlock level the main page's career entry is locked.</summary>
+    [Fact]
+    public void TheCareerOpensAtItsLevelAndAChapterWithItsStars()
+    {
+        LogIn(new ServerSettings { NewAccountLevel = CareerManager.CAREER_UNLOCK_LEVEL });
+        ShowMainPage();
+        var menu = root.MainPage.startPageMenu;
+        Assert.True(menu.careerButton.interactable);
+        menu.Signal_OnCareerRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "Career3DPage", 300));
+        var career = CareerManager.Instance;
+        Assert.Equal((0, 3), (career.GetPlayerStars(), career.GetChapterData(1).requiredStars));
+        root.Career3DPage.Signal_OnStageRelease(career.GetChapterData(1).stages[0].ID);
+        Assert.False(root.careerTierPanel.activeSelf);
+        root.Career3DPage.Signal_OnStageRelease(career.GetChapterData(0).stages[0].ID);
+        Assert.True(root.careerTierPanel.activeSelf);
+
+        root.RemoveCareerTierPanel();
+        CareerManager.CAREER_UNLOCK_LEVEL++;
+        root.Career3DPage.Signal_OnBackRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage", 300));
+        Assert.False(menu.careerButton.interactable);
+        CareerManager.CAREER_UNLOCK_LEVEL--;
+    }
+
+    /// <summary>The options popup's sign-in refuses with no account set and the popup opens again; with one it signs in as
+    /// that account, and the popup then has no sign-in button.</summary>
+    [Fact]
+    public void TheOptionsPopupSignsInAsTheAccountSetAndRefusesWithNone()
+    {
+        LogIn(new ServerSettings());
+        ShowMainPage();
+        root.MainPage.Signal_OnOptionsRelease();
+        var options = UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>();
+        Assert.True(options.btConnect.gameObject.activeSelf);
+        options.Signal_OnConnectRelease();
+        Assert.True(Wait(() => UIRoot.InputsEnabled && UIManager.Instance.FrontPopup == options.GetComponent<UIPopup>(), 300));
+        Assert.False(SoccerFacebook.Instance.IsLoggedIn);
+        Assert.Equal(soccer.create_session.realm_enum.GUEST, PlayerData.Instance.loginData.realm);
+
+        Environment.SetEnvironmentVariable(SoccerFacebook.AccountSetting, "fb1;Ann");
+        try
+        {
+            UIRoot.lastInputTime = -1f;
+            options.Signal_OnConnectRelease();
+            Assert.True(Wait(() => UIRoot.InputsEnabled && PlayerData.Instance.userData.diplay_name == "Ann" && UIManager.Instance.ActivePageName == "MainPage"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(SoccerFacebook.AccountSetting, null);
+        }
+        Assert.Equal(soccer.create_session.realm_enum.FACEBOOK, PlayerData.Instance.loginData.realm);
+        UIRoot.lastInputTime = -1f;
+        root.MainPage.Signal_OnOptionsRelease();
+        Assert.False(options.btConnect.gameObject.activeSelf);
     }
 }
