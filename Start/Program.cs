@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using StateManagement;
 using UnityEngine;
@@ -8,7 +9,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --sign-in | --decline-challenge | --play-challenge | --play-career]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -17,6 +18,9 @@ using UnityEngine;
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
 /// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --sign-in signs in from the options popup and accepts a friend's challenge when its notification shows (--decline-challenge
+/// declines it); --play-challenge
+/// also challenges the first friend online; --play-career presses the career entry and a stage of each chapter.
 /// </summary>
 public static class Program
 {
@@ -35,6 +39,10 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--sign-in": play = true; DevicePlayer.SignIn = true; break;
+                case "--decline-challenge": play = true; DevicePlayer.SignIn = DevicePlayer.Decline = true; break;
+                case "--play-challenge": play = true; DevicePlayer.SignIn = DevicePlayer.Challenge = true; break;
+                case "--play-career": play = true; DevicePlayer.Career = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -45,6 +53,7 @@ public static class Program
 
         BootScene.Build(configHost, server);
         UIManager.Instance.OnChangingPage += (sender, e) => Debug.Log("[Start] page " + e.OldPageName + " -> " + e.NewPageName);
+        PlayWithFriendsManager.Instance.OnChallengeDeclined += declined => Debug.Log("[Start] challenge declined by " + declined.opponent_id);
         CustomizationDownloadsManager.Get().OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] customization downloads " + e.oldState + " -> " + e.newState + " " + (int)(CustomizationDownloadsManager.Get().GetMandatoryPercentage() * 100f) + "%");
         foreach (var downloads in new AssetBundleDownloadsManager[] { TiersAndStadiumsDownloadsManager.Get(), CareerSnapsDownloadsManager.Get(), SpecialEventsDownloadsManager.Get() })
             downloads.OnDownloadStateChanged += (sender, e) => Debug.Log("[Start] " + downloads.GetType().Name + " " + e.oldState + " -> " + e.newState + " " + (int)(downloads.GetMandatoryPercentage() * 100f) + "%");
@@ -86,7 +95,9 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event;
+    public static bool Race, Event, SignIn, Decline, Challenge, Career;
+    static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
+    static int waitFrames;
     static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
     static int chatWait = 300, eventMatches;
     static int swipeFrame = -1;
@@ -104,6 +115,10 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if ((SignIn || Career) && !tierPressed)
+        {
+            Social(page);
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
@@ -177,6 +192,75 @@ static class DevicePlayer
             backPressed = true;
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
+        }
+    }
+
+    /// <summary>The sign-in from the options popup, a challenge to the first friend online or taken from its notification,
+    /// and the career's entry and chapters, each press retried a while until it shows its effect.</summary>
+    static void Social(string page)
+    {
+        var root = UIRoot.Instance;
+        var popup = UIManager.Instance.FrontPopup;
+        var notification = SoccerNotification.NotificationsManager.Instance.Current as SoccerNotification.ChallengeReceivedNotifData;
+        if (++waitFrames < 30 || root.waitConnectionPanelGo.activeSelf) return;
+        waitFrames = 0;
+        UIRoot.lastInputTime = -1f;
+        if (notification != null)
+        {
+            tierPressed = playPressed = !Decline;
+            Debug.Log("[Start] notification: " + notification.GetText() + " (tier " + notification.Request.tier_id + "); pressing " + (Decline ? "decline" : "accept"));
+            if (Decline) SoccerNotification.NotificationsManager.Instance.Signal_OnDeclineRelease();
+            else SoccerNotification.NotificationsManager.Instance.Signal_OnAcceptRelease();
+        }
+        else if (SignIn && connectPressed && !signInLogged)
+        {
+            signInLogged = true;
+            Debug.Log("[Start] sign-in ended: signed in " + SoccerFacebook.Instance.IsLoggedIn + " as " + PlayerData.Instance.userData.diplay_name + " (" + PlayerData.Instance.loginData.realm + "), page " + page + ", popup " + (popup != null ? popup.name : "none"));
+        }
+        else if (SignIn && !connectPressed && popup != null && popup.GetComponent<UIOptionsPopup>() != null)
+        {
+            connectPressed = true;
+            Debug.Log("[Start] options popup: sign-in button shown " + popup.GetComponent<UIOptionsPopup>().btConnect.gameObject.activeSelf + "; pressing it");
+            popup.GetComponent<UIOptionsPopup>().Signal_OnConnectRelease();
+        }
+        else if (SignIn && !connectPressed && page == "MainPage" && popup == null)
+        {
+            Debug.Log("[Start] main page: pressing Options");
+            root.MainPage.Signal_OnOptionsRelease();
+        }
+        else if (Challenge && signInLogged && !challengePressed && page == "MainPage")
+        {
+            if (popup == null) root.MainPage.userPanel.Signal_OnLeaderboardsClick();
+            root.leaderboardPopup.Signal_OnCategoryRelease((int)UILeaderboardPopup.LeaderboardCategories.Friends);
+            var row = root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().FirstOrDefault(r => r.challengeBtnsGroup.activeSelf && r.btChallenge.gameObject.activeSelf && r.btChallenge.interactable);
+            if (row == null) return;
+            challengePressed = true;
+            Debug.Log("[Start] friends leaderboard: pressing Challenge on " + row.tfUserNameTripleLine.text);
+            row.Signal_OnChallengeRelease();
+        }
+        else if (Challenge && challengePressed && page == "ChallengeTiersPage")
+        {
+            tierPressed = playPressed = true;
+            var tier = root.GetComponentInChildren<UIChallengeTiersPage>().GetActualTiers();
+            Debug.Log("[Start] challenge tiers page: pressing the tier shown");
+            tier.Signal_OnPressed();
+        }
+        else if (Career && !careerPressed && page == "MainPage")
+        {
+            careerPressed = true;
+            var career = root.MainPage.startPageMenu.careerButton;
+            Debug.Log("[Start] main page: level " + PlayerData.Instance.userData.level + ", career unlocks at " + CareerManager.CAREER_UNLOCK_LEVEL + "; career entry interactable " + career.interactable + (career.interactable ? "; pressing it" : ""));
+            if (career.interactable) root.MainPage.startPageMenu.Signal_OnCareerRelease();
+        }
+        else if (Career && !stagesPressed && page == "Career3DPage")
+        {
+            stagesPressed = true;
+            foreach (var chapter in new[] { 1, 0 })
+            {
+                var stage = CareerManager.Instance.GetChapterData(chapter).stages[0];
+                root.Career3DPage.Signal_OnStageRelease(stage.ID);
+                Debug.Log("[Start] career map: " + CareerManager.Instance.GetPlayerStars() + " stars; stage " + stage.ID + " of chapter " + chapter + " (needs " + CareerManager.Instance.GetChapterData(chapter).requiredStars + " stars) pressed: card shown " + root.careerTierPanel.activeSelf);
+            }
         }
     }
 
