@@ -119,6 +119,13 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Marks a prefab asset as saved active: it stays dormant, its instances are active.</summary>
+        public static GameObject SavedActive(GameObject prefab)
+        {
+            prefab.instancesActive = true;
+            return prefab;
+        }
+
         /// <summary>Empties the scene and the loop, for a fresh start (tests).</summary>
         public static void Reset()
         {

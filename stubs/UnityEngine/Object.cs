@@ -108,6 +108,7 @@ namespace UnityEngine
         internal bool dontDestroy;
         internal bool isSceneObject;
         internal bool isPrefabAsset;
+        internal bool instancesActive;
         bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -291,7 +292,7 @@ namespace UnityEngine
         {
             var t = (Transform)Activator.CreateInstance(transform.GetType(), true);
             t.CopyFrom(transform);
-            var copy = new GameObject(name, t) { tag = tag, layer = layer, active = active, isSceneObject = wired && isSceneObject };
+            var copy = new GameObject(name, t) { tag = tag, layer = layer, active = active || instancesActive, isSceneObject = wired && isSceneObject };
             map[this] = copy;
             map[transform] = t;
             if (parent != null) t.SetParent(parent, false);
