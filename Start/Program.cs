@@ -8,7 +8,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --free-cash]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -35,6 +35,7 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--free-cash": FreeCashPlayer.Enabled = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -56,8 +57,9 @@ public static class Program
             // The network thread runs in real time: with a server, frames keep pace with the clock.
             if (server != null) Thread.Sleep(Math.Max(1, (int)((frame + 1) * EngineLoop.FrameTime * 1000f - clock.ElapsedMilliseconds)));
             if (play) DevicePlayer.Act();
+            if (FreeCashPlayer.Enabled) FreeCashPlayer.Act();
             // Back on the main page after the match, a few seconds more show it, then the start ends.
-            if (DevicePlayer.BackOnMainPage && --framesAfterMatch < 0)
+            if ((DevicePlayer.BackOnMainPage || FreeCashPlayer.Done) && --framesAfterMatch < 0)
             {
                 frames = frame + 1;
                 break;

@@ -724,8 +724,25 @@ public partial class ServerConnection
         freeCoinsBonusDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
         if (data.amount > 0)
         {
-            PlayerData.Instance.SpendSoftCurrency((int)data.amount);
+            PlayerData.Instance.AddSoftCurrency(data.amount);
+            SoccerAnalyticsEvents.Instance.OnUIFreeCoinsCollectClick(data.amount);
         }
+        Debug.Log("ServerConnection: free coins collected " + data.amount + ", next in " + data.free_coins_bonus?.secs_until_next + "s");
+    }
+
+    public void CollectFreeCoins()
+    {
+        soccer.req req = new soccer.req();
+        req.type = soccer.req.type_enum.COLLECT_FREE_COINS_REQUEST;
+        SendRequest(req, false, true);
+    }
+
+    /// <summary>Asks the server for a video (its token) or for the prize of the one watched.</summary>
+    public void RequestVideoAds(soccer.req.type_enum type)
+    {
+        soccer.req req = new soccer.req();
+        req.type = type;
+        SendRequest(req, false, true);
     }
 
     public void SpinRequest()
@@ -896,15 +913,25 @@ public partial class ServerConnection
 
     private void OnVideoAdsResponse(soccer.video_ads_response data)
     {
+        int prize = 0;
         if (data != null)
         {
-            GetUserInfo();
+            UserInfoUpdated(data.product_updates);
+            data.product_updates.ForEach(update => prize += update.delta_amount);
+        }
+        if (SoccerVideoAds.Instance != null)
+        {
+            SoccerVideoAds.Instance.OnVideoAdsAnswer(prize);
         }
     }
 
     private void OnVideoAdsTokenResponse(soccer.video_ads_token_response data)
     {
         Debug.Log("ServerConnection: video ads token received");
+        if (SoccerVideoAds.Instance != null)
+        {
+            SoccerVideoAds.Instance.OnVideoAdsTokenReceived();
+        }
     }
 
     #endregion

@@ -1,3 +1,4 @@
+using Mit_VideoAds;
 using UnityEngine;
 
 public class SoccerVideoAds : MonoBehaviour
@@ -11,6 +12,7 @@ public class SoccerVideoAds : MonoBehaviour
     public soccer.video_progressive ProgressiveVideoAdsCurrent;
 
     private bool targetedAdsConsent;
+    private string videoPlacement;
 
     public bool TargetedAdsConsent
     {
@@ -47,13 +49,62 @@ public class SoccerVideoAds : MonoBehaviour
             VideoAdsAreEnabled = false;
             InterstitialsAreEnalbed = false;
             JustInterstitialsAreEnabled = false;
+            VideoAdsManager.Enabled = false;
             return;
         }
         VideoAdsAreEnabled = data.video_ads_enabled;
+        VideoAdsManager.Enabled = VideoAdsAreEnabled;
         InterstitialsAreEnalbed = data.interstitials_enabled;
         JustInterstitialsAreEnabled = InterstitialsAreEnalbed && !VideoAdsAreEnabled;
         ProgressiveVideoAdsCurrent = data.progressive;
         ProgressiveVideoAdsProgress = data.progressive != null ? (int)data.progressive.progress : 0;
+    }
+
+    /// <summary>Asks the server for a video for the placement; its answer plays it (OnVideoAdsTokenReceived) or
+    /// says there is none (OnVideoAdsAnswer).</summary>
+    public void WatchVideo(string placement)
+    {
+        videoPlacement = placement;
+        if (!VideoAdsAreEnabled)
+        {
+            OnVideoAdsAnswer(0);
+            return;
+        }
+        UIRoot.Instance.ShowLoadingSpinnerPopup();
+        ServerConnection.Instance.RequestVideoAds(soccer.req.type_enum.VIDEO_ADS_TOKEN_REQUEST);
+    }
+
+    public void OnVideoAdsTokenReceived()
+    {
+        UIRoot.Instance.OnVideoLaunching();
+        VideoAdsManager.ShowVideo(videoPlacement, watched =>
+        {
+            UIRoot.InputsEnabled = true;
+            if (watched)
+            {
+                ServerConnection.Instance.RequestVideoAds(soccer.req.type_enum.VIDEO_ADS_END_REQUEST);
+            }
+            else
+            {
+                OnVideoAdsAnswer(0);
+            }
+        });
+    }
+
+    /// <summary>The server's answer to a watched video (its prize) or to a video asked for when there is none.</summary>
+    public void OnVideoAdsAnswer(int prize)
+    {
+        UIRoot.Instance.HideLoadingSpinnerPopup();
+        if (prize > 0)
+        {
+            UIRoot.Instance.ShowFreeCoinsFeedbackPopup();
+        }
+        else
+        {
+            UIRoot.Instance.ShowFreeCoinsNoVideoAvailableFeedbackPopup();
+        }
+        SoccerAnalyticsEvents.Instance.OnVideoAdsWatched(videoPlacement, prize > 0 ? "success" : "no_video");
+        Debug.Log("SoccerVideoAds: " + videoPlacement + " video " + (prize > 0 ? "paid " + prize : "not available"));
     }
 
     public void SetTargetedAdsConsentState(bool consent)

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Free cash for watching a video. Ads have no video in this build, so asking for one gives the no-video feedback.
+/// The free coins bonus, collected once it is ready (else the time left is shown), and free cash for watching a video.
 /// </summary>
 public class UIFreeCashPopup : MonoBehaviour
 {
@@ -11,6 +11,8 @@ public class UIFreeCashPopup : MonoBehaviour
     public Text tfDescr;
 
     public Button watchButton;
+
+    public Text tfCollect;
 
     public void OnShow()
     {
@@ -26,14 +28,35 @@ public class UIFreeCashPopup : MonoBehaviour
         {
             watchButton.interactable = SoccerVideoAds.Instance != null && SoccerVideoAds.Instance.VideoAdsAreEnabled;
         }
+        ShowFreeCoinsState();
         GameAudioManager.Instance.PlaySound("menu_panel");
+    }
+
+    /// <summary>Collect now, or the time left to the next bonus.</summary>
+    private void ShowFreeCoinsState()
+    {
+        bool ready = GameManager.Instance.IsFreeCoinsBonusReady(false);
+        tfCollect.text = ready ? LocalizationManager.Instance.GetLocaleString("freecash_collect_now") : UIRoot.SecondsToTimeString(GameManager.Instance.TimeToNextFreeCoinsBonus());
+    }
+
+    public void Signal_OnCollectRelease()
+    {
+        GameAudioManager.Instance.PlaySound("click");
+        if (!GameManager.Instance.IsFreeCoinsBonusReady(true))
+        {
+            ShowFreeCoinsState();
+            return;
+        }
+        SoccerAnalyticsEvents.Instance.OnUIFreeCoinsButtonClick();
+        ServerConnection.Instance.CollectFreeCoins();
+        UIRoot.Instance.RemoveFreeCashPopup();
     }
 
     public void Signal_OnWatchVideoRelease()
     {
         GameAudioManager.Instance.PlaySound("click");
         UIRoot.Instance.RemoveFreeCashPopup();
-        UIRoot.Instance.ShowFreeCoinsNoVideoAvailableFeedbackPopup();
+        SoccerVideoAds.Instance.WatchVideo("FreeCash");
     }
 
     public void Signal_OnCloseRelease()

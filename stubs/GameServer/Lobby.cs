@@ -155,6 +155,15 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST:
                         TimedBags.OpenNow(settings, session, request.open_timed_bag_for_product_request_data);
                         break;
+                    case soccer.req.type_enum.COLLECT_FREE_COINS_REQUEST:
+                        FreeCoins.Collect(settings, session);
+                        break;
+                    case soccer.req.type_enum.VIDEO_ADS_TOKEN_REQUEST:
+                        FreeCoins.VideoToken(settings, session);
+                        break;
+                    case soccer.req.type_enum.VIDEO_ADS_END_REQUEST:
+                        FreeCoins.VideoEnd(settings, session);
+                        break;
                     case soccer.req.type_enum.SPECIAL_EVENT_STATUS_REQUEST:
                         SpecialEvents.SendStatus(settings, session);
                         break;
@@ -240,6 +249,7 @@ namespace GameServerStandIn
             state.user_bucks = (ulong)account.Bucks;
             state.server_timestamp = Now();
             state.secs_until_next_free_bonus_spin = 3600;
+            state.free_coins_bonus = FreeCoins.Bonus(account);
             SessionSettings(state, account);
             state.user_timed_bags.AddRange(TimedBags.Slots(account));
             state.country_code = account.Country;

@@ -246,6 +246,9 @@ namespace GameServerStandIn
                     case "--video-ads":
                         settings.VideoAds = bool.Parse(value);
                         break;
+                    case "--video-ads-daily-max":
+                        settings.VideoAdsDailyMax = int.Parse(value);
+                        break;
                     case "--interstitials":
                         settings.Interstitials = bool.Parse(value);
                         break;

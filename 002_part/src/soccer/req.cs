@@ -112,7 +112,10 @@ namespace soccer
             GET_FRIENDS_REQUEST,
             START_TIMED_BAG_FOR_SLOT_REQUEST,
             OPEN_TIMED_BAG_FOR_SLOT_REQUEST,
-            OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST
+            OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST,
+            COLLECT_FREE_COINS_REQUEST,
+            VIDEO_ADS_TOKEN_REQUEST,
+            VIDEO_ADS_END_REQUEST
         }
 
         [ProtoMember(1)]

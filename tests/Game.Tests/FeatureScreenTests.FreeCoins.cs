@@ -1,0 +1,68 @@
+using System.Linq;
+using GameServerStandIn;
+using Mit_VideoAds;
+using Xunit;
+
+/// <summary>The free cash popup: the timed free coins bonus collected, and videos watched for their prize.</summary>
+public partial class FeatureScreenTests
+{
+    UIFreeCashPopup FreeCashPopup()
+    {
+        root.MainPage.Signal_OnFreeCoinsRelease();
+        Assert.True(root.freeCashGo.activeSelf);
+        return root.freeCashGo.GetComponent<UIFreeCashPopup>();
+    }
+
+    static ulong Coins()
+    {
+        return PlayerData.Instance.userData.softCurrency.Value;
+    }
+
+    [Fact]
+    public void FreeCoinsAreCollectedOnceThenThePopupAndTheUserPanelShowTheTimeLeft()
+    {
+        LogIn(new ServerSettings { FreeCoinsBonus = 100 });
+        ShowMainPage();
+        var panel = root.MainPage.userPanel;
+        var collectNow = LocalizationManager.Instance.GetLocaleString("freecash_collect_now");
+        Assert.Equal(collectNow, panel.UpperButtonSubtitle.text);
+        var coins = Coins();
+        panel.Signal_OnFreeCashClick();
+        var popup = root.freeCashGo.GetComponent<UIFreeCashPopup>();
+        Assert.Equal(collectNow, popup.tfCollect.text);
+        // The server's status has ads off.
+        Assert.False(popup.watchButton.interactable);
+        popup.Signal_OnCollectRelease();
+        Assert.True(Wait(() => Coins() == coins + 100));
+        Assert.True(Wait(() => panel.UpperButtonSubtitle.text != collectNow));
+
+        popup = FreeCashPopup();
+        Assert.NotEqual(collectNow, popup.tfCollect.text);
+        popup.Signal_OnCollectRelease();
+        Wait(() => false, 100);
+        Assert.Equal(coins + 100, Coins());
+        Assert.True(GameManager.Instance.TimeToNextFreeCoinsBonus() > 3600f);
+    }
+
+    [Fact]
+    public void WatchedVideosPayTheConfiguredPrizeUntilTheDaysMaximumThenThereIsNoVideo()
+    {
+        LogIn(new ServerSettings { VideoAds = true, VideoAdsDailyMax = 2 });
+        ShowMainPage();
+        var prize = ConfigurationManager.Instance.VideoAds_GetRewards(VideoAdsData.VideoAdsType.FreeCoins);
+        var played = VideoAdsManager.VideosPlayed;
+        var coins = Coins();
+        var results = SoccerGoliath.Instance.PostedEvents.Where(e => e.Name == "video_ads").Select(e => e.Parameters["result"]);
+        for (var i = 1; i <= 3; i++)
+        {
+            var popup = FreeCashPopup();
+            Assert.True(popup.watchButton.interactable);
+            popup.Signal_OnWatchVideoRelease();
+            Assert.True(Wait(() => results.Count() == i));
+            UIRoot.lastInputTime = -1f;
+        }
+        Assert.Equal(new object[] { "success", "success", "no_video" }, results);
+        Assert.Equal(coins + 2 * (ulong)prize, Coins());
+        Assert.Equal(played + 2, VideoAdsManager.VideosPlayed);
+    }
+}
