@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offered on the reward page when a special event's lives ran out: watching a video refills a
-/// life. Ads have no video in this build, so the answer is the negative feedback.
+/// life. No video request names the event's life for the server to refill it, so the answer is the negative feedback.
 /// </summary>
 public class SpecialEventExtraLifePopup : MonoBehaviour
 {
