@@ -116,7 +116,7 @@ public class BootScreensTests : EngineTest, IDisposable
         Assert.False(options.soundToggle.IsOn);
         options.Signal_OnCreditsRelease();
         Assert.True(root.creditsPanel.activeSelf);
-        Assert.Equal("Credits text", root.creditsPanel.GetComponent<UICredits>().tfCredits.text);
+        Assert.Equal("Made by the game team. Thanks for playing!", root.creditsPanel.GetComponent<UICredits>().tfCredits.text);
         root.RemoveCreditsPanel();
         options.Signal_OnCloseRelease();
         Assert.Null(UIManager.Instance.FrontPopup);
@@ -144,7 +144,7 @@ public class BootScreensTests : EngineTest, IDisposable
         Assert.True(Wait(() => root.TiersPage.tiersScroller.Items.Count > 1), "no tier cards");
         var card = root.TiersPage.tiersScroller.Items.First(c => c.GetTierData().id == 2);
 
-        Assert.Equal("Tier prize 900", card.tfPrizeValue.text);
+        Assert.Equal("Prize: 900", card.tfPrizeValue.text);
         Assert.Equal("Unlocks at level 3", card.tfLocked.text);
         Assert.True(card.LevelLockObject.activeSelf);
     }
@@ -176,7 +176,7 @@ public class BootScreensTests : EngineTest, IDisposable
 
         var cells = root.CustomizePage.itemsContainer.GetComponentsInChildren<UIItemPickerItem>();
         Assert.Equal(new[] { 100, 110, 120, 121, 130, 140, 150 }, cells.Select(c => c.ItemId).OrderBy(id => id));
-        Assert.All(cells, c => Assert.Equal("SHOP OWNED", c.GetComponentInChildren<LocalizedText>().text));
+        Assert.All(cells, c => Assert.Equal("OWNED", c.GetComponentInChildren<LocalizedText>().text));
         Assert.True(cells.Single(c => c.ItemId == 120).IsSelected);
         Assert.True(Wait(() => CharacterCustomizationManager.Get().GetCustomizationItem(121).model != null), "the shirt's bundle never loaded");
         cells.Single(c => c.ItemId == 121).Signal_OnItemClicked();

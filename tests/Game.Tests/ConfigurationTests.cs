@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using ConfigHost;
 using UnityEngine;
 using Xunit;
@@ -249,5 +252,41 @@ public class ConfigurationTests : EngineTest, IDisposable
 
         var configuration = Launch(Host(33));
         Assert.Equal(120, configuration.tiersData[1].entryFee);
+    }
+
+    /// <summary>The boot scene's screens show texts with their numbers, not keys, in each language: the reward page's
+    /// chat balloon, the slot of a bag the server has opening on the main page, and the countdown the deal's timer reads.</summary>
+    [Fact]
+    public void TheScreensShowTextsWithTheirNumbersInEachLanguage()
+    {
+        BootScene.Build(null, null);
+        Assert.True(EngineLoop.RunUntil(() => ConfigurationManager.Instance != null && ConfigurationManager.Instance.dataReady, 300));
+        var root = UIRoot.Instance;
+        Manager<TimedBagManager>.Get().Initialize(new List<soccer.user_timed_bag> { new soccer.user_timed_bag { id = 1, slot_id = 0, remaining_time = 3725 } });
+        foreach (var (language, phrase, opening, time) in new[] { ("en", "Well played!", "Opening", "1h 02m "), ("es", "¡Bien jugado!", "Abriendo", "1 h 02 min ") })
+        {
+            LocalizationManager.Instance.ChangeLanguage(language);
+            root.RewardPage.chatMenu.ShowChat(GameManager.PlayerRole.Opponent, ChatManager.ChatIDs.chat_fk_5);
+            Assert.Equal(phrase, root.RewardPage.chatMenu.opponentBalloon.text);
+            UIManager.Instance.GoToPage("MainPage");
+            EngineLoop.Run(5);
+            Assert.Equal(opening, root.MainPage.timedBagsBar.items[0].tfState.text);
+            Assert.Equal(time, UIRoot.SecondsToTimeString(3725));
+        }
+    }
+
+    /// <summary>Every text key the game's code names outright is in each language of the texts file.</summary>
+    [Fact]
+    public void EveryKeyTheCodeNamesIsInEachLanguage()
+    {
+        var keys = Directory.GetFiles(Path.Combine(RepoRoot, "001_Automation", "src"), "*.cs", SearchOption.AllDirectories)
+            .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"(?:GetLocaleString|SetLocalizationId)\(\s*""([^""]+)""\s*[,)]").Cast<Match>())
+            .Select(m => m.Groups[1].Value).Distinct().ToList();
+        Assert.NotEmpty(keys);
+        foreach (var language in XDocument.Load(Path.Combine(RepoRoot, "001_Automation", "Resources", "translations.xml")).Root.Elements("language"))
+        {
+            var ids = language.Elements("text").Select(t => (string)t.Attribute("id")).ToList();
+            Assert.Empty(keys.Except(ids));
+        }
     }
 }

@@ -250,13 +250,13 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
     {
         var panel = root.languagePanel.GetComponent<UILanguagePanel>();
         LocalizationManager.Instance.ChangeLanguage("en");
-        Assert.Equal("Menu shop", LocalizationManager.Instance.GetLocaleString("menu_shop"));
+        Assert.Equal("Shop", LocalizationManager.Instance.GetLocaleString("menu_shop"));
 
         root.ShowLanguagePanel();
         Assert.Equal(new[] { "system", "en", "es" }, panel.languageItems.Select(i => i.langId));
         panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
         panel.Signal_OnConfirmRelease();
 
-        Assert.Equal("[es] Menu shop", LocalizationManager.Instance.GetLocaleString("menu_shop"));
+        Assert.Equal("Tienda", LocalizationManager.Instance.GetLocaleString("menu_shop"));
     }
 }
