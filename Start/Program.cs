@@ -64,6 +64,8 @@ public static class Program
             }
         }
 
+        if (play && !DevicePlayer.Event && DevicePlayer.BackOnMainPage) DevicePlayer.ShowBagsAndDeal();
+
         var configuration = ConfigurationManager.Instance;
         var user = PlayerData.Instance.userData;
         Debug.Log("Configuration: dataReady=" + configuration.dataReady + " version=" + configuration.GetUsedConfigurationVersion());
@@ -178,6 +180,35 @@ static class DevicePlayer
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
+    }
+
+    /// <summary>Logs the main page's timed bag slots, then presses the footer's Shop and logs the deal's timer.</summary>
+    public static void ShowBagsAndDeal()
+    {
+        var slots = UIRoot.Instance.MainPage.timedBagsBar.items;
+        LogSlots(slots);
+        if (slots[0].Bag != null && slots[0].Bag.state == TimedBag.TimedBagState.collected)
+        {
+            Debug.Log("[Start] pressing the first bag's slot and Start");
+            slots[0].GetComponent<UITimedBagButton>().Signal_OnRelease();
+            UIRoot.Instance.infoTimedBagPanel.GetComponent<UIInfoTimedBagsPanel>().Signal_OnStartRelease();
+            for (var i = 0; i < 120; i++)
+            {
+                EngineLoop.Frame();
+                Thread.Sleep(20);
+            }
+            LogSlots(slots);
+        }
+        FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+        EngineLoop.Run(60);
+        var deal = UIRoot.Instance.ShopScrollerPage.GetComponentInChildren<UIShopDealSection>();
+        Debug.Log("[Start] shop: " + (deal == null ? "no deal" : "the deal's timer reads " + deal.tfTimer.text + " (" + deal.tfReducedSubtitle.text + ")"));
+    }
+
+    static void LogSlots(System.Collections.Generic.List<UITimedBagItem> slots)
+    {
+        foreach (var slot in slots)
+            Debug.Log("[Start] timed bag slot " + slot.SlotIndex + ": " + (slot.Bag == null ? "empty" : slot.tfState.text + (slot.countdown.gameObject.activeSelf ? " " + slot.countdown.GetComponent<UnityEngine.UI.Text>().text : "")));
     }
 
     /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the
