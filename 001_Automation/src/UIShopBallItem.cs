@@ -58,7 +58,7 @@ public class UIShopBallItem : UIShopPurchaseItem
         Ball = Manager<BallsManager>.Get() != null ? Manager<BallsManager>.Get().GetBall(data.productId) : null;
         if (tfName != null && Ball != null)
         {
-            tfName.text = LocalizationManager.Instance.GetLocaleString(Ball.BallData.Tag);
+            tfName.text = Ball.BallData.BallName;
         }
         if (tfAmount != null)
         {
