@@ -398,7 +398,7 @@ namespace GameServerStandIn
             }
             session.User.Coins += coins - fee;
             session.User.Winnings += coins;
-            session.User.Xp += data.player_points;
+            session.User.Xp += data.quit_requested ? 0 : data.player_wins > 0 ? settings.Rule(data.tier_id).XpWin : settings.Rule(data.tier_id).XpLose;
             session.User.GamesPlayed++;
             if (data.player_wins > 0)
             {
@@ -420,8 +420,15 @@ namespace GameServerStandIn
             soccer.req wallet = new soccer.req();
             wallet.type = soccer.req.type_enum.user_info_update;
             wallet.user_info_update_data.Add(update);
+            wallet.user_info_update_data.Add(Experience(session.User));
             session.Send(wallet);
-            Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points);
+            Console.WriteLine("GameServer: bot match ended for " + session.User.DisplayName + ", " + data.player_points + "-" + data.opponent_points + ", xp " + session.User.Xp + ", coins " + session.User.Coins);
+        }
+
+        /// <summary>The account's new xp total, as a match's end tells it.</summary>
+        public static soccer.user_info_update Experience(UserAccount account)
+        {
+            return new soccer.user_info_update { type = soccer.user_info_update.type_enum.EXPERIENCE, final_amount = account.Xp };
         }
 
         /// <summary>What a new account starts with: the starting products, equipment and tutorial state, the deal and the country.</summary>

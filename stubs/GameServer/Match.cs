@@ -267,6 +267,9 @@ namespace GameServerStandIn
                 UserAccount account = players[i].User;
                 account.GamesPlayed++;
                 account.Xp += scores[i] > scores[1 - i] ? rule.XpWin : rule.XpLose;
+                soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
+                xp.user_info_update_data.Add(Lobby.Experience(account));
+                players[i].Send(xp);
                 if (scores[i] > scores[1 - i])
                 {
                     account.GamesWon++;

@@ -141,12 +141,17 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(goals[1], (int)connection.CurrentEndGameStatus.opponentPoints);
         Assert.Equal(goals[0] > goals[1], connection.CurrentEndGameStatus.GetGameWon());
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300), "page " + UIManager.Instance.ActivePageName);
+        // The session's xp moves by the tier's xp of a win or a loss.
+        var rule = server.Lobby.Settings.Rule(tier.id);
+        Assert.True(Wait(() => PlayerData.Instance.userData.xp == (goals[0] > goals[1] ? rule.XpWin : rule.XpLose)), "xp " + PlayerData.Instance.userData.xp);
 
         // The next login resends nothing and charges no second fee.
         var coins = PlayerData.Instance.userData.softCurrency.Value;
+        var xp = PlayerData.Instance.userData.xp;
         LoginManager.Instance.PreloaderLogin("again");
         Wait(() => false, 300);
         Assert.Equal(coins, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(xp, PlayerData.Instance.userData.xp);
     }
 
     /// <summary>A shooting race against the bot runs on its clock; its result is each side's points as the ingame
