@@ -154,6 +154,19 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(xp, PlayerData.Instance.userData.xp);
     }
 
+    /// <summary>The weather the server names for a bot match ("rain") reaches the game's weather types through the
+    /// configuration's weather fallbacks.</summary>
+    [Fact]
+    public void BotMatchOnARainyServerIsPlayedInTheRain()
+    {
+        server.Lobby.Settings.Weathers = new[] { "rain" };
+        LogIn();
+        var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal(WeatherManager.WeatherType.Rainy, WeatherManager.Instance.CurrentWeather);
+    }
+
     /// <summary>A shooting race against the bot runs on its clock; its result is each side's points as the ingame
     /// page counts them: the hit targets' points for their colour and ring, with the ball's bonuses.</summary>
     [Fact]
