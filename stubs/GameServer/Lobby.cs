@@ -124,6 +124,9 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.BOT_MATCH_END_REQUEST:
                         BotMatchEnd(session, request.bot_match_end_data);
                         break;
+                    case soccer.req.type_enum.CAREER_SP_END_REQUEST:
+                        Career.StageEnded(settings, session, request.career_sp_end_data);
+                        break;
                     case soccer.req.type_enum.SEND_CHAT_MESSAGE_REQUEST:
                         Chat(session, request.chat_message_data);
                         break;

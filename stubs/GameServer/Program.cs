@@ -107,7 +107,8 @@ namespace GameServerStandIn
             return TierRules.TryGetValue(tier, out rule) ? rule : new TierRule { Kicks = PenaltyKicks, Duration = MatchDurationSeconds };
         }
 
-        /// <summary>The bags by category, as the configuration's purchases and bags list them.</summary>
+        /// <summary>The bags by category, as the configuration's purchases and bags list them (the prices as the configuration
+        /// read at the start gives them).</summary>
         public Dictionary<string, BagOffer> Bags = new Dictionary<string, BagOffer>
         {
             { "common", new BagOffer { Price = 250, Currency = "coins", Cards = 3, CardId = 6000 } },
@@ -190,6 +191,7 @@ namespace GameServerStandIn
         {
             // The program's new players start the tutorial, owning the classic ball as the configuration's balls start it.
             ServerSettings settings = new ServerSettings { NewAccountTutorialState = 0, StartingProducts = { { 5000, 1 } } };
+            settings.ReadConfiguration(HostContent());
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 string value = args[i + 1];
@@ -257,6 +259,9 @@ namespace GameServerStandIn
                         break;
                     case "--daily-bonus":
                         settings.DailyBonus = long.Parse(value);
+                        break;
+                    case "--configuration":
+                        settings.ReadConfiguration(value);
                         break;
                     default:
                         throw new ArgumentException("unknown option " + args[i]);

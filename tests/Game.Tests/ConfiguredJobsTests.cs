@@ -103,6 +103,12 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         Assert.Equal(stars, stage.starsWon);
         Assert.Equal(stars, stage.stars);
         Assert.Equal(stars, career.GetChapterData(0).stars);
+        // The server takes the stage's fee and pays its prize once: the game's wallet and the next login's agree.
+        var coins = 1000UL - (ulong)stage.entryFee + (ulong)stage.winPrize;
+        Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == coins, 300), "coins " + PlayerData.Instance.userData.softCurrency.Value);
+        var next = new Opponent(server.Port, PlayerData.Instance.loginData.authentication_token);
+        Assert.True(Wait(() => next.State != null, 300));
+        Assert.Equal(coins, next.State.user_coins);
 
         career.Health = 0;
         root.RewardPage.Signal_OnPlayAgainRelease();
@@ -143,6 +149,35 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         var botPhrases = new[] { BotChatAI.wonEmoticons, BotChatAI.wonPhrasesFK, BotChatAI.loseEmoticons, BotChatAI.losePhrasesFK }.SelectMany(p => p);
         Assert.Contains((int)chat.LastShownChat, botPhrases);
         Assert.Equal(LocalizationManager.Instance.GetLocaleString(chat.LastShownChat.ToString()), chat.opponentBalloon.text);
+    }
+
+    /// <summary>The shop shows the common bag at the hosted configuration's price, which the server (reading the
+    /// configuration the host serves) charges; with fewer coins than that the bag is refused.</summary>
+    [Fact]
+    public void ABagCostsWhatTheShopShowsForTheHostedConfiguration()
+    {
+        server.Lobby.Settings.ReadConfiguration(ServerSettings.HostContent());
+        FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+        var shop = UIRoot.Instance.ShopScrollerPage;
+        Assert.True(Wait(() => shop.shopScroller.GetArea("Bags") != null && shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>().Length > 0, 300));
+        var bag = shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0];
+        Assert.Equal("bag_common", bag.CurrentData.id);
+        var price = int.Parse(bag.transform.Find("tfProductPrice").GetComponent<UnityEngine.UI.Text>().text);
+
+        // Bought until the wallet holds less than the price; the next is refused.
+        for (var bought = 1; bought <= 1000 / price; bought++)
+        {
+            bag.Signal_OnBuyRelease();
+            Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == 1000UL - (ulong)(bought * price), 300), "coins " + PlayerData.Instance.userData.softCurrency.Value);
+        }
+        UIOpenBagPage.hasBoughtBag = false;
+        bag.Signal_OnBuyRelease();
+        Wait(() => false, 100);
+        Assert.False(UIOpenBagPage.hasBoughtBag);
+        Assert.Equal(1000UL % (ulong)price, PlayerData.Instance.userData.softCurrency.Value);
+        var next = new Opponent(server.Port, PlayerData.Instance.loginData.authentication_token);
+        Assert.True(Wait(() => next.State != null, 300));
+        Assert.Equal(PlayerData.Instance.userData.softCurrency.Value, next.State.user_coins);
     }
 
     /// <summary>The footer's kit button opens the shop on its kits section, which shows the configured kit's product; putting
