@@ -8,7 +8,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --play-career | --play-shop]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -16,7 +16,8 @@ using UnityEngine;
 /// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
-/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns;
+/// --play-career plays the career's first three stages from its map; --play-shop buys common bags until the wallet is short.
 /// </summary>
 public static class Program
 {
@@ -35,6 +36,8 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--play-career": play = true; DevicePlayer.Career = true; break;
+                case "--play-shop": play = true; DevicePlayer.Shop = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -68,12 +71,13 @@ public static class Program
         var user = PlayerData.Instance.userData;
         Debug.Log("Configuration: dataReady=" + configuration.dataReady + " version=" + configuration.GetUsedConfigurationVersion());
         Debug.Log("Server: connected=" + ServerConnection.Instance.IsConnected() + " state=" + ServerConnection.Instance.CurrentState);
-        Debug.Log("Player: " + user.diplay_name + " level " + user.level + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
+        Debug.Log("Player: " + user.diplay_name + " level " + user.level + " xp " + user.xp + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
         Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
         var footer = FooterManager.Instance != null ? FooterManager.Instance.Footer : null;
         if (footer != null) Debug.Log("Footer: shown=" + footer.gameObject.activeInHierarchy);
+        if (UIRoot.Instance.MainPage.userPanel != null) Debug.Log("Level bar: " + UIRoot.Instance.MainPage.userPanel.bar.fillAmount);
         Debug.Log("App state after " + frames + " frames: " + Manager<AppStateManager>.Get().StringDump());
         PlayerPrefs.Save();
         return 0;
@@ -86,15 +90,18 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event;
+    public static bool Race, Event, Career, Shop;
     static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
-    static int chatWait = 300, eventMatches;
+    static int chatWait = 300, eventMatches, careerStage, shopWait;
+    static ulong shopCoins;
+    // The career's first three stages: the crossbar and the boxes hit, the targets missed.
+    static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event || Career || Shop ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -104,6 +111,14 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (Shop)
+        {
+            BuyBags(page);
+        }
+        else if (Career && !eventOver && (page != "IngamePage" || UIRoot.Instance.continuePlayPanel.activeInHierarchy))
+        {
+            PlayCareer(page);
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
@@ -247,7 +262,7 @@ static class DevicePlayer
         else if (++swipeFrame <= 6)
         {
             // The event's first match is shot wide, which costs the run a life.
-            Input.mousePosition = swipeStart + new Vector2(Event && eventMatches == 1 ? 400f : 40f * (playerKicks % 3 - 1), 330f) * (swipeFrame / 6f);
+            Input.mousePosition = swipeStart + (Career ? CareerSwipes[careerStage] : new Vector2(Event && eventMatches == 1 ? 400f : 40f * (playerKicks % 3 - 1), 330f)) * (swipeFrame / 6f);
         }
         else
         {
@@ -260,7 +275,77 @@ static class DevicePlayer
     {
         resultLogged = true;
         var result = ServerConnection.Instance.CurrentEndGameStatus;
-        Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
+        Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints + ", weather " + WeatherManager.Instance.CurrentWeather);
+    }
+
+    /// <summary>The career from the main page: each stage pressed on the map and played from its card (given up when its
+    /// time is up without a star), back to the map from its reward page; the run is over after the third.</summary>
+    static void PlayCareer(string page)
+    {
+        var root = UIRoot.Instance;
+        var coins = PlayerData.Instance.userData.softCurrency;
+        if (root.continuePlayPanel.activeInHierarchy)
+        {
+            Debug.Log("[Start] the stage's time is up without a star; pressing Give up");
+            root.continuePlayPanel.GetComponent<UIContinuePlayPanel>().Signal_OnGiveUpRelease();
+        }
+        else if (page == "MainPage" && !playPressed)
+        {
+            playPressed = true;
+            Debug.Log("[Start] coins " + coins + "; pressing Career");
+            root.MainPage.PlayCareerClick();
+        }
+        else if (page == "Career3DPage" && backPressed)
+        {
+            tierPressed = resultLogged = backPressed = false;
+            eventOver = ++careerStage == CareerSwipes.Length;
+            Debug.Log("[Start] career map: coins " + coins + ", stars " + CareerManager.Instance.GetPlayerStars() + (eventOver ? "; the run is over" : ""));
+        }
+        else if (page == "Career3DPage" && !tierPressed && !root.careerTierPanel.activeSelf)
+        {
+            Debug.Log("[Start] career map: pressing stage " + (careerStage + 1));
+            root.Career3DPage.Signal_OnStageRelease(careerStage + 1);
+        }
+        else if (page == "Career3DPage" && !tierPressed && CareerSnapsDownloadsManager.Get().GetIsRequestInCache("career_snaps_base"))
+        {
+            tierPressed = true;
+            Debug.Log("[Start] stage card: fee " + root.careerTierPanel.GetComponent<UICareerTierPanel>().Stage.entryFee + "; pressing it");
+            root.careerTierPanel.GetComponent<UICareerTierPanel>().tierItem.Signal_OnPressed();
+        }
+        else if (page == "RewardPage" && tierPressed && !resultLogged)
+        {
+            LogResult();
+        }
+        else if (page == "RewardPage" && !backPressed && (root.RewardPage.continueCareerButton.gameObject.activeSelf || root.RewardPage.btBackCareer.gameObject.activeSelf))
+        {
+            backPressed = true;
+            Debug.Log("[Start] reward page: " + GameManager.Instance.CurrentCareerStageData.starsWon + " stars, coins " + coins + "; pressing back");
+            root.RewardPage.Signal_OnBackRelease();
+        }
+    }
+
+    /// <summary>The shop from the main page's footer: its common bag bought at the price it shows until the wallet
+    /// is short of it and the bag is refused.</summary>
+    static void BuyBags(string page)
+    {
+        var shop = UIRoot.Instance.ShopScrollerPage;
+        var bags = shop.shopScroller.GetArea("Bags");
+        var coins = PlayerData.Instance.userData.softCurrency.Value;
+        if (page == "MainPage" && !playPressed)
+        {
+            playPressed = true;
+            Debug.Log("[Start] coins " + coins + "; pressing Shop");
+            FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+        }
+        else if (playPressed && !eventOver && bags != null && bags.GetComponentsInChildren<UIShopPurchaseItem>().Length > 0 && (coins != shopCoins || ++shopWait > 300))
+        {
+            var bag = bags.GetComponentsInChildren<UIShopPurchaseItem>()[0];
+            eventOver = coins == shopCoins;
+            Debug.Log("[Start] shop: " + bag.CurrentData.id + " shows " + bag.transform.Find("tfProductPrice").GetComponent<UnityEngine.UI.Text>().text + ", coins " + coins + (eventOver ? ", the last buy refused" : "; pressing it"));
+            shopCoins = coins;
+            shopWait = 0;
+            if (!eventOver) bag.Signal_OnBuyRelease();
+        }
     }
 
     static string EventProgress()
