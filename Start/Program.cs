@@ -9,7 +9,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --play-career | --free-cash]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --career-locks | --free-cash | --play-career | --play-shop]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -21,7 +21,8 @@ using UnityEngine;
 /// --try presses one job's buttons from the main page on (see Tryout).
 /// --sign-in signs in from the options popup and accepts a friend's challenge when its notification shows (--decline-challenge
 /// declines it); --play-challenge
-/// also challenges the first friend online; --play-career presses the career entry and a stage of each chapter.
+/// also challenges the first friend online; --career-locks presses the career entry and a stage of each chapter.
+/// --play-career plays the career's first three stages from its map; --play-shop buys common bags until the wallet is short.
 /// </summary>
 public static class Program
 {
@@ -44,8 +45,10 @@ public static class Program
                 case "--sign-in": play = true; DevicePlayer.SignIn = true; break;
                 case "--decline-challenge": play = true; DevicePlayer.SignIn = DevicePlayer.Decline = true; break;
                 case "--play-challenge": play = true; DevicePlayer.SignIn = DevicePlayer.Challenge = true; break;
-                case "--play-career": play = true; DevicePlayer.Career = true; break;
+                case "--career-locks": play = true; DevicePlayer.CareerLocks = true; break;
                 case "--free-cash": FreeCashPlayer.Enabled = true; break;
+                case "--play-career": play = true; DevicePlayer.Career = true; break;
+                case "--play-shop": play = true; DevicePlayer.Shop = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -84,12 +87,13 @@ public static class Program
         var user = PlayerData.Instance.userData;
         Debug.Log("Configuration: dataReady=" + configuration.dataReady + " version=" + configuration.GetUsedConfigurationVersion());
         Debug.Log("Server: connected=" + ServerConnection.Instance.IsConnected() + " state=" + ServerConnection.Instance.CurrentState);
-        Debug.Log("Player: " + user.diplay_name + " level " + user.level + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
+        Debug.Log("Player: " + user.diplay_name + " level " + user.level + " xp " + user.xp + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
         Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
         var footer = FooterManager.Instance != null ? FooterManager.Instance.Footer : null;
         if (footer != null) Debug.Log("Footer: shown=" + footer.gameObject.activeInHierarchy);
+        if (UIRoot.Instance.MainPage.userPanel != null) Debug.Log("Level bar: " + UIRoot.Instance.MainPage.userPanel.bar.fillAmount);
         Debug.Log("App state after " + frames + " frames: " + Manager<AppStateManager>.Get().StringDump());
         PlayerPrefs.Save();
         return 0;
@@ -102,17 +106,20 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event, SignIn, Decline, Challenge, Career;
+    public static bool Race, Event, SignIn, Decline, Challenge, CareerLocks, Career, Shop;
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
     static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
-    static int chatWait = 300, eventMatches;
+    static int chatWait = 300, eventMatches, careerStage, shopWait;
+    static ulong shopCoins;
+    // The career's first three stages: the crossbar and the boxes hit, the targets missed.
+    static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event || Career || Shop ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -123,9 +130,17 @@ static class DevicePlayer
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
         }
-        else if ((SignIn || Career) && !tierPressed)
+        else if ((SignIn || CareerLocks) && !tierPressed)
         {
             Social(page);
+        }
+        else if (Shop)
+        {
+            BuyBags(page);
+        }
+        else if (Career && !eventOver && (page != "IngamePage" || UIRoot.Instance.continuePlayPanel.activeInHierarchy))
+        {
+            PlayCareer(page);
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
@@ -252,14 +267,14 @@ static class DevicePlayer
             Debug.Log("[Start] challenge tiers page: pressing the tier shown");
             tier.Signal_OnPressed();
         }
-        else if (Career && !careerPressed && page == "MainPage")
+        else if (CareerLocks && !careerPressed && page == "MainPage")
         {
             careerPressed = true;
             var career = root.MainPage.startPageMenu.careerButton;
             Debug.Log("[Start] main page: level " + PlayerData.Instance.userData.level + ", career unlocks at " + CareerManager.CAREER_UNLOCK_LEVEL + "; career entry interactable " + career.interactable + (career.interactable ? "; pressing it" : ""));
             if (career.interactable) root.MainPage.startPageMenu.Signal_OnCareerRelease();
         }
-        else if (Career && !stagesPressed && page == "Career3DPage")
+        else if (CareerLocks && !stagesPressed && page == "Career3DPage")
         {
             stagesPressed = true;
             foreach (var chapter in new[] { 1, 0 })
@@ -367,7 +382,7 @@ static class DevicePlayer
         else if (++swipeFrame <= 6)
         {
             // The event's first match is shot wide, which costs the run a life.
-            Input.mousePosition = swipeStart + new Vector2(Event && eventMatches == 1 ? 400f : 40f * (playerKicks % 3 - 1), 330f) * (swipeFrame / 6f);
+            Input.mousePosition = swipeStart + (Career ? CareerSwipes[careerStage] : new Vector2(Event && eventMatches == 1 ? 400f : 40f * (playerKicks % 3 - 1), 330f)) * (swipeFrame / 6f);
         }
         else
         {
@@ -380,7 +395,77 @@ static class DevicePlayer
     {
         resultLogged = true;
         var result = ServerConnection.Instance.CurrentEndGameStatus;
-        Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints);
+        Debug.Log("[Start] match ended: " + result.status + " " + (int)result.playerPoints + "-" + (int)result.opponentPoints + ", weather " + WeatherManager.Instance.CurrentWeather);
+    }
+
+    /// <summary>The career from the main page: each stage pressed on the map and played from its card (given up when its
+    /// time is up without a star), back to the map from its reward page; the run is over after the third.</summary>
+    static void PlayCareer(string page)
+    {
+        var root = UIRoot.Instance;
+        var coins = PlayerData.Instance.userData.softCurrency;
+        if (root.continuePlayPanel.activeInHierarchy)
+        {
+            Debug.Log("[Start] the stage's time is up without a star; pressing Give up");
+            root.continuePlayPanel.GetComponent<UIContinuePlayPanel>().Signal_OnGiveUpRelease();
+        }
+        else if (page == "MainPage" && !playPressed)
+        {
+            playPressed = true;
+            Debug.Log("[Start] coins " + coins + "; pressing Career");
+            root.MainPage.PlayCareerClick();
+        }
+        else if (page == "Career3DPage" && backPressed)
+        {
+            tierPressed = resultLogged = backPressed = false;
+            eventOver = ++careerStage == CareerSwipes.Length;
+            Debug.Log("[Start] career map: coins " + coins + ", stars " + CareerManager.Instance.GetPlayerStars() + (eventOver ? "; the run is over" : ""));
+        }
+        else if (page == "Career3DPage" && !tierPressed && !root.careerTierPanel.activeSelf)
+        {
+            Debug.Log("[Start] career map: pressing stage " + (careerStage + 1));
+            root.Career3DPage.Signal_OnStageRelease(careerStage + 1);
+        }
+        else if (page == "Career3DPage" && !tierPressed && CareerSnapsDownloadsManager.Get().GetIsRequestInCache("career_snaps_base"))
+        {
+            tierPressed = true;
+            Debug.Log("[Start] stage card: fee " + root.careerTierPanel.GetComponent<UICareerTierPanel>().Stage.entryFee + "; pressing it");
+            root.careerTierPanel.GetComponent<UICareerTierPanel>().tierItem.Signal_OnPressed();
+        }
+        else if (page == "RewardPage" && tierPressed && !resultLogged)
+        {
+            LogResult();
+        }
+        else if (page == "RewardPage" && !backPressed && (root.RewardPage.continueCareerButton.gameObject.activeSelf || root.RewardPage.btBackCareer.gameObject.activeSelf))
+        {
+            backPressed = true;
+            Debug.Log("[Start] reward page: " + GameManager.Instance.CurrentCareerStageData.starsWon + " stars, coins " + coins + "; pressing back");
+            root.RewardPage.Signal_OnBackRelease();
+        }
+    }
+
+    /// <summary>The shop from the main page's footer: its common bag bought at the price it shows until the wallet
+    /// is short of it and the bag is refused.</summary>
+    static void BuyBags(string page)
+    {
+        var shop = UIRoot.Instance.ShopScrollerPage;
+        var bags = shop.shopScroller.GetArea("Bags");
+        var coins = PlayerData.Instance.userData.softCurrency.Value;
+        if (page == "MainPage" && !playPressed)
+        {
+            playPressed = true;
+            Debug.Log("[Start] coins " + coins + "; pressing Shop");
+            FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+        }
+        else if (playPressed && !eventOver && bags != null && bags.GetComponentsInChildren<UIShopPurchaseItem>().Length > 0 && (coins != shopCoins || ++shopWait > 300))
+        {
+            var bag = bags.GetComponentsInChildren<UIShopPurchaseItem>()[0];
+            eventOver = coins == shopCoins;
+            Debug.Log("[Start] shop: " + bag.CurrentData.id + " shows " + bag.transform.Find("tfProductPrice").GetComponent<UnityEngine.UI.Text>().text + ", coins " + coins + (eventOver ? ", the last buy refused" : "; pressing it"));
+            shopCoins = coins;
+            shopWait = 0;
+            if (!eventOver) bag.Signal_OnBuyRelease();
+        }
     }
 
     static string EventProgress()

@@ -422,8 +422,8 @@ public class UITests : EngineTest, IDisposable
         var panel = root.languagePanel.GetComponent<UILanguagePanel>();
         panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
         panel.Signal_OnConfirmRelease();
-        Assert.Equal("[es] Options connect", root.MainPage.tfConnectBtnLabel.text);
-        Assert.Equal("[es] Menu shop", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("Conectar", root.MainPage.tfConnectBtnLabel.text);
+        Assert.Equal("Tienda", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     /// <summary>Closing the event's entry popup without entering leaves the main page's buttons working.</summary>
