@@ -213,7 +213,7 @@ public class GiftingManager : MonoBehaviour
         giftSuggestions.Remove(token.giftId);
     }
 
-    /// <summary>Accepting all gifts and requests empties the inbox.</summary>
+    /// <summary>Accepting all gifts and requests empties the inbox; the inbox shown plays its coins and lists what is left.</summary>
     public void OnAcceptAll()
     {
         foreach (GiftToken token in new List<GiftToken>(gifts.Values))
@@ -226,6 +226,12 @@ public class GiftingManager : MonoBehaviour
         }
         gifts.Clear();
         giftRequests.Clear();
+        UIPlayWithFriendsInboxSection inbox = FindObjectOfType<UIPlayWithFriendsInboxSection>();
+        if (inbox != null)
+        {
+            inbox.StartAcceptAllCoinsAnim();
+            inbox.RefillScroller();
+        }
     }
 
     public void ResetCoroutineData()

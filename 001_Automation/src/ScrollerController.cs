@@ -53,8 +53,10 @@ public class ScrollerController : MonoBehaviour
         return pool;
     }
 
+    /// <summary>The items in the content now: those parked out of it since the last Init are no longer counted.</summary>
     public int ItemsPoolSize()
     {
+        poolCollected = false;
         CollectPool();
         return pool.Count;
     }

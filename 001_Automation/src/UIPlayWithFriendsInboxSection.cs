@@ -82,8 +82,8 @@ public class UIPlayWithFriendsInboxSection : MonoBehaviour
 			isInitialized = true;
 		}
 
-		acceptAllButton.GetComponentInChildren<Text>().text	= LocalizationManager.Instance.GetLocaleString("gifting_accept_all");
-		inviteButton.GetComponentInChildren<Text>().text	= LocalizationManager.Instance.GetLocaleString("friends_invite_propose_title");
+		acceptAllButton.GetComponentInChildren<Text>(true).text	= LocalizationManager.Instance.GetLocaleString("gifting_accept_all");
+		inviteButton.GetComponentInChildren<Text>(true).text	= LocalizationManager.Instance.GetLocaleString("friends_invite_propose_title");
         tfNoGiftsTitle.text									= LocalizationManager.Instance.GetLocaleString("gifting_no_gifts_to_collect_title");
         tfNoGiftsDescr.text									= LocalizationManager.Instance.GetLocaleString("gifting_no_gifts_to_collect_descr");
 		lastScrollerActualItemIdx = 0;

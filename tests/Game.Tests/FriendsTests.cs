@@ -104,6 +104,19 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.Contains(SoccerFacebook.Instance.LoggedCalls, c => c.StartsWith("AppRequest"));
         Assert.False(PlayWithFriendsManager.Instance.IsAskingForPendingApprequests);
 
+        // Two gifts sent while the inbox shows are listed on opening it again; Accept all pays each once and empties it.
+        var send = new req { type = req.type_enum.gift_action_request, gift_action_request_data = new gift_action { type = gift_action_type.SEND_GIFT, to_user_ids = { ann } } };
+        for (var i = 0; i < 2; i++) bob.Send(send);
+        Assert.True(Wait(() => GiftingManager.Instance.GetInboxGiftsBadgeCount() == 2));
+        Press(root.PlayWithFriendsPage.Signal_OnHomeRelease);
+        Press(root.MainPage.userPanel.Signal_OnGiftClick);
+        Func<IEnumerable<UIGiftRequestItem>> rows = () => inbox.GetComponentsInChildren<UIGiftRequestItem>().Where(r => r.Token != null);
+        Assert.True(Wait(() => rows().Count() == 2, 60));
+        inbox.Signal_OnAcceptAllRelease();
+        Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == coins + 300UL));
+        Assert.True(Wait(() => inbox.noGiftsGo.activeSelf && !rows().Any(), 60));
+        Assert.Equal(coins + 300UL, PlayerData.Instance.userData.softCurrency.Value);
+
         // Ann challenges Bob to free kicks from the friends list; Bob takes it and both play it to one result.
         Press(root.PlayWithFriendsPage.Signal_OnHomeRelease);
         Press(FriendsList().Single(r => r.leaderboardEntry.user_id == bob.Id).Signal_OnChallengeRelease);
