@@ -119,6 +119,15 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
         activeEvent.UpdateState(isPlaying, currentStageId, lives, secsToComingSoon, secsToStart, secsToEnd, secsToEndSession, secsToUIEnd,
             secsToLastContinue, freeTicketAvailable, allowedTierIds, customFee, customPrize, maxStageId, previousStageId, attemptCount,
             winningsCount, startLevel, canRefillLife);
+        // The player's own points in the event, as the server counts them, start what the session adds to.
+        if (Manager<WclManager>.Get() != null && winningsCount != null)
+        {
+            Manager<WclManager>.Get().userData.winnings = 0;
+            foreach (int points in winningsCount)
+            {
+                Manager<WclManager>.Get().userData.winnings += points;
+            }
+        }
     }
 
     public void UpdateActiveEvent(bool isPlaying, int currentStageId, int lives, long secsToComingSoon, long secsToStart, long secsToEnd,

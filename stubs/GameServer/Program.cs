@@ -255,6 +255,9 @@ namespace GameServerStandIn
                     case "--event-seconds":
                         settings.EventSeconds = int.Parse(value);
                         break;
+                    case "--event-results-seconds":
+                        settings.EventResultsSeconds = int.Parse(value);
+                        break;
                     case "--daily-bonus":
                         settings.DailyBonus = long.Parse(value);
                         break;

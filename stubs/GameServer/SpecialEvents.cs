@@ -21,20 +21,32 @@ namespace GameServerStandIn
         public bool Awarded;
     }
 
+    public partial class ServerSettings
+    {
+        /// <summary>The event's start, from which its entries' and its results' windows count: the server's.</summary>
+        public DateTime EventStart = DateTime.UtcNow;
+    }
+
     public static class SpecialEvents
     {
-        private static readonly DateTime started = DateTime.UtcNow;
+        /// <summary>The seconds left until the given seconds from the event's start have passed, at least 0.</summary>
+        private static long Left(ServerSettings settings, int seconds)
+        {
+            return Math.Max(0, (long)(settings.EventStart.AddSeconds(seconds) - DateTime.UtcNow).TotalSeconds);
+        }
 
-        /// <summary>The event under way, as the session and the status updates carry it; null with none.</summary>
+        /// <summary>The event under way, as the session and the status updates carry it; null with none or once its
+        /// results are over.</summary>
         public static soccer.cup_event_status_data Status(ServerSettings settings, UserAccount account)
         {
             ServerSettings.CupEvent cup;
-            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup))
+            long session = Left(settings, settings.EventSeconds + settings.EventResultsSeconds);
+            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup) || session <= 0)
             {
                 return null;
             }
             EventProgress progress = Progress(settings, account);
-            long left = Math.Max(0, (long)(started.AddSeconds(settings.EventSeconds) - DateTime.UtcNow).TotalSeconds);
+            long left = Left(settings, settings.EventSeconds);
             soccer.cup_event_status_data status = new soccer.cup_event_status_data
             {
                 current_chapter_id = cup.Id,
@@ -48,8 +60,9 @@ namespace GameServerStandIn
                 custom_fee = cup.Fee,
                 secs_to_end = left,
                 secs_to_ui_end = left,
-                secs_to_end_session = left + settings.EventResultsSeconds,
+                secs_to_end_session = session,
             };
+            status.winnings_count.Add(progress.Points);
             return status;
         }
 
@@ -137,12 +150,12 @@ namespace GameServerStandIn
             return true;
         }
 
-        /// <summary>The competition's award once it has ended: the points the player won in it, paid once.</summary>
+        /// <summary>The competition's award once its entries have closed: the points the player won in it, paid once.</summary>
         public static void Award(ServerSettings settings, ClientSession session)
         {
             UserAccount account = session.User;
-            soccer.cup_event_status_data status = Status(settings, account);
-            if (status == null || status.secs_to_end > 0 || account.Event.Awarded)
+            if (!settings.Events.ContainsKey(settings.CurrentEvent) || Left(settings, settings.EventSeconds) > 0 || account.Event == null
+                || account.Event.EventId != settings.CurrentEvent || account.Event.Awarded)
             {
                 return;
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
@@ -168,9 +169,22 @@ public partial class FeatureScreenTests
         Assert.Equal("WCProgressPage", UIManager.Instance.ActivePageName);
         Assert.True(Wait(() => points.ShownValue == 150, 60));
 
-        server.Lobby.Settings.EventSeconds = server.Lobby.Settings.EventResultsSeconds = 0;
+        var settings = server.Lobby.Settings;
+        settings.EventSeconds = 0;
+        settings.EventResultsSeconds = (int)(DateTime.UtcNow - settings.EventStart).TotalSeconds + 5;
         ServerConnection.Instance.SpecialEventStatusRequest();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCBufferRewardPage"), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
+
+        // A later start (its own count of the player's points empty) logs in during the results: they come with the status.
+        Manager<WclManager>.Get().userData = new WclManager.UserScore();
+        ShowMainPage();
+        LoginManager.Instance.PreloaderLogin("again");
+        Assert.True(Wait(() => Manager<WclManager>.Get().userData.winnings == 150));
+        UIManager.Instance.GoToPage("MainPage");
+        EngineLoop.Run(5);
+        root.MainPage.spEventBadge.Signal_OnEventTap();
+        Assert.Equal("WCBufferRewardPage", UIManager.Instance.ActivePageName);
         Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
 
         // The results page follows on its own once the results' wait (half a minute or more) has run out.
@@ -188,8 +202,18 @@ public partial class FeatureScreenTests
         Assert.Equal("WCEndRewardPage", UIManager.Instance.ActivePageName);
         page.Signal_OnCollectRelease();
         page.Signal_OnCollectRelease();
-        Assert.Equal(1350UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal(1200UL, PlayerData.Instance.userData.softCurrency.Value);
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+    }
+
+    [Fact]
+    public void AStartOnceTheCompetitionsResultsAreOverShowsNoCompetition()
+    {
+        LogIn(new ServerSettings { CurrentEvent = 2, EventSeconds = 0, EventResultsSeconds = 0 });
+        var events = EventsLoaded();
+        EngineLoop.Run(5);
+        Assert.False(events.HasActiveEvent() || events.HasVisibleEvent());
+        Assert.False(root.MainPage.spEventBadge != null && root.MainPage.spEventBadge.gameObject.activeInHierarchy);
     }
 
     [Fact]
