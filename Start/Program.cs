@@ -8,7 +8,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --play-gifts]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -17,6 +17,7 @@ using UnityEngine;
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
 /// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --play-gifts signs in with the social network on the main page, sends its friends gifts and takes its own in the gift inbox.
 /// </summary>
 public static class Program
 {
@@ -35,6 +36,7 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--play-gifts": play = true; DevicePlayer.Gifts = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -70,6 +72,7 @@ public static class Program
         Debug.Log("Server: connected=" + ServerConnection.Instance.IsConnected() + " state=" + ServerConnection.Instance.CurrentState);
         Debug.Log("Player: " + user.diplay_name + " level " + user.level + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
         Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"));
+        Debug.Log("Event: active=" + Manager<SpecialEventsManager>.Get().HasActiveEvent() + " badge shown=" + (UIRoot.Instance.MainPage.spEventBadge != null && UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
         var footer = FooterManager.Instance != null ? FooterManager.Instance.Footer : null;
@@ -86,9 +89,9 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
-    static int chatWait = 300, eventMatches;
+    public static bool Race, Event, Gifts;
+    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged;
+    static int chatWait = 300, eventMatches, giftStep;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
@@ -104,6 +107,10 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (Gifts)
+        {
+            Gift(page);
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
@@ -148,6 +155,18 @@ static class DevicePlayer
             Debug.Log("[Start] cup reward page: " + (reward.ReceivesCup ? reward.Cup + " cup, " : "") + reward.Coins + " coins, wallet " + PlayerData.Instance.userData.softCurrency + "; pressing back");
             reward.Signal_OnBackRelease();
         }
+        else if (Event && page == "WCBufferRewardPage" && !bufferLogged)
+        {
+            bufferLogged = true;
+            Debug.Log("[Start] competition's buffer page: the player's points " + UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text + ", wallet " + PlayerData.Instance.userData.softCurrency);
+        }
+        else if (Event && page == "WCEndRewardPage" && !eventOver && UIManager.Instance.ActivePage.GetComponent<UIWCEndRewardPage>().ShowCollect)
+        {
+            var end = UIManager.Instance.ActivePage.GetComponent<UIWCEndRewardPage>();
+            Debug.Log("[Start] competition's end page: award " + (end.Award != null ? end.Award.amount : 0) + ", wallet " + PlayerData.Instance.userData.softCurrency + "; pressing Collect");
+            end.Signal_OnCollectRelease();
+            eventOver = true;
+        }
         else if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
@@ -178,6 +197,58 @@ static class DevicePlayer
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
+    }
+
+    /// <summary>With --play-gifts, from the main page: signs in with the social network (as FACEBOOK_ACCOUNT names it), sends
+    /// each friend who plays a gift, opens the gift inbox and keeps it open until two gifts are held (or the frames run out),
+    /// then goes home, opens it again with the gift button and presses Accept all.</summary>
+    static void Gift(string page)
+    {
+        var inbox = UIRoot.Instance.PlayWithFriendsPage.giftSection.GetComponentInChildren<UIPlayWithFriendsInboxSection>();
+        var rows = inbox == null ? 0 : Array.FindAll(inbox.GetComponentsInChildren<UIGiftRequestItem>(), r => r.Token != null).Length;
+        var held = GiftingManager.Instance.GetInboxGiftsBadgeCount();
+        var coins = PlayerData.Instance.userData.softCurrency;
+        if (!UIRoot.InputsEnabled || UIRoot.Instance.PlayWithFriendsPage.IsBlocked || ServerConnection.Instance.CurrentState != ClientState.Offgame) return;
+        if (giftStep == 0 && page == "MainPage")
+        {
+            Debug.Log("[Start] main page: pressing the sign-in");
+            UIRoot.Instance.MainPage.LoginWithFacebookWithPrize();
+        }
+        else if (giftStep == 1 && page == "MainPage" && PlayerData.Instance.loginData.realm == soccer.create_session.realm_enum.FACEBOOK)
+        {
+            var friends = PlayWithFriendsManager.Instance.GetFriendsList();
+            Debug.Log("[Start] signed in as " + PlayerData.Instance.userData.diplay_name + ", coins " + coins + ", friends who play " + (friends != null ? friends.Count : 0) + "; sending each a gift");
+            UIRoot.Instance.ShowSendGiftsPanel();
+            UIRoot.Instance.sendGiftsPanel.GetComponent<UISendGiftsPanel>().Signal_OnSendToAllRelease();
+        }
+        else if ((giftStep == 2 || giftStep == 5) && page == "MainPage")
+        {
+            Debug.Log("[Start] main page: " + held + " gifts held; pressing the gift button");
+            UIRoot.Instance.MainPage.userPanel.Signal_OnGiftClick();
+        }
+        else if (giftStep == 3 && page == "PlayWithFriendsPage")
+        {
+            Debug.Log("[Start] pressing the gift tab");
+            UIRoot.Instance.PlayWithFriendsPage.Signal_OnGiftSectionRelease();
+        }
+        else if (giftStep == 4 && page == "PlayWithFriendsPage" && held >= 2)
+        {
+            Debug.Log("[Start] gift inbox open: " + held + " gifts held, rows shown " + rows + "; pressing home");
+            UIRoot.Instance.PlayWithFriendsPage.Signal_OnHomeRelease();
+        }
+        else if (giftStep == 6 && page == "PlayWithFriendsPage" && rows > 0)
+        {
+            Debug.Log("[Start] gift inbox opened again: " + held + " gifts held, rows shown " + rows + ", coins " + coins + "; pressing Accept all");
+            inbox.Signal_OnAcceptAllRelease();
+        }
+        else if (giftStep == 7 && inbox != null && inbox.noGiftsGo.activeSelf)
+        {
+            Debug.Log("[Start] gift inbox: " + held + " gifts held, rows shown " + rows + ", no gifts shown; pressing home");
+            UIRoot.Instance.PlayWithFriendsPage.Signal_OnHomeRelease();
+            backPressed = true;
+        }
+        else return;
+        giftStep++;
     }
 
     /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the
@@ -217,11 +288,11 @@ static class DevicePlayer
         }
         playerBallFlying = data.ballPhysics.physicsEnabled;
         opponentBallFlying = data.otherBallPhysics.physicsEnabled;
-        // In the event's matches after the first, one tap in goal where the opponent's shot will cross the keeper's line.
+        // In each match but the event's first, one tap in goal where the opponent's shot will cross the keeper's line.
         var shot = data.otherBallPhysics;
         if (keeperTapped && Input.GetMouseButton(0)) Input.SetMouseButton(0, false);
         else if (!opponentBallFlying) keeperTapped = false;
-        else if (!keeperTapped && Event && eventMatches > 1 && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
+        else if (!keeperTapped && (!Event || eventMatches > 1) && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
         {
             keeperTapped = true;
             var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;
