@@ -153,7 +153,8 @@ public partial class FeatureScreenTests
     }
 
     /// <summary>The weekly competition: a passed prize stage goes through its own collect popup, and its progress page
-    /// counts the points; at its end its buffer page waits for the results, then its end page pays the award once.</summary>
+    /// counts the points; at its end its buffer page waits for the results (a later login brings the points with the
+    /// status), then its end page shows the award the server paid, once.</summary>
     [Fact]
     public void TheCompetitionCountsThePlayersPointsAndPaysThemAsItsAwardOnce()
     {
@@ -171,7 +172,7 @@ public partial class FeatureScreenTests
 
         var settings = server.Lobby.Settings;
         settings.EventSeconds = 0;
-        settings.EventResultsSeconds = (int)(DateTime.UtcNow - settings.EventStart).TotalSeconds + 5;
+        settings.EventResultsSeconds = (int)(DateTime.UtcNow - settings.EventStart).TotalSeconds + 30;
         ServerConnection.Instance.SpecialEventStatusRequest();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCBufferRewardPage"), "page " + UIManager.Instance.ActivePageName);
         Assert.Equal("150", UIManager.Instance.ActivePage.transform.Find("userPoints").GetComponent<UnityEngine.UI.Text>().text);
