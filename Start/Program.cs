@@ -35,6 +35,8 @@ public static class Program
                 case "--play": play = true; break;
                 case "--play-race": play = true; DevicePlayer.Race = true; break;
                 case "--play-event": play = true; DevicePlayer.Event = true; break;
+                case "--play-quit": play = true; DevicePlayer.Quit = true; break;
+                case "--play-credits": play = true; DevicePlayer.Credits = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -86,15 +88,15 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
-    static int chatWait = 300, eventMatches;
+    public static bool Race, Event, Quit, Credits;
+    static bool guestPressed, playPressed, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
+    static int chatWait = 300, eventMatches, creditsStep;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event ? eventOver : Credits ? creditsStep > 3 : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -148,6 +150,10 @@ static class DevicePlayer
             Debug.Log("[Start] cup reward page: " + (reward.ReceivesCup ? reward.Cup + " cup, " : "") + reward.Coins + " coins, wallet " + PlayerData.Instance.userData.softCurrency + "; pressing back");
             reward.Signal_OnBackRelease();
         }
+        else if (page == "MainPage" && Credits)
+        {
+            OptionsCredits();
+        }
         else if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
@@ -162,6 +168,21 @@ static class DevicePlayer
             tierPressed = true;
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
             UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
+        }
+        else if (page == "IngamePage" && Quit && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
+        {
+            pausePressed = true;
+            Debug.Log("[Start] pressing pause, then Quit and its confirm");
+            UIRoot.Instance.IngamePage.Signal_BtPauseRelease();
+        }
+        else if (Quit && !quitPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "PausePopup")
+        {
+            quitPressed = true;
+            UIManager.Instance.FrontPopup.GetComponent<UIPausePopup>().Signal_BtQuitRelease();
+        }
+        else if (Quit && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "QuitConfirmPopup")
+        {
+            UIManager.Instance.FrontPopup.GetComponent<UIQuitConfirmPopup>().Signal_BtQuitRelease();
         }
         else if (page == "IngamePage" && tierPressed && !resultLogged)
         {
@@ -178,6 +199,35 @@ static class DevicePlayer
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
+    }
+
+    /// <summary>With --play-credits, on the main page: Options, its Credits, then the device's back key over them.</summary>
+    static void OptionsCredits()
+    {
+        var root = UIRoot.Instance;
+        var front = UIManager.Instance.FrontPopup;
+        if (creditsStep == 0 && root.MainPage.IsPageEnterAnimDone())
+        {
+            Debug.Log("[Start] pressing Options");
+            root.MainPage.Signal_OnOptionsRelease();
+        }
+        else if (creditsStep == 1 && front != null && front.name == "OptionsPopup")
+        {
+            Debug.Log("[Start] options popup: pressing Credits");
+            front.GetComponent<UIOptionsPopup>().Signal_OnCreditsRelease();
+        }
+        else if (creditsStep == 2 && root.creditsPanel.activeSelf)
+        {
+            Debug.Log("[Start] credits over the options popup: pressing back");
+            Input.SetKey(KeyCode.Escape, true);
+        }
+        else if (creditsStep == 3)
+        {
+            Input.SetKey(KeyCode.Escape, false);
+            Debug.Log("[Start] after back: credits shown=" + root.creditsPanel.activeSelf + ", front popup=" + (front != null ? front.name : "none"));
+        }
+        else return;
+        creditsStep++;
     }
 
     /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the

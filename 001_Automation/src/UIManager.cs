@@ -208,7 +208,6 @@ public class UIManager : Manager<UIManager>
         }
         popupStack.Remove(popup);
         popupStack.Add(popup);
-        popup.transform.SetAsLastSibling();
         return true;
     }
 

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Marks an object as a popup of the UIManager, known by its object's name; popups stack over the
-/// active page. A popup that pausesGame stops the game time while it is in the stack.
+/// active page, drawn in the scene's order of the root's children. A popup that pausesGame stops the game time
+/// while it is in the stack.
 /// </summary>
 public class UIPopup : MonoBehaviour
 {
@@ -18,7 +19,6 @@ public class UIPopup : MonoBehaviour
     {
         IsShown = true;
         gameObject.SetActive(true);
-        transform.SetAsLastSibling();
         UIHandlerInvoker.Notify(this, onShowMessage, UIHandlerInvoker.ShowHandlers);
     }
 

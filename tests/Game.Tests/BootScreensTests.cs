@@ -101,7 +101,7 @@ public class BootScreensTests : EngineTest, IDisposable
     }
 
     /// <summary>The options popup opens from the main page's button: sound switches off, the credits show their
-    /// text, and close leaves the main page.</summary>
+    /// text over it and back closes them, and close leaves the main page.</summary>
     [Fact]
     public void TheOptionsPopupOpensFromTheMainPageAndSwitchesTheSound()
     {
@@ -117,7 +117,9 @@ public class BootScreensTests : EngineTest, IDisposable
         options.Signal_OnCreditsRelease();
         Assert.True(root.creditsPanel.activeSelf);
         Assert.Equal("Credits text", root.creditsPanel.GetComponent<UICredits>().tfCredits.text);
-        root.RemoveCreditsPanel();
+        UITests.PressBack();
+        Assert.False(root.creditsPanel.activeSelf);
+        Assert.Same(options.GetComponent<UIPopup>(), UIManager.Instance.FrontPopup);
         options.Signal_OnCloseRelease();
         Assert.Null(UIManager.Instance.FrontPopup);
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);

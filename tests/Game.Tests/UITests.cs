@@ -78,7 +78,7 @@ public class UITests : EngineTest, IDisposable
     }
 
     /// <summary>The device's back button, pressed for one frame.</summary>
-    static void PressBack()
+    public static void PressBack()
     {
         Input.SetKey(KeyCode.Escape, true);
         EngineLoop.Frame();
