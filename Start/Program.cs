@@ -8,7 +8,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --play-quit | --play-credits]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -16,7 +16,9 @@ using UnityEngine;
 /// listens). --play presses the login page's Guest when no login is under way, then plays a free-kick match as a player would
 /// (see DevicePlayer), goes from its reward page back to the main page, and ends the start soon after;
 /// --play-race does the same through the main page's Play button, whose shooting race runs on its clock;
-/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns.
+/// --play-event through the event badge, its enter popup and the event's progress page, back to which it returns;
+/// --play-quit plays a second match ten seconds after the first one's reward page (pressing Retry on a network error
+/// meanwhile) and quits it through pause; --play-credits opens the options' credits on the main page and presses back over them.
 /// </summary>
 public static class Program
 {
@@ -89,14 +91,14 @@ public static class Program
 static class DevicePlayer
 {
     public static bool Race, Event, Quit, Credits;
-    static bool guestPressed, playPressed, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
-    static int chatWait = 300, eventMatches, creditsStep;
+    static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver;
+    static int chatWait = 300, eventMatches, creditsStep, retryWait, mainPageWait = 300;
     static int swipeFrame = -1;
     static Vector2 swipeStart;
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event ? eventOver : Credits ? creditsStep > 3 : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event ? eventOver : Credits ? creditsStep > 3 : backPressed && (!Quit || quitPressed) && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -150,6 +152,22 @@ static class DevicePlayer
             Debug.Log("[Start] cup reward page: " + (reward.ReceivesCup ? reward.Cup + " cup, " : "") + reward.Coins + " coins, wallet " + PlayerData.Instance.userData.softCurrency + "; pressing back");
             reward.Signal_OnBackRelease();
         }
+        else if (Quit && UIRoot.Instance.networkErrorGo.activeSelf && --retryWait < 0)
+        {
+            retryWait = 60;
+            Debug.Log("[Start] network error: pressing Retry");
+            UIRoot.Instance.networkErrorGo.GetComponent<UINetworkError>().Signal_OnRetryRelease();
+        }
+        else if (Quit && page == "MainPage" && backPressed && !secondMatch)
+        {
+            // A few seconds on the main page first, in which a lost connection shows and is retried.
+            if (--mainPageWait > 0) return;
+            Debug.Log("[Start] main page again: a second match, quit through pause");
+            secondMatch = true;
+            playPressed = tierPressed = resultLogged = backPressed = chatSent = false;
+            chatWait = 300;
+            playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
+        }
         else if (page == "MainPage" && Credits)
         {
             OptionsCredits();
@@ -169,7 +187,7 @@ static class DevicePlayer
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
             UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
         }
-        else if (page == "IngamePage" && Quit && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
+        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
         {
             pausePressed = true;
             Debug.Log("[Start] pressing pause, then Quit and its confirm");
@@ -267,11 +285,11 @@ static class DevicePlayer
         }
         playerBallFlying = data.ballPhysics.physicsEnabled;
         opponentBallFlying = data.otherBallPhysics.physicsEnabled;
-        // In the event's matches after the first, one tap in goal where the opponent's shot will cross the keeper's line.
+        // In the event's matches after the first, and with --play-quit, one tap in goal where the opponent's shot will cross the keeper's line.
         var shot = data.otherBallPhysics;
         if (keeperTapped && Input.GetMouseButton(0)) Input.SetMouseButton(0, false);
         else if (!opponentBallFlying) keeperTapped = false;
-        else if (!keeperTapped && Event && eventMatches > 1 && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
+        else if (!keeperTapped && (Event && eventMatches > 1 || Quit) && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
         {
             keeperTapped = true;
             var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;

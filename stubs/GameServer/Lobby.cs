@@ -384,11 +384,9 @@ namespace GameServerStandIn
             {
                 return;
             }
+            // Every end tells of the timed bag, none when not won: the game keeps the last answer's bag otherwise.
             soccer.bot_match_reward reward = new soccer.bot_match_reward();
-            if (data.player_wins > 0 && !data.quit_requested)
-            {
-                reward.timed_bag_info = TimedBags.Award(settings, session.User, data.tier_id);
-            }
+            reward.timed_bag_info = data.player_wins > 0 && !data.quit_requested ? TimedBags.Award(settings, session.User, data.tier_id) : new soccer.timed_bag_info();
             bool eventMatch = SpecialEvents.MatchEnded(settings, session, data.career_stage, data.player_wins > 0 && !data.quit_requested);
             long coins = data.player_wins > 0 && !data.quit_requested && !eventMatch ? data.pot : 0;
             int fee = 0;

@@ -256,10 +256,7 @@ namespace GameServerStandIn
                 soccer.game_ended ended = new soccer.game_ended();
                 ended.type = soccer.game_ended.type_enum.ENDED;
                 ended.opponent_points = scores[1 - i];
-                if (scores[i] > scores[1 - i])
-                {
-                    ended.timed_bag_info = TimedBags.Award(lobby.Settings, players[i].User, requests[i] != null ? requests[i].tier_id : 0);
-                }
+                ended.timed_bag_info = scores[i] > scores[1 - i] ? TimedBags.Award(lobby.Settings, players[i].User, requests[i] != null ? requests[i].tier_id : 0) : new soccer.timed_bag_info();
                 soccer.req message = new soccer.req();
                 message.type = soccer.req.type_enum.game_ended;
                 message.game_ended_data = ended;
@@ -290,6 +287,7 @@ namespace GameServerStandIn
             soccer.game_ended left = new soccer.game_ended();
             left.type = soccer.game_ended.type_enum.LEFT_GAME;
             left.opponent_points = scores[index];
+            left.timed_bag_info = new soccer.timed_bag_info();
             soccer.req message = new soccer.req();
             message.type = soccer.req.type_enum.game_ended;
             message.game_ended_data = left;
@@ -302,6 +300,7 @@ namespace GameServerStandIn
             soccer.game_ended ended = new soccer.game_ended();
             ended.type = soccer.game_ended.type_enum.ENDED;
             ended.opponent_points = scores[1 - index];
+            ended.timed_bag_info = new soccer.timed_bag_info();
             soccer.req own = new soccer.req();
             own.type = soccer.req.type_enum.game_ended;
             own.game_ended_data = ended;

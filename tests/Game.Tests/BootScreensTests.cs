@@ -17,11 +17,18 @@ public class BootScreensTests : EngineTest, IDisposable
     GameServer server;
     ConfigHostServer host;
     UIRoot root;
+    readonly System.Collections.Generic.List<string> faults = new System.Collections.Generic.List<string>();
 
     public void Dispose()
     {
+        Application.logMessageReceived -= Fault;
         server?.Dispose();
         host?.Dispose();
+    }
+
+    void Fault(string text, string stack, LogType type)
+    {
+        if (type == LogType.Exception) faults.Add(text + stack);
     }
 
     /// <summary>The configuration host's content (a newer configuration and the items' bundles) on a free port.</summary>
@@ -218,5 +225,34 @@ public class BootScreensTests : EngineTest, IDisposable
         {
             Application.logMessageReceived -= log;
         }
+    }
+    /// <summary>A bag won, then a reconnect (the game starts its session again): pause, Quit and its confirm in the
+    /// next match lead to the reward page, which shows no bag, with no script fault.</summary>
+    [Fact]
+    public void QuittingAMatchAfterAReconnectShowsTheRewardPage()
+    {
+        LogIn(new ServerSettings { BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f });
+        var bags = Manager<TimedBagManager>.Get();
+        ServerConnection.Instance.SendBotMatchEnded(1, 3, 1, 3, 1, false, 1);
+        Assert.True(Wait(() => bags.HaveWonTimedBag));
+        ServerConnection.Instance.RestartGame();
+        LoginManager.Instance.PreloaderLogin("again");
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage"), "page " + UIManager.Instance.ActivePageName);
+        root.MainPage.startPageMenu.Signal_OnFreeKicksRelease();
+        Assert.True(Wait(() => root.TiersPage.tiersScroller.Items.Count > 0), "no tier cards");
+        root.TiersPage.GetActualTiers().Signal_OnPressed();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage" && !root.IngamePage.IsCountdownActive()), "page " + UIManager.Instance.ActivePageName);
+        Application.logMessageReceived += Fault;
+
+        root.IngamePage.Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        root.GetComponentInChildren<UIPausePopup>(true).Signal_BtQuitRelease();
+        var quit = root.GetComponentInChildren<UIQuitConfirmPopup>(true);
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup == quit.GetComponent<UIPopup>(), 30), "no quit confirm");
+        quit.Signal_BtQuitRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage"), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => root.RewardPage.btBackStandard.gameObject.activeSelf), "no back button");
+        Assert.False(bags.HaveWonTimedBag);
+        Assert.Empty(faults);
     }
 }
