@@ -89,6 +89,8 @@ public class BootScreensTests : EngineTest, IDisposable
         }
     }
 
+    /// <summary>With the server stopped the network error shows over the wait connection panel, with Retry and
+    /// Practice offline.</summary>
     [Fact]
     public void WithTheServerStoppedTheNetworkErrorOffersRetryAndPracticeOffline()
     {
@@ -99,6 +101,7 @@ public class BootScreensTests : EngineTest, IDisposable
         EngineLoop.Run(5);
 
         Assert.True(root.networkErrorGo.activeSelf);
+        Assert.Same(root.networkErrorGo.GetComponent<UIPanel>(), root.GetFrontPanel(true));
 
         Assert.True(error.btRetry.gameObject.activeInHierarchy);
         Assert.True(error.btPracticeOffline.gameObject.activeInHierarchy);
