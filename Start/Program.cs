@@ -9,7 +9,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --career-locks | --free-cash | --play-career | --play-shop | --play-gifts]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --career-locks | --free-cash | --play-career | --play-shop | --play-gifts | --play-quit | --play-credits]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -24,6 +24,8 @@ using UnityEngine;
 /// also challenges the first friend online; --career-locks presses the career entry and a stage of each chapter.
 /// --play-career plays the career's first three stages from its map; --play-shop buys common bags until the wallet is short.
 /// --play-gifts signs in with the social network on the main page, sends its friends gifts and takes its own in the gift inbox.
+/// --play-quit plays a second match ten seconds after the first one's reward page (pressing Retry on a network error
+/// meanwhile) and quits it through pause; --play-credits opens the options' credits on the main page and presses back over them.
 /// </summary>
 public static class Program
 {
@@ -51,6 +53,8 @@ public static class Program
                 case "--play-career": play = true; DevicePlayer.Career = true; break;
                 case "--play-shop": play = true; DevicePlayer.Shop = true; break;
                 case "--play-gifts": play = true; DevicePlayer.Gifts = true; break;
+                case "--play-quit": play = true; DevicePlayer.Quit = true; break;
+                case "--play-credits": play = true; DevicePlayer.Credits = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -83,14 +87,15 @@ public static class Program
             }
         }
 
-        if (play && !(DevicePlayer.Event || DevicePlayer.Career || DevicePlayer.Shop || DevicePlayer.Gifts || DevicePlayer.SignIn || DevicePlayer.CareerLocks) && DevicePlayer.BackOnMainPage) DevicePlayer.ShowBagsAndDeal();
+        if (play && !(DevicePlayer.Event || DevicePlayer.Career || DevicePlayer.Shop || DevicePlayer.Gifts || DevicePlayer.SignIn || DevicePlayer.CareerLocks || DevicePlayer.Quit || DevicePlayer.Credits) && DevicePlayer.BackOnMainPage) DevicePlayer.ShowBagsAndDeal();
 
         var configuration = ConfigurationManager.Instance;
         var user = PlayerData.Instance.userData;
         Debug.Log("Configuration: dataReady=" + configuration.dataReady + " version=" + configuration.GetUsedConfigurationVersion());
         Debug.Log("Server: connected=" + ServerConnection.Instance.IsConnected() + " state=" + ServerConnection.Instance.CurrentState);
         Debug.Log("Player: " + user.diplay_name + " level " + user.level + " xp " + user.xp + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
-        Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"));
+        var panel = UIRoot.Instance.GetFrontPanel(true);
+        Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none") + " front panel=" + (panel != null ? panel.name : "none"));
         Debug.Log("Event: active=" + Manager<SpecialEventsManager>.Get().HasActiveEvent() + " badge shown=" + (UIRoot.Instance.MainPage.spEventBadge != null && UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
@@ -109,11 +114,11 @@ public static class Program
 /// and the match's result are logged; the reward page's back button leads to the main page again.</summary>
 static class DevicePlayer
 {
-    public static bool Race, Event, SignIn, Decline, Challenge, CareerLocks, Career, Shop, Gifts;
+    public static bool Race, Event, SignIn, Decline, Challenge, CareerLocks, Career, Shop, Gifts, Quit, Credits;
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged;
-    static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep;
+    static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged;
+    static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
     static ulong shopCoins;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
     static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
@@ -122,7 +127,7 @@ static class DevicePlayer
     static bool playerBallFlying, opponentBallFlying, keeperTapped;
     static int playerKicks, opponentKicks, playerGoals, opponentGoals;
 
-    public static bool BackOnMainPage { get { return Event || Career || Shop ? eventOver : backPressed && UIManager.Instance.ActivePageName == "MainPage"; } }
+    public static bool BackOnMainPage { get { return Event || Career || Shop ? eventOver : Credits ? creditsStep > 3 : backPressed && (!Quit || quitPressed) && UIManager.Instance.ActivePageName == "MainPage"; } }
 
     public static void Act()
     {
@@ -204,6 +209,26 @@ static class DevicePlayer
             end.Signal_OnCollectRelease();
             eventOver = true;
         }
+        else if (Quit && UIRoot.Instance.networkErrorGo.activeSelf && --retryWait < 0)
+        {
+            retryWait = 60;
+            Debug.Log("[Start] network error: pressing Retry");
+            UIRoot.Instance.networkErrorGo.GetComponent<UINetworkError>().Signal_OnRetryRelease();
+        }
+        else if (Quit && page == "MainPage" && backPressed && !secondMatch)
+        {
+            // A few seconds on the main page first, in which a lost connection shows and is retried.
+            if (--mainPageWait > 0) return;
+            Debug.Log("[Start] main page again: a second match, quit through pause");
+            secondMatch = true;
+            playPressed = tierPressed = resultLogged = backPressed = chatSent = false;
+            chatWait = 300;
+            playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
+        }
+        else if (page == "MainPage" && Credits)
+        {
+            OptionsCredits();
+        }
         else if (page == "MainPage" && !playPressed)
         {
             playPressed = true;
@@ -218,6 +243,21 @@ static class DevicePlayer
             tierPressed = true;
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
             UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
+        }
+        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
+        {
+            pausePressed = true;
+            Debug.Log("[Start] pressing pause, then Quit and its confirm");
+            UIRoot.Instance.IngamePage.Signal_BtPauseRelease();
+        }
+        else if (Quit && !quitPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "PausePopup")
+        {
+            quitPressed = true;
+            UIManager.Instance.FrontPopup.GetComponent<UIPausePopup>().Signal_BtQuitRelease();
+        }
+        else if (Quit && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "QuitConfirmPopup")
+        {
+            UIManager.Instance.FrontPopup.GetComponent<UIQuitConfirmPopup>().Signal_BtQuitRelease();
         }
         else if (page == "IngamePage" && tierPressed && !resultLogged)
         {
@@ -384,6 +424,35 @@ static class DevicePlayer
         }
         else return;
         giftStep++;
+    }
+
+    /// <summary>With --play-credits, on the main page: Options, its Credits, then the device's back key over them.</summary>
+    static void OptionsCredits()
+    {
+        var root = UIRoot.Instance;
+        var front = UIManager.Instance.FrontPopup;
+        if (creditsStep == 0 && root.MainPage.IsPageEnterAnimDone())
+        {
+            Debug.Log("[Start] pressing Options");
+            root.MainPage.Signal_OnOptionsRelease();
+        }
+        else if (creditsStep == 1 && front != null && front.name == "OptionsPopup")
+        {
+            Debug.Log("[Start] options popup: pressing Credits");
+            front.GetComponent<UIOptionsPopup>().Signal_OnCreditsRelease();
+        }
+        else if (creditsStep == 2 && root.creditsPanel.activeSelf)
+        {
+            Debug.Log("[Start] credits over the options popup: pressing back");
+            Input.SetKey(KeyCode.Escape, true);
+        }
+        else if (creditsStep == 3)
+        {
+            Input.SetKey(KeyCode.Escape, false);
+            Debug.Log("[Start] after back: credits shown=" + root.creditsPanel.activeSelf + ", front popup=" + (front != null ? front.name : "none"));
+        }
+        else return;
+        creditsStep++;
     }
 
     /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the

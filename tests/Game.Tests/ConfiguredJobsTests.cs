@@ -157,21 +157,26 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
     public void ABagCostsWhatTheShopShowsForTheHostedConfiguration()
     {
         server.Lobby.Settings.ReadConfiguration(ServerSettings.HostContent());
-        FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
         var shop = UIRoot.Instance.ShopScrollerPage;
-        Assert.True(Wait(() => shop.shopScroller.GetArea("Bags") != null && shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>().Length > 0, 300));
-        var bag = shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0];
-        Assert.Equal("bag_common", bag.CurrentData.id);
-        var price = int.Parse(bag.transform.Find("tfProductPrice").GetComponent<UnityEngine.UI.Text>().text);
+        // A bought bag opens on the open-bag page; the shop is opened again from the footer for the next.
+        Func<UIShopPurchaseItem> bag = () =>
+        {
+            FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "ShopScrollerPage" || UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "ShopScrollerPage", 300));
+            Assert.True(Wait(() => shop.shopScroller.GetArea("Bags") != null && shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>().Length > 0, 300));
+            return shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0];
+        };
+        Assert.Equal("bag_common", bag().CurrentData.id);
+        var price = int.Parse(bag().transform.Find("tfProductPrice").GetComponent<UnityEngine.UI.Text>().text);
 
         // Bought until the wallet holds less than the price; the next is refused.
         for (var bought = 1; bought <= 1000 / price; bought++)
         {
-            bag.Signal_OnBuyRelease();
+            bag().Signal_OnBuyRelease();
             Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == 1000UL - (ulong)(bought * price), 300), "coins " + PlayerData.Instance.userData.softCurrency.Value);
         }
         UIOpenBagPage.hasBoughtBag = false;
-        bag.Signal_OnBuyRelease();
+        bag().Signal_OnBuyRelease();
         Wait(() => false, 100);
         Assert.False(UIOpenBagPage.hasBoughtBag);
         Assert.Equal(1000UL % (ulong)price, PlayerData.Instance.userData.softCurrency.Value);
