@@ -5,6 +5,8 @@ public class SoccerVideoAds : MonoBehaviour
 {
     public static SoccerVideoAds Instance { get; private set; }
 
+    public const string ExtraLifePlacement = "ExtraLife";
+
     public bool VideoAdsAreEnabled;
     public bool InterstitialsAreEnalbed;
     public bool JustInterstitialsAreEnabled;
@@ -91,11 +93,18 @@ public class SoccerVideoAds : MonoBehaviour
         });
     }
 
-    /// <summary>The server's answer to a watched video (its prize) or to a video asked for when there is none.</summary>
+    /// <summary>The server's answer to a watched video (its prize, or for the event's extra life the run's lives it
+    /// sent before) or to a video asked for when there is none.</summary>
     public void OnVideoAdsAnswer(int prize)
     {
         UIRoot.Instance.HideLoadingSpinnerPopup();
-        if (prize > 0)
+        SpecialEventsManager events = Manager<SpecialEventsManager>.Get();
+        bool lifeGiven = videoPlacement == ExtraLifePlacement && events.HasActiveEvent() && events.GetActiveEvent().currentProgress.lifesRemaining > 0;
+        if (lifeGiven)
+        {
+            UIRoot.Instance.RewardPage.ExtraLifeRewardSuccess();
+        }
+        else if (prize > 0)
         {
             UIRoot.Instance.ShowFreeCoinsFeedbackPopup();
         }
@@ -103,8 +112,8 @@ public class SoccerVideoAds : MonoBehaviour
         {
             UIRoot.Instance.ShowFreeCoinsNoVideoAvailableFeedbackPopup();
         }
-        SoccerAnalyticsEvents.Instance.OnVideoAdsWatched(videoPlacement, prize > 0 ? "success" : "no_video");
-        Debug.Log("SoccerVideoAds: " + videoPlacement + " video " + (prize > 0 ? "paid " + prize : "not available"));
+        SoccerAnalyticsEvents.Instance.OnVideoAdsWatched(videoPlacement, prize > 0 || lifeGiven ? "success" : "no_video");
+        Debug.Log("SoccerVideoAds: " + videoPlacement + " video " + (lifeGiven ? "gave a life" : prize > 0 ? "paid " + prize : "not available"));
     }
 
     public void SetTargetedAdsConsentState(bool consent)

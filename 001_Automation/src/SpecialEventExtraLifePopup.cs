@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offered on the reward page when a special event's lives ran out: watching a video refills a
-/// life. No video request names the event's life for the server to refill it, so the answer is the negative feedback.
+/// life (the server gives it back to a run that may have one, SoccerVideoAds.OnVideoAdsAnswer).
 /// </summary>
 public class SpecialEventExtraLifePopup : MonoBehaviour
 {
@@ -29,7 +29,7 @@ public class SpecialEventExtraLifePopup : MonoBehaviour
     {
         GameAudioManager.Instance.PlaySound("click");
         UIManager.Instance.RemovePopupFromStack(name);
-        UIRoot.Instance.ShowFreeCoinsNoVideoAvailableFeedbackPopup();
+        SoccerVideoAds.Instance.WatchVideo(SoccerVideoAds.ExtraLifePlacement);
     }
 
     public void Signal_OnCloseRelease()

@@ -91,9 +91,10 @@ public class UISpecialEventProgressPanel : MonoBehaviour
         return animated;
     }
 
+    /// <summary>Takes off the mark of the last life lost: a life given back shows again.</summary>
     public void RemoveLastLife()
     {
-        shownLives = Mathf.Max(0, shownLives - 1);
+        shownLives++;
         Refresh();
     }
 

@@ -1,5 +1,6 @@
 // Stands in for the game server's timed free coins bonus and its paid video ads: the bonus paid once ready and
-// then again after its interval, and each watched video's prize up to the day's maximum, kept per account.
+// then again after its interval, and each watched video's prize (coins, or a life back to a lost event run) up to the
+// day's maximum, kept per account.
 using System;
 
 namespace GameServerStandIn
@@ -65,7 +66,8 @@ namespace GameServerStandIn
             session.Send(new soccer.req { type = soccer.req.type_enum.video_ads_token_response, video_ads_token_response_data = new soccer.video_ads_token_response() });
         }
 
-        /// <summary>The watched video's prize into the wallet, sent as its new total.</summary>
+        /// <summary>The watched video's prize: a life back to the event's run that lost its last one (SpecialEvents.RefillLife),
+        /// else the coins into the wallet, sent as its new total.</summary>
         public static void VideoEnd(ServerSettings settings, ClientSession session)
         {
             UserAccount account = session.User;
@@ -74,9 +76,12 @@ namespace GameServerStandIn
             {
                 account.VideoGiven = false;
                 account.VideosToday++;
-                account.Coins += settings.VideoAdsPrize;
-                response.product_updates.Add(new soccer.user_info_update { type = soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT, delta_amount = settings.VideoAdsPrize, final_amount = (int)account.Coins });
-                Console.WriteLine("GameServer: " + account.DisplayName + " watched video " + account.VideosToday + " of " + settings.VideoAdsDailyMax + " today, wallet " + account.Coins);
+                if (!SpecialEvents.RefillLife(settings, session))
+                {
+                    account.Coins += settings.VideoAdsPrize;
+                    response.product_updates.Add(new soccer.user_info_update { type = soccer.user_info_update.type_enum.CURRENCY_TYPE_SOFT, delta_amount = settings.VideoAdsPrize, final_amount = (int)account.Coins });
+                    Console.WriteLine("GameServer: " + account.DisplayName + " watched video " + account.VideosToday + " of " + settings.VideoAdsDailyMax + " today, wallet " + account.Coins);
+                }
             }
             session.Send(new soccer.req { type = soccer.req.type_enum.video_ads_response, video_ads_response_data = response });
         }

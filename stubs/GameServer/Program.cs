@@ -263,6 +263,12 @@ namespace GameServerStandIn
                     case "--event":
                         settings.CurrentEvent = int.Parse(value);
                         break;
+                    case "--event-lives":
+                        foreach (CupEvent cup in settings.Events.Values)
+                        {
+                            cup.Lives = int.Parse(value);
+                        }
+                        break;
                     case "--event-seconds":
                         settings.EventSeconds = int.Parse(value);
                         break;

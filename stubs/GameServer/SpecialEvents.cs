@@ -7,7 +7,8 @@ using System.Linq;
 
 namespace GameServerStandIn
 {
-    /// <summary>An account's run in an event: the stage it stands on, the stage before it, its lives left.</summary>
+    /// <summary>An account's run in an event: the stage it stands on, the stage before it, its lives left, whether a
+    /// video gave it a life back.</summary>
     public sealed class EventProgress
     {
         public int EventId;
@@ -19,6 +20,7 @@ namespace GameServerStandIn
         public int StartLevel;
         public int Points;
         public bool Awarded;
+        public bool Refilled;
     }
 
     public partial class ServerSettings
@@ -61,9 +63,33 @@ namespace GameServerStandIn
                 secs_to_end = left,
                 secs_to_ui_end = left,
                 secs_to_end_session = session,
+                can_refill_life = left > 0 && CanRefillLife(settings, progress),
             };
             status.winnings_count.Add(progress.Points);
             return status;
+        }
+
+        /// <summary>A run that lost its last life may get one back for a watched video, once, while ads are on.</summary>
+        private static bool CanRefillLife(ServerSettings settings, EventProgress progress)
+        {
+            return settings.VideoAds && !progress.Playing && progress.Lives <= 0 && !progress.Refilled;
+        }
+
+        /// <summary>A watched video's prize while the run can have a life back: the life, sent with the event's status.
+        /// False (nothing given) otherwise.</summary>
+        public static bool RefillLife(ServerSettings settings, ClientSession session)
+        {
+            EventProgress progress = session.User.Event;
+            if (progress == null || progress.EventId != settings.CurrentEvent || !settings.Events.ContainsKey(progress.EventId)
+                || Left(settings, settings.EventSeconds) <= 0 || !CanRefillLife(settings, progress))
+            {
+                return false;
+            }
+            progress.Refilled = progress.Playing = true;
+            progress.Lives = 1;
+            Console.WriteLine("GameServer: " + session.User.DisplayName + " watched a video for a life in event " + progress.EventId);
+            SendStatus(settings, session);
+            return true;
         }
 
         private static EventProgress Progress(ServerSettings settings, UserAccount account)
@@ -102,6 +128,7 @@ namespace GameServerStandIn
                 progress.Playing = true;
                 progress.Stage = progress.PreviousStage = 0;
                 progress.Lives = cup.Lives;
+                progress.Refilled = false;
                 progress.Attempts++;
                 progress.StartLevel = account.Level;
                 Console.WriteLine("GameServer: " + account.DisplayName + " entered event " + cup.Id + " for " + cup.Fee + " coins");

@@ -36,9 +36,12 @@ public partial class FeatureScreenTests
 
     /// <summary>Logged in while the server runs a cup event (2: the weekly competition), entered from its badge's
     /// popup for its fee, on the event's progress page; its free-kick matches are of two kicks each.</summary>
-    SpecialEventsManager EnteredEvent(int eventId)
+    SpecialEventsManager EnteredEvent(int eventId, ServerSettings settings = null)
     {
-        LogIn(new ServerSettings { CurrentEvent = eventId, BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f });
+        settings = settings ?? new ServerSettings();
+        settings.CurrentEvent = eventId;
+        settings.BotWaitSeconds = settings.MatchStartDelaySeconds = 0.2f;
+        LogIn(settings);
         ConfigurationManager.Instance.tiersData[4].pointsToWin = 2;
         var events = EventsLoaded();
         UIRoot.lastInputTime = -1f;
@@ -57,8 +60,8 @@ public partial class FeatureScreenTests
 
     /// <summary>The run's next match from the progress page's Play, played with the game's input to its reward page:
     /// to win, each kick to a corner the bot's keeper doesn't read and in goal a tap where the bot's shot crosses the keeper's line;
-    /// to lose, each kick wide and no tap. Then the reward page's back, once its event panel shows.</summary>
-    void PlayEventMatch(bool win)
+    /// to lose, each kick wide and no tap. Then (with back) the reward page's back, once its event panel shows.</summary>
+    void PlayEventMatch(bool win, bool back = true)
     {
         UIRoot.lastInputTime = -1f;
         UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
@@ -83,7 +86,7 @@ public partial class FeatureScreenTests
         Assert.True(win == end.GetGameWon(), end.playerPoints + "-" + end.opponentPoints);
         var panel = root.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>();
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage" && !panel.GetCurrentAnimatorStateInfo(0).IsName("disabled")));
-        root.RewardPage.Signal_OnBackRelease();
+        if (back) root.RewardPage.Signal_OnBackRelease();
     }
 
     [Fact]

@@ -65,4 +65,27 @@ public partial class FeatureScreenTests
         Assert.Equal(coins + 2 * (ulong)prize, Coins());
         Assert.Equal(played + 2, VideoAdsManager.VideosPlayed);
     }
+
+    [Fact]
+    public void AVideoWatchedFromTheExtraLifePopupGivesTheLostRunALifeOnceAndItGoesOn()
+    {
+        var settings = new ServerSettings { VideoAds = true };
+        settings.Events[1].Lives = 1;
+        var events = EnteredEvent(1, settings);
+        var coins = Coins();
+        PlayEventMatch(false, false);
+        Assert.True(events.GetActiveEvent().CanRefillLife);
+        Assert.True(Wait(() => UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "ExtraLifePopup"));
+        UIManager.Instance.FrontPopup.GetComponent<SpecialEventExtraLifePopup>().Signal_OnWatchVideoRelease();
+        Assert.True(Wait(() => root.RewardPage.specialEventIsPlayable));
+        Assert.Equal(1, root.RewardPage.specialEventProgress.ShownLives);
+        Assert.Equal(coins, Coins());
+        root.RewardPage.Signal_OnBackRelease();
+        Assert.Equal("SpecialEventProgressPage", UIManager.Instance.ActivePageName);
+        Assert.True(events.GetActiveEvent().IsPlaying());
+
+        PlayEventMatch(false);
+        Assert.False(events.GetActiveEvent().IsPlaying());
+        Assert.False(events.GetActiveEvent().CanRefillLife);
+    }
 }
