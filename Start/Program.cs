@@ -112,7 +112,7 @@ static class DevicePlayer
     public static bool Race, Event, SignIn, Decline, Challenge, CareerLocks, Career, Shop, Gifts;
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
-    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged;
+    static bool guestPressed, playPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged, lifeVideoPressed;
     static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep;
     static ulong shopCoins;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
@@ -168,7 +168,7 @@ static class DevicePlayer
             Debug.Log("[Start] " + page + ": coins " + PlayerData.Instance.userData.softCurrency + ", " + EventProgress() + (eventOver ? "; the run is over" : "; pressing Play"));
             if (eventOver) return;
             tierPressed = true;
-            resultLogged = backPressed = chatSent = collectPressed = false;
+            resultLogged = backPressed = chatSent = collectPressed = lifeVideoPressed = false;
             chatWait = 300;
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
             eventMatches++;
@@ -227,7 +227,13 @@ static class DevicePlayer
         {
             LogResult();
         }
-        else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu)
+        else if (Event && page == "RewardPage" && !lifeVideoPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "ExtraLifePopup")
+        {
+            lifeVideoPressed = true;
+            Debug.Log("[Start] extra life popup: " + EventProgress() + ", can refill " + Manager<SpecialEventsManager>.Get().GetActiveEvent().CanRefillLife + "; pressing Watch video");
+            UIManager.Instance.FrontPopup.GetComponent<SpecialEventExtraLifePopup>().Signal_OnWatchVideoRelease();
+        }
+        else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
             && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
         {
             backPressed = true;
