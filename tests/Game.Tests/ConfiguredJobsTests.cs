@@ -161,8 +161,8 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         // A bought bag opens on the open-bag page; the shop is opened again from the footer for the next.
         Func<UIShopPurchaseItem> bag = () =>
         {
-            FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
-            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "ShopScrollerPage" || UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "ShopScrollerPage", 300));
+            if (UIManager.Instance.ActivePageName == "OpenBagPage") UIRoot.Instance.OpenBagMenu.Signal_OnBackRelease();
+            if (!shop.gameObject.activeInHierarchy) FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
             Assert.True(Wait(() => shop.shopScroller.GetArea("Bags") != null && shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>().Length > 0, 300));
             return shop.shopScroller.GetArea("Bags").GetComponentsInChildren<UIShopPurchaseItem>()[0];
         };
@@ -174,6 +174,7 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         {
             bag().Signal_OnBuyRelease();
             Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == 1000UL - (ulong)(bought * price), 300), "coins " + PlayerData.Instance.userData.softCurrency.Value);
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "OpenBagPage", 300));
         }
         UIOpenBagPage.hasBoughtBag = false;
         bag().Signal_OnBuyRelease();
