@@ -56,6 +56,8 @@ public class UILoginPage : MonoBehaviour
         PlayerData.Instance.loginData.password = string.Empty;
         PlayerData.Instance.loginData.offlineMode = true;
         PlayerData.Instance.initializeForOffline();
+        ConfigurationManager.Instance.InitializeCharacterCustomizationManager();
+        Manager<soccer.PlayerCustomizationDataHolder>.Get().ReadPlayerDataFromPrefs(true);
         UIRoot.Instance.RemovePanelsOfflineMode();
         GameManager.Instance.OnChangingToPage("MainPage", false);
         UIManager.Instance.GoToPage("MainPage");

@@ -100,6 +100,31 @@ public class BootScreensTests : EngineTest, IDisposable
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
 
+    /// <summary>Practice offline with the items' bundles loaded: quit from its pause popup shows the main page with
+    /// no script fault (the offline login reads the customization items as the network error's path does).</summary>
+    [Fact]
+    public void PracticeOfflineQuitsToTheMainPageWithoutAFault()
+    {
+        Boot(new ServerSettings(), false, Host());
+        AssetBundleDownloadsManager.ResumeAssetBundles();
+        Assert.True(Wait(() => CustomizationDownloadsManager.Get().BundleCacheReady()), "the manifest never loaded");
+        LoginManager.Instance.PreloaderLogin("test");
+        var error = root.networkErrorGo.GetComponent<UINetworkError>();
+        Assert.True(Wait(() => error.btPracticeOffline.gameObject.activeInHierarchy), "no network error");
+        error.Signal_OnPracticeOfflineRelease();
+        UITests.PlayPractice(() => root.MainPage.startPageMenu.Signal_OnPracticeRelease());
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        root.GetComponentInChildren<UIIngamePage>(true).Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        root.GetComponentInChildren<UIPausePopup>(true).Signal_BtQuitRelease();
+        var shown = Wait(() => UIManager.Instance.ActivePageName == "MainPage", 300);
+        Application.logMessageReceived -= log;
+        Assert.True(shown, "page " + UIManager.Instance.ActivePageName);
+        Assert.Empty(faults);
+    }
+
     /// <summary>The options popup opens from the main page's button: sound switches off, the credits show their
     /// text, and close leaves the main page.</summary>
     [Fact]
