@@ -84,11 +84,9 @@ public class UIOptionsPopup : MonoBehaviour
             return;
         }
         GameAudioManager.Instance.PlaySound("click");
-        // The wait panel shows first, so its close can run when the sign-in answers at once.
-        UIWaitConnectionPanel.connectionSituation = LoginManager.ConnectionSituation.FacebookFromOptions;
+        LoginManager.Instance.LoginWithFacebook(LoginManager.ConnectionSituation.FacebookFromOptions);
         UIRoot.InputsEnabled = false;
         UIRoot.Instance.ShowWaitConnectionPanel(false);
-        LoginManager.Instance.LoginWithFacebook(LoginManager.ConnectionSituation.FacebookFromOptions);
     }
 
     public void Signal_OnCloseRelease()

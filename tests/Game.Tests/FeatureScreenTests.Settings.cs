@@ -75,4 +75,16 @@ public partial class FeatureScreenTests
         root.MainPage.Signal_OnOptionsRelease();
         Assert.False(options.btConnect.gameObject.activeSelf);
     }
+
+    /// <summary>The main page's sign-in with prize, refused with no account set: the wait panel closes and input is back.</summary>
+    [Fact]
+    public void TheMainPageSignInWithPrizeRefusedLeavesTheMainPageUsable()
+    {
+        LogIn(new ServerSettings());
+        ShowMainPage();
+        root.MainPage.LoginWithFacebookWithPrize();
+        Assert.True(Wait(() => UIRoot.InputsEnabled && !root.waitConnectionPanelGo.activeSelf, 300));
+        Assert.False(SoccerFacebook.Instance.IsLoggedIn);
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+    }
 }

@@ -97,11 +97,18 @@ namespace Mit_Facebook
         public void LogIn(string permission)
         {
             Record("LogIn " + permission);
+            StartCoroutine(Answer());
+        }
+
+        /// <summary>The SDK answers a login on a later frame, after its dialog.</summary>
+        System.Collections.IEnumerator Answer()
+        {
+            yield return null;
             string[] named = (Environment.GetEnvironmentVariable(AccountSetting) ?? string.Empty).Split(';');
             if (named.Length < 2 || named[0].Trim().Length == 0)
             {
                 Game_OnLogInFail("no account set");
-                return;
+                yield break;
             }
             account = new[] { named[0].Trim(), named[1].Trim(), named.Length > 2 ? named[2].Trim() : string.Empty };
             Game_OnLogInSuccess();
