@@ -510,7 +510,7 @@ static class DevicePlayer
         else if (page == "RewardPage" && !backPressed && (root.RewardPage.continueCareerButton.gameObject.activeSelf || root.RewardPage.btBackCareer.gameObject.activeSelf))
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: " + GameManager.Instance.CurrentCareerStageData.starsWon + " stars, coins " + coins + "; pressing back");
+            Debug.Log("[Start] reward page: " + GameManager.Instance.CurrentCareerStageData.starsWon + " stars, coins " + coins + " (the bar shows " + Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text + "); pressing back");
             root.RewardPage.Signal_OnBackRelease();
         }
     }

@@ -982,6 +982,12 @@ public partial class ServerConnection
         req.type = soccer.req.type_enum.CAREER_SP_END_REQUEST;
         req.career_sp_end_data = data;
         SendRequest(req, false, true);
+        // The server takes the stage's fee with its end, as the reward page's coins expect it taken.
+        CareerStageData stageData = CareerManager.Instance.GetStageData(stageId);
+        if (stageData != null)
+        {
+            PlayerData.Instance.SpendSoftCurrency(stageData.entryFee);
+        }
     }
 
     public void SendCareerInfiniteMatchesRequest()

@@ -17,12 +17,12 @@ public abstract class EngineTest
         Application.persistentDataPath = folder;
         PlayerPrefs.DeleteAll();
         // What a new process starts without: the first session state and player data of this run, the UI's input
-        // lock, a bot match's and an event's modes, and the asset bundles it loaded and their manifests.
+        // lock, a bot match's, the career's and an event's modes, and the asset bundles it loaded and their manifests.
         ServerConnection.initSessionStateArrived = false;
         ServerConnection.initPlayerDataArrived = false;
         UIRoot.inputsEnabled = true;
         UIRoot.lastInputTime = -1f;
-        GameManager.BotEnabled = GameManager.isInSpecialEventMode = GameManager.receivedSpecialEventReward = false;
+        GameManager.BotEnabled = GameManager.isInSpecialEventMode = GameManager.receivedSpecialEventReward = GameManager.isInCareerMode = false;
         UISpecialEventCupCollectPopup.stageDescription = null;
         AssetBundle.UnloadAllAssetBundles(false);
         foreach (var manifest in Manifests) AssetBundles2.AssetBundleManager2.SetAssetBundleManifest(manifest, null);

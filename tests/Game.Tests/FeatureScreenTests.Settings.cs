@@ -87,4 +87,25 @@ public partial class FeatureScreenTests
         Assert.False(SoccerFacebook.Instance.IsLoggedIn);
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
+
+    /// <summary>A career stage won from its card on the map: the reward page's coins count up to the wallet the server
+    /// holds, the stage's fee taken and its prize paid.</summary>
+    [Fact]
+    public void AWonCareerStageShowsTheWalletWithItsFeeTakenAndItsPrizePaid()
+    {
+        LogIn(new ServerSettings { NewAccountLevel = CareerManager.CAREER_UNLOCK_LEVEL });
+        ShowMainPage();
+        root.MainPage.startPageMenu.Signal_OnCareerRelease();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "Career3DPage", 300));
+        var stage = CareerManager.Instance.GetChapterData(0).stages[0];
+        root.Career3DPage.Signal_OnStageRelease(stage.ID);
+        root.careerTierPanel.GetComponent<UICareerTierPanel>().tierItem.Signal_OnPressed();
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300));
+        Manager<Soccer.GameplayManager>.Get().ShowEndMinigame(3);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300));
+        var wallet = (ulong)(1000 - stage.entryFee + stage.winPrize);
+        Assert.True(Wait(() => PlayerData.Instance.userData.softCurrency.Value == wallet));
+        Wait(() => false, 150);
+        Assert.Equal(wallet.ToString("N0"), Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text);
+    }
 }
