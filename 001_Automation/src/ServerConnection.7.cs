@@ -330,6 +330,7 @@ public partial class ServerConnection
         multiplayerMatchWillStart = false;
         CurrentState = IsConnected() ? ClientState.Offgame : ClientState.Offline;
         EndTurnTimer();
+        StopStartTurnReceivedDelayedCoroutine();
         if (gameResultsDelayedCoroutine != null)
         {
             StopCoroutine(gameResultsDelayedCoroutine);

@@ -251,6 +251,39 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(ChatManager.ChatIDs.chat_fk_2, chat.LastShownChat);
     }
 
+    /// <summary>A free-kick 1v1 whose clock ends (a draw, no kick taken) while the next turn's start waits: the reward
+    /// page shows with no script fault.</summary>
+    [Fact]
+    public void AnOnlineMatchEndedByItsClockWhileATurnStartsShowsTheRewardPageWithoutAFault()
+    {
+        LogIn();
+        var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
+        var settings = server.Lobby.Settings;
+        settings.BotWaitSeconds = 60f;
+        settings.TurnTimeoutMs = 5000;
+        settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 5, Duration = 4 };
+        var opponent = new Opponent(server.Port);
+        Assert.True(Wait(() => opponent.Id != null));
+        opponent.Queue(tier.id, "5006");
+        Thread.Sleep(200);
+        var faults = new List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        // Frames paced to the clock, as the start runs them.
+        for (var frame = 0; frame < 600 && UIManager.Instance.ActivePageName != "RewardPage"; frame++)
+        {
+            EngineLoop.Frame();
+            Thread.Sleep((int)(EngineLoop.FrameTime * 1000f));
+        }
+        var shown = UIManager.Instance.ActivePageName == "RewardPage";
+        Wait(() => false, 300);
+        Application.logMessageReceived -= log;
+        Assert.True(shown, "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal("draw", opponent.Result.winner_id);
+        Assert.Empty(faults);
+    }
+
     /// <summary>A new player starts in the tutorial's shooting practice: a shot that breaks the target and the
     /// continue button lead to its race against the bot; once played, a new login goes on past the practice.</summary>
     [Fact]
