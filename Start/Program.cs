@@ -597,13 +597,18 @@ static class DevicePlayer
         var shop = UIRoot.Instance.ShopScrollerPage;
         var bags = shop.shopScroller.GetArea("Bags");
         var coins = PlayerData.Instance.userData.softCurrency.Value;
-        if (page == "MainPage" && !playPressed)
+        if (page == "OpenBagPage")
+        {
+            Debug.Log("[Start] open-bag page: coins " + coins + "; pressing back");
+            UIRoot.Instance.OpenBagMenu.Signal_OnBackRelease();
+        }
+        else if (page == "MainPage" && !eventOver && !shop.gameObject.activeInHierarchy && UIRoot.Instance.MainPage.IsPageEnterAnimDone())
         {
             playPressed = true;
             Debug.Log("[Start] coins " + coins + "; pressing Shop");
             FooterManager.Instance.Footer.Signal_OnShopButtonRelease();
         }
-        else if (playPressed && !eventOver && bags != null && bags.GetComponentsInChildren<UIShopPurchaseItem>().Length > 0 && (coins != shopCoins || ++shopWait > 300))
+        else if (playPressed && !eventOver && shop.gameObject.activeInHierarchy && bags != null && bags.GetComponentsInChildren<UIShopPurchaseItem>().Length > 0 && (coins != shopCoins || ++shopWait > 300))
         {
             var bag = bags.GetComponentsInChildren<UIShopPurchaseItem>()[0];
             eventOver = coins == shopCoins;
