@@ -1,5 +1,5 @@
-// Stands in for the game server's career: the configuration it shares with the game (the bags' prices and the
-// career's stages, as the configuration host serves them) and the end of a player's single-player career stage.
+// Stands in for the game server's career: the configuration it shares with the game (the bags' prices, the
+// career's stages and the video prize, as the configuration host serves them) and the end of a player's single-player career stage.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,7 +44,7 @@ namespace GameServerStandIn
             return null;
         }
 
-        /// <summary>Takes the bags' prices and the career's stages from the configuration a host's content folder
+        /// <summary>Takes the bags' prices, the career's stages and the free coins video's prize and daily maximum from the configuration a host's content folder
         /// serves (the version its latest.txt names).</summary>
         public void ReadConfiguration(string content)
         {
@@ -72,6 +72,18 @@ namespace GameServerStandIn
                     Fee = Convert.ToInt32(Value(stage, "customFee")),
                     Prize = (string)Value(stage, "prizeType") == "coins" ? Convert.ToInt32(Value(stage, "prizeAmount")) : 0,
                 };
+            }
+            object videoAds;
+            if (config.TryGetValue("videoAds", out videoAds))
+            {
+                foreach (Dictionary<string, object> video in (List<object>)videoAds)
+                {
+                    if ((string)Value(video, "type") == "FreeCoins")
+                    {
+                        VideoAdsPrize = Convert.ToInt32(Value(video, "prize"));
+                        VideoAdsDailyMax = Convert.ToInt32(Value(video, "daylyMax"));
+                    }
+                }
             }
             Console.WriteLine("GameServer: configuration " + version + " from " + content);
         }
