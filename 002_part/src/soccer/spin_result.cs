@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using ProtoBuf;
 
 namespace soccer
@@ -11,5 +12,9 @@ namespace soccer
 
         [ProtoMember(201)]
         public long secs_until_next_free_spin;
+
+        /// <summary>The category of the wheel's prize drawn; -1 when the spin is refused.</summary>
+        [ProtoMember(1), DefaultValue(-1)]
+        public int prize_category = -1;
     }
 }
