@@ -44,7 +44,7 @@ namespace GameServerStandIn
             return null;
         }
 
-        /// <summary>Takes the bags' prices, the career's stages and the free coins video's prize and daily maximum from the configuration a host's content folder
+        /// <summary>Takes the bags' prices, the career's stages and the free coins video's prize and daily maximum, the prize wheels from the configuration a host's content folder
         /// serves (the version its latest.txt names).</summary>
         public void ReadConfiguration(string content)
         {
@@ -73,6 +73,7 @@ namespace GameServerStandIn
                     Prize = (string)Value(stage, "prizeType") == "coins" ? Convert.ToInt32(Value(stage, "prizeAmount")) : 0,
                 };
             }
+            ReadSpinWheels(config);
             object videoAds;
             if (config.TryGetValue("videoAds", out videoAds))
             {

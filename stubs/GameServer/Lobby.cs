@@ -158,6 +158,9 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.OPEN_TIMED_BAG_FOR_PRODUCT_REQUEST:
                         TimedBags.OpenNow(settings, session, request.open_timed_bag_for_product_request_data);
                         break;
+                    case soccer.req.type_enum.SPIN_REQUEST:
+                        Spin.Request(settings, session);
+                        break;
                     case soccer.req.type_enum.COLLECT_FREE_COINS_REQUEST:
                         FreeCoins.Collect(settings, session);
                         break;
@@ -251,7 +254,7 @@ namespace GameServerStandIn
             state.user_coins = (ulong)account.Coins;
             state.user_bucks = (ulong)account.Bucks;
             state.server_timestamp = Now();
-            state.secs_until_next_free_bonus_spin = 3600;
+            state.secs_until_next_free_bonus_spin = Spin.SessionSeconds(account);
             state.free_coins_bonus = FreeCoins.Bonus(account);
             SessionSettings(state, account);
             state.user_timed_bags.AddRange(TimedBags.Slots(account));

@@ -239,6 +239,9 @@ namespace GameServerStandIn
                             bag.Seconds = int.Parse(value);
                         }
                         break;
+                    case "--free-spin-seconds":
+                        settings.FreeSpinSeconds = int.Parse(value);
+                        break;
                     case "--rate-it":
                         settings.RateItEnabled = bool.Parse(value);
                         break;
