@@ -776,6 +776,10 @@ public partial class ServerConnection
         freeSpinDataReceiveTime = PluginsUtils.GetNativeRealtimeSinceStartup();
         freeSpinSecsUntilNext = (float)data.secs_until_next_free_spin;
         GameManager.FreeSpinAvailable = data.secs_until_next_free_spin <= 0;
+        if (UIRoot.Instance != null && UIRoot.Instance.wheelPanel.activeSelf)
+        {
+            UIRoot.Instance.wheelPanel.GetComponent<UIWheelPanel>().OnSpinResult(data);
+        }
     }
 
     private void DailyBonusTriggerEvent()

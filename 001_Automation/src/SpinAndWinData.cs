@@ -8,7 +8,7 @@ public class SpinAndWinData
     }
 
     /// <summary>
-    /// A wheel category gives option1 with option1Chance percent, else option2.
+    /// A wheel category's row of the distribution: the game server draws the category with option1Chance percent.
     /// </summary>
     public class SpinPrizeProbability
     {
