@@ -1366,6 +1366,7 @@ public class UIMainPage : MonoBehaviour, FooterHandlerInterface
 			return;
 
 		GameAudioManager.Instance.PlaySound("menu_click");
+		UIRoot.Instance.ShowMinigamesPanel();
 	}
 
 	// Do nothing

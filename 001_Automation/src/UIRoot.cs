@@ -136,6 +136,8 @@ public class UIRoot : MonoBehaviour
 
     public GameObject leaderboardInfoPanel;
 
+    public GameObject minigamesPanel;
+
     public GameObject wheelPanel;
 
     public GameObject infoWheelPanel;
@@ -1043,9 +1045,19 @@ public class UIRoot : MonoBehaviour
         }
     }
 
+    public void ShowMinigamesPanel()
+    {
+        minigamesPanel.SetActive(true);
+        minigamesPanel.GetComponent<UIMinigamesPanel>().OnShow();
+    }
+
     public void RemoveMinigamesPanel()
     {
-
+        if (minigamesPanel.activeSelf)
+        {
+            minigamesPanel.GetComponent<UIMinigamesPanel>().OnHide();
+            minigamesPanel.SetActive(false);
+        }
     }
 
     public void ShowLeaderboardLastResultsPanel(UILeaderboardPopup.LeaderboardCategories cat)
