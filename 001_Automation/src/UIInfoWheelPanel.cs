@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The rules of the prize wheel, for a free spin or a paid one.
+/// The rules of the prize wheel, for a free spin (the welcome-back popup, which leads on to the wheel) or a paid one.
 /// </summary>
 public class UIInfoWheelPanel : MonoBehaviour
 {
@@ -27,6 +27,14 @@ public class UIInfoWheelPanel : MonoBehaviour
     {
         GameAudioManager.Instance.PlaySound("click");
         UIRoot.Instance.RemoveInfoWheelPanel();
+    }
+
+    /// <summary>The welcome-back free spin's button: on to the wheel.</summary>
+    public void Signal_OnSpinRelease()
+    {
+        GameAudioManager.Instance.PlaySound("click");
+        UIRoot.Instance.RemoveInfoWheelPanel();
+        UIRoot.Instance.ShowWheelPanel();
     }
 
     protected void OnBackButtonAction()
