@@ -6,12 +6,14 @@ using UnityEngine;
 /// on the login page, or with no server Practice offline on the network error), through the screens' own buttons,
 /// logging each press and what shows: profile (a leaderboard row of another player), practice-quit (Practice, then
 /// pause and Quit), shop-bag (the shop's first bag, opened and its cards turned), language (options, language, es),
-/// event-close (the event badge, Close on its popup, then the main page's options).</summary>
+/// event-close (the event badge, Close on its popup, then the main page's options), spin (the welcome-back popup's Spin
+/// when it shows, else the minigames button and the panel's spin and win; on the wheel Spin, again once it has stopped,
+/// then Close).</summary>
 static class Tryout
 {
     public static string Name;
     static bool guestPressed;
-    static int step, frames;
+    static int step, frames, storeRequests;
 
     static UIMainPage Main { get { return UIRoot.Instance.MainPage; } }
 
@@ -93,8 +95,45 @@ static class Tryout
                     () => Popup == "none" && Press("popup closed, inputs enabled " + UIRoot.InputsEnabled + "; pressing options", Main.Signal_OnOptionsRelease),
                     () => Log("after options: popup " + Popup),
                 };
+            case "spin":
+                var wheel = root.wheelPanel.GetComponent<UIWheelPanel>();
+                var info = root.infoWheelPanel.GetComponent<UIInfoWheelPanel>();
+                var minigames = root.minigamesPanel.GetComponent<UIMinigamesPanel>();
+                Func<bool> stopped = () => !wheel.IsSpinning && (wheel.Prize != null || frames > 300);
+                Func<string, bool> spin = what => { storeRequests = SoccerInApps.Instance.Store.Requests.Count; return Press(what, wheel.Signal_OnSpinRelease); };
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Log("main page: " + Wallet() + ", spins owned " + PlayerData.Instance.GetDailySpinLeft() + ", free spin " + GameManager.FreeSpinAvailable),
+                    () => root.infoWheelPanel.activeSelf ? Press("welcome-back popup '" + info.tfDescr.text + "' (free spin " + info.FreeSpin + "): pressing its Spin", info.Signal_OnSpinRelease)
+                        : Press("pressing the minigames button", Main.startPageMenu.Signal_OnMinigamesRelease),
+                    () => root.wheelPanel.activeSelf ? Log("the wheel shows") : root.minigamesPanel.activeSelf
+                        && Press("minigames panel: '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "'; pressing its spin and win", minigames.Signal_OnSpinAndWinRelease),
+                    () => root.wheelPanel.activeSelf && spin(Wheel(wheel) + "; " + Wallet() + "; pressing Spin"),
+                    () => stopped() && Log(Spun(wheel)),
+                    () => spin(Wheel(wheel) + "; pressing Spin again"),
+                    () => stopped() && Log(Spun(wheel)),
+                    () => Press("pressing Close", wheel.Signal_OnCloseRelease),
+                    () => Log("wheel shown " + root.wheelPanel.activeSelf + "; minigames panel: '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "'"),
+                };
         }
         return new Func<bool>[0];
+    }
+
+    static string Wallet()
+    {
+        return "coins " + PlayerData.Instance.userData.softCurrency + ", cash " + PlayerData.Instance.userData.hardCurrency;
+    }
+
+    static string Wheel(UIWheelPanel wheel)
+    {
+        return "wheel: " + (wheel.IsFreeWheel ? "free" : "gold") + " [" + string.Join(", ", wheel.sections.Select(s => s.text)) + "], button '" + wheel.tfSpin.text + "'";
+    }
+
+    static string Spun(UIWheelPanel wheel)
+    {
+        var purchase = SoccerInApps.Instance.Store.Requests.Skip(storeRequests).LastOrDefault();
+        return purchase == null && wheel.Prize != null ? "the wheel stopped on " + wheel.Prize.amount + " " + wheel.Prize.type + ": '" + wheel.tfPrize.text.Replace("\n", " ") + "'; " + Wallet()
+            : "no prize; store asked for " + (purchase != null ? purchase.fullProductId + " (" + purchase.result + ", paid " + purchase.validationIsSuccessful + ")" : "nothing") + "; " + Wallet();
     }
 
     static UIShopPurchaseItem ShopBag()
