@@ -22,6 +22,8 @@ namespace GameServerStandIn
         public UserAccount User;
         public ulong SessionId;
         public Match Match;
+        /// <summary>The 1v1 this session ended last, whose reward page's chat reaches its opponent.</summary>
+        public Match Ended;
         public float LastRtt;
 
         public ClientSession(TcpClient client, SslStream stream, Lobby lobby)

@@ -576,7 +576,8 @@ namespace GameServerStandIn
 
         private void Chat(ClientSession session, soccer.chat_message data)
         {
-            ClientSession opponent = session.Match != null ? session.Match.Opponent(session) : null;
+            Match match = session.Match ?? session.Ended;
+            ClientSession opponent = match != null ? match.Opponent(session) : null;
             if (opponent == null || data == null)
             {
                 return;

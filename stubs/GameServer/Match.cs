@@ -275,6 +275,11 @@ namespace GameServerStandIn
                 }
             }
             Console.WriteLine("GameServer: match ended " + scores[0] + "-" + scores[1]);
+            for (int i = 0; i < 2; i++)
+            {
+                players[i].Match = null;
+                players[i].Ended = this;
+            }
             lobby.OnMatchOver(this);
         }
 

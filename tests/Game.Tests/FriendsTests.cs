@@ -139,6 +139,20 @@ public class FriendsTests : EngineTest, IDisposable
         Assert.True(ServerConnection.Instance.IsMatchEnded && Wait(() => bob.Result != null));
         Assert.Equal(((int)end.playerPoints, (int)end.opponentPoints), (bob.Result.final_opponent_points, bob.Result.final_player_points));
         Assert.Equal(end.GetGameWon() ? ann : bob.Id, bob.Result.winner_id);
+
+        // Back on the main page, Ann challenges Bob again: he gets it and the two play a second 1v1.
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage" && root.RewardPage.btBackStandard.gameObject.activeSelf, 900));
+        Press(root.RewardPage.Signal_OnBackRelease);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage", 300));
+        var board = ServerConnection.Instance.LastLeaderboard;
+        FriendsList();
+        Assert.True(Wait(() => ServerConnection.Instance.LastLeaderboard != board));
+        Press(() => root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().Single(r => r.leaderboardEntry.user_id == bob.Id).Signal_OnChallengeRelease());
+        Press(root.GetComponentInChildren<UIChallengeTiersPage>().GetActualTiers().Signal_OnPressed);
+        Assert.Equal(ann, bob.WaitFor(req.type_enum.match_request).match_request_data.opponent_id);
+        bob.Send(new req { type = req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new enter_game_queue_request { tier_id = challenge.tier_id, opponent_id = ann, is_challenge = true } });
+        Assert.Equal(ann, bob.WaitFor(req.type_enum.game_starting).game_starting_data.opponent_id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage" && ServerConnection.Instance.CurrentState == ClientState.Playing, 900), "page " + UIManager.Instance.ActivePageName);
     }
 
     /// <summary>Bob's challenge shows on Ann's side as a notification: declined, it goes back to him; the next one accepted,
