@@ -236,6 +236,7 @@ public partial class ServerConnection
         soccer.match_request data = new soccer.match_request();
         data.opponent_id = TurnManager.Instance.OpponentId;
         data.tier_id = GameManager.Instance.CurrentTierId;
+        data.is_rematch = true;
         soccer.req req = new soccer.req();
         req.type = soccer.req.type_enum.match_request;
         req.match_request_data = data;
@@ -248,6 +249,7 @@ public partial class ServerConnection
         rematchNegotiationRequested = false;
         soccer.match_request_declined data = new soccer.match_request_declined();
         data.opponent_id = TurnManager.Instance.OpponentId;
+        data.is_rematch = true;
         soccer.req req = new soccer.req();
         req.type = soccer.req.type_enum.match_request_declined;
         req.match_request_declined_data = data;

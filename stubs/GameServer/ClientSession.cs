@@ -22,7 +22,7 @@ namespace GameServerStandIn
         public UserAccount User;
         public ulong SessionId;
         public Match Match;
-        /// <summary>The 1v1 this session ended last, whose reward page's chat reaches its opponent.</summary>
+        /// <summary>The 1v1 this session ended last, whose reward page's chat and rematch reach its opponent.</summary>
         public Match Ended;
         public float LastRtt;
 

@@ -118,6 +118,12 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.match_request_declined when request.match_request_declined_data != null && !request.match_request_declined_data.is_rematch:
                         DeclineChallenge(session, request.match_request_declined_data);
                         break;
+                    case soccer.req.type_enum.match_request when request.match_request_data != null:
+                        Rematch(session);
+                        break;
+                    case soccer.req.type_enum.match_request_declined when request.match_request_declined_data != null:
+                        DeclineRematch(session);
+                        break;
                     case soccer.req.type_enum.gift_action_request:
                         GiftAction(session, request.gift_action_request_data);
                         break;

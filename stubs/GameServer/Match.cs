@@ -39,6 +39,12 @@ namespace GameServerStandIn
             this.seed = seed;
         }
 
+        /// <summary>A new match between the same two players on the same tier.</summary>
+        public Match Rematch(int newSeed)
+        {
+            return new Match(lobby, players[0], requests[0], players[1], requests[1], newSeed);
+        }
+
         public int Score(int player)
         {
             return scores[player];

@@ -251,6 +251,60 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Assert.Equal(ChatManager.ChatIDs.chat_fk_2, chat.LastShownChat);
     }
 
+    /// <summary>After a 1v1 the reward page's Rematch reaches the opponent as its rematch request. The opponent's own
+    /// request starts a second match on the tier, its fee taken from both; its decline (its leaving the page) shows
+    /// the refusal, and the page's back still leads to the main page.</summary>
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void RematchAfterAnOnlineMatchStartsTheNextOrShowsTheRefusal(bool accepted)
+    {
+        LogIn();
+        var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
+        var settings = server.Lobby.Settings;
+        settings.BotWaitSeconds = 60f;
+        settings.TurnTimeoutMs = 6000;
+        settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 1 };
+        var opponent = new Opponent(server.Port);
+        Assert.True(Wait(() => opponent.Id != null));
+        opponent.Queue(tier.id, "5006");
+        Thread.Sleep(200);
+        GameManager.Instance.StartGameplay(tier, tier.id);
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        for (var frame = 0; frame < 6000 && !connection.IsMatchEnded; frame++)
+        {
+            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) Swipe(data, 0f);
+            else Step();
+        }
+        var page = UIRoot.Instance.RewardPage;
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage" && page.rematchGo.activeSelf && page.rematchGo.transform.Find("btRematch").gameObject.activeSelf, 900), "page " + UIManager.Instance.ActivePageName);
+        var refused = page.transform.Find("content/Balloons/balloonOpponentRefuse").gameObject;
+        var coins = PlayerData.Instance.userData.softCurrency.Value;
+        string me = PlayerData.Instance.userData.id;
+
+        page.Signal_OnRematchRelease();
+        var asked = opponent.WaitFor(soccer.req.type_enum.match_request).match_request_data;
+        Assert.Equal((me, true), (asked.opponent_id, asked.is_rematch));
+        Assert.False(refused.activeSelf);
+        if (accepted)
+        {
+            opponent.Send(new soccer.req { type = soccer.req.type_enum.match_request, match_request_data = new soccer.match_request { opponent_id = me, is_rematch = true } });
+            Assert.Equal(tier.id, opponent.WaitFor(soccer.req.type_enum.game_starting).game_starting_data.game_metadata.tier_id);
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 900), "page " + UIManager.Instance.ActivePageName);
+            Assert.Equal(coins - (ulong)tier.entryFee, PlayerData.Instance.userData.softCurrency.Value);
+            var again = new Opponent(server.Port, opponent.State.authentication_token);
+            Assert.True(Wait(() => again.State != null));
+            Assert.Equal(opponent.State.user_coins - 2UL * (ulong)settings.TierFees[tier.id], again.State.user_coins);
+        }
+        else
+        {
+            opponent.Send(new soccer.req { type = soccer.req.type_enum.match_request_declined, match_request_declined_data = new soccer.match_request_declined { opponent_id = me, is_rematch = true } });
+            Assert.True(Wait(() => refused.activeSelf));
+            page.Signal_OnBackRelease();
+            Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage"), "page " + UIManager.Instance.ActivePageName);
+        }
+    }
+
     /// <summary>A free-kick 1v1 whose clock ends (a draw, no kick taken) while the next turn's start waits: the reward
     /// page shows with no script fault.</summary>
     [Fact]
