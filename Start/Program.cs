@@ -9,7 +9,7 @@ using UnityEngine;
 /// The start: does the engine's part. It builds the objects the boot scene holds, runs the frame loop
 /// for the number of frames given on the command line and prints the game's log.
 ///
-///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --career-locks | --free-cash | --play-career | --play-shop | --play-gifts | --play-quit | --play-credits]
+///   Start.exe [frames] [--config-host http://127.0.0.1:8090] [--server 127.0.0.1:8443] [--play | --play-race | --play-event | --try NAME | --sign-in | --decline-challenge | --play-challenge | --career-locks | --free-cash | --play-career | --play-shop | --play-gifts | --play-quit | --play-credits | --play-rematch ask|accept|leave] [--challenge-again]
 ///
 /// The configuration (and asset bundle) host defaults to the stand-in's http://127.0.0.1:8090; without it
 /// running the bundled files are used. Once the configuration is ready the boot scene's preloader shows the
@@ -26,6 +26,8 @@ using UnityEngine;
 /// --play-gifts signs in with the social network on the main page, sends its friends gifts and takes its own in the gift inbox.
 /// --play-quit plays a second match ten seconds after the first one's reward page (pressing Retry on a network error
 /// meanwhile) and quits it through pause; --play-credits opens the options' credits on the main page and presses back over them.
+/// --play-rematch ask|accept|leave plays a 1v1 and presses its reward page's Rematch or back (see RewardRematch); --challenge-again
+/// makes --sign-in and --play-challenge play a second challenge once back on the main page.
 /// </summary>
 public static class Program
 {
@@ -55,6 +57,8 @@ public static class Program
                 case "--play-gifts": play = true; DevicePlayer.Gifts = true; break;
                 case "--play-quit": play = true; DevicePlayer.Quit = true; break;
                 case "--play-credits": play = true; DevicePlayer.Credits = true; break;
+                case "--play-rematch": play = true; DevicePlayer.Rematch = args[++i]; break;
+                case "--challenge-again": DevicePlayer.Again = true; break;
                 default: frames = int.Parse(args[i]); break;
             }
         }
@@ -87,7 +91,7 @@ public static class Program
             }
         }
 
-        if (play && !(DevicePlayer.Event || DevicePlayer.Career || DevicePlayer.Shop || DevicePlayer.Gifts || DevicePlayer.SignIn || DevicePlayer.CareerLocks || DevicePlayer.Quit || DevicePlayer.Credits) && DevicePlayer.BackOnMainPage) DevicePlayer.ShowBagsAndDeal();
+        if (play && !(DevicePlayer.Event || DevicePlayer.Career || DevicePlayer.Shop || DevicePlayer.Gifts || DevicePlayer.SignIn || DevicePlayer.CareerLocks || DevicePlayer.Quit || DevicePlayer.Credits || DevicePlayer.Rematch != null) && DevicePlayer.BackOnMainPage) DevicePlayer.ShowBagsAndDeal();
 
         var configuration = ConfigurationManager.Instance;
         var user = PlayerData.Instance.userData;
@@ -115,6 +119,10 @@ public static class Program
 static class DevicePlayer
 {
     public static bool Race, Event, SignIn, Decline, Challenge, CareerLocks, Career, Shop, Gifts, Quit, Credits;
+    public static string Rematch;
+    static int rematchStep, rematchWait = 900;
+    public static bool Again;
+    static bool again;
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
     static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged, lifeVideoPressed;
@@ -137,6 +145,14 @@ static class DevicePlayer
             guestPressed = true;
             Debug.Log("[Start] pressing Guest");
             UIRoot.Instance.GetComponentInChildren<UILoginPage>(true).Signal_OnGuestRelease();
+        }
+        else if (Again && !again && backPressed && page == "MainPage")
+        {
+            again = true;
+            tierPressed = playPressed = challengePressed = resultLogged = backPressed = chatSent = false;
+            chatWait = 300;
+            playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
+            Debug.Log("[Start] main page again: " + (Challenge ? "challenging the friend again" : "waiting for the friend's next challenge"));
         }
         else if ((SignIn || CareerLocks) && !tierPressed)
         {
@@ -272,6 +288,18 @@ static class DevicePlayer
             lifeVideoPressed = true;
             Debug.Log("[Start] extra life popup: " + EventProgress() + ", can refill " + Manager<SpecialEventsManager>.Get().GetActiveEvent().CanRefillLife + "; pressing Watch video");
             UIManager.Instance.FrontPopup.GetComponent<SpecialEventExtraLifePopup>().Signal_OnWatchVideoRelease();
+        }
+        else if (Rematch != null && rematchStep < 2 && page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf)
+        {
+            RewardRematch();
+        }
+        else if (Rematch != null && rematchStep == 1 && page == "MatchMakingPage")
+        {
+            rematchStep = 3;
+            resultLogged = chatSent = false;
+            chatWait = 300;
+            playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
+            Debug.Log("[Start] rematch: matchmaking page against " + TurnManager.Instance.OpponentName + ", coins " + PlayerData.Instance.userData.softCurrency + " after the fee");
         }
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
             && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
@@ -459,6 +487,27 @@ static class DevicePlayer
         }
         else return;
         creditsStep++;
+    }
+
+    /// <summary>With --play-rematch, on a 1v1's reward page: "ask" presses Rematch once it shows, "accept" and "leave" wait for
+    /// the opponent's rematch balloon and press Rematch or leave the page; a refusal, or 30 seconds with neither, leaves it.</summary>
+    static void RewardRematch()
+    {
+        var reward = UIRoot.Instance.RewardPage;
+        var balloons = reward.transform.Find("content/Balloons");
+        var wants = balloons.Find("balloonOpponentRematch").gameObject.activeSelf;
+        var refused = balloons.Find("balloonOpponentRefuse").gameObject.activeSelf;
+        if (rematchStep == 0 && (Rematch == "ask" ? reward.rematchGo.activeSelf && reward.rematchGo.transform.Find("btRematch").gameObject.activeSelf : wants))
+        {
+            Debug.Log("[Start] reward page: " + (wants ? "the opponent wants a rematch, " : "") + "coins " + PlayerData.Instance.userData.softCurrency + (Rematch == "leave" ? "; leaving the page" : "; pressing Rematch"));
+            rematchStep = Rematch == "leave" ? 2 : 1;
+            if (Rematch != "leave") reward.Signal_OnRematchRelease();
+        }
+        else if (refused || --rematchWait < 0)
+        {
+            Debug.Log("[Start] reward page: " + (refused ? "the opponent refuses the rematch" : "no rematch after 30 s") + ", back shown " + reward.btBackStandard.gameObject.activeSelf);
+            rematchStep = 2;
+        }
     }
 
     /// <summary>Against a player, says the first phrase on the reward page's chat and waits a while for the
