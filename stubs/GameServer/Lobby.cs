@@ -118,6 +118,12 @@ namespace GameServerStandIn
                     case soccer.req.type_enum.match_request_declined when request.match_request_declined_data != null && !request.match_request_declined_data.is_rematch:
                         DeclineChallenge(session, request.match_request_declined_data);
                         break;
+                    case soccer.req.type_enum.match_request when request.match_request_data != null:
+                        Rematch(session);
+                        break;
+                    case soccer.req.type_enum.match_request_declined when request.match_request_declined_data != null:
+                        DeclineRematch(session);
+                        break;
                     case soccer.req.type_enum.gift_action_request:
                         GiftAction(session, request.gift_action_request_data);
                         break;
@@ -579,7 +585,8 @@ namespace GameServerStandIn
 
         private void Chat(ClientSession session, soccer.chat_message data)
         {
-            ClientSession opponent = session.Match != null ? session.Match.Opponent(session) : null;
+            Match match = session.Match ?? session.Ended;
+            ClientSession opponent = match != null ? match.Opponent(session) : null;
             if (opponent == null || data == null)
             {
                 return;

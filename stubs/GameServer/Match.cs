@@ -39,6 +39,12 @@ namespace GameServerStandIn
             this.seed = seed;
         }
 
+        /// <summary>A new match between the same two players on the same tier.</summary>
+        public Match Rematch(int newSeed)
+        {
+            return new Match(lobby, players[0], requests[0], players[1], requests[1], newSeed);
+        }
+
         public int Score(int player)
         {
             return scores[player];
@@ -275,6 +281,11 @@ namespace GameServerStandIn
                 }
             }
             Console.WriteLine("GameServer: match ended " + scores[0] + "-" + scores[1]);
+            for (int i = 0; i < 2; i++)
+            {
+                players[i].Match = null;
+                players[i].Ended = this;
+            }
             lobby.OnMatchOver(this);
         }
 
