@@ -426,6 +426,31 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal("Tienda", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
     }
 
+    /// <summary>After the language panel (es, Confirm) a match's reward page shows its footer, with no fault logged.</summary>
+    [Fact]
+    public void TheRewardPageShowsItsFooterAfterTheLanguagePanel()
+    {
+        LogIn();
+        Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
+        UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease();
+        var panel = root.languagePanel.GetComponent<UILanguagePanel>();
+        panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
+        panel.Signal_OnConfirmRelease();
+        Assert.True(Wait(() => !root.languagePanel.activeSelf), "the language panel stays");
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        PlayFromTheMainPage();
+        var page = Screen<UIRewardPage>("RewardPage");
+        EndMatch(PlayerData.Instance.userData.id);
+        var shown = Wait(() => page.btBackStandard.gameObject.activeSelf);
+        Application.logMessageReceived -= log;
+
+        Assert.True(shown, "no back button");
+        Assert.Empty(faults);
+        Assert.True(FooterManager.Instance.Footer.gameObject.activeInHierarchy);
+    }
+
     /// <summary>Closing the event's entry popup without entering leaves the main page's buttons working.</summary>
     [Fact]
     public void ClosingTheEventPopupLeavesTheMainPageWorking()
