@@ -229,7 +229,7 @@ static class DevicePlayer
         {
             OptionsCredits();
         }
-        else if (page == "MainPage" && !playPressed)
+        else if (page == "MainPage" && !playPressed && Tryout.Done)
         {
             playPressed = true;
             Debug.Log(Race ? "[Start] pressing Play" : "[Start] pressing Free kicks");
@@ -277,7 +277,7 @@ static class DevicePlayer
             && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + ", level bar " + UIRoot.Instance.RewardPage.expBarImage.fillAmount.ToString("0.00") + " (xp " + PlayerData.Instance.userData.xp + " of " + ConfigurationManager.Instance.GetXPToNextLevel() + "), footer shown " + (FooterManager.Instance != null && FooterManager.Instance.Footer.gameObject.activeInHierarchy) + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }

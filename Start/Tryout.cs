@@ -17,6 +17,9 @@ static class Tryout
 
     static string Page { get { return UIManager.Instance.ActivePageName; } }
 
+    /// <summary>No job given, or its last step done: --play goes on from the main page then.</summary>
+    public static bool Done { get { return Name == null || step >= Steps().Length; } }
+
     static string Popup { get { return UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none"; } }
 
     public static void Act()
@@ -84,6 +87,14 @@ static class Tryout
                     () => Popup == "OptionsPopup" && Press("options popup: pressing Language", UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease),
                     () => root.languagePanel.activeSelf && Press("language panel: choosing es and Confirm", () => { languages.languageItems.Single(i => i.langId == "es").Signal_OnClick(); languages.Signal_OnConfirmRelease(); }),
                     () => !root.languagePanel.activeSelf && Log("language " + LocalizationManager.Instance.CurrentLangId + "; labels: " + Labels()),
+                };
+            case "language-close":
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("pressing options", Main.Signal_OnOptionsRelease),
+                    () => Popup == "OptionsPopup" && Press("options popup: pressing Language", UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease),
+                    () => root.languagePanel.activeSelf && Press("language panel: pressing Close", root.languagePanel.GetComponent<UILanguagePanel>().Signal_OnCloseRelease),
+                    () => !root.languagePanel.activeSelf && Log("language panel closed: page " + Page + ", popup " + Popup),
                 };
             case "event-close":
                 return new Func<bool>[]
