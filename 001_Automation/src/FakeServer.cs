@@ -29,7 +29,8 @@ public class FakeServer : MonoBehaviour
     public UIIngamePage ingamePage;
 
     public float opponentFoundDelay = 1f;
-    public float gameStartDelay = 2f;
+    /// <summary>The match starts once the match-making page says it is ready, or after this fallback (longer than the page's own wait).</summary>
+    public float gameStartDelay = 15f;
     public int countdown = 3;
     public int turnTimeoutMs = 15000;
     public float defaultMatchDuration = 60f;
@@ -42,6 +43,7 @@ public class FakeServer : MonoBehaviour
     private bool matchRunning;
     private bool matchOver;
     private bool botActive;
+    private bool playerReady;
     private bool playerAttacking = true;
     private int playerScore;
     private int opponentScore;
@@ -166,6 +168,7 @@ public class FakeServer : MonoBehaviour
         matchRunning = false;
         matchOver = false;
         botActive = false;
+        playerReady = false;
         isExtraTime = false;
         playerAttacking = true;
         playerScore = 0;
@@ -202,6 +205,9 @@ public class FakeServer : MonoBehaviour
                 break;
             case soccer.req.type_enum.END_GAME:
                 OnEndGame();
+                break;
+            case soccer.req.type_enum.match_routine_ready:
+                playerReady = true;
                 break;
             default:
                 break;
@@ -295,7 +301,8 @@ public class FakeServer : MonoBehaviour
             starting.opponent_customization.equipped_items.Add(new soccer.customization_info { slot_id = i, equipped_items = Manager<CharacterCustomizationManager>.Get().GenerateRandomEquipmentSetCSV(i == soccer.PlayerCustomizationData.DataSlot.STRIKER ? CharacterFilterFlag.Male : CharacterFilterFlag.Female, botData.botId, false) });
         ServerConnection.Instance.GameStartingReceived(starting);
 
-        yield return new WaitForSeconds(gameStartDelay);
+        float fallback = Time.time + gameStartDelay;
+        yield return new WaitUntil(() => playerReady || Time.time >= fallback);
         if (!matchRunning)
         {
             yield break;

@@ -36,7 +36,8 @@ namespace GameServerStandIn
     {
         public int Port = 8443;
         public float BotWaitSeconds = 5f;
-        public float MatchStartDelaySeconds = 3f;
+        // A 1v1 starts once both players are ready; past this fallback (longer than the match-making page's wait) it starts anyway.
+        public float MatchStartDelaySeconds = 15f;
         public int TurnTimeoutMs = 15000;
         public int MatchDurationSeconds = 60;
         public int PenaltyKicks = 5;

@@ -346,6 +346,19 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal(wallet, PlayerData.Instance.userData.softCurrency.Value);
     }
 
+    /// <summary>A won bot match's reward page fills its level bar to the xp out of the level's: 20 of 200.</summary>
+    [Fact]
+    public void RewardPageLevelBarShowsTheXpOutOfTheLevels()
+    {
+        PlayAMatch();
+        var page = Screen<UIRewardPage>("RewardPage");
+        ServerConnection.Instance.OpponentShotOutcome(new soccer.shot_outcome { type = soccer.shot_outcome.type_enum.GAME_END, winner_id = PlayerData.Instance.userData.id }, 0f);
+        ServerConnection.Instance.SendBotMatchEnded(1, 3, 1, 3, 1, false);
+        Assert.True(Wait(() => page.btBackStandard.gameObject.activeSelf), "no back button");
+
+        Assert.True(Wait(() => PlayerData.Instance.userData.xp == 20 && Mathf.Approximately(page.expBarImage.fillAmount, 0.1f), 300), "fill " + page.expBarImage.fillAmount + " xp " + PlayerData.Instance.userData.xp);
+    }
+
     /// <summary>A lost match's reward page pays nothing (no loss-bonus ball) and still leads back to the main page.</summary>
     [Fact]
     public void RewardPageAfterALossPaysNothing()
