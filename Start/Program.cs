@@ -118,7 +118,8 @@ static class DevicePlayer
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
     static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged, lifeVideoPressed;
-    static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
+    // The reward page's back is pressed a while after it shows, once its level bar has filled (at most four seconds).
+    static int chatWait = 300, backWait = 150, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
     static ulong shopCoins;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
     static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
@@ -175,6 +176,7 @@ static class DevicePlayer
             tierPressed = true;
             resultLogged = backPressed = chatSent = collectPressed = lifeVideoPressed = false;
             chatWait = 300;
+            backWait = 150;
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
             eventMatches++;
             UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
@@ -223,6 +225,7 @@ static class DevicePlayer
             secondMatch = true;
             playPressed = tierPressed = resultLogged = backPressed = chatSent = false;
             chatWait = 300;
+            backWait = 150;
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
         }
         else if (page == "MainPage" && Credits)
@@ -274,10 +277,10 @@ static class DevicePlayer
             UIManager.Instance.FrontPopup.GetComponent<SpecialEventExtraLifePopup>().Signal_OnWatchVideoRelease();
         }
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
-            && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
+            && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf) && --backWait < 0)
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + ", level bar " + UIRoot.Instance.RewardPage.expBarImage.fillAmount.ToString("0.00") + " (xp " + PlayerData.Instance.userData.xp + " of " + ConfigurationManager.Instance.GetXPToNextLevel() + "), footer shown " + (FooterManager.Instance != null && FooterManager.Instance.Footer.gameObject.activeInHierarchy) + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + ", level bar " + UIRoot.Instance.RewardPage.expBarImage.fillAmount.ToString("0.000") + " (xp " + PlayerData.Instance.userData.xp + " of " + ConfigurationManager.Instance.GetXPToNextLevel() + "), footer shown " + (FooterManager.Instance != null && FooterManager.Instance.Footer.gameObject.activeInHierarchy) + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }
