@@ -431,6 +431,7 @@ public class GameManager : Manager<GameManager>
             ServerConnection.Instance.EndGame();
         }
         EndGameplay(true);
+        Manager<Soccer.GameplayManager>.Get().QuitGame(true);
         // A match ends on the server's answer; practice has none, so it goes back where its mode's exits go.
         if (practice && UIManager.Instance != null)
         {

@@ -231,4 +231,31 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
         Assert.True(ball.gkCollided);
         Assert.False(ball.isGoal, "goal after the save at " + ball.transform.position);
     }
+
+    /// <summary>Pause, Quit and its confirm while the bot's shot is in the air: the reward page shows, the match no
+    /// longer runs and no fault is logged.</summary>
+    [Fact]
+    public void QuitDuringTheBotsShotStopsTheMatch()
+    {
+        StartPenaltyBotMatch();
+        scene.Swipe(0f, 300f);
+        var root = UIRoot.Instance;
+        Assert.True(UITests.Wait(() => scene.Data.otherBallPhysics.physicsEnabled, 3000), "no shot from the bot");
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text + stack); };
+        Application.logMessageReceived += log;
+        root.IngamePage.Signal_BtPauseRelease();
+        EngineLoop.Frame();
+        root.GetComponentInChildren<UIPausePopup>(true).Signal_BtQuitRelease();
+        var quit = root.GetComponentInChildren<UIQuitConfirmPopup>(true);
+        Assert.True(UITests.Wait(() => UIManager.Instance.FrontPopup == quit.GetComponent<UIPopup>(), 30), "no quit confirm");
+        quit.Signal_BtQuitRelease();
+        var shown = UITests.Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 600);
+        EngineLoop.Run(60);
+        Application.logMessageReceived -= log;
+
+        Assert.True(shown, "page " + UIManager.Instance.ActivePageName);
+        Assert.False(scene.Gameplay.IsGameStarted());
+        Assert.Empty(faults);
+    }
 }
