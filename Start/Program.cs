@@ -96,6 +96,7 @@ public static class Program
         Debug.Log("Player: " + user.diplay_name + " level " + user.level + " xp " + user.xp + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
         var panel = UIRoot.Instance.GetFrontPanel(true);
         Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none") + " front panel=" + (panel != null ? panel.name : "none"));
+        Debug.Log("Gameplay: started=" + Manager<Soccer.GameplayManager>.Get().IsGameStarted() + " server state " + ServerConnection.Instance.CurrentState);
         Debug.Log("Event: active=" + Manager<SpecialEventsManager>.Get().HasActiveEvent() + " badge shown=" + (UIRoot.Instance.MainPage.spEventBadge != null && UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
@@ -247,10 +248,10 @@ static class DevicePlayer
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
             UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
         }
-        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
+        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive() && Manager<Soccer.GameplayManager>.Get().GetStateData().otherBallPhysics.physicsEnabled)
         {
             pausePressed = true;
-            Debug.Log("[Start] pressing pause, then Quit and its confirm");
+            Debug.Log("[Start] the opponent's shot in the air: pressing pause, then Quit and its confirm");
             UIRoot.Instance.IngamePage.Signal_BtPauseRelease();
         }
         else if (Quit && !quitPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "PausePopup")
