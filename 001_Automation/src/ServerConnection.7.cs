@@ -741,8 +741,18 @@ public partial class ServerConnection
         {
             PlayerData.Instance.AddSoftCurrency(data.amount);
             SoccerAnalyticsEvents.Instance.OnUIFreeCoinsCollectClick(data.amount);
+            UpdateCurrencyBar();
         }
         Debug.Log("ServerConnection: free coins collected " + data.amount + ", next in " + data.free_coins_bonus?.secs_until_next + "s");
+    }
+
+    /// <summary>Shows the wallet changed by an answer, as the main page does after a user info answer.</summary>
+    private void UpdateCurrencyBar()
+    {
+        if (Manager<CurrencyBarManager>.Get().HasCurrencyBar)
+        {
+            Manager<CurrencyBarManager>.Get().CurrencyBar.UpdateInterface();
+        }
     }
 
     public void CollectFreeCoins()
@@ -933,6 +943,7 @@ public partial class ServerConnection
         {
             UserInfoUpdated(data.product_updates);
             data.product_updates.ForEach(update => prize += update.delta_amount);
+            UpdateCurrencyBar();
         }
         if (SoccerVideoAds.Instance != null)
         {

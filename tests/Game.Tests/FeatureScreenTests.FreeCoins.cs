@@ -66,6 +66,23 @@ public partial class FeatureScreenTests
         Assert.Equal(played + 2, VideoAdsManager.VideosPlayed);
     }
 
+    /// <summary>The currency bar shows the free coins collected and a watched video's prize as they come.</summary>
+    [Fact]
+    public void TheCurrencyBarShowsTheCollectedAndTheVideosCoins()
+    {
+        LogIn(new ServerSettings { FreeCoinsBonus = 100, VideoAds = true });
+        ShowMainPage();
+        var bar = Manager<CurrencyBarManager>.Get().CurrencyBar;
+        var coins = Coins() + 100;
+        FreeCashPopup().Signal_OnCollectRelease();
+        Assert.True(Wait(() => bar.tfSoftCurrency.text == DALTETEC.Core.StringUtils.FormatGroupSeparator(coins), 300), "the bar shows " + bar.tfSoftCurrency.text);
+
+        UIRoot.lastInputTime = -1f;
+        coins += (ulong)ConfigurationManager.Instance.VideoAds_GetRewards(VideoAdsData.VideoAdsType.FreeCoins);
+        FreeCashPopup().Signal_OnWatchVideoRelease();
+        Assert.True(Wait(() => bar.tfSoftCurrency.text == DALTETEC.Core.StringUtils.FormatGroupSeparator(coins), 300), "the bar shows " + bar.tfSoftCurrency.text);
+    }
+
     [Fact]
     public void AVideoWatchedFromTheExtraLifePopupGivesTheLostRunALifeOnceAndItGoesOn()
     {
