@@ -23,7 +23,7 @@ static class FreeCashPlayer
         wait = 90;
         var popup = UIRoot.Instance.freeCashGo.GetComponent<UIFreeCashPopup>();
         var panel = UIRoot.Instance.MainPage.userPanel;
-        Debug.Log("[Start] coins " + PlayerData.Instance.userData.softCurrency + ", videos played " + VideoAdsManager.VideosPlayed + ", user panel's button: " + panel.UpperButtonTitle.text + " / " + panel.UpperButtonSubtitle.text + " (next bonus in " + (int)GameManager.Instance.TimeToNextFreeCoinsBonus() + "s)");
+        Debug.Log("[Start] coins " + PlayerData.Instance.userData.softCurrency + " (the bar shows " + Manager<CurrencyBarManager>.Get().CurrencyBar.tfSoftCurrency.text + "), videos played " + VideoAdsManager.VideosPlayed + ", user panel's button: " + panel.UpperButtonTitle.text + " / " + panel.UpperButtonSubtitle.text + " (next bonus in " + (int)GameManager.Instance.TimeToNextFreeCoinsBonus() + "s)");
         if (step % 2 == 0 && step < 10)
         {
             if (step == 0) panel.Signal_OnFreeCashClick();
