@@ -201,6 +201,24 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         Assert.Equal(10UL, PlayerData.Instance.userData.hardCurrency.Value);
     }
 
+    /// <summary>The deal's card in the shop and the balls panel show the balls' names from the texts.</summary>
+    [Fact]
+    public void TheDealCardAndTheBallsPanelShowTheBallsNames()
+    {
+        LogIn(new ServerSettings { StartingProducts = { { 5000, 1 }, { 5006, 1 } } });
+        WaitForMainPage();
+        Assert.True(Wait(() => Manager<DealsManager>.Get().GetThisDealNumberOfCards() == 1));
+        Shop();
+        Assert.Equal("Flame", ShopItems<UIShopBallItem>("Deals").Single().tfName.text);
+
+        FooterManager.Instance.Footer.Signal_OnCustomizeButtonRelease();
+        Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.ActivePageName == "HubPage" && UIManager.Instance.FrontPopup == null, 60));
+        root.HubPage.Signal_OnBallsRelease();
+        var cards = root.ballsPanel.GetComponent<UIBallsPanel>().newScroller.Items;
+        Assert.True(EngineLoop.RunUntil(() => cards.Count(c => c.gameObject.activeSelf) == 2, 60));
+        Assert.Equal(new[] { "Classic", "Flame" }, cards.Where(c => c.gameObject.activeSelf).OrderBy(c => c.ballObj.ID).Select(c => c.tfName.text));
+    }
+
     [Fact]
     public void TheLeaderboardOpensFromTheUserPanelAndShowsTheEntriesTheServerSends()
     {
