@@ -6,6 +6,7 @@ using UnityEngine;
 /// on the login page, or with no server Practice offline on the network error), through the screens' own buttons,
 /// logging each press and what shows: profile (a leaderboard row of another player), practice-quit (Practice, then
 /// pause and Quit), shop-bag (the shop's first bag, opened and its cards turned), language (options, language, es),
+/// language-close (options, language, Close), balls (the shop's deal card, then the hub's balls panel: the names shown),
 /// event-close (the event badge, Close on its popup, then the main page's options).</summary>
 static class Tryout
 {
@@ -95,6 +96,15 @@ static class Tryout
                     () => Popup == "OptionsPopup" && Press("options popup: pressing Language", UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease),
                     () => root.languagePanel.activeSelf && Press("language panel: pressing Close", root.languagePanel.GetComponent<UILanguagePanel>().Signal_OnCloseRelease),
                     () => !root.languagePanel.activeSelf && Log("language panel closed: page " + Page + ", popup " + Popup),
+                };
+            case "balls":
+                var cards = root.ballsPanel.GetComponent<UIBallsPanel>().newScroller.Items;
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("pressing the footer's shop", FooterManager.Instance.Footer.Signal_OnShopButtonRelease),
+                    () => root.ShopScrollerPage.shopScroller.IsBuilt && root.ShopScrollerPage.GetComponentInChildren<UIShopBallItem>() != null && Press("shop: the deal's card shows '" + root.ShopScrollerPage.GetComponentInChildren<UIShopBallItem>().tfName.text + "'; pressing the footer's customize", FooterManager.Instance.Footer.Signal_OnCustomizeButtonRelease),
+                    () => Page == "HubPage" && Popup == "none" && Press("hub: pressing Balls", root.HubPage.Signal_OnBallsRelease),
+                    () => cards.Any(c => c.gameObject.activeSelf) && Log("balls panel: " + string.Join(", ", cards.Where(c => c.gameObject.activeSelf).Select(c => "'" + c.tfName.text + "'"))),
                 };
             case "event-close":
                 return new Func<bool>[]
