@@ -100,6 +100,7 @@ public static class Program
         Debug.Log("Player: " + user.diplay_name + " level " + user.level + " xp " + user.xp + " coins " + user.softCurrency + " bucks " + user.hardCurrency);
         var panel = UIRoot.Instance.GetFrontPanel(true);
         Debug.Log("UI: page=" + UIManager.Instance.ActivePageName + " popup=" + (UIManager.Instance.FrontPopup != null ? UIManager.Instance.FrontPopup.name : "none") + " front panel=" + (panel != null ? panel.name : "none"));
+        Debug.Log("Gameplay: started=" + Manager<Soccer.GameplayManager>.Get().IsGameStarted() + " server state " + ServerConnection.Instance.CurrentState);
         Debug.Log("Event: active=" + Manager<SpecialEventsManager>.Get().HasActiveEvent() + " badge shown=" + (UIRoot.Instance.MainPage.spEventBadge != null && UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy));
         var bar = Manager<CurrencyBarManager>.Get().HasCurrencyBar ? Manager<CurrencyBarManager>.Get().CurrencyBar : null;
         if (bar != null) Debug.Log("Currency bar: coins " + bar.tfSoftCurrency.text + " bucks " + bar.tfHardCurrency.text + " shown=" + bar.gameObject.activeInHierarchy);
@@ -126,7 +127,8 @@ static class DevicePlayer
     static bool connectPressed, signInLogged, challengePressed, careerPressed, stagesPressed;
     static int waitFrames;
     static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged, lifeVideoPressed;
-    static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
+    // The reward page's back is pressed a while after it shows, once its level bar has filled (at most four seconds).
+    static int chatWait = 300, backWait = 150, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
     static ulong shopCoins;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
     static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
@@ -191,6 +193,7 @@ static class DevicePlayer
             tierPressed = true;
             resultLogged = backPressed = chatSent = collectPressed = lifeVideoPressed = false;
             chatWait = 300;
+            backWait = 150;
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
             eventMatches++;
             UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
@@ -239,13 +242,14 @@ static class DevicePlayer
             secondMatch = true;
             playPressed = tierPressed = resultLogged = backPressed = chatSent = false;
             chatWait = 300;
+            backWait = 150;
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
         }
         else if (page == "MainPage" && Credits)
         {
             OptionsCredits();
         }
-        else if (page == "MainPage" && !playPressed)
+        else if (page == "MainPage" && !playPressed && Tryout.Done)
         {
             playPressed = true;
             Debug.Log(Race ? "[Start] pressing Play" : "[Start] pressing Free kicks");
@@ -260,10 +264,10 @@ static class DevicePlayer
             Debug.Log("[Start] tiers page shows " + tiers.Count + " tiers; pressing the first");
             UIRoot.Instance.TiersPage.GetActualTiers().Signal_OnPressed();
         }
-        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive())
+        else if (page == "IngamePage" && secondMatch && !pausePressed && !UIRoot.Instance.IngamePage.IsCountdownActive() && Manager<Soccer.GameplayManager>.Get().GetStateData().otherBallPhysics.physicsEnabled)
         {
             pausePressed = true;
-            Debug.Log("[Start] pressing pause, then Quit and its confirm");
+            Debug.Log("[Start] the opponent's shot in the air: pressing pause, then Quit and its confirm");
             UIRoot.Instance.IngamePage.Signal_BtPauseRelease();
         }
         else if (Quit && !quitPressed && UIManager.Instance.FrontPopup != null && UIManager.Instance.FrontPopup.name == "PausePopup")
@@ -302,10 +306,10 @@ static class DevicePlayer
             Debug.Log("[Start] rematch: matchmaking page against " + TurnManager.Instance.OpponentName + ", coins " + PlayerData.Instance.userData.softCurrency + " after the fee");
         }
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
-            && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
+            && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf) && --backWait < 0)
         {
             backPressed = true;
-            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
+            Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + ", level bar " + UIRoot.Instance.RewardPage.expBarImage.fillAmount.ToString("0.000") + " (xp " + PlayerData.Instance.userData.xp + " of " + ConfigurationManager.Instance.GetXPToNextLevel() + "), footer shown " + (FooterManager.Instance != null && FooterManager.Instance.Footer.gameObject.activeInHierarchy) + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
     }

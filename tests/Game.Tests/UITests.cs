@@ -346,6 +346,19 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal(wallet, PlayerData.Instance.userData.softCurrency.Value);
     }
 
+    /// <summary>A won bot match's reward page fills its level bar to the xp out of the level's: 20 of 200.</summary>
+    [Fact]
+    public void RewardPageLevelBarShowsTheXpOutOfTheLevels()
+    {
+        PlayAMatch();
+        var page = Screen<UIRewardPage>("RewardPage");
+        ServerConnection.Instance.OpponentShotOutcome(new soccer.shot_outcome { type = soccer.shot_outcome.type_enum.GAME_END, winner_id = PlayerData.Instance.userData.id }, 0f);
+        ServerConnection.Instance.SendBotMatchEnded(1, 3, 1, 3, 1, false);
+        Assert.True(Wait(() => page.btBackStandard.gameObject.activeSelf), "no back button");
+
+        Assert.True(Wait(() => PlayerData.Instance.userData.xp == 20 && Mathf.Approximately(page.expBarImage.fillAmount, 0.1f), 300), "fill " + page.expBarImage.fillAmount + " xp " + PlayerData.Instance.userData.xp);
+    }
+
     /// <summary>A lost match's reward page pays nothing (no loss-bonus ball) and still leads back to the main page.</summary>
     [Fact]
     public void RewardPageAfterALossPaysNothing()
@@ -424,6 +437,31 @@ public class UITests : EngineTest, IDisposable
         panel.Signal_OnConfirmRelease();
         Assert.Equal("Conectar", root.MainPage.tfConnectBtnLabel.text);
         Assert.Equal("Tienda", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    /// <summary>After the language panel (es, Confirm) a match's reward page shows its footer, with no fault logged.</summary>
+    [Fact]
+    public void TheRewardPageShowsItsFooterAfterTheLanguagePanel()
+    {
+        LogIn();
+        Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
+        UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease();
+        var panel = root.languagePanel.GetComponent<UILanguagePanel>();
+        panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
+        panel.Signal_OnConfirmRelease();
+        Assert.True(Wait(() => !root.languagePanel.activeSelf), "the language panel stays");
+        var faults = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
+        Application.logMessageReceived += log;
+        PlayFromTheMainPage();
+        var page = Screen<UIRewardPage>("RewardPage");
+        EndMatch(PlayerData.Instance.userData.id);
+        var shown = Wait(() => page.btBackStandard.gameObject.activeSelf);
+        Application.logMessageReceived -= log;
+
+        Assert.True(shown, "no back button");
+        Assert.Empty(faults);
+        Assert.True(FooterManager.Instance.Footer.gameObject.activeInHierarchy);
     }
 
     /// <summary>Closing the event's entry popup without entering leaves the main page's buttons working.</summary>
