@@ -342,6 +342,7 @@ static class DevicePlayer
         else if (CareerLocks && !stagesPressed && page == "Career3DPage")
         {
             stagesPressed = true;
+            Debug.Log("[Start] career map: chapter " + root.Career3DPage.VisualizedChapterId + " shows " + root.Career3DPage.tfStars.text + " stars");
             foreach (var chapter in new[] { 1, 0 })
             {
                 var stage = CareerManager.Instance.GetChapterData(chapter).stages[0];

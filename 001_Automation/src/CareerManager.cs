@@ -105,10 +105,7 @@ public class CareerManager : MonoBehaviour
         healthTimestamp = Time.realtimeSinceStartup;
         infiniteMatchesStart = -1f;
         endlessInfiniteMatchesActive = false;
-        foreach (CareerChapterData chapter in chapters.Values)
-        {
-            chapter.stars = 0;
-        }
+        SetStars();
     }
 
     /// <summary>
@@ -140,7 +137,37 @@ public class CareerManager : MonoBehaviour
     public void SetupCareerStatus(soccer.career_status_data status)
     {
         careerStatus = status;
+        SetStars();
         WaitingUpdateStatus = false;
+    }
+
+    /// <summary>The stages' stars as the career status gives them (none for a stage it doesn't list); a chapter's
+    /// are its stages'.</summary>
+    private void SetStars()
+    {
+        foreach (CareerStageData stage in stages.Values)
+        {
+            stage.stars = 0;
+        }
+        if (careerStatus != null)
+        {
+            foreach (soccer.career_stage played in careerStatus.stages)
+            {
+                CareerStageData stage;
+                if (stages.TryGetValue(played.id, out stage))
+                {
+                    stage.stars = played.stars;
+                }
+            }
+        }
+        foreach (CareerChapterData chapter in chapters.Values)
+        {
+            chapter.stars = 0;
+            foreach (CareerStageData stage in chapter.stages)
+            {
+                chapter.stars += stage.stars;
+            }
+        }
     }
 
     public soccer.career_status_data CareerStatus

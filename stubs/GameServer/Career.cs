@@ -1,5 +1,5 @@
 // Stands in for the game server's career: the configuration it shares with the game (the bags' prices, the
-// career's stages and the video prize, as the configuration host serves them) and the end of a player's single-player career stage.
+// career's stages and the video prize, as the configuration host serves them), the career's status and the end of a player's single-player career stage.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,8 +96,19 @@ namespace GameServerStandIn
 
     public static class Career
     {
+        /// <summary>The account's career status, as the login and a stage's end send it: the stars of each stage played.</summary>
+        public static soccer.career_status_data Status(UserAccount account)
+        {
+            soccer.career_status_data status = new soccer.career_status_data();
+            foreach (KeyValuePair<int, int> stage in account.CareerStars)
+            {
+                status.stages.Add(new soccer.career_stage { id = stage.Key, stars = stage.Value });
+            }
+            return status;
+        }
+
         /// <summary>A single-player stage's end (its stars as player_wins): the stage's fee taken, its prize paid when a
-        /// star was won, the best stars kept; answered with the reward and the wallet's new total. A stage not in the
+        /// star was won, the best stars kept; answered with the reward, the wallet's new total and the career's status. A stage not in the
         /// configuration, or whose fee the wallet can't hold, changes nothing.</summary>
         public static void StageEnded(ServerSettings settings, ClientSession session, soccer.career_sp_end data)
         {
@@ -126,6 +137,7 @@ namespace GameServerStandIn
             response.career_reward_data = reward;
             session.Send(response);
             Shop.Wallet(session, false, delta);
+            session.Send(new soccer.req { type = soccer.req.type_enum.career_status_update, career_status_update_data = Status(account) });
             Console.WriteLine("GameServer: " + account.DisplayName + " ended career stage " + data.career_stage + " with " + stars + " stars, coins " + account.Coins);
         }
     }

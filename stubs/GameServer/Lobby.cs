@@ -273,6 +273,7 @@ namespace GameServerStandIn
             state.player_customization = account.Customization;
             state.player_back_writing = account.BackWriting;
             state.lucky_shot_status = LuckyShot.Status(account);
+            state.career_status = Career.Status(account);
 
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.session_state_data;

@@ -69,7 +69,8 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
 
     /// <summary>The career map lists its chapters and stages; a stage card opened from the map is played as its mini
     /// game until its clock ends, a shot at the crossbar scores a hit and one into the box stack each box it knocks
-    /// down, the reward page records the stars the score is worth, and with no life left playing again offers the refill.</summary>
+    /// down, the reward page records the stars the score is worth, and with no life left playing again offers the refill;
+    /// a later login gives the stars back.</summary>
     [Theory]
     [InlineData(1, Soccer.GameplayManager.MiniGameType.Crossbar, 540f, 1, 2)]
     [InlineData(2, Soccer.GameplayManager.MiniGameType.BoxTakedown, 150f, 6, 3)]
@@ -113,6 +114,11 @@ public class ConfiguredJobsTests : EngineTest, IDisposable
         career.Health = 0;
         root.RewardPage.Signal_OnPlayAgainRelease();
         Assert.True(root.careerRefillPanel.activeSelf);
+
+        // A later start's map holds no stars until its login's career status gives them back.
+        stage.stars = career.GetChapterData(0).stars = 0;
+        LoginManager.Instance.PreloaderLogin("again");
+        Assert.True(Wait(() => stage.stars == stars && career.GetChapterData(0).stars == stars, 300), "stars " + stage.stars);
     }
 
     /// <summary>The bundles download once the configuration names them; a free-kick bot match is played on its tier's

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace soccer
@@ -5,5 +6,7 @@ namespace soccer
     [ProtoContract]
     public class career_status_data
     {
+        [ProtoMember(1)]
+        public List<career_stage> stages = new List<career_stage>();
     }
 }
