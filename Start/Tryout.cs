@@ -52,8 +52,8 @@ static class Tryout
                 return new Func<bool>[]
                 {
                     () => onMainPage() && Press("pressing the leaderboards", Main.userPanel.Signal_OnLeaderboardsClick),
-                    () => root.leaderboardPopup.ShownEntries > 1 && Press("leaderboard shows " + root.leaderboardPopup.ShownEntries + " players; pressing another's row", root.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().First(r => r.leaderboardEntry.user_id != PlayerData.Instance.userData.id).Signal_OnClickRelease),
-                    () => (panel.userDataHeader.Data != null || frames > 720) && Log("profile: name '" + panel.userDataHeader.tfName.text + "' level '" + panel.userDataHeader.tfLevel.text + "' games played '" + panel.userDataContent.tfGamesPlayed.text + "' won '" + panel.userDataContent.tfGamesWon.text + "'"),
+                    () => root.leaderboardPopup.ShownEntries > 1 && Press("leaderboard shows " + root.leaderboardPopup.ShownEntries + " players; pressing another's row (winnings " + (OtherRow().tripleLinesGroup.activeSelf ? OtherRow().tfTotalWinningTripleLine : OtherRow().tfTotalWinning).text + ")", OtherRow().Signal_OnClickRelease),
+                    () => (panel.userDataHeader.Data != null || frames > 720) && Log("profile: name '" + panel.userDataHeader.tfName.text + "' level '" + panel.userDataHeader.tfLevel.text + "' games played '" + panel.userDataContent.tfGamesPlayed.text + "' won '" + panel.userDataContent.tfGamesWon.text + "' winnings '" + panel.userDataContent.tfTotalWinnings.text + "'"),
                 };
             case "practice-quit":
                 var data = Manager<Soccer.GameplayManager>.Get().GetStateData();
@@ -95,6 +95,11 @@ static class Tryout
                 };
         }
         return new Func<bool>[0];
+    }
+
+    static UILeaderboardItem OtherRow()
+    {
+        return UIRoot.Instance.leaderboardPopup.itemsContainer.GetComponentsInChildren<UILeaderboardItem>().First(r => r.leaderboardEntry.user_id != PlayerData.Instance.userData.id);
     }
 
     static UIShopPurchaseItem ShopBag()

@@ -325,6 +325,7 @@ namespace GameServerStandIn
             info.user_data.xp = account.Xp;
             info.user_data.games_played = account.GamesPlayed;
             info.user_data.games_won = account.GamesWon;
+            info.user_data.total_winnings = (ulong)account.Winnings;
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.user_info_response;
             response.user_info_response_data = info;

@@ -364,12 +364,15 @@ public class UITests : EngineTest, IDisposable
 
     // Second round of mends found by use (issue 23), each through the screens' own buttons.
 
-    /// <summary>A leaderboard row opens that player's profile, filled with their name, level and stats.</summary>
+    /// <summary>A leaderboard row opens that player's profile, filled with their name, level and stats (the winnings the
+    /// row shows).</summary>
     [Fact]
     public void ALeaderboardRowOpensThatPlayersProfile()
     {
         var other = new Opponent(port);
         Assert.True(Wait(() => other.Id != null), "no other player");
+        other.Send(new soccer.req { type = soccer.req.type_enum.BOT_MATCH_END_REQUEST, bot_match_end_data = new soccer.bot_match_end { tier_id = 1, player_wins = 1, pot = 162 } });
+        other.WaitFor(soccer.req.type_enum.bot_match_reward_response);
         LogIn();
         root.MainPage.userPanel.Signal_OnLeaderboardsClick();
         Assert.True(Wait(() => root.leaderboardPopup.ShownEntries == 2), "no leaderboard");
@@ -379,7 +382,8 @@ public class UITests : EngineTest, IDisposable
         Assert.True(Wait(() => panel.userDataHeader.Data != null, 300), "profile stays blank");
         Assert.Equal(row.leaderboardEntry.display_name, panel.userDataHeader.tfName.text);
         Assert.Equal("1", panel.userDataHeader.tfLevel.text);
-        Assert.Equal("0", panel.userDataContent.tfGamesPlayed.text);
+        Assert.Equal("1", panel.userDataContent.tfGamesPlayed.text);
+        Assert.Equal("162", panel.userDataContent.tfTotalWinnings.text);
         other.Close();
     }
 
