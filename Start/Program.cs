@@ -120,6 +120,7 @@ static class DevicePlayer
     static bool guestPressed, playPressed, secondMatch, pausePressed, quitPressed, enterPressed, tierPressed, resultLogged, backPressed, chatSent, collectPressed, eventOver, bufferLogged, lifeVideoPressed;
     static int chatWait = 300, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
     static ulong shopCoins;
+    static int quitXpWait;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
     static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
     static int swipeFrame = -1;
@@ -273,10 +274,15 @@ static class DevicePlayer
             Debug.Log("[Start] extra life popup: " + EventProgress() + ", can refill " + Manager<SpecialEventsManager>.Get().GetActiveEvent().CanRefillLife + "; pressing Watch video");
             UIManager.Instance.FrontPopup.GetComponent<SpecialEventExtraLifePopup>().Signal_OnWatchVideoRelease();
         }
+        else if (Quit && secondMatch && page == "RewardPage" && resultLogged && !backPressed && !UIRoot.Instance.RewardPage.flyerExp.activeSelf && ++quitXpWait < 600)
+        {
+            // The quit's reward page shows its xp before back is pressed.
+        }
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
             && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf))
         {
             backPressed = true;
+            Debug.Log("[Start] reward page: xp shown '" + (UIRoot.Instance.RewardPage.flyerExp.activeSelf ? UIRoot.Instance.RewardPage.flyerExp.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text : "none") + "', the player's xp " + PlayerData.Instance.userData.xp);
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }

@@ -1,4 +1,4 @@
-// Stands in for the game server's career: the configuration it shares with the game (the bags' prices, the
+// Stands in for the game server's career: the configuration it shares with the game (the bags' prices, the tiers' xp, the
 // career's stages and the video prize, as the configuration host serves them), the career's status and the end of a player's single-player career stage.
 using System;
 using System.Collections.Generic;
@@ -44,7 +44,7 @@ namespace GameServerStandIn
             return null;
         }
 
-        /// <summary>Takes the bags' prices, the career's stages and the free coins video's prize and daily maximum from the configuration a host's content folder
+        /// <summary>Takes the bags' prices, the tiers' xp, the career's stages and the free coins video's prize and daily maximum from the configuration a host's content folder
         /// serves (the version its latest.txt names).</summary>
         public void ReadConfiguration(string content)
         {
@@ -63,6 +63,15 @@ namespace GameServerStandIn
                 {
                     bag.Price = Convert.ToInt32(Value(purchase, "price"));
                     bag.Currency = (string)Value(purchase, "currency");
+                }
+            }
+            foreach (Dictionary<string, object> tier in (List<object>)config["playerMatchesList"])
+            {
+                TierRule rule;
+                if (TierRules.TryGetValue(Convert.ToInt32(Value(tier, "id")), out rule))
+                {
+                    rule.XpWin = Convert.ToInt32(Value(tier, "xpRewardWin"));
+                    rule.XpLose = Convert.ToInt32(Value(tier, "xpRewardLose"));
                 }
             }
             foreach (Dictionary<string, object> stage in (List<object>)config["careerStagesList"])

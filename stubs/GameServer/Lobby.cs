@@ -411,7 +411,7 @@ namespace GameServerStandIn
             }
             session.User.Coins += coins - fee;
             session.User.Winnings += coins;
-            session.User.Xp += data.quit_requested ? 0 : data.player_wins > 0 ? settings.Rule(data.tier_id).XpWin : settings.Rule(data.tier_id).XpLose;
+            session.User.Xp += data.player_wins > 0 && !data.quit_requested ? settings.Rule(data.tier_id).XpWin : settings.Rule(data.tier_id).XpLose;
             session.User.GamesPlayed++;
             if (data.player_wins > 0)
             {

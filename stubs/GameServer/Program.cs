@@ -93,7 +93,7 @@ namespace GameServerStandIn
 
         /// <summary>A tier's match: a shooting race on its clock (extra time once when level) or a shoot-out of Kicks
         /// kicks each, then sudden death, ended level by its clock; the winner's prize (after the tier's taxes) and
-        /// the xp of a win and a loss.</summary>
+        /// the xp of a win and a loss (as the configuration read at the start gives them).</summary>
         public sealed class TierRule
         {
             public bool Race;

@@ -255,11 +255,21 @@ public class BootScreensTests : EngineTest, IDisposable
         }
     }
     /// <summary>A bag won, then a reconnect (the game starts its session again): pause, Quit and its confirm in the
-    /// next match lead to the reward page, which shows no bag, with no script fault.</summary>
+    /// next match lead to the reward page, which shows no bag, with no script fault; the quit's xp, the tier's loss
+    /// xp of a changed configuration that game and server share, is what the page shows.</summary>
     [Fact]
     public void QuittingAMatchAfterAReconnectShowsTheRewardPage()
     {
-        LogIn(new ServerSettings { BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f });
+        var content = ServerSettings.HostContent();
+        var version = File.ReadAllText(Path.Combine(content, "latest.txt")).Trim();
+        var changed = Path.Combine(Path.GetTempPath(), "xp-configuration");
+        Directory.CreateDirectory(Path.Combine(changed, version, "config"));
+        File.WriteAllText(Path.Combine(changed, "latest.txt"), version);
+        File.WriteAllText(Path.Combine(changed, version, "config", "GameConfiguration.json"), System.Text.RegularExpressions.Regex.Replace(
+            File.ReadAllText(Path.Combine(content, version, "config", "GameConfiguration.json")), "(\"xpRewardLose\": {\\s*\"_value\": )5", "${1}9"));
+        var settings = new ServerSettings { BotWaitSeconds = 0.2f, MatchStartDelaySeconds = 0.2f };
+        settings.ReadConfiguration(changed);
+        LogIn(settings);
         var bags = Manager<TimedBagManager>.Get();
         ServerConnection.Instance.SendBotMatchEnded(1, 3, 1, 3, 1, false, 1);
         Assert.True(Wait(() => bags.HaveWonTimedBag));
@@ -272,6 +282,9 @@ public class BootScreensTests : EngineTest, IDisposable
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage" && !root.IngamePage.IsCountdownActive()), "page " + UIManager.Instance.ActivePageName);
         Application.logMessageReceived += Fault;
 
+        GameManager.Instance.CurrentTierData.rewardXpLoss = 9;
+        var xp = PlayerData.Instance.userData.xp;
+
         root.IngamePage.Signal_BtPauseRelease();
         EngineLoop.Frame();
         root.GetComponentInChildren<UIPausePopup>(true).Signal_BtQuitRelease();
@@ -282,5 +295,8 @@ public class BootScreensTests : EngineTest, IDisposable
         Assert.True(Wait(() => root.RewardPage.btBackStandard.gameObject.activeSelf), "no back button");
         Assert.False(bags.HaveWonTimedBag);
         Assert.Empty(faults);
+        Assert.True(Wait(() => root.RewardPage.flyerExp.activeSelf, 300), "no xp shown");
+        Assert.StartsWith("+9 ", root.RewardPage.flyerExp.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Wait(() => PlayerData.Instance.userData.xp == xp + 9, 300), "xp " + xp + " -> " + PlayerData.Instance.userData.xp);
     }
 }
