@@ -157,7 +157,8 @@ static class DevicePlayer
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
-            if (!UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy) return;
+            // A competition over shows its end page by itself: its badge is pressed while the event is under way.
+            if (UIRoot.Instance.MainPage.spEventBadge == null || !UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy || !Manager<SpecialEventsManager>.Get().HasActiveEvent()) return;
             playPressed = true;
             Debug.Log("[Start] pressing the event badge");
             UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();

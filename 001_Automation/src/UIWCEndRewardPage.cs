@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The end of a world championship season: the event, the award the player won (asked from the
-/// server when SendServerRequest, which pays it and sends the wallet), and the collect button that takes it once.
+/// server when SendServerRequest, or the login's), and the collect button that puts it in the wallet shown once (the
+/// server has paid it).
 /// </summary>
 public class UIWCEndRewardPage : MonoBehaviour
 {
@@ -66,6 +67,17 @@ public class UIWCEndRewardPage : MonoBehaviour
         }
         GameAudioManager.Instance.PlaySound("click");
         AwardConsumed = true;
+        if (Award != null && Award.amount > 0)
+        {
+            if (Award.type == soccer.leaderboard_award.result_type.HARD_CURRENCY)
+            {
+                PlayerData.Instance.AddHardCurrency(Award.amount);
+            }
+            else if (Award.type == soccer.leaderboard_award.result_type.SOFT_CURRENCY)
+            {
+                PlayerData.Instance.AddSoftCurrency(Award.amount);
+            }
+        }
         if (Manager<WclManager>.Get() != null)
         {
             Manager<WclManager>.Get().RemoveUserCountryScore();

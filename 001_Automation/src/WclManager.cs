@@ -34,6 +34,8 @@ public class WclManager : Manager<WclManager>
 
     private float refreshTimer;
 
+    private bool showEndPage;
+
     public IList<soccer.leaderboard_country_entry> Countries
     {
         get { return countries; }
@@ -81,10 +83,13 @@ public class WclManager : Manager<WclManager>
         }
     }
 
+    /// <summary>The season's result the login brings: its end page, with the award to collect, shows once the main
+    /// page has loaded.</summary>
     public void OnLeaderboardsEnded(soccer.seasonal_leaderboard_result data)
     {
         SeasonEnded = true;
         OnRewardReceived(data);
+        showEndPage = true;
     }
 
     /// <summary>
@@ -168,6 +173,11 @@ public class WclManager : Manager<WclManager>
 
     private void Update()
     {
+        if (showEndPage && MainPageLoaded)
+        {
+            showEndPage = false;
+            UIRoot.Instance.OnSpecialEventEndReward();
+        }
         if (!updateGraphic)
         {
             return;

@@ -248,6 +248,7 @@ namespace GameServerStandIn
             state.user_display_name = account.DisplayName;
             state.user_level = account.Level;
             state.user_xp = account.Xp;
+            SpecialEvents.Results(settings, account, state);
             state.user_coins = (ulong)account.Coins;
             state.user_bucks = (ulong)account.Bucks;
             state.server_timestamp = Now();

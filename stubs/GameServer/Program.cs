@@ -149,7 +149,7 @@ namespace GameServerStandIn
         public Dictionary<int, CupEvent> Events = new Dictionary<int, CupEvent>
         {
             { 1, new CupEvent { Id = 1, Lives = 3, Fee = 100, Stages = new[] { 1, 2, 3, 4 }, Prizes = new Dictionary<int, int> { { 2, 150 }, { 3, 500 } } } },
-            { 2, new CupEvent { Id = 2, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13, 14 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
+            { 2, new CupEvent { Id = 2, Competition = true, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13, 14 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
         };
 
         public sealed class PricedProduct
@@ -180,10 +180,12 @@ namespace GameServerStandIn
             public int CoinsMax;
         }
 
-        /// <summary>A cup event's lives, entry fee, stages in order (the last one, reached by winning the one before, has no match) and the coins of the stages that give a prize.</summary>
+        /// <summary>A cup event's lives, entry fee, stages in order (the last one, reached by winning the one before, has no match) and the coins of the stages that give a prize;
+        /// a competition awards the points won at its end.</summary>
         public sealed class CupEvent
         {
             public int Id;
+            public bool Competition;
             public int Lives;
             public int Fee;
             public int[] Stages;

@@ -177,7 +177,8 @@ namespace GameServerStandIn
             return true;
         }
 
-        /// <summary>The competition's award once its entries have closed: the points the player won in it, paid once.</summary>
+        /// <summary>The competition's award once its entries have closed: the points the player won in it, paid once (the wallet
+        /// the game shows takes it on the end page's Collect).</summary>
         public static void Award(ServerSettings settings, ClientSession session)
         {
             UserAccount account = session.User;
@@ -188,14 +189,37 @@ namespace GameServerStandIn
             }
             account.Event.Awarded = true;
             account.Coins += account.Event.Points;
-            Shop.Wallet(session, false, account.Event.Points);
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.seasonal_leaderboard_result;
-            response.seasonal_leaderboard_result_data = new soccer.seasonal_leaderboard_result
-            {
-                award = new soccer.leaderboard_award { type = soccer.leaderboard_award.result_type.SOFT_CURRENCY, amount = account.Event.Points },
-            };
+            response.seasonal_leaderboard_result_data = Result(account.Event);
             session.Send(response);
+        }
+
+        /// <summary>At a login once the competition's results are over, its award not taken yet: paid into the wallet the
+        /// session sends, with the result (the event visible for its end page).</summary>
+        public static void Results(ServerSettings settings, UserAccount account, soccer.session_state state)
+        {
+            ServerSettings.CupEvent cup;
+            EventProgress progress = account.Event;
+            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup) || !cup.Competition || progress == null || progress.EventId != cup.Id
+                || progress.Awarded || progress.Points <= 0 || Left(settings, settings.EventSeconds + settings.EventResultsSeconds) > 0)
+            {
+                return;
+            }
+            progress.Awarded = true;
+            account.Coins += progress.Points;
+            state.seasonal_leaderboard_result_data = Result(progress);
+            state.cup_event_visibility = new soccer.cup_event_visible_data { visible_chapter_id = cup.Id };
+            Console.WriteLine("GameServer: " + account.DisplayName + " gets the award of event " + cup.Id + " at login: " + progress.Points + " coins");
+        }
+
+        /// <summary>The award the game's wallet shows only once its end page's Collect is pressed: the points won.</summary>
+        private static soccer.seasonal_leaderboard_result Result(EventProgress progress)
+        {
+            return new soccer.seasonal_leaderboard_result
+            {
+                award = new soccer.leaderboard_award { type = soccer.leaderboard_award.result_type.SOFT_CURRENCY, amount = progress.Points },
+            };
         }
 
         /// <summary>The players' countries ranked by the points their players won in the event under way.</summary>

@@ -210,6 +210,32 @@ public partial class FeatureScreenTests
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
 
+    /// <summary>A player who won points and logs in again once the competition's results are over: the login's result
+    /// shows the end page by itself, whose Collect puts the award in the wallet, once, as the next login's wallet holds it.</summary>
+    [Fact]
+    public void ALoginAfterTheCompetitionsResultsShowsItsEndPageAndTheAwardOnce()
+    {
+        EnteredEvent(2);
+        PlayEventMatch(true);
+        PlayEventMatch(true);
+        CollectCup(150);
+        var settings = server.Lobby.Settings;
+        settings.EventSeconds = settings.EventResultsSeconds = 0;
+        ShowMainPage();
+        LoginManager.Instance.PreloaderLogin("again");
+        var page = root.GetComponentInChildren<UIWCEndRewardPage>(true);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "WCEndRewardPage" && page.ShowCollect), "page " + UIManager.Instance.ActivePageName);
+        Assert.Equal(150, page.Award.amount);
+        Assert.Equal(1050UL, PlayerData.Instance.userData.softCurrency.Value);
+        page.Signal_OnCollectRelease();
+        Assert.Equal(1200UL, PlayerData.Instance.userData.softCurrency.Value);
+
+        LoginManager.Instance.PreloaderLogin("again");
+        Wait(() => false, 300);
+        Assert.Equal(1200UL, PlayerData.Instance.userData.softCurrency.Value);
+        Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
+    }
+
     [Fact]
     public void AStartOnceTheCompetitionsResultsAreOverShowsNoCompetition()
     {
