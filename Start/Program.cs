@@ -130,6 +130,7 @@ static class DevicePlayer
     // The reward page's back is pressed a while after it shows, once its level bar has filled (at most four seconds).
     static int chatWait = 300, backWait = 150, eventMatches, careerStage, shopWait, giftStep, creditsStep, retryWait, mainPageWait = 300;
     static ulong shopCoins;
+    static int quitXpWait;
     // The career's first three stages: the crossbar and the boxes hit, the targets missed.
     static readonly Vector2[] CareerSwipes = { new Vector2(0f, 540f), new Vector2(0f, 150f), new Vector2(400f, 330f) };
     static int swipeFrame = -1;
@@ -174,7 +175,8 @@ static class DevicePlayer
         }
         else if (page == "MainPage" && !playPressed && Event)
         {
-            if (!UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy) return;
+            // A competition over shows its end page by itself: its badge is pressed while the event is under way.
+            if (UIRoot.Instance.MainPage.spEventBadge == null || !UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy || !Manager<SpecialEventsManager>.Get().HasActiveEvent()) return;
             playPressed = true;
             Debug.Log("[Start] pressing the event badge");
             UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();
@@ -305,10 +307,15 @@ static class DevicePlayer
             playerKicks = opponentKicks = playerGoals = opponentGoals = 0;
             Debug.Log("[Start] rematch: matchmaking page against " + TurnManager.Instance.OpponentName + ", coins " + PlayerData.Instance.userData.softCurrency + " after the fee");
         }
+        else if (Quit && secondMatch && page == "RewardPage" && resultLogged && !backPressed && !UIRoot.Instance.RewardPage.flyerExp.activeSelf && ++quitXpWait < 600)
+        {
+            // The quit's reward page shows its xp before back is pressed.
+        }
         else if (page == "RewardPage" && resultLogged && !backPressed && Chat(UIRoot.Instance.RewardPage.chatMenu) && (!lifeVideoPressed || UIRoot.Instance.RewardPage.specialEventIsPlayable)
             && (Event ? !UIRoot.Instance.RewardPage.specialEventProgress.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("disabled") : UIRoot.Instance.RewardPage.btBackStandard.gameObject.activeSelf) && --backWait < 0)
         {
             backPressed = true;
+            Debug.Log("[Start] reward page: xp shown '" + (UIRoot.Instance.RewardPage.flyerExp.activeSelf ? UIRoot.Instance.RewardPage.flyerExp.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text : "none") + "', the player's xp " + PlayerData.Instance.userData.xp);
             Debug.Log("[Start] reward page: coins " + PlayerData.Instance.userData.softCurrency + (Event ? ", " + EventProgress() : "") + ", level bar " + UIRoot.Instance.RewardPage.expBarImage.fillAmount.ToString("0.000") + " (xp " + PlayerData.Instance.userData.xp + " of " + ConfigurationManager.Instance.GetXPToNextLevel() + "), footer shown " + (FooterManager.Instance != null && FooterManager.Instance.Footer.gameObject.activeInHierarchy) + "; pressing back");
             UIRoot.Instance.RewardPage.Signal_OnBackRelease();
         }
@@ -374,6 +381,7 @@ static class DevicePlayer
         else if (CareerLocks && !stagesPressed && page == "Career3DPage")
         {
             stagesPressed = true;
+            Debug.Log("[Start] career map: chapter " + root.Career3DPage.VisualizedChapterId + " shows " + root.Career3DPage.tfStars.text + " stars");
             foreach (var chapter in new[] { 1, 0 })
             {
                 var stage = CareerManager.Instance.GetChapterData(chapter).stages[0];

@@ -257,6 +257,7 @@ namespace GameServerStandIn
             state.user_display_name = account.DisplayName;
             state.user_level = account.Level;
             state.user_xp = account.Xp;
+            SpecialEvents.Results(settings, account, state);
             state.user_coins = (ulong)account.Coins;
             state.user_bucks = (ulong)account.Bucks;
             state.server_timestamp = Now();
@@ -282,6 +283,7 @@ namespace GameServerStandIn
             state.player_customization = account.Customization;
             state.player_back_writing = account.BackWriting;
             state.lucky_shot_status = LuckyShot.Status(account);
+            state.career_status = Career.Status(account);
 
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.session_state_data;
@@ -333,6 +335,7 @@ namespace GameServerStandIn
             info.user_data.xp = account.Xp;
             info.user_data.games_played = account.GamesPlayed;
             info.user_data.games_won = account.GamesWon;
+            info.user_data.total_winnings = (ulong)account.Winnings;
             soccer.req response = new soccer.req();
             response.type = soccer.req.type_enum.user_info_response;
             response.user_info_response_data = info;
@@ -418,7 +421,7 @@ namespace GameServerStandIn
             }
             session.User.Coins += coins - fee;
             session.User.Winnings += coins;
-            session.User.Xp += data.quit_requested ? 0 : data.player_wins > 0 ? settings.Rule(data.tier_id).XpWin : settings.Rule(data.tier_id).XpLose;
+            session.User.Xp += data.player_wins > 0 && !data.quit_requested ? settings.Rule(data.tier_id).XpWin : settings.Rule(data.tier_id).XpLose;
             session.User.GamesPlayed++;
             if (data.player_wins > 0)
             {

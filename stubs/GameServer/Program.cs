@@ -94,7 +94,7 @@ namespace GameServerStandIn
 
         /// <summary>A tier's match: a shooting race on its clock (extra time once when level) or a shoot-out of Kicks
         /// kicks each, then sudden death, ended level by its clock; the winner's prize (after the tier's taxes) and
-        /// the xp of a win and a loss.</summary>
+        /// the xp of a win and a loss (as the configuration read at the start gives them).</summary>
         public sealed class TierRule
         {
             public bool Race;
@@ -150,7 +150,7 @@ namespace GameServerStandIn
         public Dictionary<int, CupEvent> Events = new Dictionary<int, CupEvent>
         {
             { 1, new CupEvent { Id = 1, Lives = 3, Fee = 100, Stages = new[] { 1, 2, 3, 4 }, Prizes = new Dictionary<int, int> { { 2, 150 }, { 3, 500 } } } },
-            { 2, new CupEvent { Id = 2, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13, 14 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
+            { 2, new CupEvent { Id = 2, Competition = true, Lives = 3, Fee = 100, Stages = new[] { 11, 12, 13, 14 }, Prizes = new Dictionary<int, int> { { 12, 150 }, { 13, 500 } } } },
         };
 
         public sealed class PricedProduct
@@ -181,10 +181,12 @@ namespace GameServerStandIn
             public int CoinsMax;
         }
 
-        /// <summary>A cup event's lives, entry fee, stages in order (the last one, reached by winning the one before, has no match) and the coins of the stages that give a prize.</summary>
+        /// <summary>A cup event's lives, entry fee, stages in order (the last one, reached by winning the one before, has no match) and the coins of the stages that give a prize;
+        /// a competition awards the points won at its end.</summary>
         public sealed class CupEvent
         {
             public int Id;
+            public bool Competition;
             public int Lives;
             public int Fee;
             public int[] Stages;
