@@ -319,6 +319,10 @@ namespace GameServerStandIn
             own.type = soccer.req.type_enum.game_ended;
             own.game_ended_data = ended;
             session.Send(own);
+            session.User.Xp += rule.XpLose;
+            soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
+            xp.user_info_update_data.Add(Lobby.Experience(session.User));
+            session.Send(xp);
 
             players[0].Match = null;
             players[1].Match = null;
