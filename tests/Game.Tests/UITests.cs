@@ -429,9 +429,10 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal(3, root.OpenBagMenu.Items.Sum(card => card.quantity));
     }
 
-    /// <summary>es chosen in the language panel (from the main page's options) re-labels the main page.</summary>
+    /// <summary>es chosen in the language panel (from the main page's options) re-labels the main page; after it a match's
+    /// reward page shows its footer, with no fault logged.</summary>
     [Fact]
-    public void TheLanguageSwitchReLabelsTheMainPage()
+    public void TheLanguageSwitchReLabelsTheMainPageAndTheRewardPageKeepsItsFooter()
     {
         LogIn();
         Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
@@ -441,18 +442,6 @@ public class UITests : EngineTest, IDisposable
         panel.Signal_OnConfirmRelease();
         Assert.Equal("Conectar", root.MainPage.tfConnectBtnLabel.text);
         Assert.Equal("Tienda", FooterManager.Instance.Footer.BtnShop.transform.Find("tfValue").GetComponent<UnityEngine.UI.Text>().text);
-    }
-
-    /// <summary>After the language panel (es, Confirm) a match's reward page shows its footer, with no fault logged.</summary>
-    [Fact]
-    public void TheRewardPageShowsItsFooterAfterTheLanguagePanel()
-    {
-        LogIn();
-        Screen<UIMainPage>("MainPage").Signal_OnOptionsRelease();
-        UIManager.Instance.FrontPopup.GetComponent<UIOptionsPopup>().Signal_OnLanguageRelease();
-        var panel = root.languagePanel.GetComponent<UILanguagePanel>();
-        panel.languageItems.Single(i => i.langId == "es").Signal_OnClick();
-        panel.Signal_OnConfirmRelease();
         Assert.True(Wait(() => !root.languagePanel.activeSelf), "the language panel stays");
         var faults = new System.Collections.Generic.List<string>();
         Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
