@@ -19,16 +19,8 @@ namespace GameServerStandIn
 
         /// <summary>The free and the gold wheel's prizes by category, each with its chance, as the configuration's dailySpin
         /// and wheelItemsDistribution list them.</summary>
-        public Dictionary<int, SpinPrize> FreeWheel = new Dictionary<int, SpinPrize>
-        {
-            { 0, new SpinPrize { Type = "coins", Amount = 100, Chance = 70 } },
-            { 1, new SpinPrize { Type = "cash", Amount = 1, Chance = 30 } },
-        };
-        public Dictionary<int, SpinPrize> GoldWheel = new Dictionary<int, SpinPrize>
-        {
-            { 0, new SpinPrize { Type = "coins", Amount = 500, Chance = 60 } },
-            { 1, new SpinPrize { Type = "cash", Amount = 5, Chance = 40 } },
-        };
+        public Dictionary<int, SpinPrize> FreeWheel = new Dictionary<int, SpinPrize>();
+        public Dictionary<int, SpinPrize> GoldWheel = new Dictionary<int, SpinPrize>();
 
         public sealed class SpinPrize
         {

@@ -20,10 +20,18 @@ public partial class FeatureScreenTests
         return wheel;
     }
 
+    /// <summary>The server's wheels as the configuration the host serves gives them.</summary>
+    static ServerSettings ConfiguredWheels()
+    {
+        var settings = new ServerSettings();
+        settings.ReadConfiguration(ServerSettings.HostContent());
+        return settings;
+    }
+
     [Fact]
     public void TheFreeSpinFromTheMinigamesPanelStopsOnTheServersPrizeWhichTheWalletHolds()
     {
-        LogIn(new ServerSettings());
+        LogIn(ConfiguredWheels());
         ShowMainPage();
         Assert.True(GameManager.FreeSpinAvailable);
         root.MainPage.startPageMenu.Signal_OnMinigamesRelease();
@@ -45,7 +53,7 @@ public partial class FeatureScreenTests
     [Fact]
     public void ASecondFreeSpinTheSameDayIsRefusedAndSpinThenAsksTheStoreWhichLeavesItUnpaid()
     {
-        LogIn(new ServerSettings());
+        LogIn(ConfiguredWheels());
         ShowMainPage();
         root.MainPage.Signal_OnSpinAndWinRelease();
         var wheel = SpinFree();
