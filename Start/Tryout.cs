@@ -7,14 +7,18 @@ using UnityEngine;
 /// logging each press and what shows: profile (a leaderboard row of another player), practice-quit (Practice, then
 /// pause and Quit), shop-bag (the shop's first bag, opened and its cards turned), language (options, language, es),
 /// language-close (options, language, Close), balls (the shop's deal card, then the hub's balls panel: the names shown),
-/// event-close (the event badge, Close on its popup, then the main page's options), spin (the welcome-back popup's Spin
+/// event-close (the event badge, Close on its popup, then the main page's options), net-roof (Practice, a shot onto the
+/// net's roof and one into the goal, each followed for 180 frames, then pause and Quit), spin (the welcome-back popup's Spin
 /// when it shows, else the minigames button and the panel's spin and win; on the wheel Spin, again once it has stopped,
 /// then Close).</summary>
 static class Tryout
 {
     public static string Name;
     static bool guestPressed;
-    static int step, frames, storeRequests;
+    static int step, frames, storeRequests, swipeFrame;
+    static Vector2 swipeStart;
+    static long slowest, lastFrame;
+    static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
 
     static UIMainPage Main { get { return UIRoot.Instance.MainPage; } }
 
@@ -38,6 +42,8 @@ static class Tryout
         {
             Press("network error: pressing Practice offline", error.Signal_OnPracticeOfflineRelease);
         }
+        slowest = Math.Max(slowest, clock.ElapsedMilliseconds - lastFrame);
+        lastFrame = clock.ElapsedMilliseconds;
         var steps = Steps();
         // Each step waits a second after the last, as a player looks before pressing.
         if (++frames > 60 && step < steps.Length && steps[step]())
@@ -116,6 +122,20 @@ static class Tryout
                     () => Popup == "none" && Press("popup closed, inputs enabled " + UIRoot.InputsEnabled + "; pressing options", Main.Signal_OnOptionsRelease),
                     () => Log("after options: popup " + Popup),
                 };
+            case "net-roof":
+                var match = Manager<Soccer.GameplayManager>.Get().GetStateData();
+                Func<bool> shotOver = () => frames >= 180 && Log("180 frames after the swipe in " + clock.ElapsedMilliseconds + " ms (the slowest " + slowest + " ms); ball at " + match.ballPhysics.GetPosition() + ", last hit " + match.ballPhysics.lastHit.colliderType + ", goal " + match.ballPhysics.isGoal + ", out " + match.ballPhysics.isOut);
+                return new Func<bool>[]
+                {
+                    () => onMainPage() && Press("pressing Practice", Main.startPageMenu.Signal_OnPracticeRelease),
+                    () => Page == "IngamePage" && match.playerInputs.inputsEnabled && Swipe(match, new Vector2(0f, 620f), "swiping high at the goal"),
+                    shotOver,
+                    () => match.playerInputs.inputsEnabled && Swipe(match, new Vector2(0f, 540f), "swiping at the goal"),
+                    shotOver,
+                    () => Press("pressing pause", root.GetComponentInChildren<UIIngamePage>(true).Signal_BtPauseRelease),
+                    () => Popup == "PausePopup" && Press("pause popup: pressing Quit", root.GetComponentInChildren<UIPausePopup>(true).Signal_BtQuitRelease),
+                    () => Page != "IngamePage" && Log("quit: page " + Page + ", gameplay started " + Manager<Soccer.GameplayManager>.Get().IsGameStarted()),
+                };
             case "spin":
                 var wheel = root.wheelPanel.GetComponent<UIWheelPanel>();
                 var info = root.infoWheelPanel.GetComponent<UIInfoWheelPanel>();
@@ -138,6 +158,25 @@ static class Tryout
                 };
         }
         return new Func<bool>[0];
+    }
+
+    /// <summary>Swipes with the mouse from the ball up the screen by the given pixels over six frames, a frame a call.</summary>
+    static bool Swipe(Soccer.GameplayManager.StateData match, Vector2 by, string what)
+    {
+        if (swipeFrame == 0)
+        {
+            Log(what);
+            swipeStart = match.cameraManager.cam.WorldToScreenPoint(match.ballPhysics.transform.position);
+            Input.SetMouseButton(0, true);
+        }
+        Input.mousePosition = swipeStart + by * (Mathf.Min(swipeFrame, 6) / 6f);
+        if (++swipeFrame <= 7)
+            return false;
+        Input.SetMouseButton(0, false);
+        swipeFrame = 0;
+        clock.Restart();
+        slowest = lastFrame = 0;
+        return true;
     }
 
     static string Wallet()

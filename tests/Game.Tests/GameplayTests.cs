@@ -64,6 +64,18 @@ public class GameplayTests : EngineTest
         Assert.True(scene.Shoot().isGoal);
     }
 
+    [Fact]
+    public void ShotOntoTheNetsRoofSlidesOverItAndFallsBehindTheGoal()
+    {
+        scene.PrepareShot();
+        scene.Swipe(0f, 620f);
+        var ball = scene.Data.ballPhysics;
+        Assert.True(EngineLoop.RunUntil(() => ball.lastHit.colliderType == Soccer.Ball.BallPhysics.ColliderType.Net, 100));
+
+        Assert.True(ball.isOut && !ball.isGoal);
+        Assert.True(EngineLoop.RunUntil(() => ball.GetPosition().z < -1.3f && ball.GetPosition().y < 2.3f, 30));
+    }
+
     [Theory]
     [InlineData(0f, -300f)]
     [InlineData(0f, 5f)]
@@ -213,6 +225,7 @@ public class PenaltyBotMatchTests : EngineTest, System.IDisposable
     public void TapWhereTheBotsShotCrossesSavesIt()
     {
         StartPenaltyBotMatch();
+        scene.Data.otherPlayerAI.hitChance = new[] { 1f };  // the bot shoots on target, where a keeper can reach
         scene.Swipe(0f, 300f);
         Random.InitState(1);
         var ball = scene.Data.otherBallPhysics;

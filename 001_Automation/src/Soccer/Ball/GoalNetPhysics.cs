@@ -101,7 +101,7 @@ namespace Soccer.Ball
                 float side = d0 >= 0f ? 1f : -1f;
                 float s0 = d0 * side;
                 float s1 = d1 * side;
-                if (s1 >= radius || s0 < s1)
+                if (s1 >= radius || s0 <= s1)
                     continue;
 
                 float t = s0 <= radius ? 0f : (s0 - radius) / (s0 - s1);
@@ -134,8 +134,8 @@ namespace Soccer.Ball
             return Vector3.Dot(transform.InverseTransformPoint(position) - tri.a, tri.normal) >= 0f;
         }
 
-        // Puts a ball that went through the net back on the side it came from; returns the
-        // corrected position.
+        // Puts a ball that went through the net (the triangle's quad) back on the side it came
+        // from; returns the corrected position.
         public Vector3 FixPenetrationError(int triangleIndex, Vector3 position, bool positiveSide)
         {
             if (triangleIndex < 0 || triangleIndex >= triangles.Count)
@@ -144,6 +144,9 @@ namespace Soccer.Ball
             Vector3 local = transform.InverseTransformPoint(position);
             float d = Vector3.Dot(local - tri.a, tri.normal);
             const float margin = 0.13f;
+            Vector3 onPlane = local - tri.normal * d;
+            if (!Inside(tri, onPlane, margin) && !Inside(triangles[triangleIndex ^ 1], onPlane, margin))
+                return position;
             if (positiveSide && d < margin)
                 return transform.TransformPoint(local + tri.normal * (margin - d));
             if (!positiveSide && d > -margin)
