@@ -631,6 +631,7 @@ namespace GameServerStandIn
                 {
                     match.Tick(now);
                 }
+                Spin.Due(online.Values, now);
             }
         }
     }

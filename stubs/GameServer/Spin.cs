@@ -1,5 +1,6 @@
 // Stands in for the game server's prize wheel (spin and win): each account's daily free spin, available to a new account
-// and again a day after the last one, the spins it owns, and the prize drawn from the configuration's free or gold wheel.
+// and again a day after the last one (offered in the session when it comes due then), the spins it owns, and the prize
+// drawn from the configuration's free or gold wheel.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,9 @@ namespace GameServerStandIn
     {
         /// <summary>When the next free spin is ready; never spun while it is the default.</summary>
         public DateTime FreeSpinReadyAt;
+
+        /// <summary>The ready time of the free spin the account was last told is due (by the session state or the event).</summary>
+        public DateTime FreeSpinTold;
     }
 
     public partial class ServerSettings
@@ -64,10 +68,29 @@ namespace GameServerStandIn
         private static readonly Random random = new Random();
 
         /// <summary>The seconds to the free spin as the session state gives them: -1 for an account that never spun (available,
-        /// without the welcome-back popup), 0 once ready again.</summary>
+        /// without the welcome-back popup), 0 once ready again (told so, it needs no event).</summary>
         public static long SessionSeconds(UserAccount account)
         {
+            if (account.FreeSpinReadyAt <= DateTime.UtcNow)
+            {
+                account.FreeSpinTold = account.FreeSpinReadyAt;
+            }
             return account.FreeSpinReadyAt == default(DateTime) ? -1L : Seconds(account);
+        }
+
+        /// <summary>A free spin that comes due while its account is logged in is offered by the daily bonus trigger event.</summary>
+        public static void Due(IEnumerable<ClientSession> sessions, DateTime now)
+        {
+            foreach (ClientSession session in sessions)
+            {
+                UserAccount account = session.User;
+                if (session.IsOpen && account.FreeSpinReadyAt <= now && account.FreeSpinTold != account.FreeSpinReadyAt)
+                {
+                    account.FreeSpinTold = account.FreeSpinReadyAt;
+                    Console.WriteLine("GameServer: " + account.DisplayName + "'s free spin is due: daily bonus trigger event sent");
+                    session.Send(new soccer.req { type = soccer.req.type_enum.daily_bonus_trigger_event });
+                }
+            }
         }
 
         private static long Seconds(UserAccount account)
