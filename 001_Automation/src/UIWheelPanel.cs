@@ -132,6 +132,7 @@ public class UIWheelPanel : MonoBehaviour
             return;
         }
         GameAudioManager.Instance.PlaySound("click");
+        SetupWheel();
         if (GameManager.FreeSpinAvailable || PlayerData.Instance.GetDailySpinLeft() > 0)
         {
             StartWheel();
@@ -191,8 +192,8 @@ public class UIWheelPanel : MonoBehaviour
         wheel.localEulerAngles = new Vector3(0f, 0f, -angle);
     }
 
-    /// <summary>The prize under the pointer once the wheel stops: shown, a spin won added to those owned; the wheel is
-    /// then set for the next spin.</summary>
+    /// <summary>The prize under the pointer once the wheel stops: shown, a spin won added to those owned; the wheel keeps
+    /// its sections until the next spin or showing, the Spin button's text follows the next spin's state.</summary>
     private void ShowPrize()
     {
         Prize = PrizeOf(sectionCategories[Section]);
@@ -204,7 +205,7 @@ public class UIWheelPanel : MonoBehaviour
         SoccerAnalyticsEvents.Instance.OnSpinAndWinPrize(!IsFreeWheel, Prize.type, Prize.amount);
         UIManager.Instance.BroadcastMessage("UpdateInterface", SendMessageOptions.DontRequireReceiver);
         Debug.Log("UIWheelPanel: the wheel stopped on section " + Section + ": " + PrizeText(Prize));
-        SetupWheel();
+        SetSpinText();
         SetButtons(true);
     }
 
@@ -225,6 +226,11 @@ public class UIWheelPanel : MonoBehaviour
             SpinAndWinData.SpinPrize prize = PrizeOf(sectionCategories[i]);
             sections[i].text = prize != null ? PrizeText(prize) : string.Empty;
         }
+        SetSpinText();
+    }
+
+    private void SetSpinText()
+    {
         bool price = !GameManager.FreeSpinAvailable && PlayerData.Instance.GetDailySpinLeft() <= 0 && ConfigurationManager.Instance.ShowGoldSpinPrice();
         tfSpin.text = price ? LocalizationManager.Instance.GetLocaleString("spin_button_price").Replace("$", SoccerInApps.Instance.GetPriceString(SoccerInApps.Instance.GetSpinProductId()))
             : LocalizationManager.Instance.GetLocaleString("spin_title_button");
