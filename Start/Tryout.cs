@@ -9,7 +9,8 @@ using UnityEngine;
 /// language-close (options, language, Close), balls (the shop's deal card, then the hub's balls panel: the names shown),
 /// event-close (the event badge, Close on its popup, then the main page's options), spin (the welcome-back popup's Spin
 /// when it shows, else the minigames button and the panel's spin and win; on the wheel Spin, again once it has stopped,
-/// then Close).</summary>
+/// then Close; when the next free spin is due within a minute, once it comes due its notice's Spin or spin and win, Spin,
+/// Close and spin and win again).</summary>
 static class Tryout
 {
     public static string Name;
@@ -122,19 +123,30 @@ static class Tryout
                 var minigames = root.minigamesPanel.GetComponent<UIMinigamesPanel>();
                 Func<bool> stopped = () => !wheel.IsSpinning && (wheel.Prize != null || frames > 300);
                 Func<string, bool> spin = what => { storeRequests = SoccerInApps.Instance.Store.Requests.Count; return Press(what, wheel.Signal_OnSpinRelease); };
+                Func<bool> close = () => Press(Wheel(wheel) + "; pressing Close", wheel.Signal_OnCloseRelease);
+                Func<bool> spinAndWin = () => root.minigamesPanel.activeSelf
+                    && Press("minigames panel: '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "'; pressing its spin and win", minigames.Signal_OnSpinAndWinRelease);
                 return new Func<bool>[]
                 {
                     () => onMainPage() && Log("main page: " + Wallet() + ", spins owned " + PlayerData.Instance.GetDailySpinLeft() + ", free spin " + GameManager.FreeSpinAvailable),
                     () => root.infoWheelPanel.activeSelf ? Press("welcome-back popup '" + info.tfDescr.text + "' (free spin " + info.FreeSpin + "): pressing its Spin", info.Signal_OnSpinRelease)
                         : Press("pressing the minigames button", Main.startPageMenu.Signal_OnMinigamesRelease),
-                    () => root.wheelPanel.activeSelf ? Log("the wheel shows") : root.minigamesPanel.activeSelf
-                        && Press("minigames panel: '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "'; pressing its spin and win", minigames.Signal_OnSpinAndWinRelease),
+                    () => root.wheelPanel.activeSelf ? Log("the wheel shows") : spinAndWin(),
                     () => root.wheelPanel.activeSelf && spin(Wheel(wheel) + "; " + Wallet() + "; pressing Spin"),
                     () => stopped() && Log(Spun(wheel)),
                     () => spin(Wheel(wheel) + "; pressing Spin again"),
                     () => stopped() && Log(Spun(wheel)),
-                    () => Press("pressing Close", wheel.Signal_OnCloseRelease),
+                    close,
                     () => Log("wheel shown " + root.wheelPanel.activeSelf + "; minigames panel: '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "'"),
+                    () => (GameManager.FreeSpinAvailable || GameManager.Instance.TimeToNextFreeSpin() > 60f)
+                        && Log("waited for the free spin due in the session: free spin " + GameManager.FreeSpinAvailable + ", notice shown " + root.infoWheelPanel.activeSelf),
+                    () => root.infoWheelPanel.activeSelf ? Press("notice '" + info.tfDescr.text + "' over the minigames panel '" + minigames.tfSpinAndWinDescr.text.Replace("\n", " / ") + "': pressing its Spin", info.Signal_OnSpinRelease)
+                        : spinAndWin(),
+                    () => root.wheelPanel.activeSelf && spin(Wheel(wheel) + "; " + Wallet() + "; pressing Spin"),
+                    () => stopped() && Log(Spun(wheel)),
+                    close,
+                    spinAndWin,
+                    () => Log(Wheel(wheel)),
                 };
         }
         return new Func<bool>[0];
@@ -153,7 +165,7 @@ static class Tryout
     static string Spun(UIWheelPanel wheel)
     {
         var purchase = SoccerInApps.Instance.Store.Requests.Skip(storeRequests).LastOrDefault();
-        return purchase == null && wheel.Prize != null ? "the wheel stopped on " + wheel.Prize.amount + " " + wheel.Prize.type + ": '" + wheel.tfPrize.text.Replace("\n", " ") + "'; " + Wallet()
+        return purchase == null && wheel.Prize != null ? "the wheel stopped on " + wheel.Prize.amount + " " + wheel.Prize.type + ": '" + wheel.tfPrize.text.Replace("\n", " ") + "', the section under the pointer reads '" + wheel.sections[wheel.Section].text + "'; " + Wallet()
             : "no prize; store asked for " + (purchase != null ? purchase.fullProductId + " (" + purchase.result + ", paid " + purchase.validationIsSuccessful + ")" : "nothing") + "; " + Wallet();
     }
 
