@@ -1,8 +1,10 @@
 using System.Linq;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
-/// <summary>The prize wheel (spin and win): the daily free spin and its prize, a second spin that day.</summary>
+/// <summary>The prize wheel (spin and win): the daily free spin and its prize, again once due in the session, a second spin
+/// that day.</summary>
 public partial class FeatureScreenTests
 {
     static ulong Cash()
@@ -29,25 +31,47 @@ public partial class FeatureScreenTests
     }
 
     [Fact]
-    public void TheFreeSpinFromTheMinigamesPanelStopsOnTheServersPrizeWhichTheWalletHolds()
+    public void TheFreeSpinFromTheMinigamesPanelStopsOnTheServersPrizeWhichTheWalletHoldsAndComesDueAgainInTheSession()
     {
-        LogIn(ConfiguredWheels());
+        var settings = ConfiguredWheels();
+        settings.FreeSpinSeconds = 4;
+        LogIn(settings);
+        WaitForMainPage();
         ShowMainPage();
         Assert.True(GameManager.FreeSpinAvailable);
         root.MainPage.startPageMenu.Signal_OnMinigamesRelease();
         UIRoot.lastInputTime = -1f;
-        root.minigamesPanel.GetComponent<UIMinigamesPanel>().Signal_OnSpinAndWinRelease();
+        var minigames = root.minigamesPanel.GetComponent<UIMinigamesPanel>();
+        minigames.Signal_OnSpinAndWinRelease();
         var coins = Coins();
         var cash = Cash();
 
-        var prize = SpinFree().Prize;
+        var wheel = SpinFree();
+        var prize = wheel.Prize;
         Assert.Contains(prize, ConfigurationManager.Instance.GetSpinPrizesFree());
+        Assert.Equal(prize.amount + " " + prize.type, wheel.sections[wheel.Section].text);
         var amount = (ulong)prize.amount;
         Assert.True(Wait(() => Coins() + Cash() == coins + cash + amount));
         Assert.Equal(prize.type == "coins" ? coins + amount : coins, Coins());
         Assert.False(GameManager.FreeSpinAvailable);
         var posted = SoccerGoliath.Instance.PostedEvents.Last(e => e.Name == "spin_win").Parameters;
         Assert.Equal(new object[] { false, prize.type, prize.amount }, new[] { posted["is_gold_spin"], posted["prize_type"], posted["prize_amount"] });
+
+        // Still logged in once the next free spin is due: the server's event offers it, the notice leads to the free wheel.
+        wheel.Signal_OnCloseRelease();
+        Assert.True(Wait(() => root.infoWheelPanel.activeSelf, 4000));
+        EngineLoop.Run(1);
+        Assert.True(GameManager.FreeSpinAvailable);
+        Assert.EndsWith(LocalizationManager.Instance.GetLocaleString("spin_minigames_free_spin_available"), minigames.tfSpinAndWinDescr.text);
+        root.infoWheelPanel.GetComponent<UIInfoWheelPanel>().Signal_OnSpinRelease();
+        var second = SpinFree().Prize;
+        Assert.Equal(second.amount + " " + second.type, wheel.sections[wheel.Section].text);
+        Assert.True(Wait(() => Coins() + Cash() == coins + cash + amount + (ulong)second.amount));
+        wheel.Signal_OnCloseRelease();
+        UIRoot.lastInputTime = -1f;
+        minigames.Signal_OnSpinAndWinRelease();
+        Assert.False(wheel.IsFreeWheel);
+        Assert.Contains(SoccerInApps.Instance.GetPriceString(SoccerInApps.Instance.GetSpinProductId()), wheel.tfSpin.text);
     }
 
     [Fact]
