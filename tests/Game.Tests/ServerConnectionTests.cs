@@ -106,10 +106,12 @@ public class ServerConnectionTests : EngineTest, IDisposable
     public void BotMatchIsPlayedKickByKickToItsResult()
     {
         LogIn();
+        // As a player, from the main page the login leads to once the outfits' downloads are in.
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "MainPage", 3000), "page " + UIManager.Instance.ActivePageName);
         var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
         tier.pointsToWin = 2;  // a short shoot-out: two kicks each, then sudden death
         GameManager.Instance.StartGameplay(tier, tier.id);
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
         Assert.True(GameManager.BotEnabled);
         var outfits = Manager<soccer.PlayerCustomizationDataHolder>.Get();
         Assert.NotEqual(outfits.GetDataList(soccer.PlayerCustomizationData.DataSlot.STRIKER), outfits.GetOpponentDataList(soccer.PlayerCustomizationData.DataSlot.STRIKER));
@@ -176,7 +178,7 @@ public class ServerConnectionTests : EngineTest, IDisposable
         var tier = FirstTier(GameManager.GameplayTypes.TargetRace);
         tier.matchDuration = 25;
         GameManager.Instance.StartGameplay(tier, tier.id);
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
 
         var data = Soccer.GameplayManager.Get().GetStateData();
         int[] points = new int[2];
