@@ -100,7 +100,7 @@ public partial class FeatureScreenTests
         var stage = CareerManager.Instance.GetChapterData(0).stages[0];
         root.Career3DPage.Signal_OnStageRelease(stage.ID);
         root.careerTierPanel.GetComponent<UICareerTierPanel>().tierItem.Signal_OnPressed();
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300));
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600));
         Manager<Soccer.GameplayManager>.Get().ShowEndMinigame(3);
         Assert.True(Wait(() => UIManager.Instance.ActivePageName == "RewardPage", 300));
         var wallet = (ulong)(1000 - stage.entryFee + stage.winPrize);

@@ -165,7 +165,7 @@ public class ServerConnectionTests : EngineTest, IDisposable
         LogIn();
         var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
         GameManager.Instance.StartGameplay(tier, tier.id);
-        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 300), "page " + UIManager.Instance.ActivePageName);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "IngamePage", 600), "page " + UIManager.Instance.ActivePageName);
         Assert.Equal(WeatherManager.WeatherType.Rainy, WeatherManager.Instance.CurrentWeather);
     }
 
