@@ -7,8 +7,8 @@ using UnityEngine;
 /// logging each press and what shows: profile (a leaderboard row of another player), practice-quit (Practice, then
 /// pause and Quit), shop-bag (the shop's first bag, opened and its cards turned), language (options, language, es),
 /// language-close (options, language, Close), balls (the shop's deal card, then the hub's balls panel: the names shown),
-/// event-close (the event badge, Close on its popup, then the main page's options), net-roof (Practice, a shot onto the
-/// net's roof and one into the goal, each followed for 180 frames, then pause and Quit), spin (the welcome-back popup's Spin
+/// event-close (the event badge, Close on its popup, then the main page's options), net-roof (Practice, a shot high at the
+/// goal, often onto the net's roof, and one at the goal, each followed for 180 frames, then pause and Quit), spin (the welcome-back popup's Spin
 /// when it shows, else the minigames button and the panel's spin and win; on the wheel Spin, again once it has stopped,
 /// then Close; when the next free spin is due within a minute, once it comes due its notice's Spin or spin and win, Spin,
 /// Close and spin and win again).</summary>
