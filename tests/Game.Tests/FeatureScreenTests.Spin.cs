@@ -78,6 +78,7 @@ public partial class FeatureScreenTests
     public void ASecondFreeSpinTheSameDayIsRefusedAndSpinThenAsksTheStoreWhichLeavesItUnpaid()
     {
         LogIn(ConfiguredWheels());
+        WaitForMainPage();
         ShowMainPage();
         root.MainPage.Signal_OnSpinAndWinRelease();
         var wheel = SpinFree();

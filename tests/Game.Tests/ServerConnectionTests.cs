@@ -184,8 +184,10 @@ public class ServerConnectionTests : EngineTest, IDisposable
         int[] points = new int[2];
         bool[] flying = new bool[2];
         var balls = new[] { data.ballPhysics, data.otherBallPhysics };
-        for (var frame = 0; frame < 5000 && !FakeServer.Instance.MatchOver; frame++)
+        var before = new int[2];
+        for (var frame = 0; frame < 5000 && FakeServer.Instance.MatchRunning && !FakeServer.Instance.MatchOver; frame++)
         {
+            before = new[] { UIRoot.Instance.IngamePage.PlayerHits, UIRoot.Instance.IngamePage.OpponentHits };
             for (var side = 0; side < 2; side++)
             {
                 if (flying[side] && !balls[side].physicsEnabled && balls[side].hasHitTarget)
@@ -199,8 +201,9 @@ public class ServerConnectionTests : EngineTest, IDisposable
 
         Assert.True(Wait(() => connection.IsMatchEnded), "points " + points[0] + "-" + points[1]);
         Assert.True(points[0] + points[1] > 0, "no target hit");
-        Assert.Equal(page[0], (int)connection.CurrentEndGameStatus.playerPoints);
-        Assert.Equal(page[1], (int)connection.CurrentEndGameStatus.opponentPoints);
+        // A target hit in the frames the clock ends in may be on the page after it, not in the result.
+        Assert.InRange((int)connection.CurrentEndGameStatus.playerPoints, before[0], page[0]);
+        Assert.InRange((int)connection.CurrentEndGameStatus.opponentPoints, before[1], page[1]);
         // A shot still in flight when the clock ends has its points on the page but not yet in points.
         Assert.True(page[0] >= points[0] && page[1] >= points[1], "page " + page[0] + "-" + page[1]);
     }
