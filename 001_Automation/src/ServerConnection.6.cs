@@ -160,8 +160,9 @@ public partial class ServerConnection
             }
             try
             {
-                // A socket that polls readable with nothing to read has been closed by the server.
-                if (client.Client.Poll(0, SelectMode.SelectRead) && client.Client.Available == 0)
+                // A socket that polls readable with nothing to read has been closed by the server. Only the network thread
+                // asks: its reads would race another thread's poll, which then sees the data read away as a close.
+                if (System.Threading.Thread.CurrentThread == networkThread && client.Client.Poll(0, SelectMode.SelectRead) && client.Client.Available == 0)
                 {
                     connectedToServer = false;
                     return false;

@@ -609,9 +609,14 @@ namespace GameServerStandIn
             matches.Remove(match);
         }
 
+        /// <summary>Skipped while the lobby is busy: ticks waiting for it would hold the thread pool its sends need.</summary>
         private void Tick()
         {
-            lock (sync)
+            if (!Monitor.TryEnter(sync))
+            {
+                return;
+            }
+            try
             {
                 DateTime now = DateTime.UtcNow;
                 for (int i = queue.Count - 1; i >= 0; i--)
@@ -632,6 +637,10 @@ namespace GameServerStandIn
                     match.Tick(now);
                 }
                 Spin.Due(online.Values, now);
+            }
+            finally
+            {
+                Monitor.Exit(sync);
             }
         }
     }
