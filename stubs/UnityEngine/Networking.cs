@@ -34,7 +34,8 @@ namespace UnityEngine
         public void Start(Action finished)
         {
             lock (gate) inFlight++;
-            ThreadPool.QueueUserWorkItem(_ =>
+            // A thread of its own: a request blocks on its answer, which would hold the thread pool the TLS streams need.
+            new Thread(() =>
             {
                 Run();
                 EngineLoop.RunOnMainThread(() =>
@@ -48,7 +49,7 @@ namespace UnityEngine
                     inFlight--;
                     Monitor.PulseAll(gate);
                 }
-            });
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>Gives the exchanges under way up to the given real time to end, as a frame of the engine lasts.</summary>
