@@ -176,7 +176,7 @@ static class DevicePlayer
         else if (page == "MainPage" && !playPressed && Event)
         {
             // A competition over shows its end page by itself: its badge is pressed while the event is under way.
-            if (UIRoot.Instance.MainPage.spEventBadge == null || !UIRoot.Instance.MainPage.spEventBadge.gameObject.activeInHierarchy || !Manager<SpecialEventsManager>.Get().HasActiveEvent()) return;
+            if (!BadgeShows(UIRoot.Instance.MainPage.spEventBadge) || !Manager<SpecialEventsManager>.Get().HasActiveEvent()) return;
             playPressed = true;
             Debug.Log("[Start] pressing the event badge");
             UIRoot.Instance.MainPage.spEventBadge.Signal_OnEventTap();
@@ -678,6 +678,14 @@ static class DevicePlayer
             shopWait = 0;
             if (!eventOver) bag.Signal_OnBuyRelease();
         }
+    }
+
+    /// <summary>The event badge can be tapped once it shows: it stays in its hidden state until the event's data are in.</summary>
+    public static bool BadgeShows(UISpecialEventBadgeBase badge)
+    {
+        if (badge == null || !badge.gameObject.activeInHierarchy) return false;
+        var state = badge.anim.GetCurrentAnimatorStateInfo(0);
+        return state.IsName("showing") || state.IsName("shown");
     }
 
     static string EventProgress()

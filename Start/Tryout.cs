@@ -118,7 +118,7 @@ static class Tryout
             case "event-close":
                 return new Func<bool>[]
                 {
-                    () => onMainPage() && Main.spEventBadge.gameObject.activeInHierarchy && Press("pressing the event badge", Main.spEventBadge.Signal_OnEventTap),
+                    () => onMainPage() && DevicePlayer.BadgeShows(Main.spEventBadge) && Press("pressing the event badge", Main.spEventBadge.Signal_OnEventTap),
                     () => Popup == "SpecialEventEnterPopup" && Press("enter popup: pressing Close", UIManager.Instance.FrontPopup.GetComponent<UISpecialEventEnterPopup>().Signal_OnCloseRelease),
                     () => Popup == "none" && Press("popup closed, inputs enabled " + UIRoot.InputsEnabled + "; pressing options", Main.Signal_OnOptionsRelease),
                     () => Log("after options: popup " + Popup),

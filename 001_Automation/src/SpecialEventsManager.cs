@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -274,19 +275,7 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
     /// </summary>
     public RamDataResponse<SpecialEventDataSO> GetEventRamData(int eventId, object requester)
     {
-        if (requester != null)
-        {
-            List<object> requesters;
-            if (!eventRamRequesters.TryGetValue(eventId, out requesters))
-            {
-                requesters = new List<object>();
-                eventRamRequesters.Add(eventId, requesters);
-            }
-            if (!requesters.Contains(requester))
-            {
-                requesters.Add(requester);
-            }
-        }
+        AddRequester(eventId, requester);
         string package = EventPackage(eventId);
         SpecialEventDataSO data = null;
         if (package != null && !eventRamData.TryGetValue(package, out data))
@@ -303,6 +292,7 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
 
     public RamDataResponse<SpecialEventCupSO> GetCupRamData(int eventId, object requester)
     {
+        AddRequester(eventId, requester);
         string package = CupPackage(eventId);
         List<SpecialEventCupSO> cups = null;
         if (package != null && !cupRamData.TryGetValue(package, out cups))
@@ -310,6 +300,32 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
             RequestLoad(package);
         }
         return new RamDataResponse<SpecialEventCupSO>(cups != null && cups.Count > 0 ? cups[0] : null);
+    }
+
+    /// <summary>A requester holds the event's data, and a listener among them is told when it loads.</summary>
+    private void AddRequester(int eventId, object requester)
+    {
+        if (requester != null)
+        {
+            List<object> requesters;
+            if (!eventRamRequesters.TryGetValue(eventId, out requesters))
+            {
+                requesters = new List<object>();
+                eventRamRequesters.Add(eventId, requesters);
+            }
+            if (!requesters.Contains(requester))
+            {
+                requesters.Add(requester);
+            }
+        }
+    }
+
+    /// <summary>The listeners waiting on a package, with the id of the event they asked it for.</summary>
+    private List<KeyValuePair<int, ISpecialEventStateListener>> Listeners(string packageName, Func<int, string> package)
+    {
+        return eventRamRequesters.Where(r => package(r.Key) == packageName)
+            .SelectMany(r => r.Value.OfType<ISpecialEventStateListener>().Select(l => new KeyValuePair<int, ISpecialEventStateListener>(r.Key, l)))
+            .ToList();
     }
 
     /// <summary>The data stays in memory while anyone still holds it.</summary>
@@ -350,11 +366,19 @@ public class SpecialEventsManager : Manager<SpecialEventsManager>
     public void OnEventRamDataLoaded(string packageName, SpecialEventDataSO data)
     {
         eventRamData[packageName] = data;
+        foreach (var listener in Listeners(packageName, EventPackage))
+        {
+            listener.Value.OnEventRamDataLoaded(listener.Key, data);
+        }
     }
 
     public void OnCupRamDataLoaded(string packageName, List<SpecialEventCupSO> cups)
     {
         cupRamData[packageName] = cups;
+        foreach (var listener in Listeners(packageName, CupPackage))
+        {
+            listener.Value.OnCupRamDataLoaded(cups[0]);
+        }
     }
 
     public void OnEventExtraDataLoaded(string packageName, SpecialEventExtraDataSO data)

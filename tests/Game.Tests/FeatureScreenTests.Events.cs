@@ -19,10 +19,10 @@ public partial class FeatureScreenTests
     internal static SpecialEventsManager EventsLoaded()
     {
         var events = Manager<SpecialEventsManager>.Get();
-        events.OnEventRamDataLoaded("se_base", Package<SpecialEventDataSO>("se_base").Single());
-        events.OnCupRamDataLoaded("se_cups", Package<SpecialEventCupSO>("se_cups"));
         UIRoot.InputsEnabled = true;
         UIManager.Instance.GoToPage("MainPage");
+        events.OnEventRamDataLoaded("se_base", Package<SpecialEventDataSO>("se_base").Single());
+        events.OnCupRamDataLoaded("se_cups", Package<SpecialEventCupSO>("se_cups"));
         return events;
     }
 
@@ -48,6 +48,7 @@ public partial class FeatureScreenTests
         var badge = root.MainPage.spEventBadge;
         Assert.True(badge.gameObject.activeInHierarchy);
         Assert.Equal("special_event_ends_in", badge.dueDateLabel.localizationId);
+        Assert.True(badge.anim.GetCurrentAnimatorStateInfo(0).IsName("showing"), "the badge shows once its event's data have loaded");
         badge.Signal_OnEventTap();
         Assert.Equal("SpecialEventEnterPopup", UIManager.Instance.FrontPopup.name);
         UIRoot.lastInputTime = -1f;
