@@ -342,6 +342,13 @@ public partial class ServerConnection
 
     private IEnumerator GameResultsDelayed()
     {
+        // As a mini game's end waits for its ball, the results wait for the kicks in flight to rest, so their notices
+        // show on the in-game page.
+        GameplayManager gameplay = Manager<GameplayManager>.Get();
+        while (gameplay != null && (InFlight(gameplay.GetStateData().ballPhysics) || InFlight(gameplay.GetStateData().otherBallPhysics)))
+        {
+            yield return null;
+        }
         if (GameManager.Instance != null)
         {
             yield return GameManager.Instance.Reward();
@@ -355,6 +362,11 @@ public partial class ServerConnection
         {
             GameManager.Instance.OnChangingToPage("RewardPage", true);
         }
+    }
+
+    private static bool InFlight(Soccer.Ball.BallPhysics ball)
+    {
+        return ball != null && ball.physicsEnabled && ball.gameObject.activeInHierarchy;
     }
 
     private void AbortSession()

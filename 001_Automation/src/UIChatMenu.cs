@@ -40,14 +40,20 @@ public class UIChatMenu : MonoBehaviour
     {
         singlePlayer = isSinglePlayer;
         CurrentCategory = ChatManager.ChatCategories.chat_fk;
-        LastShownChat = ChatManager.ChatIDs.invalid;
         if (chatPanel != null)
         {
             chatPanel.SetActive(false);
         }
+        UpdateChatPoints(0);
+    }
+
+    // The reward page's show handler shows a phrase that came before the page (ServerConnection.CheckChatMsgOutsideReward)
+    // ahead of its Setup, so the last page's balloons are hidden as the page is enabled, before that handler.
+    private void OnEnable()
+    {
+        LastShownChat = ChatManager.ChatIDs.invalid;
         HideBalloon(playerBalloon);
         HideBalloon(opponentBalloon);
-        UpdateChatPoints(0);
     }
 
     public void SetChatButtonActive(bool active)

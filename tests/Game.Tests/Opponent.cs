@@ -22,6 +22,7 @@ sealed class Opponent
     public soccer.shot_outcome Result;
     public soccer.leaderboard Board;
     public bool Chatted, Attacking;
+    public DateTime Started;
 
     public Opponent(int port, string token = null, soccer.create_session.realm_enum realm = default(soccer.create_session.realm_enum))
     {
@@ -59,7 +60,7 @@ sealed class Opponent
                 if (m.type == soccer.req.type_enum.session_state_data) State = m.session_state_data;
                 if (m.type == soccer.req.type_enum.session_state_data) Id = m.session_state_data.user_id;
                 if (m.type == soccer.req.type_enum.game_starting) Send(new soccer.req { type = soccer.req.type_enum.match_routine_ready });
-                if (m.type == soccer.req.type_enum.game_started) Attacking = m.game_started_data.starting_player_id == Id;
+                if (m.type == soccer.req.type_enum.game_started) { Attacking = m.game_started_data.starting_player_id == Id; Started = DateTime.UtcNow; }
                 if (m.type == soccer.req.type_enum.turn_start) Attacking = !Attacking;
                 if ((m.type == soccer.req.type_enum.game_started || m.type == soccer.req.type_enum.turn_start) && Attacking)
                 {

@@ -310,17 +310,20 @@ public class ServerConnectionTests : EngineTest, IDisposable
         }
     }
 
-    /// <summary>A free-kick 1v1 whose clock ends (a draw, no kick taken) while the next turn's start waits: the reward
-    /// page shows with no script fault.</summary>
-    [Fact]
-    public void AnOnlineMatchEndedByItsClockWhileATurnStartsShowsTheRewardPageWithoutAFault()
+    /// <summary>A free-kick 1v1 whose clock ends (a draw, no kick taken) while the next turn's start waits, or while
+    /// the player's kick flies wide: the reward page shows, only once the kick has come to rest (with the phrase the
+    /// opponent said meanwhile), with no script fault.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnOnlineMatchEndedByItsClockShowsTheRewardPageOnceTheKickRestsWithoutAFault(bool kick)
     {
         LogIn();
         var tier = FirstTier(GameManager.GameplayTypes.Penaltykick);
         var settings = server.Lobby.Settings;
         settings.BotWaitSeconds = 60f;
         settings.TurnTimeoutMs = 5000;
-        settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 5, Duration = 4 };
+        settings.TierRules[tier.id] = new ServerSettings.TierRule { Kicks = 5, Duration = kick ? 8 : 4 };
         var opponent = new Opponent(server.Port);
         Assert.True(Wait(() => opponent.Id != null));
         opponent.Queue(tier.id, "5006");
@@ -329,17 +332,35 @@ public class ServerConnectionTests : EngineTest, IDisposable
         Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) faults.Add(text); };
         Application.logMessageReceived += log;
         GameManager.Instance.StartGameplay(tier, tier.id);
-        // Frames paced to the clock, as the start runs them.
-        for (var frame = 0; frame < 600 && UIManager.Instance.ActivePageName != "RewardPage"; frame++)
+        var data = Soccer.GameplayManager.Get().GetStateData();
+        bool kicked = false, endedInFlight = false;
+        // Frames paced to the clock, as the start runs them; the kick (its run-up about a second) goes 2.5 s before the clock ends.
+        for (var frame = 0; frame < 900 && UIManager.Instance.ActivePageName != "RewardPage"; frame++)
         {
+            if (kick && !kicked && opponent.Started > DateTime.MinValue && DateTime.UtcNow >= opponent.Started.AddSeconds(3 + 8 - 2.5) && data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy)
+            {
+                Swipe(data, 250f);
+                kicked = true;
+            }
             EngineLoop.Frame();
+            if (!endedInFlight && connection.IsMatchEnded && data.ballPhysics.physicsEnabled)
+            {
+                endedInFlight = true;
+                opponent.Send(new soccer.req { type = soccer.req.type_enum.SEND_CHAT_MESSAGE_REQUEST, chat_message_data = new soccer.chat_message { message_type = (int)ChatManager.ChatIDs.chat_fk_3 } });
+            }
             Thread.Sleep((int)(EngineLoop.FrameTime * 1000f));
         }
         var shown = UIManager.Instance.ActivePageName == "RewardPage";
+        var flying = data.ballPhysics.physicsEnabled && data.ballPhysics.gameObject.activeInHierarchy;
+        var said = UIRoot.Instance.RewardPage.chatMenu.LastShownChat;
         Wait(() => false, 300);
         Application.logMessageReceived -= log;
         Assert.True(shown, "page " + UIManager.Instance.ActivePageName);
-        Assert.Equal("draw", opponent.Result.winner_id);
+        Assert.Equal(kick, endedInFlight);
+        Assert.False(flying, "the reward page showed while the kick flew");
+        if (!kick) Assert.Equal("draw", opponent.Result.winner_id);
+        // The phrase the opponent said from its own reward page meanwhile shows on the page.
+        else Assert.Equal(ChatManager.ChatIDs.chat_fk_3, said);
         Assert.Empty(faults);
     }
 
