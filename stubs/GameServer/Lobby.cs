@@ -25,6 +25,7 @@ namespace GameServerStandIn
         public bool UpgradeBonusPaid;
         public string Country;
         public EventProgress Event;
+        public bool WalletToTell;
         public int TutorialState;
         public List<int> TutorialDone = new List<int>();
         public soccer.player_customization Customization = new soccer.player_customization();
@@ -341,6 +342,11 @@ namespace GameServerStandIn
             response.user_info_response_data = info;
             response.user_info_request_data = account.Id;
             session.Send(response);
+            if (account == session.User && account.WalletToTell)
+            {
+                account.WalletToTell = false;
+                Shop.Wallet(session, false, 0);
+            }
         }
 
         private void Pong(ClientSession session, soccer.req request)
@@ -375,7 +381,10 @@ namespace GameServerStandIn
                 return;
             }
             int tier = data != null ? data.tier_id : 0;
-            QueueEntry waiting = queue.Find(e => e.Session.IsOpen && (e.Request != null ? e.Request.tier_id : 0) == tier);
+            // An event stage's entry (a career stage's, -1 for a tier match) is paired only with one of the same stage.
+            int stage = data != null ? data.last_career_stage : -1;
+            QueueEntry waiting = queue.Find(e => e.Session.IsOpen && (e.Request != null ? e.Request.tier_id : 0) == tier
+                && (e.Request != null ? e.Request.last_career_stage : -1) == stage);
             if (waiting != null)
             {
                 queue.Remove(waiting);

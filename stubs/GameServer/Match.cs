@@ -1,5 +1,6 @@
 // Stands in for the game server's match room: two clients of one tier, turns and shots relayed between them, the
-// score kept by the tier's rules, and the result sent to both, their wallets paid.
+// score kept by the tier's rules, and the result sent to both, their wallets paid (an event stage's match counts
+// for the player's event run instead).
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +19,7 @@ namespace GameServerStandIn
         private readonly int tier;
         private readonly ServerSettings.TierRule rule;
         private readonly bool[] shotPending = new bool[2];
+        private readonly bool[] eventMatch = new bool[2];
         private bool extraTime;
         private DateTime endAt = DateTime.MaxValue;
         private int attacker;
@@ -68,7 +70,8 @@ namespace GameServerStandIn
             lobby.Settings.TierFees.TryGetValue(tier, out fee);
             for (int i = 0; i < 2; i++)
             {
-                players[i].User.Coins -= fee;
+                eventMatch[i] = requests[i] != null && SpecialEvents.Counts(lobby.Settings, players[i].User, requests[i].last_career_stage);
+                players[i].User.Coins -= eventMatch[i] ? 0 : fee;
                 ClientSession other = players[1 - i];
                 soccer.game_starting starting = new soccer.game_starting();
                 starting.user_id = i;
@@ -248,6 +251,13 @@ namespace GameServerStandIn
             over = true;
             for (int i = 0; i < 2; i++)
             {
+                bool won = scores[i] > scores[1 - i];
+                if (eventMatch[i])
+                {
+                    SpecialEvents.MatchEnded(lobby.Settings, players[i], requests[i].last_career_stage, won);
+                    // Told once the reward page, which takes the tier's fee and adds its prize itself, asks for the player's info.
+                    players[i].User.WalletToTell = true;
+                }
                 soccer.shot_outcome outcome = new soccer.shot_outcome();
                 outcome.type = soccer.shot_outcome.type_enum.GAME_END;
                 outcome.final_player_points = scores[i];
@@ -262,20 +272,23 @@ namespace GameServerStandIn
                 soccer.game_ended ended = new soccer.game_ended();
                 ended.type = soccer.game_ended.type_enum.ENDED;
                 ended.opponent_points = scores[1 - i];
-                ended.timed_bag_info = scores[i] > scores[1 - i] ? TimedBags.Award(lobby.Settings, players[i].User, requests[i] != null ? requests[i].tier_id : 0) : new soccer.timed_bag_info();
+                ended.timed_bag_info = won ? TimedBags.Award(lobby.Settings, players[i].User, requests[i] != null ? requests[i].tier_id : 0) : new soccer.timed_bag_info();
                 soccer.req message = new soccer.req();
                 message.type = soccer.req.type_enum.game_ended;
                 message.game_ended_data = ended;
                 players[i].Send(message);
                 UserAccount account = players[i].User;
                 account.GamesPlayed++;
-                account.Xp += scores[i] > scores[1 - i] ? rule.XpWin : rule.XpLose;
+                account.Xp += won ? rule.XpWin : rule.XpLose;
                 soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
                 xp.user_info_update_data.Add(Lobby.Experience(account));
                 players[i].Send(xp);
-                if (scores[i] > scores[1 - i])
+                if (won)
                 {
                     account.GamesWon++;
+                }
+                if (won && !eventMatch[i])
+                {
                     account.Coins += rule.Prize;
                     account.Winnings += rule.Prize;
                 }
@@ -321,6 +334,12 @@ namespace GameServerStandIn
             session.Send(own);
             session.User.Xp += rule.XpLose;
             soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
+            if (eventMatch[index])
+            {
+                // Left, the event's match is lost, as a bot match quit.
+                SpecialEvents.MatchEnded(lobby.Settings, session, requests[index].last_career_stage, false);
+                xp.user_info_update_data.Add(new soccer.user_info_update { type = soccer.user_info_update.type_enum.SOFT_CURRENCY, final_amount = (int)session.User.Coins });
+            }
             xp.user_info_update_data.Add(Lobby.Experience(session.User));
             session.Send(xp);
 

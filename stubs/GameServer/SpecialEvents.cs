@@ -142,12 +142,11 @@ namespace GameServerStandIn
         public static bool MatchEnded(ServerSettings settings, ClientSession session, int stageId, bool won)
         {
             UserAccount account = session.User;
-            ServerSettings.CupEvent cup;
-            if (!settings.Events.TryGetValue(settings.CurrentEvent, out cup) || account.Event == null || !account.Event.Playing
-                || account.Event.EventId != cup.Id || cup.Stages[account.Event.Stage] != stageId)
+            if (!Counts(settings, account, stageId))
             {
                 return false;
             }
+            ServerSettings.CupEvent cup = settings.Events[settings.CurrentEvent];
             EventProgress progress = account.Event;
             progress.PreviousStage = progress.Stage;
             int prize = 0;
@@ -175,6 +174,14 @@ namespace GameServerStandIn
                 session.Send(reward);
             }
             return true;
+        }
+
+        /// <summary>Whether a match of the stage counts for the account's run: the current event's stage it is playing.</summary>
+        public static bool Counts(ServerSettings settings, UserAccount account, int stageId)
+        {
+            ServerSettings.CupEvent cup;
+            return settings.Events.TryGetValue(settings.CurrentEvent, out cup) && account.Event != null && account.Event.Playing
+                && account.Event.EventId == cup.Id && cup.Stages[account.Event.Stage] == stageId;
         }
 
         /// <summary>The competition's award once its entries have closed: the points the player won in it, paid once (the wallet

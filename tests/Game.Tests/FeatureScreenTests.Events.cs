@@ -61,8 +61,8 @@ public partial class FeatureScreenTests
 
     /// <summary>The run's next match from the progress page's Play, played with the game's input to its reward page:
     /// to win, each kick to a corner the bot's keeper doesn't read and in goal a tap where the bot's shot crosses the keeper's line;
-    /// to lose, each kick wide and no tap. Then (with back) the reward page's back, once its event panel shows.</summary>
-    void PlayEventMatch(bool win, bool back = true)
+    /// to lose, each kick wide (or, without kick, none) and no tap. Then (with back) the reward page's back, once its event panel shows.</summary>
+    void PlayEventMatch(bool win, bool back = true, bool kick = true)
     {
         UIRoot.lastInputTime = -1f;
         UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().Signal_OnPlayRelease(false);
@@ -71,7 +71,7 @@ public partial class FeatureScreenTests
         data.otherGoalkeeperAI.readChance = new[] { 0f };
         for (var frame = 0; frame < 5000 && !ServerConnection.Instance.IsMatchEnded; frame++)
         {
-            if (data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, win ? 40f * (frame % 2 * 2 - 1) : 400f);
+            if (kick && data.playerInputs.inputsEnabled && data.ballPhysics.gameObject.activeInHierarchy) ServerConnectionTests.Swipe(data, win ? 40f * (frame % 2 * 2 - 1) : 400f);
             else if (win && shot.physicsEnabled && data.goalkeeperInputs.inputsEnabled && shot.transform.position.z < 8f)
             {
                 var t = (shot.transform.position.z - data.goalkeeper.lineOffset) / -shot.GetVelocity().z;
@@ -107,6 +107,27 @@ public partial class FeatureScreenTests
         PlayEventMatch(false);
         PlayEventMatch(false);
         Assert.False(events.GetActiveEvent().IsPlaying());
+    }
+
+    /// <summary>An event match against another player, queued at the same stage, counts as a bot's does: a draw on the
+    /// clock (no kick taken) costs a life, and no tier fee leaves the wallet.</summary>
+    [Fact]
+    public void AnEventMatchNotWonAgainstAnotherPlayerCostsALifeAndNoFee()
+    {
+        var events = EnteredEvent(1);
+        var settings = server.Lobby.Settings;
+        settings.BotWaitSeconds = 60f;
+        settings.TierRules[4] = new ServerSettings.TierRule { Kicks = 5, Duration = 4 };
+        var opponent = new Opponent(server.Port);
+        Assert.True(Wait(() => opponent.Id != null));
+        opponent.Queue(4, "5006", events.GetActiveEvent().currentProgress.currentStageId);
+        System.Threading.Thread.Sleep(200);
+        PlayEventMatch(false, kick: false);
+        Assert.False(GameManager.BotEnabled);
+        Assert.Equal("draw", opponent.Result.winner_id);
+        Assert.True(Wait(() => UIManager.Instance.ActivePageName == "SpecialEventProgressPage"));
+        Assert.Equal(2, UIManager.Instance.ActivePage.GetComponent<UISpecialEventProgressPage>().specialEventProgressPanel.ShownLives);
+        Assert.Equal(900UL, PlayerData.Instance.userData.softCurrency.Value);
     }
 
     /// <summary>The cup info popup from the progress page's info button: the stages with a prize from the current one on.</summary>

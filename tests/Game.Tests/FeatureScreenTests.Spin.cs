@@ -46,6 +46,8 @@ public partial class FeatureScreenTests
         var coins = Coins();
         var cash = Cash();
 
+        // The server's tick, which offers a free spin come due, waits until the checks that expect none have run.
+        server.Lobby.Stop();
         var wheel = SpinFree();
         var prize = wheel.Prize;
         Assert.Contains(prize, ConfigurationManager.Instance.GetSpinPrizesFree());
@@ -56,6 +58,7 @@ public partial class FeatureScreenTests
         Assert.False(GameManager.FreeSpinAvailable);
         var posted = SoccerGoliath.Instance.PostedEvents.Last(e => e.Name == "spin_win").Parameters;
         Assert.Equal(new object[] { false, prize.type, prize.amount }, new[] { posted["is_gold_spin"], posted["prize_type"], posted["prize_amount"] });
+        server.Lobby.Start();
 
         // Still logged in once the next free spin is due: the server's event offers it, the notice leads to the free wheel.
         wheel.Signal_OnCloseRelease();

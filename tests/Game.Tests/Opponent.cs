@@ -33,10 +33,10 @@ sealed class Opponent
         Send(new soccer.req { type = soccer.req.type_enum.session_token_request, create_session_data = new soccer.create_session { realm = realm, authentication_token = token } });
     }
 
-    public void Queue(int tier, string ball)
+    public void Queue(int tier, string ball, int stage = -1)
     {
         Send(new soccer.req { type = soccer.req.type_enum.SET_CUSTOMISATION_REQUEST, equipped_items_slot = 1, equipped_items_data = ball });
-        Send(new soccer.req { type = soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new soccer.enter_game_queue_request { tier_id = tier } });
+        Send(new soccer.req { type = soccer.req.type_enum.ENTER_GAME_QUEUE_REQUEST, enter_game_queue_request_data = new soccer.enter_game_queue_request { tier_id = tier, last_career_stage = stage } });
     }
 
     public void Send(soccer.req message)
