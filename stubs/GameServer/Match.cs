@@ -333,13 +333,13 @@ namespace GameServerStandIn
             own.game_ended_data = ended;
             session.Send(own);
             session.User.Xp += rule.XpLose;
-            soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
             if (eventMatch[index])
             {
                 // Left, the event's match is lost, as a bot match quit.
                 SpecialEvents.MatchEnded(lobby.Settings, session, requests[index].last_career_stage, false);
-                xp.user_info_update_data.Add(new soccer.user_info_update { type = soccer.user_info_update.type_enum.SOFT_CURRENCY, final_amount = (int)session.User.Coins });
+                Shop.Wallet(session, false, 0);
             }
+            soccer.req xp = new soccer.req { type = soccer.req.type_enum.user_info_update };
             xp.user_info_update_data.Add(Lobby.Experience(session.User));
             session.Send(xp);
 
