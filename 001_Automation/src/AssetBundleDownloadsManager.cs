@@ -547,6 +547,13 @@ public abstract class AssetBundleDownloadsManager : MonoBehaviour
                 {
                     return;
                 }
+                if (!assetBundlePackState.loadInRam)
+                {
+                    UnloadBundle(assetBundlePackState, false);
+                    lastPackPriority = assetBundlePackState.intrinsicPriority;
+                    packOnLoading = -1;
+                    return;
+                }
                 assetBundlePackState.state = AssetBundlePackState.State.Loaded;
                 FinalizeLoading(assetBundlePackState);
                 lastPackPriority = assetBundlePackState.intrinsicPriority;
@@ -568,7 +575,10 @@ public abstract class AssetBundleDownloadsManager : MonoBehaviour
                 assetBundlePackState.state = AssetBundlePackState.State.DownloadError;
                 assetBundlePackState.AddSmallError();
                 retryTime = Time.time + 1f;
-                packOnDownloading = -1;
+                if (packOnDownloading == assetBundlePacksByName[assetBundlePackState.packageName])
+                {
+                    packOnDownloading = -1;
+                }
                 assetBundlePackState.downloadOp = null;
                 return;
             }
