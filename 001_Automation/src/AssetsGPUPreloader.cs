@@ -60,7 +60,8 @@ public class AssetsGPUPreloader : Manager<AssetsGPUPreloader>
             // Waiting for end of frame spreads the renders out, one object per frame.
             yield return new WaitForEndOfFrame();
 
-            SnapshotObject(preloadObjects[i]);
+            if (preloadObjects[i] != null)
+                SnapshotObject(preloadObjects[i]);
         }
 
         preloadObjects.Clear();
