@@ -126,10 +126,11 @@ public class CareerSnapsDownloadsManager : AssetBundleDownloadsManager {
 
         Dictionary<string, string> infos = ConfigurationManager.Instance.GetAllCareerSnapPackagesDict();
         allPackages = new List<string>();
-        // This throws if the configuration returns null, unlike GetCareerSnapsAssetBundlePacks,
-        // which checks for it.
-        foreach(var item in infos) {
-            allPackages.InsertIfNotPresent(item.Value);
+        // A null configuration leaves the list empty, as in GetCareerSnapsAssetBundlePacks.
+        if(infos != null) {
+            foreach(var item in infos) {
+                allPackages.InsertIfNotPresent(item.Value);
+            }
         }
 
         LoadRequest(allPackages);
