@@ -375,6 +375,7 @@ public class CharacterCustomizationHandler : MonoBehaviour
         lastEnabledPositionAnchorRules = new List<CharacterCustomizationModelSO.PositionAnchorRule>();
         positionAnchorRuleByRuleTag = new Dictionary<string, List<CharacterCustomizationModelSO.PositionAnchorRule>>();
         instantiatedRenderTextures = new Dictionary<Renderer, Dictionary<int, List<string>>>();
+        writeInstances = new List<string>();
 
         if (tempFallbacks == null)
         {
@@ -761,33 +762,32 @@ public class CharacterCustomizationHandler : MonoBehaviour
                 // keeps each rule unique.
                 blitRuleToBlitInstancesGOs.Add(cRule, blitInstancesGOs);
             }
+        }
 
-            // Anchor rules are registered only inside this block, so a model's anchor rules count
-            // only when it also has blit rules.
-            if (cid.model.PositionAnchorRulesList != null && cid.model.PositionAnchorRulesList.Count > 0)
+        // Anchor rules are registered whether or not the model also has blit rules.
+        if (cid.model.PositionAnchorRulesList != null && cid.model.PositionAnchorRulesList.Count > 0)
+        {
+            for (int i = 0; i < cid.model.PositionAnchorRulesList.Count; i++)
             {
-                for (int i = 0; i < cid.model.PositionAnchorRulesList.Count; i++)
+                CharacterCustomizationModelSO.PositionAnchorRule cRule = cid.model.PositionAnchorRulesList[i];
+
+                if (!positionAnchorRuleByRuleTag.ContainsKey(cRule.ruleTag))
                 {
-                    CharacterCustomizationModelSO.PositionAnchorRule cRule = cid.model.PositionAnchorRulesList[i];
+                    positionAnchorRuleByRuleTag.Add(cRule.ruleTag, new List<CharacterCustomizationModelSO.PositionAnchorRule>());
+                }
 
-                    if (!positionAnchorRuleByRuleTag.ContainsKey(cRule.ruleTag))
+                positionAnchorRuleByRuleTag[cRule.ruleTag].Add(cRule);
+
+                if (cRule.blitInstance != null)
+                {
+                    objectTransform = GameUtils.FindChildRecursive(gameObject.transform, cRule.blitInstance.goName);
+                    if (objectTransform != null)
                     {
-                        positionAnchorRuleByRuleTag.Add(cRule.ruleTag, new List<CharacterCustomizationModelSO.PositionAnchorRule>());
+                        positionAnchorRuleToBlitInstanceGOs.Add(cRule, objectTransform.gameObject);
                     }
-
-                    positionAnchorRuleByRuleTag[cRule.ruleTag].Add(cRule);
-
-                    if (cRule.blitInstance != null)
+                    else
                     {
-                        objectTransform = GameUtils.FindChildRecursive(gameObject.transform, cRule.blitInstance.goName);
-                        if (objectTransform != null)
-                        {
-                            positionAnchorRuleToBlitInstanceGOs.Add(cRule, objectTransform.gameObject);
-                        }
-                        else
-                        {
-                            DictionaryExtensions.AddElement(pendingObjectInGameReferences, cRule.blitInstance.goName, cid, true);
-                        }
+                        DictionaryExtensions.AddElement(pendingObjectInGameReferences, cRule.blitInstance.goName, cid, true);
                     }
                 }
             }
@@ -2916,8 +2916,8 @@ public class CharacterCustomizationHandler : MonoBehaviour
 
         if (renderTexture == null)
         {
-            int width = data.blitTexture.width;
-            int height = data.blitTexture.height;
+            int width = data.blitTexture != null ? data.blitTexture.width : data.renderTextureMinSquare;
+            int height = data.blitTexture != null ? data.blitTexture.height : data.renderTextureMinSquare;
 
             // The minimum size applies only when it is larger than both sides. For example, a
             // 256x128 texture with a minimum of 512 becomes 512. Only the width reaches the
@@ -2935,7 +2935,7 @@ public class CharacterCustomizationHandler : MonoBehaviour
             
             addMaterialSharer = true;
 
-            renderTexture.wrapMode = data.blitTexture.wrapMode;
+            if (data.blitTexture != null) { renderTexture.wrapMode = data.blitTexture.wrapMode; }
             renderTexture.useMipMap = true;
             renderTexture.autoGenerateMips = true;
             renderTexture.anisoLevel = 2;
@@ -3490,7 +3490,7 @@ public class CharacterCustomizationHandler : MonoBehaviour
 
                     for (int j = 0; j < modelInGame.runtimeMaterialSharingGOs.Count; j++)
                     {
-                        if (modelInGame.runtimeMaterialSharingGOs[j].activeSelf)
+                        if (modelInGame.runtimeMaterialSharingGOs[j] != null && modelInGame.runtimeMaterialSharingGOs[j].activeSelf)
                         {
                             Renderer sharedRenderer = modelInGame.runtimeMaterialSharingGOs[j].GetComponent<Renderer>();
                             if (sharedRenderer == null) { continue; }
