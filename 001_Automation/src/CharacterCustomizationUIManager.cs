@@ -70,7 +70,7 @@ public class CharacterCustomizationUIManager : Manager<CharacterCustomizationUIM
 
 		List<CustomizationItemData> groupedItemsKnownByClient = m_kAllEquipsInUIGroups[ eGroup ];
 
-		List<CustomizationItemData> itemsOwnedAndTypedAsBallMini = new List<CustomizationItemData>();
+		List<CustomizationItemData> itemsOwnedAndTypedAsBallMini = groupedItemsKnownByClient;
 		
 		for(int j=0, count=itemsOwnedAndTypedAsBallMini.Count;j<count;j++)
 		{
