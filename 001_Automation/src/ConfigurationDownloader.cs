@@ -236,12 +236,12 @@ public class ConfigurationDownloader : Manager<ConfigurationDownloader>
 
         FileInfo[] files = sourceFolder.GetFiles();
 
-        // Existing targets are deleted for every file first, including blacklisted ones, because
-        // MoveTo throws when the target already exists. A blacklisted name is therefore removed
-        // from the destination but never replaced.
+        // Existing targets are deleted first for every file that is not blacklisted, because
+        // MoveTo throws when the target already exists. A blacklisted name keeps its existing
+        // file in the destination.
         for (int i = 0; i < files.Length; i++)
         {
-            if (File.Exists(Path.Combine(destinationFolder.FullName, files[i].Name)))
+            if (PassesBlacklistControl(files[i].Name) && File.Exists(Path.Combine(destinationFolder.FullName, files[i].Name)))
             {
                 try
                 {
