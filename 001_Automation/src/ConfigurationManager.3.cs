@@ -322,7 +322,7 @@ public partial class ConfigurationManager : MonoBehaviour {
         tierData.ambienceSoundName = ExtractValue("ambienceSoundName", entryDictionary) as string;
         string temp = ExtractValue("ambienceSoundVolume", entryDictionary).ToString();
         // "none" and an empty string both mean the default volume of 0.3.
-        tierData.ambienceSoundVolume = (temp.Equals("none") || temp.Equals(string.Empty)) ? 0.3f : float.Parse(temp);
+        tierData.ambienceSoundVolume = (temp.Equals("none") || temp.Equals(string.Empty)) ? 0.3f : float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
 
         tierData.playerLightEnabled = (ExtractValue("playerLightEnabled", entryDictionary) as string).ToLower() == "yes";
 
@@ -442,9 +442,9 @@ public partial class ConfigurationManager : MonoBehaviour {
 		string[] array = intString.Split(',');
 		float[] result = new float[array.Length];
 		for (var index = 0; index < array.Length; index++) {
-			// float.Parse uses the current culture, so the decimal separator the config expects
-			// depends on the device locale.
-			result[index] = float.Parse(array[index]);
+			// float.Parse uses the invariant culture, so the config always uses a period as the
+			// decimal separator.
+			result[index] = float.Parse(array[index], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return result;
 	}
