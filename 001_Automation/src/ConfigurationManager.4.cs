@@ -477,7 +477,8 @@ public partial class ConfigurationManager : MonoBehaviour
         // forcedItems is a slash-separated list of alternative sets, each a comma list of ids. For
         // example, "3,7/12" gives [[3,7],[12]]. Entries that are not numbers are dropped, so an
         // empty segment becomes an empty set.
-        string forcedItemsString = ExtractValue("forcedItems", aCustomBotConfigDict).ToString();
+        object forcedItemsValue = ExtractValue("forcedItems", aCustomBotConfigDict);
+        string forcedItemsString = forcedItemsValue != null ? forcedItemsValue.ToString() : null;
         if (forcedItemsString != null)
         {
           string[] splitBySlash = forcedItemsString.Split('/');
@@ -501,7 +502,8 @@ public partial class ConfigurationManager : MonoBehaviour
         aCustomItemData.excludedItemsConfigurations = new List<List<int>>();
         // excludedItems uses the same slash and comma layout as forcedItems. For example, "5/8,9"
         // gives [[5],[8,9]].
-        string excludedItemsString = ExtractValue("excludedItems", aCustomBotConfigDict).ToString();
+        object excludedItemsValue = ExtractValue("excludedItems", aCustomBotConfigDict);
+        string excludedItemsString = excludedItemsValue != null ? excludedItemsValue.ToString() : null;
         if (excludedItemsString != null)
         {
           string[] splitBySlash = excludedItemsString.Split('/');
