@@ -499,7 +499,7 @@ public partial class ConfigurationManager : MonoBehaviour {
 
         var WPS =  new Dictionary<int, List<WeatherManager.StadiumWP>>();
 
-        foreach (object list in weatherWPS)
+        foreach (object list in weatherWPS ?? new List<object>())
         {
             Dictionary<string, object> data = list as Dictionary<string, object>;
             // Rows are grouped by chapter in config order. A row without chapterId goes to chapter
