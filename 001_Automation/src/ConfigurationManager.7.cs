@@ -551,7 +551,7 @@ public partial class ConfigurationManager : MonoBehaviour
 				var timeAnchorString = ExtractNullableString ("timeAnchor", dict);
 				// Notices whose anchor is not an exact enum member name, or is missing, are
 				// dropped quietly instead of making Enum.Parse throw.
-				if (Enum.IsDefined (typeof(EventNoticeTimeAnchor), timeAnchorString)) {
+				if (timeAnchorString != null && Enum.IsDefined (typeof(EventNoticeTimeAnchor), timeAnchorString)) {
 					EventNoticeData noticeData = new EventNoticeData {
 						eventId = eventId,
 						id = ExtractIntFromDictionary ("id", dict),
