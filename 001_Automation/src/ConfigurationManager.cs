@@ -315,8 +315,8 @@ public partial class ConfigurationManager : MonoBehaviour {
             yield break;
         }
 
-        // The remote "latest" file must hold only an integer. int.Parse throws on any other
-        // content, and the coroutine then stops with no fallback.
+        // The remote "latest" file must hold only an integer. Any other content is handled like
+        // a failed request, so the saved files are used.
         WWW latestRequest = new WWW (BuildConfigurationHandling.ConfigurationData.GetCurrentValue() + "/" + currentLatestFile);
 		IsUploadingConfig = true;
 		yield return latestRequest;
@@ -324,9 +324,10 @@ public partial class ConfigurationManager : MonoBehaviour {
 		// nothing was ever saved, so a fresh install counts as already holding the bundled
 		// version.
 		int latestDownloadedVersion = PlayerPrefs.GetInt(latestVersionId, DEFAULT_LATEST);
-		if (latestRequest.error == null) {
+		int parsedLatestVersion;
+		if (latestRequest.error == null && int.TryParse (latestRequest.text, out parsedLatestVersion)) {
 			oldConfigVersion = latestConfigVersion;
-			latestConfigVersion = int.Parse (latestRequest.text);
+			latestConfigVersion = parsedLatestVersion;
 			// This comparison uses the remote value before it is clamped below. For example, with
 			// remote 30 and saved 32, the saved files count as current.
 			bool isNewerVersion = latestDownloadedVersion < latestConfigVersion;
@@ -476,7 +477,7 @@ public partial class ConfigurationManager : MonoBehaviour {
 			valueMapError = true;
 			if (e.success)
             {
-				latestValueMap = e.fileContent["valueMap"] as Dictionary<string, object>;
+				latestValueMap = e.fileContent.ContainsKey("valueMap") ? e.fileContent["valueMap"] as Dictionary<string, object> : null;
                 if (latestValueMap != null)
                     valueMapError = false;
             }
@@ -487,7 +488,7 @@ public partial class ConfigurationManager : MonoBehaviour {
 			gameConfigError = true;
 			if (e.success)
             {
-				latestConfiguration = e.fileContent["gameConfig"] as Dictionary<string, object>;
+				latestConfiguration = e.fileContent.ContainsKey("gameConfig") ? e.fileContent["gameConfig"] as Dictionary<string, object> : null;
                 if (latestConfiguration != null)
                     gameConfigError = false;
             }
@@ -545,10 +546,11 @@ public partial class ConfigurationManager : MonoBehaviour {
         {
             // The file must be a JSON object. Each section is read with a safe cast, so a missing
             // or mistyped section falls through to the defaults below.
-            Dictionary<string, object> content = Json.Deserialize(latestRequest.text) as Dictionary<string, object>;
-            Dictionary<string, object> titles = content["title"] as Dictionary<string, object>;
-            Dictionary<string, object> subtitles = content["subtitle"] as Dictionary<string, object>;
-            Dictionary<string, object> settings = content["settings"] as Dictionary<string, object>;
+            Dictionary<string, object> content = Json.Deserialize(latestRequest.text) as Dictionary<string, object> ?? new Dictionary<string, object>();
+            object section;
+            Dictionary<string, object> titles = content.TryGetValue("title", out section) ? section as Dictionary<string, object> : null;
+            Dictionary<string, object> subtitles = content.TryGetValue("subtitle", out section) ? section as Dictionary<string, object> : null;
+            Dictionary<string, object> settings = content.TryGetValue("settings", out section) ? section as Dictionary<string, object> : null;
             string savedLangId = "en";
             if (LocalizationManager.Instance != null)
             {
