@@ -176,22 +176,19 @@ namespace EventsDispatcherNamespace
             return newEvent;
         }
         /// <summary>
-        /// Returns the first entry with that name; if its class differs from T the cast gives null
-        /// even though the name exists.
+        /// Returns the first entry with that name whose class is T, or null if there is none.
         /// </summary>
         private T GetEvent<T>(string _name, EventType _type = EventType.Standard) where T : MyEventBase
         {
-            MyEventBase eventBase = listByEventTypeDictionary[_type].Find(customEvent => customEvent.name.Equals(_name));
+            MyEventBase eventBase = listByEventTypeDictionary[_type].Find(customEvent => customEvent.name.Equals(_name) && customEvent is T);
             return eventBase as T;
         }
         /// <summary>
-        /// Matches by target instance and method name, so two lambdas or static methods (null
-        /// target) are never treated as duplicates.
+        /// Matches by target instance (null for static methods) and method name.
         /// </summary>
         private static bool ListenerAlreadyExists(IEnumerable<Delegate> _delegates, object _target, string _name)
         {
-            return _delegates.Where(function => function.Target != null && _target != null)
-                             .Any(function => function.Target.Equals(_target) && function.Method.Name.Equals(_name));
+            return _delegates.Any(function => object.Equals(function.Target, _target) && function.Method.Name.Equals(_name));
         }
 
         #region Interface Subscribe
@@ -364,8 +361,8 @@ namespace EventsDispatcherNamespace
         {
             MyPendingEvent<A> myPendingEvent = GetEvent<MyPendingEvent<A>>(_name, EventType.Pending);
 
-            // A stored event of other generic types fails the cast and gives null, so this type
-            // check matches once the cast succeeds.
+            // A stored event of other generic types is skipped by the typed lookup, so this type
+            // check matches once one is found.
             bool matchIsValid = myPendingEvent != null && myPendingEvent.firstParameter.type == typeof(A);
 
             if (matchIsValid)
@@ -395,8 +392,7 @@ namespace EventsDispatcherNamespace
             }
 
             // Look for the same target and method name.
-            bool isSameListener = eventStructure.method.GetInvocationList().Where(function => function.Target != null && _listener.Target != null)
-                                                                      .Any(function => function.Target.Equals(_listener.Target) && function.Method.Name.Equals(_listener.Method.Name));
+            bool isSameListener = ListenerAlreadyExists(eventStructure.method.GetInvocationList(), _listener.Target, _listener.Method.Name);
 
             if (isSameListener)
             {
@@ -481,8 +477,7 @@ namespace EventsDispatcherNamespace
             }
 
             // Look for the same target and method name.
-            bool isSameListener = eventStructure.method.GetInvocationList().Where(function => function.Target != null && _listener.Target != null)
-                                                                      .Any(function => function.Target.Equals(_listener.Target) && function.Method.Name.Equals(_listener.Method.Name));
+            bool isSameListener = ListenerAlreadyExists(eventStructure.method.GetInvocationList(), _listener.Target, _listener.Method.Name);
 
             if (isSameListener)
             {
