@@ -55,11 +55,13 @@ public class ImageFillerAnimatorScript : MonoBehaviour
 	}
 
 	public void SetFill(float fillAmount) {
+		StopAllCoroutines();
 		this.fillAmount = fillAmount;
 		myImage.fillAmount = fillAmount;
 	}
 
 	public void AnimateFill(float fillAmount) {
+		StopAllCoroutines();
 		this.fillAmount = fillAmount;
 	}
 
@@ -68,6 +70,7 @@ public class ImageFillerAnimatorScript : MonoBehaviour
 	/// Jumps to startFill, and then Update animates toward endFill.
 	/// </summary>
 	public void AnimateFillFromTo(float startFill, float endFill){
+		StopAllCoroutines();
 		fillAmount = endFill;
 		myImage.fillAmount = startFill;
 				
