@@ -243,7 +243,8 @@ public class ShootingRaceTutorial : InGameTutorial {
         data.playerShots.PlaceStriker(true, data, true);
         data.playerShots.striker.localScale = Vector3.one * 0.9f;
         // Each subscribe here must be matched by the unsubscribe in OnExit or OnInterrupt. A miss
-        // calls SetupPlayer again, which subscribes once more each time.
+        // calls SetupPlayer again, so any earlier subscription is removed before subscribing.
+        data.playerInputs.touchEvent -= OnSwipeState;
         data.playerInputs.touchEvent += OnSwipeState;
     }
 
