@@ -929,12 +929,11 @@ public class PlayerData : MonoBehaviour {
 	}
 
 	//Check the bool that says if it is new or not
-	List<int>					isNewItems;
+	List<int>					isNewItems = new List<int>();
 
 	public void OnNewItem(int equipId)
 	{
-		// Does nothing until isNewItems has been created; only owned items that are not already
-		// listed get marked.
+		// Only owned items that are not already listed get marked.
 		if (((isNewItems!=null) && (isNewItems.Contains(equipId) == false)) && productsOwned.ContainsKey (equipId))
 		{
 			productsOwned[equipId].isNew = true;
@@ -973,6 +972,7 @@ public class PlayerData : MonoBehaviour {
 
 	public void ReadNewItemsString(string newItemsData)
 	{
+		isNewItems = new List<int>();
 		if (newItemsData.Length > 0) {
 			string[] split = newItemsData.Split (','); 
 			for(int i = 0; i<split.Length;i++)
@@ -981,7 +981,6 @@ public class PlayerData : MonoBehaviour {
 				if (productsOwned.ContainsKey(id))
 				{
 					productsOwned[id].isNew = true;
-					// Throws if isNewItems has not been created.
 					isNewItems.Add(id);
 				}
 			}
