@@ -42,12 +42,11 @@ public class SStopwatch
             switch(type)
             {
                 case SType.EngineTime:
-                    return (TimeManager.time - startTime) * 1000f - stoppedAmount + startValue;
+                    return (TimeManager.time - startTime) * 1000f - TotalStoppedAmount + startValue;
                 case SType.SystemTime:
-                    return (DateTime.Now - startDate).TotalMilliseconds - stoppedAmount + startValue;
+                    return (DateTime.Now - startDate).TotalMilliseconds - TotalStoppedAmount + startValue;
                 case SType.ServerTime:
-                    // Server time takes out pauses from earlier stops as well as the current one;
-                    // the other two clocks take out only the latest.
+                    // Every clock takes out pauses from earlier stops as well as the current one.
                     return PlayerData.Instance.currentServerUnixTimestamp - serverStartTimestamp - TotalStoppedAmount + startValue;
                 default:
                     return 0;
@@ -77,23 +76,41 @@ public class SStopwatch
     }
 
     /// <summary>
-    /// The displacement is cast to ulong, so a start time earlier than now does not yield a
-    /// negative offset.
+    /// A start time earlier than now yields a negative offset that moves the start into the past.
     /// </summary>
     public void Start(double fromServerUnixTime)
     {
-        Start((ulong)(fromServerUnixTime - PlayerData.Instance.currentServerUnixTimestamp));
+        StartDisplaced(fromServerUnixTime - PlayerData.Instance.currentServerUnixTimestamp);
+    }
+
+    private void StartDisplaced(double timeDisplacement)
+    {
+        bool resuming = stopped && started;
+        Start((ulong)Math.Max(0d, timeDisplacement));
+        if(resuming || timeDisplacement >= 0) return;
+        switch(type)
+        {
+            case SType.EngineTime:
+                startTime += (float)(timeDisplacement * 0.001);
+                break;
+            case SType.SystemTime:
+                startDate = startDate.AddMilliseconds(timeDisplacement);
+                break;
+            case SType.ServerTime:
+                serverStartTimestamp += timeDisplacement;
+                break;
+        }
     }
 
     public void Start(DateTime fromDate)
     {
-        Start((ulong)(fromDate - 
+        StartDisplaced((fromDate - 
             GameUtils.GetDateTimeFromUnixMillisecondsTimestamp((ulong)PlayerData.Instance.currentServerUnixTimestamp)).TotalMilliseconds);
     }
 
     public void Start(float fromGameTime)
     {
-        Start((ulong)((fromGameTime - TimeManager.time) * 1000f));
+        StartDisplaced((fromGameTime - TimeManager.time) * 1000f);
     }
 
     /// <summary>
