@@ -3147,7 +3147,7 @@ namespace Soccer
 
             if (stateData.gameType == GameType.PenaltyKicks)
             {
-                if (score <= stageData.StarsDataList[2].value)
+                if (stageData.StarsDataList.Count > 2 && score <= stageData.StarsDataList[2].value)
                 {
                     amount = 3;
                 }
