@@ -57,9 +57,25 @@ namespace soccer
           if (Manager<PlayerCustomizationDataHolder>.Get().OpponentDataReady())
           {
             var list = Manager<PlayerCustomizationDataHolder>.Get().GetOpponentDataList(AllCustomizationHandlerSlots[i].slotId);
+            var writingList = Manager<PlayerCustomizationDataHolder>.Get().GetOpponentWritingList(AllCustomizationHandlerSlots[i].slotId);
+            if (writingList != null)
+            {
+              Manager<CharacterCustomizationManager>.Get().FilterStringsForWriting(ref writingList);
+            }
             if (list != null)
             {
-              AllCustomizationHandlerSlots[i].customizationHandler.SetEquippedItems(list);
+              if (writingList != null)
+              {
+                AllCustomizationHandlerSlots[i].customizationHandler.SetEquippedItemsAndWriteInstances(list, writingList);
+              }
+              else
+              {
+                AllCustomizationHandlerSlots[i].customizationHandler.SetEquippedItems(list);
+              }
+            }
+            else if (writingList != null)
+            {
+              AllCustomizationHandlerSlots[i].customizationHandler.SetWriteInstances(writingList);
             }
           }
         }
