@@ -544,9 +544,10 @@ namespace Soccer.Player
 
             animId = _animId;
 
-            // Indexes the penalty table even outside penalty modes, so animId must be valid for
-            // that table as well.
-            bool isLookAtTarget = (!isPlayerShot || Soccer.shotAnimationsPenalty[_animId].fakeLook) && Soccer.shotAnimationsPenalty[_animId].lookAtTarget;
+            // Indexes the penalty table even outside penalty modes, so the id is clamped to that
+            // table as well.
+            int lookAnimId = Mathf.Min(_animId, Soccer.shotAnimationsPenalty.Length - 1);
+            bool isLookAtTarget = (!isPlayerShot || Soccer.shotAnimationsPenalty[lookAnimId].fakeLook) && Soccer.shotAnimationsPenalty[lookAnimId].lookAtTarget;
             if (isLookAtTarget)
             {
                 if (isPenaltyMode && !lastShot.directShot)
@@ -567,7 +568,7 @@ namespace Soccer.Player
                     && data.miniGameData.redBlueConfig.blueChance < 1.0f
                     && data.miniGameData.redBlueConfig.useRedBlue;
 
-                striker.GetComponent<LookAtShotPos>().reversed = Soccer.shotAnimationsPenalty[_animId].fakeLook || usePanenkaFake;
+                striker.GetComponent<LookAtShotPos>().reversed = Soccer.shotAnimationsPenalty[lookAnimId].fakeLook || usePanenkaFake;
             }
 
             lastShot.isSpecial = _animId > 1;
