@@ -12,6 +12,7 @@ public class SoccerNewsfeed : NewsfeedManager
 {
     private bool isWaitingForUrgentToAppear;
     private float lastCheckTimestamp = float.MinValue;
+    private bool isInputBlockingPopupPushed;
 
     public new static SoccerNewsfeed Instance
     {
@@ -96,6 +97,7 @@ public class SoccerNewsfeed : NewsfeedManager
         // The input blocking popup stays until the board disappears, where PopPopup removes it, so
         // the two must stay paired.
         UIManager.Instance.PushPopup("InputBlockingPopup");
+        isInputBlockingPopupPushed = true;
     }
 
     public override void Game_OnBoardWillDisappear()
@@ -104,7 +106,11 @@ public class SoccerNewsfeed : NewsfeedManager
 
     public override void Game_OnBoardDidDisappear()
     {
-        UIManager.Instance.PopPopup();
+        if (isInputBlockingPopupPushed)
+        {
+            isInputBlockingPopupPushed = false;
+            UIManager.Instance.PopPopup();
+        }
 
         isWaitingForUrgentToAppear = false;
 
