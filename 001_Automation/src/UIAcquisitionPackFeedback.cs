@@ -251,10 +251,11 @@ public class UIAcquisitionPackFeedback : MonoBehaviour
 		// reset by OnShow rather than overwritten here.
 		ClosePopupInternal();
 		
-		if (action != null)
-			action();
+		System.Action callback = action;
 		
 		action = null;
+		if (callback != null)
+			callback();
 	}
 
 	void ClosePopupInternal()
