@@ -606,6 +606,7 @@ public class UIBallItem : MonoBehaviour
 		}
 		
 		StopAllCoroutines();
+		addingExp = false;
         FooterManager.Instance.RequestUpdate();
 		StartCoroutine(UpgradingBall());
 	}
