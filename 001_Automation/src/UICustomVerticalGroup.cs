@@ -87,7 +87,7 @@ public class UICustomVerticalGroup : MonoBehaviour
             {
                 float height = Mathf.Clamp(e.MaxHeight - decreasingCount, e.MinHeight, e.MaxHeight);
                 e.Rt.sizeDelta = new Vector2(e.Rt.sizeDelta.x, height);
-                e.Rt.anchoredPosition = new Vector2(e.Rt.localPosition.x,yPos);
+                e.Rt.anchoredPosition = new Vector2(e.Rt.anchoredPosition.x,yPos);
 
                 yPos -= height + spacing;
             }
