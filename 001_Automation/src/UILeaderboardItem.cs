@@ -86,14 +86,18 @@ public class UILeaderboardItem : MonoBehaviour
 
     public void UpdateFriendStatus(soccer.friend_info statusInfo) {
         friendInfo = statusInfo;
+        if (friendInfo == null)
+        {
+            updateCanInteractWithFriendTimer = -1f;
+        }
         if (onlineStatusGroup != null)
         {
-            onlineStatusGroup.SetActive(friendInfo.is_online);
+            onlineStatusGroup.SetActive(friendInfo != null && friendInfo.is_online);
         }
 
         if (recentlyOnlineStatusGroup != null)
         {
-            recentlyOnlineStatusGroup.SetActive(PlayWithFriendsManager.Instance.WasFriendRecentlyOnline(friendInfo.user_id));
+            recentlyOnlineStatusGroup.SetActive(friendInfo != null && PlayWithFriendsManager.Instance.WasFriendRecentlyOnline(friendInfo.user_id));
         }
 
         // In friend mode a rank of 0 hides the rank and uses the double-line layout; any other
@@ -110,7 +114,7 @@ public class UILeaderboardItem : MonoBehaviour
 
         if (tfOnlineStatus != null)
         {
-            tfOnlineStatus.text = LocalizationManager.Instance.GetLocaleString(friendInfo.is_online ? "friend_online" : "friend_offline");
+            tfOnlineStatus.text = LocalizationManager.Instance.GetLocaleString(friendInfo != null && friendInfo.is_online ? "friend_online" : "friend_offline");
         }
 
         if (challengeBtnsGroup.activeSelf)
@@ -209,7 +213,7 @@ public class UILeaderboardItem : MonoBehaviour
                 recentlyOnlineStatusGroup.SetActive(false);
             }
 
-            rankGroup.SetActive(true);
+            rankGroup.SetActive(leaderboardEntry.rank != 0);
             rankBG.SetActive(true);
             rankImportantBG.SetActive(false);
             tripleLinesGroup.SetActive(false);
