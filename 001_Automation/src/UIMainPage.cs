@@ -396,7 +396,7 @@ public class UIMainPage : MonoBehaviour, FooterHandlerInterface
 
 		// A badge of a different type than the one the current event tag asks for is destroyed and
 		// rebuilt.
-		if (spEventBadge != null && spEventBadge.GetType() != Manager<CustomViewManager>.Get().GetSpecialEventBadge(eventTag).GetType())
+		if (spEventBadge != null && (Manager<CustomViewManager>.Get().GetSpecialEventBadge(eventTag) == null || spEventBadge.GetType() != Manager<CustomViewManager>.Get().GetSpecialEventBadge(eventTag).GetType()))
 		{
 			UnityEngine.Object.Destroy(spEventBadge.gameObject);
 			spEventBadge = null;
