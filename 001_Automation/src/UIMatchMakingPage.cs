@@ -229,11 +229,16 @@ public class UIMatchMakingPage : MonoBehaviour
     }
 
     /// <summary>
-    /// On failure it asks for the default avatar. If that also fails it retries again, and only the
-    /// 2 s timeout in Update stops the loop.
+    /// On failure it asks for the default avatar. If that also fails it asks no more, and the
+    /// 2 s timeout in Update shows the built-in default avatar.
     /// </summary>
     private void OnOpponentImageFailedReceived(string requestedUrl)
     {
+        if (requestedUrl == ServerConnection.Instance.GetDefaultAvatarUrl())
+        {
+            return;
+        }
+
         SpriteCacheManager.Instance.GetSpriteFromCache(ServerConnection.Instance.GetDefaultAvatarUrl(), SpriteCacheManager.PERMANENT_CATEGORY, OnOpponentImageReceived, OnOpponentImageFailedReceived);
     }
 
