@@ -76,6 +76,8 @@ public class UIPOMItem : MonoBehaviour
 
 	private bool isVisible;
 
+	private bool isProgressAnimating;
+
 	public event EventHandler OnAnimationEnded;
 
 	private int progessBarLastValue
@@ -104,6 +106,20 @@ public class UIPOMItem : MonoBehaviour
 		GameUtils.Reset(progressBarValueAnimation);
 		progressBarValueAnimation.Stop();
 		StopAllCoroutines();
+		if (isProgressAnimating && itemData != null)
+		{
+			isProgressAnimating = false;
+			SetupCompletionBar(progessBarLastValue, itemData.NumRequiredItems);
+			canvasGroup.alpha = 1f;
+			if (progessBarLastValue >= itemData.NumRequiredItems)
+			{
+				isVisible = false;
+			}
+			if (this.OnAnimationEnded != null)
+			{
+				this.OnAnimationEnded(this, null);
+			}
+		}
 	}
 
 	/// <summary>
@@ -169,6 +185,7 @@ public class UIPOMItem : MonoBehaviour
 		}
 		else if (progessBarLastValue < itemData.NumOwnedItems)
 		{
+			isProgressAnimating = true;
 			StartCoroutine(AddCompletionBarAmountCoroutine(progessBarLastValue, itemData.NumOwnedItems - progessBarLastValue, itemData.NumRequiredItems));
 			// Recorded at once, so a second refresh before the coroutine ends does not replay the
 			// same increase.
@@ -345,6 +362,7 @@ public class UIPOMItem : MonoBehaviour
 			canvasGroup.alpha = 1f;
 			emission.enabled = false;
 		}
+		isProgressAnimating = false;
 		if (this.OnAnimationEnded != null)
 		{
 			this.OnAnimationEnded(this, null);
