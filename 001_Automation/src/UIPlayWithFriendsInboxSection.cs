@@ -88,7 +88,7 @@ public class UIPlayWithFriendsInboxSection : MonoBehaviour
         tfNoGiftsDescr.text									= LocalizationManager.Instance.GetLocaleString("gifting_no_gifts_to_collect_descr");
 		lastScrollerActualItemIdx = 0;
 
-		StartCoroutine(FillScroller());
+		fillScrollerCoroutine = StartCoroutine(FillScroller());
 
         coinsAnimStartTime = -1f;
         coinsAnim.ResetAll();
@@ -175,6 +175,7 @@ public class UIPlayWithFriendsInboxSection : MonoBehaviour
 					}
 					else
 					{
+						go.transform.SetParent(scrollerContentTransform, false);
 						go.transform.localPosition = scrollerController.IdxToLocalPosition(itemId);
 						go.GetComponent<UIGiftRequestItem>().Setup(scrollerEntries[itemId]);
 						if (!go.activeSelf)
@@ -206,6 +207,7 @@ public class UIPlayWithFriendsInboxSection : MonoBehaviour
 				}
 				else
 				{
+					go.transform.SetParent(scrollerContentTransform, false);
 					go.transform.localPosition = scrollerController.IdxToLocalPosition(itemId);
 					go.GetComponent<UIGiftRequestItem>().Setup(scrollerEntries[itemId]);
 					if (!go.activeSelf)
@@ -236,6 +238,7 @@ public class UIPlayWithFriendsInboxSection : MonoBehaviour
 				}
 				else
 				{
+					go.transform.SetParent(scrollerContentTransform, false);
 					go.transform.localPosition = scrollerController.IdxToLocalPosition(itemId);
 					go.GetComponent<UIGiftRequestItem>().Setup(scrollerEntries[itemId]);
 					if (!go.activeSelf)
