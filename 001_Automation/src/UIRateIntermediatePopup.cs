@@ -50,6 +50,7 @@ public class UIRateIntermediatePopup : MonoBehaviour
         anim.Play("PopupStart");
         anim.SetBool("entering", true);
         exiting = false;
+        inputEnabled = true;
     }
 
     /// <summary>
@@ -62,6 +63,7 @@ public class UIRateIntermediatePopup : MonoBehaviour
             return;
         }
 
+        inputEnabled = false;
         GameAudioManager.Instance.PlaySound("click", false);
 
         if (denyBehaviour != null)
@@ -79,6 +81,7 @@ public class UIRateIntermediatePopup : MonoBehaviour
             return;
         }
 
+        inputEnabled = false;
         GameAudioManager.Instance.PlaySound("click", false);
 
         if (approveBehaviour != null)
