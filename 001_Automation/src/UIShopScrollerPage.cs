@@ -423,7 +423,10 @@ public class UIShopScrollerPage : MonoBehaviour, FooterHandlerInterface {
         }
 
         SoccerAnalyticsEvents.Instance.OnUIShopExit();
-        SoccerPromotions.Instance.OnLeavingShop();
+        if (promotions != null)
+        {
+            promotions.OnLeavingShop();
+        }
 
         footerBarGeneric.SetActive(false);
         shopOpenedFromFooter = true;
