@@ -46,13 +46,17 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
 
     public static bool shouldStartDelayedTapCoroutine;
 
+    private static bool pendingSetEventSeen;
+
+    private static int pendingEventsSeenPrevValue;
+
     private bool hasActiveEvent;
 
     public void OnEnable()
     {
         // Starts the pending auto-open only when it was deferred while this object was inactive,
         // no tap coroutine is already running and the player is online.
-        if (shouldStartDelayedTapCoroutine && delayedTap == null && !PlayerData.Instance.loginData.offlineMode) delayedTap = StartCoroutine(DelayedTap());
+        if (shouldStartDelayedTapCoroutine && delayedTap == null && !PlayerData.Instance.loginData.offlineMode) delayedTap = StartCoroutine(DelayedTap(pendingSetEventSeen, pendingEventsSeenPrevValue));
     }
 
     /// <summary>
@@ -169,16 +173,17 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
                 }
             }
 
-            // This subscribes every time OnShow runs with a visible event, so repeated calls can
-            // add the same handler more than once.
+            // An earlier subscription is dropped first, so repeated calls hold the handler once.
             if (Manager<SpecialEventsManager>.Get().HasVisibleEvent())
             {
+                if (visibleEvent != null) visibleEvent.OnVisibleEventStateUpdated -= OnVisibleEventUpdate;
                 visibleEvent = Manager<SpecialEventsManager>.Get().GetVisibleEvent();
                 visibleEvent.OnVisibleEventStateUpdated += OnVisibleEventUpdate;
             }
         }
         else if (Manager<SpecialEventsManager>.Get().HasVisibleEvent())
         {
+            if (visibleEvent != null) visibleEvent.OnVisibleEventStateUpdated -= OnVisibleEventUpdate;
             visibleEvent = Manager<SpecialEventsManager>.Get().GetVisibleEvent();
             visibleEvent.OnVisibleEventStateUpdated += OnVisibleEventUpdate;
 
@@ -271,6 +276,8 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
                 if (!gameObject.activeInHierarchy)
                 {
                     shouldStartDelayedTapCoroutine = true;
+                    pendingSetEventSeen = false;
+                    pendingEventsSeenPrevValue = 0;
                 }
                 else
                 {
@@ -294,6 +301,8 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
                 if (!gameObject.activeInHierarchy)
                 {
                     shouldStartDelayedTapCoroutine = true;
+                    pendingSetEventSeen = true;
+                    pendingEventsSeenPrevValue = 0;
                 }
                 else
                 {
@@ -307,6 +316,8 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
                 if (!gameObject.activeInHierarchy)
                 {
                     shouldStartDelayedTapCoroutine = true;
+                    pendingSetEventSeen = true;
+                    pendingEventsSeenPrevValue = 4;
                 }
                 else
                 {
@@ -348,8 +359,15 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
     /// Releases this listener's hold on the cached event data, guarding against the manager having
     /// been torn down first.
     /// </summary>
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
+        if (activeEvent != null) activeEvent.OnEventStateUpdated -= OnEventUpdate;
+
+        if (visibleEvent != null) visibleEvent.OnVisibleEventStateUpdated -= OnVisibleEventUpdate;
+
+        if (Manager<SpecialEventsManager>.Get() != null)
+            Manager<SpecialEventsManager>.Get().EventConfigured -= UISpecialEventBadge_EventConfigured;
+
         if (activeEvent != null && Manager<SpecialEventsManager>.Get() != null)
             Manager<SpecialEventsManager>.Get().RemoveEventRamData(activeEvent.thisEventId, this);
 
@@ -453,6 +471,8 @@ public abstract class UISpecialEventBadgeBase : MonoBehaviour, ISpecialEventStat
                 anim.Update(0f);
             }
 
+            activeEvent.OnEventStateUpdated -= OnEventUpdate;
+            registered = false;
             activeEvent = null;
         }
         else if (!eventEnded)
