@@ -233,9 +233,15 @@ public class UIUserDataPanel : MonoBehaviour
         // an exit has already started.
         if (force)
         {
+            StopRequestDataCoroutine();
             gameObject.SetActive(false);
             userDataHeader.OnHide();
             userDataContent.ResetData();
+
+            if (GameManager.isInCareerMode)
+            {
+                Manager<Career3DManager>.Get().quantizedDragMovementHandler.SetUserInteractable(true);
+            }
         }
 
         if (exiting)
