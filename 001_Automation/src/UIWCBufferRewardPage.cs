@@ -143,6 +143,10 @@ public class UIWCBufferRewardPage : MonoBehaviour
             {
                 activeEvent.OnEventStateUpdated -= OnEventUpdate;
                 activeEvent.OnEventEnd          -= OnEventEnd;
+                if (visibleEvent == activeEvent.thisEvent)
+                {
+                    visibleEvent = null;
+                }
             }
             setupedUi  = false;
             registered = false;
