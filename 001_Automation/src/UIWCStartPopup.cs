@@ -14,7 +14,15 @@ public class UIWCStartPopup : UISpecialEventStartPopup
     {
         base.OnShow(popup);
 
-        string eventTag = Manager<SpecialEventsManager>.Get().GetActiveEvent().thisEvent.customEventTag;
+        string eventTag = string.Empty;
+        if (Manager<SpecialEventsManager>.Get().HasActiveEvent())
+        {
+            eventTag = Manager<SpecialEventsManager>.Get().GetActiveEvent().thisEvent.customEventTag;
+        }
+        else if (Manager<SpecialEventsManager>.Get().HasVisibleEvent())
+        {
+            eventTag = Manager<SpecialEventsManager>.Get().GetVisibleEvent().thisEvent.customEventTag;
+        }
 
         // Both known phase tags use their own localization ids. Any other tag reads its phase text
         // and cup from the event's extra data.
