@@ -187,9 +187,9 @@ public class UIWaitConnectionPanel : MonoBehaviour {
     {
         tfWaitConnectionTitle.text = connectToFacebookFailedTxt;
         // A guest realm that fails Facebook login loses its stored token and realm keys.
-        if (System.Enum.IsDefined(typeof(soccer.create_session.realm_enum), ServerConnection.realmID))
+        if (System.Enum.IsDefined(typeof(soccer.create_session.realm_enum), PlayerPrefs.GetString(ServerConnection.realmID, string.Empty)))
         {
-            var realm = (soccer.create_session.realm_enum)System.Enum.Parse(typeof(soccer.create_session.realm_enum), ServerConnection.realmID);
+            var realm = (soccer.create_session.realm_enum)System.Enum.Parse(typeof(soccer.create_session.realm_enum), PlayerPrefs.GetString(ServerConnection.realmID, string.Empty));
             if (realm == soccer.create_session.realm_enum.Guest)
             {
                 PlayerPrefs.DeleteKey(ServerConnection.tokenFBID);
@@ -232,7 +232,7 @@ public class UIWaitConnectionPanel : MonoBehaviour {
     {
         // Skips the state change only at the very start of the hard tutorial (state 0, step -1),
         // where the tutorial loading below sets its own state.
-        if (!Manager<TutorialManager>.Get().IsInHardTutorial() || !Manager<TutorialManager>.Get().IsInState(0) || Manager<TutorialManager>.Get().IsInStep(-1))
+        if (!Manager<TutorialManager>.Get().IsInHardTutorial() || !Manager<TutorialManager>.Get().IsInState(0) || !Manager<TutorialManager>.Get().IsInStep(-1))
         {
             Manager<StateManagement.AppStateManager>.Get().ChangeState(StateManagement.State.ConnectingToServer, "TryToGoToMainPage");
         }
