@@ -46,14 +46,16 @@ public class UIYesOrNoPopup : MonoBehaviour
 
 	public void Signal_BtYesRelease()
 	{
-		confirmed = true;
+		if(!exiting)
+			confirmed = true;
 		GameAudioManager.Instance.PlaySound("click",false);
         ClosePopupInternal();
 	}
 	
 	public void Signal_BtNoRelease()
 	{
-		confirmed = false;
+		if(!exiting)
+			confirmed = false;
         GameAudioManager.Instance.PlaySound("click",false);
 		ClosePopupInternal();
 	}
