@@ -26,6 +26,7 @@ public class UIWclBadge : UISpecialEventBadgeBase
         base.OnShow();
         if (activeEvent != null)
         {
+            activeEvent.OnEventEnd -= OnEventEnd;
             activeEvent.OnEventEnd += OnEventEnd;
         }
 
@@ -289,5 +290,15 @@ public class UIWclBadge : UISpecialEventBadgeBase
         cupImg.sprite = dataSo.cupSprite;
         ticketImg.sprite = dataSo.ticket;
         Manager<SpecialEventsManager>.Get().OnExtraDataLoaded -= OnExtraDataLoaded;
+    }
+
+    protected override void OnDestroy()
+    {
+        if (activeEvent != null) activeEvent.OnEventEnd -= OnEventEnd;
+
+        if (Manager<SpecialEventsManager>.Get() != null)
+            Manager<SpecialEventsManager>.Get().OnExtraDataLoaded -= OnExtraDataLoaded;
+
+        base.OnDestroy();
     }
 }
