@@ -108,10 +108,10 @@ public partial class ConfigurationManager : MonoBehaviour
         Single y;
         Single w;
         Single h;
-        if (Single.TryParse(rectParameters[0], out x) &&
-            Single.TryParse(rectParameters[1], out y) &&
-            Single.TryParse(rectParameters[2], out w) &&
-            Single.TryParse(rectParameters[3], out h))
+        if (Single.TryParse(rectParameters[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) &&
+            Single.TryParse(rectParameters[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y) &&
+            Single.TryParse(rectParameters[2], NumberStyles.Float, CultureInfo.InvariantCulture, out w) &&
+            Single.TryParse(rectParameters[3], NumberStyles.Float, CultureInfo.InvariantCulture, out h))
         {
             return new Rect(x, y, w, h);
         }
@@ -171,9 +171,9 @@ public partial class ConfigurationManager : MonoBehaviour
 
             if (vector3Parameters.Length > 2)
             {
-                Single.TryParse(vector3Parameters[0], out result.x);
-                Single.TryParse(vector3Parameters[1], out result.y);
-                Single.TryParse(vector3Parameters[2], out result.z);
+                Single.TryParse(vector3Parameters[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x);
+                Single.TryParse(vector3Parameters[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y);
+                Single.TryParse(vector3Parameters[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.z);
                 return result;
             }
             return Vector3.one;
@@ -195,15 +195,15 @@ public partial class ConfigurationManager : MonoBehaviour
             // (2,2,2,2). Any other input gives zero.
             if (vector4Parameters.Length > 3)
             {
-                Single.TryParse(vector4Parameters[0], out result.x);
-                Single.TryParse(vector4Parameters[1], out result.y);
-                Single.TryParse(vector4Parameters[2], out result.z);
-                Single.TryParse(vector4Parameters[3], out result.w);
+                Single.TryParse(vector4Parameters[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x);
+                Single.TryParse(vector4Parameters[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y);
+                Single.TryParse(vector4Parameters[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.z);
+                Single.TryParse(vector4Parameters[3], NumberStyles.Float, CultureInfo.InvariantCulture, out result.w);
                 return result;
             }
             else if (vector4Parameters.Length > 0)
             {
-                if (Single.TryParse(vector4Parameters[0], out result.x))
+                if (Single.TryParse(vector4Parameters[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x))
                 {
                     result.y = result.z = result.w = result.x;
                     return result;
@@ -230,8 +230,8 @@ public partial class ConfigurationManager : MonoBehaviour
 
             if (vector2Parameters.Length > 1)
             {
-                Single.TryParse(vector2Parameters[0], out result.x);
-                Single.TryParse(vector2Parameters[1], out result.y);
+                Single.TryParse(vector2Parameters[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x);
+                Single.TryParse(vector2Parameters[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y);
                 return result;
             }
             return Vector2.zero;
@@ -432,7 +432,7 @@ public partial class ConfigurationManager : MonoBehaviour
         {
             // Parts that fail to parse become 0, so the array keeps one slot per comma-separated
             // part.
-            Single.TryParse(values[i], out result[i]);
+            Single.TryParse(values[i], NumberStyles.Float, CultureInfo.InvariantCulture, out result[i]);
         }
         return result;
     }
