@@ -921,9 +921,9 @@ public partial class ConfigurationManager : MonoBehaviour {
                 float[] floatArray = new float[array.Length];
                 for(int i = 0; i < count; i++)
                 {
-                    // float.Parse uses the device's current culture. The array has as many entries
-                    // as the config lists, not necessarily three like the defaults.
-                    floatArray[i] = float.Parse(array[i]);
+                    // The array has as many entries as the config lists, not necessarily three like
+                    // the defaults.
+                    floatArray[i] = float.Parse(array[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return floatArray;
             }
