@@ -1202,7 +1202,7 @@ public class UIIngamePage : MonoBehaviour
             UpdateMedals(3);
             return;
         }
-        int scoreWinsTwoStars = GameManager.Instance.CurrentCareerStageData.StarsDataList[2].value;
+        int scoreWinsTwoStars = GameManager.Instance.CurrentCareerStageData.StarsDataList.Count > 2 ? GameManager.Instance.CurrentCareerStageData.StarsDataList[2].value : -1;
         int scoreWinsOneStar = GameManager.Instance.CurrentCareerStageData.StarsDataList[1].value;
         if (OpponentHits > scoreWinsOneStar)
         {
@@ -1300,7 +1300,7 @@ public class UIIngamePage : MonoBehaviour
         // group.
         Transform medalsTransform = GameplayManager.Get().GetStateData().gameType == GameplayManager.GameType.PenaltyKicks ? penaltyMedalsGroup.transform : miniGamesMedalsGroup.transform;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < 3 && i < GameManager.Instance.CurrentCareerStageData.StarsDataList.Count; i++)
         {
             GameObject medal = medalsTransform.transform.Find("Active").GetChild(i).gameObject;
             GameObject medalText = medalsTransform.transform.Find("Scores").GetChild(i).gameObject;
