@@ -150,7 +150,10 @@ public class UILeaderboardPopup : MonoBehaviour
             soccer.leaderboard_entry entry = entries[i];
             bool isPlayer = entry.user_id == PlayerData.Instance.userData.id;
             items[i].Setup(entry, isPlayer, Category == LeaderboardCategories.Friends);
-            items[i].SetRank((int)entry.rank);
+            if (entry.rank != 0)
+            {
+                items[i].SetRank((int)entry.rank);
+            }
             if (isPlayer)
             {
                 UserLeagueIdx = (int)entry.league;
