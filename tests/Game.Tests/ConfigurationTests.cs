@@ -174,7 +174,17 @@ public class ConfigurationTests : EngineTest, IDisposable
     [Fact]
     public void TheShippedFilesParseIntoTheValuesTheGameReads()
     {
-        var configuration = Launch(Host(Bundled));
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        ConfigurationManager configuration;
+        try
+        {
+            configuration = Launch(Host(Bundled));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
 
         Assert.Equal(Bundled, configuration.GetUsedConfigurationVersion());
         var bag = configuration.GetBagInfo(201);
@@ -185,6 +195,7 @@ public class ConfigurationTests : EngineTest, IDisposable
         var tier = configuration.tiersData[1];
         Assert.Equal(100, tier.entryFee);
         Assert.Equal(180, tier.prize);
+        Assert.Equal(0.5f, tier.ambienceSoundVolume);
 
         Assert.Equal(10, configuration.GetAbTestedSocialParameter("abTestedBonus", 0));
         JoinAbTest("bonus_test", "B");
@@ -221,6 +232,11 @@ public class ConfigurationTests : EngineTest, IDisposable
         var configuration = Launch(NoHost());
         Assert.Equal(Bundled, configuration.GetUsedConfigurationVersion());
         Assert.Equal(BundledBagPrice, BagPrice(configuration));
+
+        var host = Host(33);
+        File.WriteAllText(Path.Combine(hostFolder, "latest.txt"), "<html>Service Unavailable</html>");
+        configuration = Launch(host);
+        Assert.Equal(Bundled, configuration.GetUsedConfigurationVersion());
 
         Launch(Host(33));
         configuration = Launch(NoHost());

@@ -110,6 +110,22 @@ public class GameplayTests : EngineTest
         Assert.Equal(2, tutorial.CurrentStep);
         Assert.True(tutorial.IsInState(typeof(ShootingRaceTutorial)));
     }
+
+    /// <summary>A tutorial shot that misses is set up again, and the retry's swipe shoots once.</summary>
+    [Fact]
+    public void TutorialShotThatMissesIsTriedAgainWithOneShotASwipe()
+    {
+        var tutorial = Manager<TutorialManager>.Get();
+        tutorial.GoToState(typeof(ShootingRaceTutorial));
+        tutorial.Step();
+        Assert.True(EngineLoop.RunUntil(() => !ShootingRaceTutorial.loading && scene.Data.playerInputs.inputsEnabled, 100));
+
+        scene.Swipe(400f, 300f);
+        Assert.False(scene.Data.playerInputs.inputsEnabled);
+        Assert.True(EngineLoop.RunUntil(() => scene.Data.playerInputs.inputsEnabled, 300), "the missed shot was not set up again");
+        var swipeHandlers = (System.Delegate)typeof(Soccer.Player.PlayerInputs).GetField("touchEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scene.Data.playerInputs);
+        Assert.Single(swipeHandlers.GetInvocationList());
+    }
 }
 
 /// <summary>The lucky shot from the main page's button on the boot scene's stage, its result answered by the game

@@ -278,6 +278,13 @@ public class UITests : EngineTest, IDisposable
 
         Assert.True(answer);
         Assert.Null(UIManager.Instance.FrontPopup);
+
+        answer = null;
+        root.ShowYesOrNo("title", "descr", null, null, yes => answer = yes);
+        popup.Signal_BtNoRelease();
+        popup.Signal_BtYesRelease();
+        Assert.True(Wait(() => answer != null, 30));
+        Assert.False(answer);
     }
 
     /// <summary>The player's data, fetched again on the main page (as after a match) and broadcast to the UI,
