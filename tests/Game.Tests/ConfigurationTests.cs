@@ -92,7 +92,7 @@ public class ConfigurationTests : EngineTest, IDisposable
 
     static TextAsset DataFile(string name)
     {
-        return new TextAsset(File.ReadAllBytes(Path.Combine(RepoRoot, "001_Automation", "Resources", name))) { name = Path.GetFileNameWithoutExtension(name) };
+        return new TextAsset(File.ReadAllBytes(Path.Combine(RepoRoot, "Game", "Resources", name))) { name = Path.GetFileNameWithoutExtension(name) };
     }
 
     /// <summary>A launch: the scene objects configuration needs, pointed at the host, run until the data is ready.
@@ -295,11 +295,11 @@ public class ConfigurationTests : EngineTest, IDisposable
     [Fact]
     public void EveryKeyTheCodeNamesIsInEachLanguage()
     {
-        var keys = Directory.GetFiles(Path.Combine(RepoRoot, "001_Automation", "src"), "*.cs", SearchOption.AllDirectories)
+        var keys = Directory.GetFiles(Path.Combine(RepoRoot, "Game", "src"), "*.cs", SearchOption.AllDirectories)
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"(?:GetLocaleString|SetLocalizationId)\(\s*""([^""]+)""\s*[,)]").Cast<Match>())
             .Select(m => m.Groups[1].Value).Distinct().ToList();
         Assert.NotEmpty(keys);
-        foreach (var language in XDocument.Load(Path.Combine(RepoRoot, "001_Automation", "Resources", "translations.xml")).Root.Elements("language"))
+        foreach (var language in XDocument.Load(Path.Combine(RepoRoot, "Game", "Resources", "translations.xml")).Root.Elements("language"))
         {
             var ids = language.Elements("text").Select(t => (string)t.Attribute("id")).ToList();
             Assert.Empty(keys.Except(ids));
