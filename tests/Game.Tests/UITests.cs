@@ -382,8 +382,6 @@ public class UITests : EngineTest, IDisposable
         Assert.Equal("MainPage", UIManager.Instance.ActivePageName);
     }
 
-    // Second round of mends found by use (issue 23), each through the screens' own buttons.
-
     /// <summary>A leaderboard row opens that player's profile, filled with their name, level and stats (the winnings the
     /// row shows).</summary>
     [Fact]
