@@ -70,13 +70,11 @@ public class CharacterCustomizationUIManager : Manager<CharacterCustomizationUIM
 
 		List<CustomizationItemData> groupedItemsKnownByClient = m_kAllEquipsInUIGroups[ eGroup ];
 
-		List<CustomizationItemData> itemsOwnedAndTypedAsBallMini = groupedItemsKnownByClient;
-		
-		for(int j=0, count=itemsOwnedAndTypedAsBallMini.Count;j<count;j++)
+		for(int j=0, count=groupedItemsKnownByClient.Count;j<count;j++)
 		{
 			// Only items with product info that is flagged isNew are counted; items unknown to
 			// PlayerData are skipped.
-			PlayerData.ProductInfo pInf = PlayerData.Instance.GetProductInfo( itemsOwnedAndTypedAsBallMini[j].id );
+			PlayerData.ProductInfo pInf = PlayerData.Instance.GetProductInfo( groupedItemsKnownByClient[j].id );
 			if(pInf != null && pInf.isNew)
 			{
 				++total;
