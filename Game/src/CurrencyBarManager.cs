@@ -135,14 +135,13 @@ public class CurrencyBarManager : Manager<CurrencyBarManager>
         if (!HasCurrencyBar)
             return this;
         currencyBar.updateInterfaceEnabled = true;
-        // The flag opens the soft currency lerp when true and the hard currency lerp when false.
         if (forHardCurrency)
         {
-            currencyBar.LerpingSoftCurrencyEnabled = true;
+            currencyBar.LerpingHardCurrencyEnabled = true;
         }
         else
         {
-            currencyBar.LerpingHardCurrencyEnabled = true;
+            currencyBar.LerpingSoftCurrencyEnabled = true;
         }
 
         return this;

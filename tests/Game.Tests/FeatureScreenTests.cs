@@ -187,9 +187,14 @@ public partial class FeatureScreenTests : EngineTest, IDisposable
         Assert.Equal(5006, Manager<BallsCustomizationDataManager>.Get().GetPlayerEquippedBall());
 
         Assert.Equal(100, classic.ballObj.UpgradeCost);
+        // With the bar's counting off (as the match-making page leaves it), the coins paid count down.
+        Manager<CurrencyBarManager>.Get().SetLerpingActiveForBoth(false);
+        var coinsShown = new HashSet<string>();
+        var bar = Manager<CurrencyBarManager>.Get().CurrencyBar;
         classic.Signal_OnBallUpgradeRelease();
         Assert.Equal(2, classic.ballObj.Level);
-        Assert.True(Wait(() => classic.ballObj.Level == 3));
+        Assert.True(Wait(() => { coinsShown.Add(bar.tfSoftCurrency.text); return classic.ballObj.Level == 3 && bar.tfSoftCurrency.text == "900"; }));
+        Assert.True(coinsShown.Count > 2, string.Join(", ", coinsShown));
         Assert.Equal(900UL, PlayerData.Instance.userData.softCurrency.Value);
 
         // The flame ball's next level costs 300 cash: refused, and the shop opens.
