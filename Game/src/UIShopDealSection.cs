@@ -105,8 +105,8 @@ public class UIShopDealSection : UIScrollableArea, DealsManager.IListener, Asset
 
 	public override bool OnInstantiate(int phase)
 	{
-		// One item is created per phase even when fewer deal cards exist; items without a card
-		// stay unconfigured and are never activated in OnShow.
+		// One item is created and placed in its cell per phase even when fewer deal cards exist;
+		// items without a card stay unconfigured and are never activated in OnShow.
 		UIShopBallItem component = UnityEngine.Object.Instantiate(shopBallItemPrefab, childContainer, false);
 		allShopBallItems.Add(component);
 		if (Manager<DealsManager>.Get().GetThisDealNumberOfCards() > phase)
@@ -119,17 +119,17 @@ public class UIShopDealSection : UIScrollableArea, DealsManager.IListener, Asset
 			productData.price = thisDealCard.GetPrice();
 			productData.currency = thisDealCard.GetCurrency();
 			component.SetupDeal(phase, productData, thisDealCard.GetCanBeBought(), thisDealCard.GetPrice(), thisDealCard.GetCurrency(), false, true);
-			RectTransform component2 = component.GetComponent<RectTransform>();
-			// phase / 3 is already integer division, so RoundToInt does nothing here: phase 4
-			// gives row 1, column 1.
-			int num = Mathf.RoundToInt(phase / 3);
-			int num2 = phase - num * 3;
-			int y = -((int)(elementSize.y + spacing.y) * num);
-			// Column offset is relative to the middle column: column 0 sits one step left, column
-			// 1 at 0, column 2 one step right.
-			int num3 = (num2 - 1) * (int)(elementSize.x + spacing.x);
-			component2.anchoredPosition = new Vector2(num3, y);
 		}
+		RectTransform component2 = component.GetComponent<RectTransform>();
+		// phase / 3 is already integer division, so RoundToInt does nothing here: phase 4
+		// gives row 1, column 1.
+		int num = Mathf.RoundToInt(phase / 3);
+		int num2 = phase - num * 3;
+		int y = -((int)(elementSize.y + spacing.y) * num);
+		// Column offset is relative to the middle column: column 0 sits one step left, column
+		// 1 at 0, column 2 one step right.
+		int num3 = (num2 - 1) * (int)(elementSize.x + spacing.x);
+		component2.anchoredPosition = new Vector2(num3, y);
 		// Tells the scroller to stop instantiating once DEALS_TO_SHOW items exist (phases 0 to 2).
 		return phase >= DEALS_TO_SHOW - 1;
 	}
